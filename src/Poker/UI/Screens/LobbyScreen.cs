@@ -1,0 +1,82 @@
+using Wellezo.Casino;
+using Wellezo.Casino.Auth;
+using Wellezo.Casino.Unity;
+using Wellezo.Casino.Unity.Notifications;
+using Wellezo.Casino.Unity.UI;
+using Wellezo.Casino.Unity.UI.Popups;
+using Wellezo.Casino.Utility;
+using Wellezo.Poker.Features.TrialPay;
+using Wellezo.Poker.Notifications;
+using UnityEngine;
+
+namespace Wellezo.Poker.UI.Screens
+{
+    [Wellezo.Casino.Unity.UI.ScreenName("LobbyScreen")]
+    public class LobbyScreen : CasinoScreen
+    {
+	    // ReSharper disable once MemberHidesStaticFromOuterClass
+        public const string Name = "LobbyScreen";
+
+		public const string LeaveGamePopupTitleKey = "lobby.leavegamepopup.title";
+		public const string LeaveGamePopupButton1Key = "lobby.leavegamepopup.button.yes";
+		public const string LeaveGamePopupButton2Key = "lobby.leavegamepopup.button.no";
+        
+        public GameObject ObjectToShowOnGuestLogin;
+
+        /// <summary>
+        /// Starts as an empty cancelable so OnDestroy can call Cancel even if Start never ran.
+        /// </summary>
+        private ICancelable trialPayFeatureRequest = EmptyCancelable.Instance;
+
+        private void Start()
+        {
+            if(this.ObjectToShowOnGuestLogin != null)
+            {
+                this.ObjectToShowOnGuestLogin.SetActive(CasinoApp.instance.user is GuestUser);
+            }
+
+            this.trialPayFeatureRequest = CasinoApp.instance.features.Request<TrialPay>(TrialPayCompletedLoading, false);
+
+            // Entering the lobby clears the app icon badge count.
+            CasinoNotificationManager.instance.SetAppBadgeNumber(0);
+        }
+
+        protected override void OnDestroy()
+        {
+            this.trialPayFeatureRequest.Cancel();
+            base.OnDestroy();
+        }
+
+        private void TrialPayCompletedLoading(TrialPay trialPay)
+        {
+            trialPay.ShowLobbyGrant();
+        }
+
+		private void Update()
+		{
+			// Unity reports the Android back button as Escape.
+			if (Input.GetKeyDown(KeyCode.Escape))
+			{
+                // A popup that consumed the back press, or any blocking popup, suppresses the quit
+                // prompt.
+                if (PopupManager.instance.popupDisplayer.NotifyBackButtonPressed() || PopupManager.instance.popupDisplayer.HasBlockingPopup())
+                {
+                    return;
+                }
+
+				PopupFactory.instance.CreateTwoButtonPopup(ExtensionMethods.ZLocalize(LeaveGamePopupTitleKey), string.Empty, ExtensionMethods.ZLocalize(LeaveGamePopupButton1Key), ExtensionMethods.ZLocalize(LeaveGamePopupButton2Key),
+				popupObj =>
+				{
+					AssertTrue(popupObj != null, "Failed to create TwoButtonPopup", "lobby", Name, "popup");
+					var popup = popupObj.GetComponent<TwoButtonPopup>();
+					AssertTrue(popup != null, "No TwoButtonPopup component found on popupObj", "lobby", Name, "popup");
+					// The left (yes) button quits the app. The right (no) button only dismisses
+					// the prompt.
+					popup.leftButtonClicked += Application.Quit;
+					popup.rightButtonClicked += popup.Dismiss;
+
+				});
+			}
+		}
+    }
+}
