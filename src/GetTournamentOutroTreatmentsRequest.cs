@@ -1,7 +1,7 @@
 using Wellezo.Casino.Network;
 using Wellezo.Casino.Platform.SmartFox.Packets.Model;
 using Wellezo.Poker.Lobby;
-using Wellezo.Poker.Smartfox.ServerInformation;
+using static Wellezo.Poker.Smartfox.ServerInformation;
 
 /// <summary>
 /// Asks the server for the outro treatments that fit a tournament table. The key constants are the

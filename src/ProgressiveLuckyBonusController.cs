@@ -2,7 +2,6 @@ using DarkTonic.MasterAudio;
 using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Utility;
-using Wellezo.Poker.Unity.Behavior;
 using Wellezo.Poker.UI.Popups.LuckyBonus;
 using System.Collections;
 

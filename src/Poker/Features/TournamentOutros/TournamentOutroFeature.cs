@@ -15,7 +15,7 @@ using Wellezo.Poker.Features.TournamentOutros.DataModels;
 using Wellezo.Poker.FeatureFramework;
 using Wellezo.Poker.Features.CompetitionEvents.DataSources;
 using Wellezo.Poker.Logging;
-using Wellezo.Poker.Smartfox.ServerInformation;
+using static Wellezo.Poker.Smartfox.ServerInformation;
 using Wellezo.Poker.Table;
 using Wellezo.Poker.Table.State;
 

@@ -6,7 +6,6 @@ using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.ObjectPool;
-using Wellezo.Poker.UI.Rendering.CasinoApp;
 using Wellezo.Poker.UI.Screens;
 using Wellezo.Casino.UI;
 using Wellezo.Casino.Unity.UI;

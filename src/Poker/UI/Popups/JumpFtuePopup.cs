@@ -1,6 +1,6 @@
 using Wellezo.Casino.Config;
 using Wellezo.Casino.Unity.UI.Popups;
-using Wellezo.Poker.UI.Screens.JumpCard;
+using static Wellezo.Poker.UI.Screens.JumpCard;
 
 namespace Wellezo.Poker.UI.Popups
 {

@@ -124,7 +124,7 @@ namespace Wellezo.Poker.UI.Popups
 				yield break;
 			}
 
-			LuckyBonus luckyBonusPopup = popupInstance.GetComponent<LuckyBonus>();
+			LuckyBonusPopup luckyBonusPopup = popupInstance.GetComponent<LuckyBonusPopup>();
 			if (luckyBonusPopup == null)
 			{
 				Singleton<Log>.instance.Warning("LuckyBonusPopup component could not be found on popup instance");
@@ -139,7 +139,7 @@ namespace Wellezo.Poker.UI.Popups
 			luckyBonusPopup.SetupUI(machineInfo, this.luckyBonusFeature);
 		}
 
-		private void OnLuckyBonusPopupLoaded(LuckyBonus luckyBonus)
+		private void OnLuckyBonusPopupLoaded(LuckyBonusPopup luckyBonus)
 		{
 			luckyBonus.luckyBonusPopupLoaded -= this.OnLuckyBonusPopupLoaded;
 

@@ -1,4 +1,3 @@
-using Loco.Lib;
 using Wellezo.Casino.Unity;
 
 using UnityEngine;

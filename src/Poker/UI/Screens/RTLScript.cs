@@ -1,4 +1,3 @@
-using Loco.Lib; 
 using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Smartfox;

@@ -5,7 +5,7 @@ using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Poker.StatTracking;
 using Wellezo.Poker.Table;
-using Wellezo.Poker.Smartfox.ServerInformation;
+using Wellezo.Poker.Smartfox;
 
 
 namespace Wellezo.Poker.UI.Screens

@@ -3,7 +3,6 @@
 
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
-using Wellezo.Casino.Log;
 using Wellezo.Casino.Platform.SmartFox;
 using Wellezo.Casino.Platform.SmartFox.Packets.Request;
 using Wellezo.Casino.Smartfox;

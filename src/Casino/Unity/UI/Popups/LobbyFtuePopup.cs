@@ -3,7 +3,6 @@ using UnityEngine;
 using HutongGames.PlayMaker;
 using Wellezo.Casino.UI;
 using Wellezo.Casino.Unity.ObjectPool;
-using Com.Scaleform.Messaging;
 using Wellezo.Casino.Messaging;
 using Wellezo.Casino.Unity.Localization;
 using Wellezo.Casino.Tracking.ZTrack;

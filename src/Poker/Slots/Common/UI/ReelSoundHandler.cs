@@ -1,7 +1,6 @@
 using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI;
-using Wellezo.Casino.Unity.UI.Log;
 using DarkTonic.MasterAudio;
 
 using UnityEngine;

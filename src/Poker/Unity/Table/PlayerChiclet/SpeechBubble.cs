@@ -2,7 +2,6 @@ using System.Globalization;
 using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Chat;
-using Wellezo.Casino.Log;
 using Wellezo.Casino.StateMachine;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI;

@@ -1,5 +1,4 @@
 using Wellezo.Casino;
-using Wellezo.Casino.Log;
 using Wellezo.Casino.Unity;
 
 using UnityEngine;

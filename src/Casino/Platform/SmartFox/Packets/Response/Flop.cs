@@ -1,4 +1,3 @@
-using Mono.Xml2.XPath;
 using Wellezo.Casino.Platform;
 using Wellezo.Casino.Platform.SmartFox.Packets.Response;
 

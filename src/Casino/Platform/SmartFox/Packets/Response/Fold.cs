@@ -1,5 +1,4 @@
 using System;
-using Mono.Xml2.XPath;
 using Wellezo.Casino.Platform;
 using Wellezo.Casino.Platform.SmartFox.Packets.Response;
 

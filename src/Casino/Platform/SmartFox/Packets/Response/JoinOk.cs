@@ -1,5 +1,4 @@
 using System;
-using Mono.Xml2.XPath;
 using System.Collections.Generic;
 using System.Xml;
 

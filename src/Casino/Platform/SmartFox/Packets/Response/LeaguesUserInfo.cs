@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using SmartFoxClientAPI;
 using Wellezo.Core.Util;
 using Wellezo.Casino.Platform.PacketParsing;
 

@@ -1,6 +1,4 @@
 using System;
-using Mono.Xml2.XPath;
-using Mono.Xml.Schema;
 using Wellezo.Casino.Platform;
 using Wellezo.Casino.Platform.PacketParsing;
 

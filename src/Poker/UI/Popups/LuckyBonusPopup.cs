@@ -24,13 +24,13 @@ namespace Wellezo.Poker.UI.Popups
 	/// JSON and called SetupUI.
 	/// </summary>
 	[RequireComponent(typeof(LuckyBonusCustomLoad))]
-	public class LuckyBonus : global::Wellezo.Casino.Unity.UI.Popups.Popup
+	public class LuckyBonusPopup : global::Wellezo.Casino.Unity.UI.Popups.Popup
 	{
 		/// <summary>
 		/// Raised once the reel container reports it has loaded; LuckyBonusCustomLoad uses it to
 		/// finish the popup load.
 		/// </summary>
-		public delegate void LuckyBonusPopupLoadedHandler(LuckyBonus luckyBonus);
+		public delegate void LuckyBonusPopupLoadedHandler(LuckyBonusPopup luckyBonus);
 		public event LuckyBonusPopupLoadedHandler luckyBonusPopupLoaded;
 
 		[SerializeField] private SlotsReelContainer reelContainer;
