@@ -7,7 +7,6 @@ using DarkTonic.MasterAudio;
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.Config;
-using Wellezo.Casino.HIR;
 using Wellezo.Casino.Performance;
 using Wellezo.Casino.Tracking;
 using Wellezo.Casino.Tracking.ZTrack;

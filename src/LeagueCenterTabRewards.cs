@@ -5,7 +5,6 @@ using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;
-using Wellezo.Casino.Utility.Loaders;
 using Wellezo.Poker.Auth;
 using Wellezo.Poker.Features.BuyPage;
 using Wellezo.Poker.Features.LeaguesV2;

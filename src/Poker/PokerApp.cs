@@ -8,7 +8,6 @@ using Wellezo.Casino.Utility.DeviceInformation;
 using Wellezo.Poker.Auth;
 using Wellezo.Poker.GameModes;
 using Wellezo.Poker.Notifications;
-using Wellezo.Poker.PopupController;
 using Wellezo.Poker.Table;
 
 namespace Wellezo.Poker

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Wellezo.Casino.Tracking;
 using Wellezo.Casino.Network;
-using Wellezo.Casino.Authentication.V5Login;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Platform;
 
@@ -17,13 +16,13 @@ namespace Wellezo.Casino.Auth
 
         public AnonymousIdRequest() : base("InternalMapping_GetAnonymousId")
 		{
-			string id = DeviceInformation.DeviceInfo.currentDevice.advertisementId;
+			string id = Utility.DeviceInformation.DeviceInfo.currentDevice.advertisementId;
 
             // When the advertising id is missing or empty, the device's unique id is sent instead,
             // so the server always gets a requester id.
             if(String.IsNullOrEmpty(id))
             {
-                id = DeviceInformation.DeviceInfo.currentDevice.uniqueDeviceId;
+                id = Utility.DeviceInformation.DeviceInfo.currentDevice.uniqueDeviceId;
             }
 			
 			this.AddParameter("requesterId", id);

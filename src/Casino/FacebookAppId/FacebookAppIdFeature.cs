@@ -68,6 +68,7 @@ namespace Wellezo.Casino.FacebookAppId
         {
             Log.instance.Channel(Channel, "FLOW: FacebookAppIdFeature: Init");
 
+			ServerConfig.activeServerChanged += SendAppIdRequest;
 			FinishInitialization(true);
         }
 

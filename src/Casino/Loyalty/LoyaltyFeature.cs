@@ -14,8 +14,6 @@ using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Utility.DeviceInformation;
-using Wellezo.Casino.Utility.PhonyMessageChannel.Messages;
-using Wellezo.Casino.Utility.PhonyMessageChannel.Transceivers;
 
 using System;
 using System.Collections.Generic;

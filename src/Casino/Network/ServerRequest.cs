@@ -5,7 +5,6 @@ using System.Text;
 using Wellezo.Casino.Performance;
 using Wellezo.Casino.Utility;
 using Wellezo.Zdk;
-using Wellezo.Zdk.Logging;
 
 namespace Wellezo.Casino.Network
 {

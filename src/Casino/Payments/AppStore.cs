@@ -21,7 +21,7 @@ namespace Wellezo.Casino.Payments
         /// <summary>
         /// Set by platform subclasses; this base never assigns it.
         /// </summary>
-        public Economy.PurchaseProcessingMode purchaseProcessingMode { get; protected set; }
+        public global::Economy.PurchaseProcessingMode purchaseProcessingMode { get; protected set; }
         #endregion
 
         #region Life Cycle

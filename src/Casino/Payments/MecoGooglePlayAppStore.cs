@@ -1,3 +1,4 @@
+using Economy;
 using Wellezo.Casino.Economy;
 using Wellezo.Casino.Payments;
 

@@ -5,7 +5,6 @@ using Wellezo.Casino.Network;
 using Wellezo.Casino.Payments;
 using Wellezo.Casino.Utility.DeviceInformation;
 using Wellezo.Zdk;
-using Wellezo.Zdk.Util.KeyChain;
 
 namespace Wellezo.Casino.Payments
 {

@@ -17,7 +17,7 @@ namespace Wellezo.Casino.Payments
         /// <summary>
         /// Converts the economy price type by casting its value to double.
         /// </summary>
-        public Price(Economy.Price price)	
+        public Price(global::Economy.Price price)	
         {	
             this.price = (double)price.Value;	
             this.currencyCode = price.CurrencyCode;	

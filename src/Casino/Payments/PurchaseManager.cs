@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.Config;
-using Wellezo.Casino.Core;
 using Wellezo.Casino.Economy;
 using Wellezo.Casino.JSON;
 using Wellezo.Casino.Performance;

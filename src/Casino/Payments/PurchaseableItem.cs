@@ -10,7 +10,7 @@ namespace Wellezo.Casino.Payments
 	/// Catalogue entry built from server product data. productType chooses which of chips, gold or
 	/// bundleItems carries the quantity.
 	/// </summary>
-	public class PurchaseableItem
+	public class PurchaseableItem : IPurchaseable
 	{
 		public enum ProductType
 		{

@@ -13,7 +13,7 @@ namespace Wellezo.Casino.Smartfox
 	/// Runs the client heartbeat loop: send, wait up to the timeout, then resend after the
 	/// interval. It also reports latency and echoes table-turn heartbeats.
 	/// </summary>
-	public class ClientHeartbeatController : IDisposable
+	public class ClientHeartbeatController : HeartbeatController
 	{
 		public const string Channel = "ClientHeartbeatController";
 		private const long DefaultHeartbeatTimeoutMilliseconds = 18000;
@@ -97,7 +97,7 @@ namespace Wellezo.Casino.Smartfox
 		private string heartbeatIdString; // for compatibility with hold'em
 		
 		
-		public ClientHeartbeatController(SmartfoxSession sfxSession)
+		public ClientHeartbeatController(SmartfoxSession sfxSession) : base(sfxSession)
 		{
 			this.smartfoxSession = sfxSession;
 			this.SafeSessionReference(() => {
@@ -156,7 +156,7 @@ namespace Wellezo.Casino.Smartfox
 			return true;
 		}
 		
-		public void LoggedIn()
+		public override void LoggedIn()
 		{
 			Log.instance.Channel(Channel, "\"Starting Up Heartbeat\" now={0}, hearbeatId={1}, latency={2}, waitingForResponse={3}\n",
 			                     (DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond),
@@ -173,7 +173,7 @@ namespace Wellezo.Casino.Smartfox
 			this.smartfoxSession.disconnected += this.OnSmartfoxSessionDisconnect;
 		}
 		
-		public void LoggedOut()
+		public override void LoggedOut()
 		{
 			Log.instance.Channel(Channel, "LoggedOut called, stopping heartbeat");
 			
@@ -187,7 +187,23 @@ namespace Wellezo.Casino.Smartfox
 		/// <summary>
 		/// Any packet counts as life, and Timeout uses this to avoid a false timeout.
 		/// </summary>
-		public void OnIncomingPacketQueued()
+		public override void OnIncomingPacketQueued()
+		{
+			this.lastPacketReceivedTime = DateTime.UtcNow;
+		}
+		
+		/// <summary>
+		/// The client heartbeat runs on its own timer, so other outgoing messages do not move it.
+		/// </summary>
+		public override void OnSendMessage(ISmartFoxRequestPacket message)
+		{
+		}
+
+		public override void OnSendMessage(string message)
+		{
+		}
+
+		public override void OnConnected()
 		{
 			this.lastPacketReceivedTime = DateTime.UtcNow;
 		}
@@ -288,7 +304,7 @@ namespace Wellezo.Casino.Smartfox
 			CasinoUtility.InvokeOnNextFrame(this.clientHeartbeatInvocationObject, SendRequestForClientHeartbeat);
 		}
 		
-		public void Dispose()
+		public override void Dispose()
 		{
 			Log.instance.Channel(Channel, "Dispose called, stopping heartbeat");
 

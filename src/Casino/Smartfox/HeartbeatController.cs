@@ -2,15 +2,11 @@ using System;
 using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Platform.SmartFox;
-using Wellezo.Casino.Context;
 using Wellezo.Casino.Platform.SmartFox.Packets.Request;
 using Wellezo.Casino.Platform.SmartFox.Packets.Response;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Utility.DeviceInformation;
-using Wellezo.Chimera;
 using Wellezo.Casino.Tracking.ZTrack;
-using Wellezo.Casino.Billing;
-using Wellezo.Zdk.P3;
 
 namespace Wellezo.Casino.Smartfox
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Wellezo.Casino;
-using Wellezo.Casino.Context;
 using Wellezo.Casino.Platform.SmartFox;
 using Wellezo.Casino.Platform.SmartFox.Packets.Request;
 using Wellezo.Casino.Platform.SmartFox.Packets.Response;

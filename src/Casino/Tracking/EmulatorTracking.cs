@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Wellezo.Core.Util;
 using Wellezo.Casino.Tracking.ZTrack;
-using Wellezo.Casino.Modules;
 using Wellezo.Casino.Auth;
 
 
@@ -344,10 +343,10 @@ namespace Wellezo.Casino.Tracking
 		{
 			Singleton<ZTrackPhpWrapper>.instance.AppendCounter(ZTRACK_COUNTER_PREPEND,
 					1,
-			    	key: key,
-					value: value,
-		            value2: value2,
-		            value3: value3);
+			    	kingdom: key,
+					phylum: value,
+		            zClass: value2,
+		            family: value3);
 		}
 		#endregion
 	}

@@ -158,12 +158,12 @@ namespace Wellezo.Casino.Unity
 				Log.instance.Channel(Channel, "Firing event=(Lost reachability), previous={0}, current={1}", lastNetStatus, status);
 				LostReachability.Invoke(lastNetStatus, status);
 			}
-			else if (lastWasNot3G && NetworkReachability.ReachableViaLocalAreaNetwork == status && GainedLocalAreaNet != null)
+			else if (lastWasNotWifi && NetworkReachability.ReachableViaLocalAreaNetwork == status && GainedLocalAreaNet != null)
 			{
 				Log.instance.Channel(Channel, "Firing event=(Gained local area net), previous={0}, current={1}", lastNetStatus, status);
 				GainedLocalAreaNet.Invoke(lastNetStatus, status);
 			}
-			else if (lastWasNotWifi && NetworkReachability.ReachableViaCarrierDataNetwork == status && GainedCarrierDataNet != null)
+			else if (lastWasNot3G && NetworkReachability.ReachableViaCarrierDataNetwork == status && GainedCarrierDataNet != null)
 			{
 				Log.instance.Channel(Channel, "Firing event=(Gained carrier data net), previous={0}, current={1}", lastNetStatus, status);
 				GainedCarrierDataNet.Invoke(lastNetStatus, status);

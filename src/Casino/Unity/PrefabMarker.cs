@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace Wellezo.Casino.Unity
 {
-    using Wellezo.Poker.Unity.Ftue;
-    using Wellezo.Poker.ObjectHierarchy;
     using Wellezo.Casino.Utility;
     using Wellezo.Casino.Unity;
     using Wellezo.Casino;

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Wellezo.Casino.JSON;
 
-using Wellezo.Zdk.ZMiniJSON;
 
 namespace Wellezo.Casino.Utility
 {

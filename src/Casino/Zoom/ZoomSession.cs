@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Wellezo.Casino.Utility;
+using Wellezo.Casino.Platform.PacketParsing;
 using Wellezo.Casino.Platform.Zoom;
 
 namespace Wellezo.Casino.Zoom

@@ -51,5 +51,15 @@ namespace Wellezo.Poker.Lobby
 			Normal,
 			Fast
 		}
+
+		/// <summary>
+		/// Tables that give less time per turn than the lever feature.UnifiedClient.tableSpeedThresholdSeconds
+		/// (20 s by default) are fast.
+		/// </summary>
+		public static GameSpeed GetGameSpeedForTurnTimeout(long turnTimeoutSeconds)
+		{
+			long threshold = Wellezo.Casino.CasinoApp.instance.levers.Get<long>("feature.UnifiedClient.tableSpeedThresholdSeconds", 20L);
+			return turnTimeoutSeconds < threshold ? GameSpeed.Fast : GameSpeed.Normal;
+		}
     }
 }

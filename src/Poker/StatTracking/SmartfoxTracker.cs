@@ -9,6 +9,7 @@ using Wellezo.Casino.Smartfox;
 using Wellezo.Casino.Tracking;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Utility.DeviceInformation;
+using Wellezo.Poker.Smartfox;
 
 namespace Wellezo.Poker.StatTracking
 {

@@ -14,7 +14,6 @@ using Wellezo.Poker.StatTracking;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Model.Mtt;
 using Wellezo.Casino.Utility.Notifications;
-using Wellezo.Poker.Model;
 using Wellezo.Casino;
 
 namespace Wellezo.Poker.Table
@@ -23,6 +22,8 @@ namespace Wellezo.Poker.Table
     public class PokerTableFeature : InstantFeature
     {
         public const string Name = "PokerTableFeature";
+        public const string NAME = Name;
+        public const string FeatureKey = Name;
         
         #region Bet Action Keys
         public const string CallOrCheckEvent = "callOrCheck";
@@ -172,7 +173,7 @@ namespace Wellezo.Poker.Table
 			{
 				return;
 			}
-			Casino.Singleton<SmartfoxConnectionManager>.instance.SendMessage(new Call());
+			Casino.Singleton<SmartfoxConnectionManager>.instance.SendMessage(new Wellezo.Casino.Platform.SmartFox.Packets.Request.Call());
             BroadcastBetAction(PokerTableFeature.CallOrCheckEvent);
         }
 
@@ -182,7 +183,7 @@ namespace Wellezo.Poker.Table
 			{
 				return;
 			}
-			Casino.Singleton<SmartfoxConnectionManager>.instance.SendMessage(new Fold());
+			Casino.Singleton<SmartfoxConnectionManager>.instance.SendMessage(new Wellezo.Casino.Platform.SmartFox.Packets.Request.Fold());
             BroadcastBetAction(PokerTableFeature.FoldEvent);
         }
 

@@ -56,7 +56,7 @@ namespace Wellezo.Poker.UI
             {
                 tableFeature.tableStateMachine.SubscribeToGameEvents(OnGameEventHandler);
                 // Disposing the table runs the same cleanup as disabling this component.
-                tableFeature.OnTableDisposed += new PokerTableFeature.TableDisposedHandler(OnDisable);
+                tableFeature.OnTableDisposed += disposedMachine => OnDisable();
             }
         }
 

@@ -5,18 +5,18 @@ namespace Wellezo.Casino.Model.Mtt
 /// <summary>
 /// Holds blind-timing state read from a server data object.
 /// </summary>
-public class MttTournamentStateModel
+public class TournamentStateModel
 {
         public readonly long nextBigBlind;
         public readonly long timeBeforeNextBlindsIncrease;
 
-        private MttTournamentStateModel(long nextBigBlind, long timeBeforeNextBlindsIncrease)
+        private TournamentStateModel(long nextBigBlind, long timeBeforeNextBlindsIncrease)
         {
             this.nextBigBlind = nextBigBlind;
             this.timeBeforeNextBlindsIncrease = timeBeforeNextBlindsIncrease;
         }
 
-        public static MttTournamentStateModel FromSmartfoxDataObject(SmartFoxDataObject obj)
+        public static TournamentStateModel FromSmartfoxDataObject(SmartFoxDataObject obj)
         {
             // Both fields are required; a partial object yields null, which callers must handle.
             if (!obj.ContainsKey("n") || !obj.ContainsKey("t"))
@@ -24,7 +24,7 @@ public class MttTournamentStateModel
                 return null;
             }
 
-            return new MttTournamentStateModel(
+            return new TournamentStateModel(
                 obj.GetLong("n"),
                 obj.GetLong("t")
                 );

@@ -6,7 +6,7 @@ using Wellezo.Casino.Utility;
 using Wellezo.Casino.Utility.DeviceInformation;
 using Wellezo.Core.Util;
 using Wellezo.Poker.Table.State;
-using Log = Wellezo.Casino.Utility.Log;
+using Log = Wellezo.Casino.Log;
 
 namespace Wellezo.Casino.Tracking.Splunk
 {

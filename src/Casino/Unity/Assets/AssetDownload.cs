@@ -102,7 +102,7 @@ namespace Wellezo.Casino.Unity.Assets
 
                 loadProgressCallback(LoadProgress.DOWNLOADING, 0f, null);
 
-                Zdk.IWebRequest request = null;
+                Wellezo.Zdk.IWebRequest request = null;
                 LoadHttpAssetHandler handler = null;
                 try
                 {
@@ -110,8 +110,8 @@ namespace Wellezo.Casino.Unity.Assets
 
                     handler = new LoadHttpAssetHandler(path, cacheStrategy, loadProgressCallback, loadOperation);
                     // The request times out after 15 seconds.
-                    request = Zdk.WebService.CreateRequest("GET", path, 15.0f, handler.WebRequestCallback);
-                    MonoBehaviourSingleton<Zdk.WebRequestManager>.Singleton.ScheduleRequest(request);
+                    request = Wellezo.Zdk.WebService.CreateRequest("GET", path, 15.0f, handler.WebRequestCallback);
+                    MonoBehaviourSingleton<Wellezo.Zdk.WebRequestManager>.Singleton.ScheduleRequest(request);
                 }
                 catch (Exception e)
                 {
@@ -208,7 +208,7 @@ namespace Wellezo.Casino.Unity.Assets
                 return isRequestComplete && !isLoading;
             }
 
-            public void WebRequestCallback(Zdk.IWebRequest request, Zdk.IWebResponse response)
+            public void WebRequestCallback(Wellezo.Zdk.IWebRequest request, Wellezo.Zdk.IWebResponse response)
             {
                 // Set first so that every exit, including failures, ends the caller's wait loop.
                 isRequestComplete = true;

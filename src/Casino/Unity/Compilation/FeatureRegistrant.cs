@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Wellezo.Casino.Compilation;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.Assets;
 using Wellezo.Casino.Unity.UI;

@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using Wellezo.Casino.Compilation;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.Assets;
 

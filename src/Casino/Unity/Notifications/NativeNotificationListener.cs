@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Wellezo.Casino.Notifications;
-using Wellezo.Casino.Platform.Android;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.Notifications;
 using Wellezo.Casino.Utility;

@@ -1,5 +1,6 @@
 using HutongGames.PlayMaker;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 using Wellezo.Casino.Unity.Playmaker;
 using Wellezo.Casino.Unity.UI.DynamicTable;
 

@@ -4,7 +4,6 @@ using Wellezo.Casino.Utility;
 using Wellezo.Casino.Shop.ShopUI;
 using Wellezo.Casino;
 using Wellezo.Core.Util;
-using Wellezo.Core.Platform.Localization;
 
 namespace Wellezo.Casino.Unity.UI
 {

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 
 namespace Wellezo.Casino.Unity.UI
 {
-    using Wellezo.Poker.Unity.Ftue;
-    using Wellezo.Poker.ObjectHierarchy;
     using Wellezo.Casino.FeatureFramework;
     using Wellezo.Casino.Utility;
     using Wellezo.Casino.Unity;

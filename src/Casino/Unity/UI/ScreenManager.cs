@@ -7,7 +7,6 @@ using Wellezo.Casino.Config;
 using Wellezo.Casino.Performance;
 using Wellezo.Casino.Tracking;
 using Wellezo.Casino.Unity.Assets;
-using Wellezo.Casino.Unity.Dragging;
 using Wellezo.Casino.Unity.ObjectPool;
 using Wellezo.Casino.Unity.Transition;
 using Wellezo.Casino.Utility;

@@ -35,12 +35,12 @@ namespace Wellezo.Casino.Unity.Zdk
 
         private void LogChannel( string channel, string msg ) 
         {
-            Debug.Log( string.Format( "{0}: {1}", channel, msg ) );
+            UnityEngine.Debug.Log( string.Format( "{0}: {1}", channel, msg ) );
         }
 
         private void LogError( string msg ) 
         {
-            Debug.LogError( string.Format( "{0}: {1}", Channel, msg ) );
+            UnityEngine.Debug.LogError( string.Format( "{0}: {1}", Channel, msg ) );
         }
 
         private void ConfigNetwork()

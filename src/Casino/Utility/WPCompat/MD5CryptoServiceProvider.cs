@@ -1,4 +1,3 @@
-using Wellezo.Zdk.Security;
 
 namespace Wellezo.Casino.Utility.WPCompat
 {

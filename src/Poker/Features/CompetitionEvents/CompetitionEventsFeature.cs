@@ -12,7 +12,6 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 	using Wellezo.Casino.Unity.Assets;
 	using Wellezo.Casino.Unity.UI.Popups;
 	using Wellezo.Casino.Utility;
-	using Wellezo.Casino.Utility.Localization;
 
 	using Wellezo.Casino.Platform.SmartFox.Packets.Model;
 

@@ -158,7 +158,7 @@ namespace Wellezo.Poker.Features.CustomSale
             long grantQuantity = 0;
             // Bundles report the chip amount. Any other product type still reports success, with
             // GrantType.Unknown and quantity 0.
-            if (productType == PurchaseableItem.ProductType.ChipProduct)
+            if (productType == PurchaseableItem.ProductType.PurchaseableItem)
             {
                 grantType = GrantType.Chips;
                 grantQuantity = chipAmount;

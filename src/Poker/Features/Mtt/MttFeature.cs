@@ -185,6 +185,22 @@ namespace Wellezo.Poker.Features.Mtt
             session.JoinMultiTableTournament(tournamentId);
         }
 
+        /// <summary>
+        /// Joins the tournament of a group (a tournament card or popup names it): the server seats
+        /// the player at a table of that group.
+        /// </summary>
+        public void FindMultiTableTournament(int groupId)
+        {
+            PokerSession session = Singleton<SmartfoxConnectionManager>.instance.activeSession as PokerSession;
+            if (session == null)
+            {
+                Log.instance.Error("MttFeature.FindMultiTableTournament encountered invalid poker session instance, aborting, groupId={0}", groupId);
+                return;
+            }
+
+            session.JoinMultiTableTournament(groupId.ToString());
+        }
+
         public void RefreshMttTournamentState()
         {
             // Only one request is sent at a time. Calls made while one is pending are folded into

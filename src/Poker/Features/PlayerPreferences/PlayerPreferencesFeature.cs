@@ -23,6 +23,7 @@ namespace Wellezo.Poker.Features.PlayerPreferences
 	public class PlayerPreferencesFeature : Feature
 	{
 		public new const string Name = "PlayerPreferencesFeature";
+		public const string FeatureKey = Name;
 		public const string SyncPlayerPreferencesLever = "feature.UnifiedClient.SyncPlayerPreferences";
 
 		private const bool SyncPlayerPreferencesDefaultValue = false;

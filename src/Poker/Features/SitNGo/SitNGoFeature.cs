@@ -4,8 +4,6 @@ using Wellezo.Casino.FeatureFramework;
 using Wellezo.Casino.Platform.SmartFox;
 using Wellezo.Casino.Platform.SmartFox.Packets.Model;
 using Wellezo.Casino.Smartfox;
-using Wellezo.Casino.Smartfox.Packets.Charm;
-using Wellezo.Casino.Smartfox.Packets.Model;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Poker.Features.SitNGo;

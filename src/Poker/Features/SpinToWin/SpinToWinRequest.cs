@@ -12,7 +12,7 @@ namespace Wellezo.Poker.Features.SpinToWin
        public const string MultiplierValuesKey = "mv";
        public const string HudOnKey = "ho";
         public SpinToWinRequest()
-            : base(AjaxRequest.RemoteMethods.SpinToWin_Get.ToString())
+            : base(Wellezo.Casino.Environment.RemoteMethods.SpinToWin_Get.ToString())
         {
 
         }

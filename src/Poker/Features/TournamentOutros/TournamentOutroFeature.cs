@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Wellezo.Casino;
 using Wellezo.Casino.FeatureFramework;
-using Wellezo.Casino.FeatureFramework.Data.DataSource;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Network;
 using Wellezo.Casino.Platform.SmartFox.Packets.Model;
@@ -14,7 +13,6 @@ using Wellezo.Poker.Features.SitNGo;
 using Wellezo.Poker.Features.TournamentOutros.DataModels;
 using Wellezo.Poker.FeatureFramework;
 using Wellezo.Poker.Features.CompetitionEvents.DataSources;
-using Wellezo.Poker.Logging;
 using static Wellezo.Poker.Smartfox.ServerInformation;
 using Wellezo.Poker.Table;
 using Wellezo.Poker.Table.State;

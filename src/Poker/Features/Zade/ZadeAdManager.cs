@@ -272,6 +272,21 @@ namespace Wellezo.Poker.Features.Zade
 			return zadeFeatureData.shouldShowW2eLobbyCallout;
 		}
 
+		/// <summary>
+		/// Opens the address a clicked ad leads to; an ad without one opens nothing.
+		/// </summary>
+		public void OpenAdRedirect(Zap.Ad ad)
+		{
+			if (ad == null || string.IsNullOrEmpty(ad.RedirectUrl))
+			{
+				Log.instance.Warning("ZadeAdManager.OpenAdRedirect: no redirect address for ad in slot={0}", ad == null ? null : ad.SlotName);
+				return;
+			}
+
+			Log.instance.Channel(ZadeAdManager.Channel, "OpenAdRedirect slot={0} url={1}", ad.SlotName, ad.RedirectUrl);
+			Application.OpenURL(ad.RedirectUrl);
+		}
+
 		private bool IsWifiRequiredAndUsed()
 		{
 			// When the wifi-only lever is off, the connection type does not matter.
@@ -910,7 +925,7 @@ namespace Wellezo.Poker.Features.Zade
 					return;
 				}
 				// If the prefab lacks a BannerPopup, the banner keeps its default text.
-				string chipsText = StringFormatUtility.FormatLongForShortCurrency(zadeFeatureData.w2EChipsPerView, showDecimalDigitsIfNecessary: false);
+				string chipsText = StringFormatUtility.FormatLongForShortCurrency(zadeFeatureData.w2EChipsPerView, maxAllowedDecimals: 0);
 				string bannerText = ExtensionMethods.ZLocalize("zade.w2e.chipgranted", chipsText);
 				bannerPopup.bodyLabel.text = bannerText;
 				Log.instance.Channel(ZadeAdManager.Channel, "Setting the banner text to be={0}", bannerText);

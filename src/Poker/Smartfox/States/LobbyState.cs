@@ -3,15 +3,12 @@
  **********************/
 
 using Wellezo.Casino;
-using Wellezo.Casino.GameCore;
 using Wellezo.Casino.Tracking;
-using Wellezo.Casino.Tracking.PerfTracking;
 using Wellezo.Casino.Smartfox;
 using Wellezo.Casino.StateMachine;
 using Wellezo.Casino.Platform.Network;
 using Wellezo.Casino.Platform.SmartFox;
 using Wellezo.Casino.Platform.SmartFox.Packets.Response;
-using Wellezo.Platform.Session;
 
 using Wellezo.Poker.StatTracking;
 

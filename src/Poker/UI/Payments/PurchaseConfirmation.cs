@@ -165,7 +165,7 @@ namespace Wellezo.Poker.UI.Payments
         {
             string amountString = GetAmountString(amount);
 
-            if(productType == PurchaseableItem.ProductType.Chips)
+            if(productType == PurchaseableItem.ProductType.PurchaseableItem)
             {
                 return ChipsKey.ZLocalize(amountString);
             }

@@ -342,7 +342,7 @@ namespace Wellezo.Poker.UI.Payments
 					bool isValidPrice = !string.IsNullOrEmpty(purchaseableItem.localizedPrice);
 					if (isValidPrice)
 					{
-						if (purchaseableItem.productType == ProductType.CHIPS)
+						if (purchaseableItem.productType == PurchaseableItem.ProductType.PurchaseableItem)
 						{
 							// Reaching the limit exactly is allowed. With 900,000 chips, a
 							// 1,000,000 limit and a 200,000 pack, the total of 1,100,000 exceeds

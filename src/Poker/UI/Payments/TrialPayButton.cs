@@ -1,4 +1,5 @@
 using UnityEngine;
+using Wellezo.Casino;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Poker.Features.TrialPay;

@@ -1,4 +1,5 @@
 using Wellezo.Casino.Unity;
+using Wellezo.Casino.Utility;
 using Wellezo.Casino.Unity.Assets;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.Popups;

@@ -1,4 +1,5 @@
 using Wellezo.Casino.Tracking.ZTrack;
+using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Poker.Message;

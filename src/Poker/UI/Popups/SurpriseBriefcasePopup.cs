@@ -48,7 +48,7 @@ namespace Wellezo.Poker.UI.Popups {
             
             if (isValid) {
                 long amount = dictionary.GetLong(AmountKey, 0);
-                rewardAmountLabel.text = StringFormatUtility.FormatLongForDollarCurrency(amount, roundDownToNearestWholePenny: true);
+                rewardAmountLabel.text = StringFormatUtility.FormatLongForDollarCurrency(amount);
             } else {
                 // The expired body text is formatted with the hour count, which is 24 when the
                 // payload has none.

@@ -173,7 +173,7 @@ namespace Wellezo.Poker.UI.Popups {
             if (this.prizeAmountLabel != null) {
                 // The label starts at $0 so the first step of the count-up does not flash the
                 // default amount.
-                this.prizeAmountLabel.text = StringFormatUtility.FormatLongForDollarCurrency(0, roundDownToNearestWholePenny:true);;
+                this.prizeAmountLabel.text = StringFormatUtility.FormatLongForDollarCurrency(0);;
             }
             this.StartCoroutine("AnimateChips");
             this.StartCoroutine(CountDownMethodName);
@@ -190,7 +190,7 @@ namespace Wellezo.Poker.UI.Popups {
             long chipsIncrement = this.prizeAmount / this.AnimateChipsCount;
             while (this.AnimateChipsCount >= 0) {
                 if (this.prizeAmountLabel != null) {
-                    this.prizeAmountLabel.text = StringFormatUtility.FormatLongForDollarCurrency(this.prizeAmount - chipsIncrement * this.AnimateChipsCount, roundDownToNearestWholePenny: true);
+                    this.prizeAmountLabel.text = StringFormatUtility.FormatLongForDollarCurrency(this.prizeAmount - chipsIncrement * this.AnimateChipsCount);
                 }
                 this.AnimateChipsCount--;
                 yield return new WaitForSeconds(0.05f);

@@ -1,4 +1,4 @@
-using ECasinoCurrencyType = Wellezo.Casino.Payment.ECasinoCurrencyType;
+using ECasinoCurrencyType = Wellezo.Casino.Payments.ECasinoCurrencyType;
 using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI;

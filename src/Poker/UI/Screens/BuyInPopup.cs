@@ -302,7 +302,7 @@ namespace Wellezo.Poker.UI.Screens
 
 			// Only the hold'em selector popup is opened here, and only after the normal-server
 			// assertion.
-			Singleton<PopupFactory>.instance.CreatePopup(SelectNewTableScript.GetHoldemSelectorPopupName());
+			Singleton<PopupFactory>.instance.CreatePopup(SelectNewTableScript.GetHoldemSelectorPopupName(), null);
 			Dismiss();
 		}
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Wellezo.Casino;
-using Wellezo.Casino.Core.Config.LocalizationDataSource;
 using Wellezo.Casino.Features;
 using Wellezo.Casino.Features.Ftue;
 using Wellezo.Casino.Tracking.ZTrack;
@@ -9,7 +8,6 @@ using Wellezo.Casino.UI.Anchors;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Utility.DeviceInformation;
-using Wellezo.Casino.Utility.ImageFileCache;
 using Wellezo.Protocol.Serialization;
 using Wellezo.Poker.Features.CompetitionEvents;
 using Wellezo.Poker.Features.CompetitionEvents.DataSources;

@@ -1,6 +1,7 @@
 using Wellezo.Casino.Config;
 using Wellezo.Casino.Management.Event;
 using Wellezo.Casino.Tracking.ZTrack;
+using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.UI.Levers;
@@ -104,9 +105,9 @@ namespace Wellezo.Poker.UI.Screens
 					Singleton<ZTrackPhpWrapper>.instance.AppendCounter(
 						counter: counter,
 						kingdom: kingdom,
-						d: level,
+						subcat: level,
 						milestone: milestone,
-						marketingVer: deviceInfoVersion,
+						family: deviceInfoVersion,
 						genus: click
 						);
 

@@ -5,7 +5,6 @@ using Wellezo.Casino.Unity.Assets;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker.Features.Challenges;
 using Wellezo.Poker.SmartLobby.UI;
-using Wellezo.Casino.Utility.UnityEditorUtilities;
 #if UNITY_EDITOR
     using UnityEditor;
 #endif

@@ -5,7 +5,6 @@ using Wellezo.Casino.Loyalty;
 using Wellezo.Casino.Network;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity;
-using Wellezo.Casino.Unity.Logging;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Utility.DeviceInformation;

@@ -1,22 +1,18 @@
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.Unity;
-using Wellezo.Casino.Unity.BehaviorTree.Nodes;
 using Wellezo.Casino.Unity.ObjectPool;
 using Wellezo.Poker.UI.Loyalty;
 using UnityEngine;
 using Wellezo.Casino.Loyalty;
 using Wellezo.Casino.Loyalty.Requests;
 using Wellezo.Casino.Network;
-using Wellezo.Casino.Unity.BehaviorTree;
-using Wellezo.Casino.Unity.Logging;
-using Wellezo.Casino.Unity.StateMachine.Table;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Tracking.ZTrack;
 using System.Collections.Generic;
 using Wellezo.Casino.Utility.DeviceInformation;
 
-using Table = Wellezo.Casino.Unity.StateMachine.Table.Table;
+using Table = Wellezo.Casino.PokerTableModel;
 
 namespace Wellezo.Poker.UI.Screens
 {

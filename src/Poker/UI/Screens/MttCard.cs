@@ -1,18 +1,14 @@
 using Wellezo.Casino;
 using Wellezo.Casino.Unity.UI.DynamicTable;
-using Wellezo.Poker.Unity.Logging;
 using Wellezo.Casino.Model.Mtt;
 using Wellezo.Casino.Tracking.ZTrack;
-using Wellezo.Casino.Unity.Logging;
 using Wellezo.Casino.Unity.UI.DynamicTable;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker.Features.Mtt;
 using Wellezo.Poker.SmartLobby.UI;
-using Wellezo.Poker.Unity.Tracking;
 using UnityEngine;
 using Wellezo.Casino.Unity.UI;
-using Wellezo.Poker.Unity.Tracking;
 using TableScreenLayer = Wellezo.Casino.Unity.UI.Popups.TableScreenLayer;
 using TableScreenLayerType = Wellezo.Casino.Unity.UI.Popups.TableScreenLayerType;
 

@@ -1,7 +1,6 @@
 using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using UnityEngine;
-using Wellezo.Casino.Unity.Logging;
 using Wellezo.Casino.Unity.UI.DynamicTable;
 
 namespace Wellezo.Poker.UI.Screens

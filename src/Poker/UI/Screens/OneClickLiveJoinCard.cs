@@ -1,6 +1,4 @@
 using Wellezo.Casino;
-using Wellezo.Poker.Unity.Logging;
-using Wellezo.Casino.Unity.Logging;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker.SmartLobby.UI;
 using UnityEngine;

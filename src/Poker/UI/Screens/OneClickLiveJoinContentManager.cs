@@ -4,7 +4,6 @@ using Wellezo.Casino;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity;
-using Wellezo.Casino.Unity.Logging;
 using Wellezo.Casino.Unity.UI.DynamicTable;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;

@@ -5,7 +5,6 @@ using Wellezo.Casino.Unity.ObjectPool;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.StateMachine;
 using Wellezo.Poker.Table;
-using Wellezo.Poker.Shootout;
 
 namespace Wellezo.Poker.UI.Screens
 {

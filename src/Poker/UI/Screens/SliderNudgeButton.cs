@@ -3,7 +3,6 @@ using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI.Popups;
-using Wellezo.Casino.Unity.UI.HUD;
 using Wellezo.Poker.Table;
 using Wellezo.Casino.Utility;
 

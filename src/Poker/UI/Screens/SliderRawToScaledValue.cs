@@ -4,7 +4,6 @@ using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI.Popups;
-using Wellezo.Casino.Unity.UI.HUD;
 using Wellezo.Poker.Table;
 
 namespace Wellezo.Poker.UI.Screens

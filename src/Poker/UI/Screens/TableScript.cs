@@ -11,7 +11,6 @@ namespace Wellezo.Poker.UI.Screens
 	using Wellezo.Poker.Smartfox;
 	using Wellezo.Poker.Table;
 	using Wellezo.Poker.Table.State;
-	using Wellezo.Poker.Tasks;
 	using System.Collections;
 	using System.Collections.Generic;
 

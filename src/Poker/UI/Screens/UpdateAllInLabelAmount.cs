@@ -5,7 +5,6 @@ namespace Wellezo.Poker.UI.Screens
 	using Wellezo.Casino.Unity;
 	using Wellezo.Casino.Utility;
 	using Wellezo.Poker.Table;
-	using Wellezo.Poker.Tasks;
 
 	/// <summary>
 	/// Every time this is enabled, the label shows the user's current table stack. With no player

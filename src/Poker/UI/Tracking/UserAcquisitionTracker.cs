@@ -6,6 +6,7 @@ using Wellezo.Casino.Unity.Config;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Utility.DeviceInformation;
 using Wellezo.Metrics.UserAcquisition;
+using Wellezo.UserAcquisition.Unity;
 using Wellezo.Poker.Table.State;
 
 namespace Wellezo.Poker.UI.Tracking {

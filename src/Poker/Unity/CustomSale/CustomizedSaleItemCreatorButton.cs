@@ -136,7 +136,7 @@ namespace Wellezo.Poker.Unity.CustomSale
 				CustomSalePackage.GrantPackageHandler handler;
 				// Purchase packages only dismiss the parent popup on completion. Other packages
 				// also show a confirmation or failure popup.
-				if (this.saleItem.GetPackageType() == CustomSalePackageType.Purchase)
+				if (this.saleItem.GetPackageType() == PackageType.PurchasablePackage)
 				{
 					handler = new CustomSalePackage.GrantPackageHandler(this.OnPurchasePackageComplete);
 				}

@@ -2,6 +2,7 @@ using System;
 
 using UnityEngine;
 
+using Wellezo.Casino;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.Feature;
 using Wellezo.Casino.Features.Utils;
@@ -20,7 +21,6 @@ using Wellezo.Casino.Unity.Assets;
 using Wellezo.Casino.Unity.Bundles;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.Popups;
-using Wellezo.Casino.Unity.Utilities;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Zoom;
 
@@ -31,7 +31,6 @@ using Wellezo.Poker.Features.Zoom;
 using Wellezo.Poker.StatTracking;
 using Wellezo.Poker.Smartfox;
 using Wellezo.Poker.Unity;
-using Wellezo.Poker.Unity.Smartfox;
 
 using ServerType = Wellezo.Poker.Smartfox.ServerInformation.ServerType;
 using ZFramework = Wellezo.Casino.Features.Framework;

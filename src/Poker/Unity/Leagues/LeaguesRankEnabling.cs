@@ -2,7 +2,6 @@ using System;
 using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI.DynamicTable;
-using Wellezo.Casino.Unity.Utilities;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker.Features.Leagues;
 

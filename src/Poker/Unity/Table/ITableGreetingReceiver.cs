@@ -1,5 +1,4 @@
 using Wellezo.Core.Util;
-using Wellezo.Poker.History.Parser;
 
 namespace Wellezo.Poker.Unity.Table
 {

@@ -29,5 +29,10 @@ namespace Wellezo.Poker.Unity.Table
         ///Reconnecting to an MTT table.
         /// </summary>
         MttTable = 4,
+
+        /// <summary>
+        /// Nothing about the reconnect to tell the player.
+        /// </summary>
+        None = -1,
     }
 }

@@ -166,7 +166,7 @@ namespace Wellezo.Poker.Unity.Table
 
 			if (tableFeature == null)
 			{
-				Wellezo.Casino.Singleton<Wellezo.Casino.Log.Log>.instance.
+				Wellezo.Casino.Singleton<Wellezo.Casino.Log>.instance.
 					Error("class=\"SitAtTableOnStart\" method=\"SitAtTableOnNextFrame\" msg=\"PokerTableFeature is null\"");
 				return;
 			}
@@ -174,14 +174,14 @@ namespace Wellezo.Poker.Unity.Table
 			PokerTableModel pokerTable = tableFeature.table;
 			if (pokerTable == null)
 			{
-				Wellezo.Casino.Singleton<Wellezo.Casino.Log.Log>.instance.
+				Wellezo.Casino.Singleton<Wellezo.Casino.Log>.instance.
 					Error("class=\"SitAtTableOnStart\" method=\"SitAtTableOnNextFrame\" msg=\"PokerTableModel is null\"");
 				return;
 			}
 
 			if (pokerTable.config == null)
 			{
-				Wellezo.Casino.Singleton<Wellezo.Casino.Log.Log>.instance.
+				Wellezo.Casino.Singleton<Wellezo.Casino.Log>.instance.
 					Error("class=\"SitAtTableOnStart\" method=\"SitAtTableOnNextFrame\" msg=\"table.config is null\"");
 				return;
 			}
@@ -211,7 +211,7 @@ namespace Wellezo.Poker.Unity.Table
 			//feature in Smartfox and everyone is trying to work around it, not ask them to change.
 			if (tableFeature != null && tableFeature.GetUserPlayerData() != null)
 			{
-				Wellezo.Casino.Singleton<Wellezo.Casino.Log.Log>.instance.Warning(
+				Wellezo.Casino.Singleton<Wellezo.Casino.Log>.instance.Warning(
 					$"{nameof(SitAtTableOnStart)}.{nameof(SitAtTable)}, no need to seat user since they're already sitting");
 				return;
 			}
@@ -219,14 +219,14 @@ namespace Wellezo.Poker.Unity.Table
 			PokerTableModel pokerTable = tableFeature.table;
 			if (pokerTable == null)
 			{
-				Wellezo.Casino.Singleton<Wellezo.Casino.Log.Log>.instance.Error("Trying to sit at a table with no Poker Table Defined");
+				Wellezo.Casino.Singleton<Wellezo.Casino.Log>.instance.Error("Trying to sit at a table with no Poker Table Defined");
 				return;
 			}
 
 			TableConfiguration config = pokerTable.config;
 			if (config == null)
 			{
-				Wellezo.Casino.Singleton<Wellezo.Casino.Log.Log>.instance.Error("Trying to sit at a table with no Table Configuration Defined");
+				Wellezo.Casino.Singleton<Wellezo.Casino.Log>.instance.Error("Trying to sit at a table with no Table Configuration Defined");
 				return;
 			}
 
@@ -326,14 +326,14 @@ namespace Wellezo.Poker.Unity.Table
 
 			if (user == null)
 			{
-				Wellezo.Casino.Singleton<Wellezo.Casino.Log.Log>.instance.Error("Trying to sit a table with no authenticated user");
+				Wellezo.Casino.Singleton<Wellezo.Casino.Log>.instance.Error("Trying to sit a table with no authenticated user");
 				return;
 			}
 
 			PokerUserData userData = user.userData as PokerUserData;
 			if (userData == null)
 			{
-				Wellezo.Casino.Singleton<Wellezo.Casino.Log.Log>.instance.Error("Trying to sit at a table with no user data");
+				Wellezo.Casino.Singleton<Wellezo.Casino.Log>.instance.Error("Trying to sit at a table with no user data");
 				return;
 			}
 			var sitPacket = new Sit();

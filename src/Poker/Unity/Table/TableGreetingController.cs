@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 
 using Wellezo.Casino;
-using Wellezo.Casino.Unity.UI.FastPooler;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker;
 using Wellezo.Poker.Smartfox;

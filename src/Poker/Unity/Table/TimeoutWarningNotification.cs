@@ -132,7 +132,7 @@ namespace Wellezo.Poker.Unity.Table
 
 			if(!string.IsNullOrEmpty(trackCenter))
 			{
-				Singleton<ZTrackPhpWrapper>.instance.AppendCounter("flow", null, trackCenter,"inactive",turnsMissed.ToString(),DeviceInformation.DeviceInfo.currentDevice.appVersion.ToString(),trackGenus,null,null);
+				Singleton<ZTrackPhpWrapper>.instance.AppendCounter("flow", null, trackCenter,"inactive",turnsMissed.ToString(),Wellezo.Casino.Utility.DeviceInformation.DeviceInfo.currentDevice.appVersion.ToString(),trackGenus,null,null);
 			}
 		}
 	}

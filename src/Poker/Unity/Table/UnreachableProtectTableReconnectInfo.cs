@@ -1,5 +1,4 @@
 using Wellezo.Casino.Smartfox;
-using Wellezo.Casino.Smartfox.Packets.Response.GameServer;
 using Wellezo.Casino.StateMachine;
 using Wellezo.Poker.Player;
 using Wellezo.Poker.Unity.JumpPoker;

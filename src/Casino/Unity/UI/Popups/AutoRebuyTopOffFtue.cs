@@ -106,7 +106,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
             }
 
             //mark it dirty, so this doesn't trigger again for the user
-            Config.ILocalStorage store = Casino.Config.LocalStorage.instance;
+            Casino.Config.ILocalStorage store = Casino.Config.LocalStorage.instance;
             // Both help flags are set together, so one tap covers both the auto-rebuy and the
             // top-off help.
             store.SetBoolForUser("holdem.AutoRebuyHelp", true);

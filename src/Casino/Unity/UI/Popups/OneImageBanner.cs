@@ -1,6 +1,5 @@
 using UnityEngine;
 using Wellezo.Casino.Tracking.ZTrack;
-using Wellezo.Casino.Tracking.ZTrack.Game;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker.StatTracking;
 

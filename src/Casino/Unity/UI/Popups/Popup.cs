@@ -550,7 +550,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
     private void RemoveAutoDismissEventListeners()
     {
       // If the cached feature or its state machine is null, nothing is unsubscribed.
-      Poker.Table.PokerTableFeature tableFeature = CasinoApp.instance.features.GetCached<Poker.Table.PokerTableFeature>("PokerTableFeature");
+      Wellezo.Poker.Table.PokerTableFeature tableFeature = CasinoApp.instance.features.GetCached<Wellezo.Poker.Table.PokerTableFeature>("PokerTableFeature");
             
       if (tableFeature != null && tableFeature.tableStateMachine != null )
       {
@@ -562,7 +562,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
     /// Callback for the Request in SetupAutoDismissEventListeners. Subscription happens only when
     /// the feature arrives, which may be after Start.
     /// </summary>
-    private void PokerTableFeatureLoaded(Poker.Table.PokerTableFeature tableFeature)
+    private void PokerTableFeatureLoaded(Wellezo.Poker.Table.PokerTableFeature tableFeature)
     {
       if (tableFeature.tableStateMachine == null)
       {
@@ -576,7 +576,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
     protected void SetupAutoDismissEventListeners()
     {
       // Get the Table Feature and attach ourselves to recieve all Events from the Poker State Machine
-      CasinoApp.instance.features.Request<Poker.Table.PokerTableFeature>(PokerTableFeatureLoaded, false);
+      CasinoApp.instance.features.Request<Wellezo.Poker.Table.PokerTableFeature>(PokerTableFeatureLoaded, false);
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ using Wellezo.Casino.Utility;
 using Wellezo.Poker.UI.Screens;
 using Wellezo.Casino.Unity.UI.Popups;
 
-using LocalizationManager = Wellezo.Casino.LocalizationManager.Unity.LocalizationManager;
+using LocalizationManager = Wellezo.Casino.Localization.Manager;
 
 namespace Wellezo.Casino.Unity.UI.Popups
 {
@@ -69,7 +69,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
 			BehaviorSingleton<ScreenManager>.instance.onScreenTransition += OnScreenTransition;
 			// This lets popups that were created while no context existed be placed once one
 			// appears.
-			Wellezo.Casino.Unity.UI.Singleton<PopupManager>.instance.popupContextChanged += OnPopupContextChanged;
+			Wellezo.Casino.Singleton<PopupManager>.instance.popupContextChanged += OnPopupContextChanged;
 		}
 
 		/// <summary>
@@ -791,7 +791,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
 			}
 
 			//add the popup to the current pop up context if there is one
-			if(null == Wellezo.Casino.Unity.UI.Singleton<PopupManager>.instance.currentContext)
+			if(null == Wellezo.Casino.Singleton<PopupManager>.instance.currentContext)
 			{
 				Popup popupComponent = popup.GetComponent<Popup>();
 				if(popupComponent != null && popupComponent.transitionBehavior == Popup.TransitionBehavior.KeepDisplaying )
@@ -811,7 +811,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
 			}
 
 			//match the scale
-			GameObject transformScreenParent = GameObject.Find(Wellezo.Casino.Unity.UI.Singleton<PopupManager>.instance.currentContext.identifier);
+			GameObject transformScreenParent = GameObject.Find(Wellezo.Casino.Singleton<PopupManager>.instance.currentContext.identifier);
 			if(null != transformScreenParent)
 			{
 				// Popups are scaled to the screen object's world scale. If neither that object nor

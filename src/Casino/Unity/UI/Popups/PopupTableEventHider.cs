@@ -2,7 +2,6 @@ using Wellezo.Casino.StateMachine;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino;
 using Wellezo.Casino.Unity.UI.Popups;
-using Wellezo.Poker.Flow;
 using Wellezo.Poker.Table;
 using Cancelable = Wellezo.Casino.Utility.EmptyCancelable;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wellezo.Core.EventSystem;
 using Wellezo.Core.Util;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.Popups;

@@ -448,10 +448,10 @@ namespace Wellezo.Casino.Unity.UI.Popups
 		{
 			ZTrackPhpWrapper.instance.AppendCounter(
 				       counter: ZTrackConst.Counter.flow.ToString(),
-				       inputValue: inputValue,
+				       subcat: inputValue,
 				       kingdom: ZTrackConst.Kingdom.popup_dialog.ToString(),
 				       phylum: ztrackPhylum,
-				       className: className,
+				       zClass: className,
 				       family: string.Empty,
 				       genus: ZTrackConst.Genus.view.ToString());
 		}

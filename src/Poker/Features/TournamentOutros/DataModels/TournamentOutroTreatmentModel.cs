@@ -73,7 +73,7 @@ namespace Wellezo.Poker.Features.TournamentOutros.DataModels
             {
                 // The callback drops the result, because only the load is wanted here. An entry
                 // without a string value passes an empty path.
-                BehaviorSingleton<AssetManager>.instance.LoadExternalAsset<Texture2D>(this, imageUrls.GetString(filename, string.Empty), (string assetPath, object asset) => {}, ProfilePictureCacheStrategy.Name);
+                BehaviorSingleton<AssetManager>.instance.LoadExternalAsset<Texture2D>(this, imageUrls.GetString(filename, string.Empty), (string assetPath, UnityEngine.Object asset) => {}, ProfilePictureCacheStrategy.Name);
             }
         }
     }

@@ -1,6 +1,5 @@
 using Wellezo.Casino;
 using Wellezo.Casino.FeatureFramework;
-using Wellezo.Casino.Utility.ConfigHelper;
 using Wellezo.Casino.Utility.DeviceInformation;
 using Wellezo.Poker;
 

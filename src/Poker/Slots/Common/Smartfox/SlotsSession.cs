@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 
 using Wellezo.Casino;
-using Wellezo.Casino.Memento;
 using Wellezo.Casino.Platform;
 using Wellezo.Casino.Platform.Network;
 using Wellezo.Casino.Platform.Network.State;
@@ -14,7 +13,6 @@ using Wellezo.Casino.Platform.SmartFox.Packets.Request;
 
 using Wellezo.Casino.Smartfox;
 
-using Wellezo.Casino.Smartfox.State.Login;
 using Wellezo.Casino.StateMachine;
 using Wellezo.Casino.Utility;
 

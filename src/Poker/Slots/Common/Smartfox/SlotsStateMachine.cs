@@ -1,7 +1,6 @@
 using System;
 
 using Wellezo.Casino;
-using Wellezo.Casino.Memento;
 using Wellezo.Casino.Platform.SmartFox.Packets.Response;
 using Wellezo.Casino.Smartfox;
 using Wellezo.Casino.StateMachine;
@@ -110,7 +109,7 @@ namespace Wellezo.Poker.Slots.Common.Smartfox
 			this.gameEvent -= listener.OnGameEvent;
 		}
 
-		private event Wellezo.Casino.StateMachine.EventHandler gameEvent;
+		private event Wellezo.Casino.StateMachine.State.EventHandler gameEvent;
 		#endregion
 
 	}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Poker.Slots.Common.Smartfox;

@@ -1,4 +1,3 @@
-using Wellezo.Casino.Modules;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Poker.Features.ProgressiveLuckyBonus;
 using Wellezo.Casino;

@@ -65,7 +65,7 @@ public class FadeableWidgetGroup
 		}
 	}
 
-	public void FadeWidgets(float fadeAmount, bool isAdditive)
+	public void FadeWidgets(float fadeAmount, bool isAdditive = false)
 	{
 		// Setup happens lazily on the first fade if nobody called it earlier; later calls return
 		// at once.

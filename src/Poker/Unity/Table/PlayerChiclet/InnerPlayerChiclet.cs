@@ -3,6 +3,7 @@ namespace Wellezo.Poker.Unity.Table.PlayerChiclet
 using System;
 using System.Linq;
 using UnityEngine;
+using HutongGames.PlayMaker.Actions;
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.FriendManagement;

@@ -14,7 +14,6 @@ using Wellezo.Poker;
 using Wellezo.Poker.Features.HandClarity;
 using Wellezo.Poker.Features.LeaguesV2;
 using Wellezo.Poker.Features.PlayerPreferences;
-using Wellezo.Poker.Features.Statuses;
 using Wellezo.Poker.Player;
 using Wellezo.Poker.Table;
 using Wellezo.Poker.UI.Chat;

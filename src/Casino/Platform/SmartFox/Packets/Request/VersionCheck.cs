@@ -9,7 +9,7 @@ namespace Wellezo.Casino.Platform.SmartFox.Packets.Request
 		
 		public override void AppendAsXml(StringBuilder builder)
 		{
-			builder.AppendFormat("ver v='{0}'/>", versionNumber);
+			builder.AppendFormat("<ver v='{0}'/>", versionNumber);
 		}
 		
 		/// <summary>

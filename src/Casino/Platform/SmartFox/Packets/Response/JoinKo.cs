@@ -1,6 +1,5 @@
 
 using Wellezo.Casino.Platform.SmartFox.Packets.Response;
-using Wellezo.Casino.Platform.MiniJSON;
 
 namespace Wellezo.Casino.Platform.SmartFox.Packets.Response
 {

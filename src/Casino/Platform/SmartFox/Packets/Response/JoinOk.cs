@@ -4,7 +4,6 @@ using System.Xml;
 
 using Wellezo.Casino.Platform;
 using Wellezo.Casino.Platform.SmartFox.Packets.Response;
-using Wellezo.Casino.Platform.MiniJSON;
 
 namespace Wellezo.Casino.Platform.SmartFox.Packets.Response
 {

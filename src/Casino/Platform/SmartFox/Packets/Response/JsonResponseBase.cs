@@ -1,7 +1,4 @@
-using Wellezo.Casino.Platform.MiniJSON;
 using System.Security;
-using System.Security.Permissions;
-using System.Security.Policy;
 using Wellezo.Casino.Platform.PacketParsing;
 
 namespace Wellezo.Casino.Platform.SmartFox.Packets.Response

@@ -1,5 +1,4 @@
 using Wellezo.Casino.Platform.SmartFox.Packets.Response;
-using Wellezo.Casino.Platform.MiniJSON;
 
 namespace Wellezo.Casino.Platform.SmartFox.Packets.Response
 {

@@ -1,5 +1,6 @@
 using HutongGames.PlayMaker;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 using Wellezo.Casino;
 using Wellezo.Poker.Slots.Common.Smartfox.Packets.Response;
 using Wellezo.Poker.Slots.Common.UI;

@@ -1,0 +1,16 @@
+using Wellezo.Auth.GooglePlay;
+
+namespace Wellezo.Poker.Features.GooglePlayAchievements
+{
+    /// <summary>
+    /// Winning the final round of a Shootout.
+    /// </summary>
+    public class ShootoutAchievement : GooglePlayAchievement
+    {
+        public const string IdLever = "googlePlay.achievement.shootout";
+
+        public ShootoutAchievement() : base(IdLever)
+        {
+        }
+    }
+}

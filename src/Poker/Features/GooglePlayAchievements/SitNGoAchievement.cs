@@ -1,0 +1,16 @@
+using Wellezo.Auth.GooglePlay;
+
+namespace Wellezo.Poker.Features.GooglePlayAchievements
+{
+    /// <summary>
+    /// Finishing first in a Sit &amp; Go tournament.
+    /// </summary>
+    public class SitNGoAchievement : GooglePlayAchievement
+    {
+        public const string IdLever = "googlePlay.achievement.sitNGo";
+
+        public SitNGoAchievement() : base(IdLever)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Wellezo.ZAP.Unity
+{
+    /// <summary>
+    /// A full-screen ad shown before the game's first screen.
+    /// </summary>
+    public class PrestitialAd : FullScreenAd
+    {
+        public PrestitialAd(string slotName) : base(slotName)
+        {
+        }
+    }
+}

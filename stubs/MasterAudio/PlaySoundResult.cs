@@ -1,0 +1,22 @@
+// Stand-in for the MasterAudio sound library (DarkTonic.MasterAudio.PlaySoundResult): what
+// MasterAudio.PlaySound answers.
+namespace DarkTonic.MasterAudio
+{
+    public class PlaySoundResult
+    {
+        internal PlaySoundResult(SoundGroupVariation actingVariation)
+        {
+            ActingVariation = actingVariation;
+        }
+
+        public bool SoundPlayed
+        {
+            get { return ActingVariation != null; }
+        }
+
+        /// <summary>
+        /// The voice that plays the sound; null when nothing played.
+        /// </summary>
+        public SoundGroupVariation ActingVariation { get; private set; }
+    }
+}

@@ -1,0 +1,4 @@
+// Stands in for NGUI's UISlider: a progress bar the user drags (see UIProgressBar).
+public class UISlider : UIProgressBar
+{
+}

@@ -1,0 +1,128 @@
+// Stands in for the Unity engine's bridge to Java on Android devices and for Handheld. There is no
+// Java here: every call is logged and returns the default value of its type, except that a call
+// returning a Java object gives a stand-in AndroidJavaObject (whose own calls are logged the same way).
+using System;
+
+namespace UnityEngine
+{
+    public class AndroidJavaObject : IDisposable
+    {
+        internal readonly string className;
+
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            this.className = className;
+            Debug.Log("AndroidJavaObject new " + className + Describe(args));
+        }
+
+        internal AndroidJavaObject(string className, bool quiet)
+        {
+            this.className = className;
+        }
+
+        static string Describe(object[] args)
+        {
+            if (args == null || args.Length == 0)
+                return "()";
+            string[] parts = new string[args.Length];
+            for (int i = 0; i < args.Length; i++)
+                parts[i] = args[i] == null ? "null" : args[i].ToString();
+            return "(" + string.Join(", ", parts) + ")";
+        }
+
+        T Answer<T>(string kind, string member, object[] args)
+        {
+            Debug.Log("AndroidJava " + className + "." + member + Describe(args) + " [" + kind + "] -> default");
+            if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T)))
+                return (T)(object)(typeof(T) == typeof(AndroidJavaClass) ? new AndroidJavaClass(className + "." + member, true) : new AndroidJavaObject(className + "." + member, true));
+            return default(T);
+        }
+
+        public void Call(string methodName, params object[] args)
+        {
+            Answer<object>("call", methodName, args);
+        }
+
+        public T Call<T>(string methodName, params object[] args)
+        {
+            return Answer<T>("call", methodName, args);
+        }
+
+        public void CallStatic(string methodName, params object[] args)
+        {
+            Answer<object>("static call", methodName, args);
+        }
+
+        public T CallStatic<T>(string methodName, params object[] args)
+        {
+            return Answer<T>("static call", methodName, args);
+        }
+
+        public T Get<T>(string fieldName)
+        {
+            return Answer<T>("get", fieldName, null);
+        }
+
+        public void Set<T>(string fieldName, T val)
+        {
+            Answer<object>("set", fieldName, new object[] { val });
+        }
+
+        public T GetStatic<T>(string fieldName)
+        {
+            return Answer<T>("static get", fieldName, null);
+        }
+
+        public void SetStatic<T>(string fieldName, T val)
+        {
+            Answer<object>("static set", fieldName, new object[] { val });
+        }
+
+        public virtual void Dispose()
+        {
+        }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className, true)
+        {
+            Debug.Log("AndroidJavaClass " + className);
+        }
+
+        internal AndroidJavaClass(string className, bool quiet) : base(className, quiet)
+        {
+        }
+    }
+
+    public sealed class AndroidJavaException : Exception
+    {
+        public AndroidJavaException(string message) : base(message)
+        {
+        }
+    }
+
+    /// <summary>A C# object standing for a Java interface; Java never calls it here.</summary>
+    public class AndroidJavaProxy
+    {
+        public readonly AndroidJavaClass javaInterface;
+
+        public AndroidJavaProxy(string javaInterface)
+        {
+            this.javaInterface = new AndroidJavaClass(javaInterface, true);
+        }
+
+        public AndroidJavaProxy(AndroidJavaClass javaInterface)
+        {
+            this.javaInterface = javaInterface;
+        }
+    }
+
+    public class Handheld
+    {
+        public static void Vibrate()
+        {
+            Debug.Log("Handheld.Vibrate");
+        }
+    }
+}
