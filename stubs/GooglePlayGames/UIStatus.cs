@@ -4,7 +4,6 @@ namespace GooglePlayGames.BasicApi
 {
     public enum UIStatus
     {
-        Valid,
         NotAuthorized,
         UserClosedUI
     }

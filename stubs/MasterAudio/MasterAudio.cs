@@ -83,8 +83,7 @@ namespace DarkTonic.MasterAudio
         /// Plays the group's sound. The result's ActingVariation is the voice that plays, or null
         /// when nothing played (sound effects off, or the group muted).
         /// </summary>
-        public static PlaySoundResult PlaySound(string sType, float volumePercentage = 1f, float? pitch = null,
-            float delaySoundTime = 0f, string variationName = null)
+        public static PlaySoundResult PlaySound(string sType, float volumePercentage = 1f)
         {
             AudioGroupInfo group = Group(sType);
             if (group == null || !wellezo_sfxEnabled || group.IsMuted)
@@ -97,10 +96,13 @@ namespace DarkTonic.MasterAudio
             return new PlaySoundResult(group.Variation);
         }
 
+        /// <summary>
+        /// PlaySound without the result; as nothing sounds, pitch, delay and variation change nothing.
+        /// </summary>
         public static bool PlaySoundAndForget(string sType, float volumePercentage = 1f, float? pitch = null,
             float delaySoundTime = 0f, string variationName = null)
         {
-            return PlaySound(sType, volumePercentage, pitch, delaySoundTime, variationName).ActingVariation != null;
+            return PlaySound(sType, volumePercentage).ActingVariation != null;
         }
 
         public static void StopAllOfSound(string sType)
@@ -334,7 +336,7 @@ namespace DarkTonic.MasterAudio
             AudioGroupInfo group;
             if (!groups.TryGetValue(sType, out group))
             {
-                group = new AudioGroupInfo(sType);
+                group = new AudioGroupInfo();
                 groups.Add(sType, group);
                 groupNames.Add(sType);
             }
@@ -407,9 +409,9 @@ namespace DarkTonic.MasterAudio
         /// </summary>
         public class AudioGroupInfo
         {
-            internal AudioGroupInfo(string name)
+            internal AudioGroupInfo()
             {
-                Variation = new SoundGroupVariation(name);
+                Variation = new SoundGroupVariation();
                 Volume = 1f;
                 LastTimePlayed = float.NegativeInfinity;
             }
@@ -419,7 +421,7 @@ namespace DarkTonic.MasterAudio
             /// </summary>
             public float LastTimePlayed { get; internal set; }
 
-            public float Volume { get; internal set; }
+            internal float Volume { get; set; }
 
             public bool IsMuted { get; internal set; }
 

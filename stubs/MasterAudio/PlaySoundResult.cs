@@ -9,11 +9,6 @@ namespace DarkTonic.MasterAudio
             ActingVariation = actingVariation;
         }
 
-        public bool SoundPlayed
-        {
-            get { return ActingVariation != null; }
-        }
-
         /// <summary>
         /// The voice that plays the sound; null when nothing played.
         /// </summary>

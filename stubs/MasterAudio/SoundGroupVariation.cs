@@ -5,13 +5,6 @@ namespace DarkTonic.MasterAudio
 {
     public class SoundGroupVariation
     {
-        internal SoundGroupVariation(string groupName)
-        {
-            GroupName = groupName;
-        }
-
-        public string GroupName { get; private set; }
-
         public bool IsPlaying { get; private set; }
 
         public bool IsPaused { get; private set; }

@@ -28,8 +28,8 @@ public class SpringPanel : MonoBehaviour
     private void Update()
     {
         Vector3 before = transform.localPosition;
-        Vector3 after = Vector3.Lerp(before, target, 1f - Mathf.Exp(-strength * Time.deltaTime));
-        bool arrived = (after - target).sqrMagnitude < 0.01f;
+        Vector3 after = Vector3.Lerp(before, target, 1f - (float)System.Math.Exp(-strength * Time.deltaTime));
+        bool arrived = (after - target).magnitude < 0.1f;
         if (arrived)
         {
             after = target;

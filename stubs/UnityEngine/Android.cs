@@ -58,24 +58,9 @@ namespace UnityEngine
             return Answer<T>("static call", methodName, args);
         }
 
-        public T Get<T>(string fieldName)
-        {
-            return Answer<T>("get", fieldName, null);
-        }
-
-        public void Set<T>(string fieldName, T val)
-        {
-            Answer<object>("set", fieldName, new object[] { val });
-        }
-
         public T GetStatic<T>(string fieldName)
         {
             return Answer<T>("static get", fieldName, null);
-        }
-
-        public void SetStatic<T>(string fieldName, T val)
-        {
-            Answer<object>("static set", fieldName, new object[] { val });
         }
 
         public virtual void Dispose()
@@ -95,9 +80,10 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>A Java exception; none is thrown here.</summary>
     public sealed class AndroidJavaException : Exception
     {
-        public AndroidJavaException(string message) : base(message)
+        AndroidJavaException()
         {
         }
     }
@@ -105,16 +91,16 @@ namespace UnityEngine
     /// <summary>A C# object standing for a Java interface; Java never calls it here.</summary>
     public class AndroidJavaProxy
     {
-        public readonly AndroidJavaClass javaInterface;
+        readonly string javaInterface;
 
         public AndroidJavaProxy(string javaInterface)
         {
-            this.javaInterface = new AndroidJavaClass(javaInterface, true);
+            this.javaInterface = javaInterface;
         }
 
-        public AndroidJavaProxy(AndroidJavaClass javaInterface)
+        public override string ToString()
         {
-            this.javaInterface = javaInterface;
+            return "AndroidJavaProxy(" + javaInterface + ")";
         }
     }
 

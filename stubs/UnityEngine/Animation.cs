@@ -1,8 +1,7 @@
 // Stands in for the Unity engine's animation parts: Animation (legacy) with its clips and states,
 // Animator with its parameters, AnimationCurve. Nothing moves: a clip played reports itself
-// finished at once (isPlaying false, its state at the end).
+// finished at once (isPlaying false, its state disabled at the end of the clip).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -28,38 +27,31 @@ namespace UnityEngine
         {
             return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         }
-
-        public static implicit operator bool(TrackedReference exists)
-        {
-            return !ReferenceEquals(exists, null);
-        }
     }
 
+    /// <summary>A clip: its name and length (seconds), as a view description gives them.</summary>
     public sealed class AnimationClip : Object
     {
         public float length;
-        public float frameRate = 60f;
-        public WrapMode wrapMode;
-        public bool legacy = true;
     }
 
     public sealed class AnimationState : TrackedReference
     {
+        readonly AnimationClip clip;
+
         internal AnimationState(AnimationClip clip)
         {
             this.clip = clip;
             name = clip.name;
         }
 
-        public AnimationClip clip { get; private set; }
         public string name { get; set; }
         public bool enabled { get; set; }
-        public float weight { get; set; }
         public float speed { get; set; } = 1f;
         public float time { get; set; }
         public WrapMode wrapMode { get; set; }
-        public int layer { get; set; }
         public AnimationBlendMode blendMode { get; set; }
+        public int layer { get; set; }
 
         public float length
         {
@@ -73,15 +65,14 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Legacy animation: holds its clips; Play reports the clip finished at once.</summary>
-    public sealed class Animation : Behaviour, IEnumerable
+    /// <summary>Legacy animation: holds its clips (the default one in clip, all of them in
+    /// m_Animations); Play reports the clip finished at once.</summary>
+    public sealed class Animation : Behaviour
     {
         [SerializeField]
         AnimationClip m_Animation;
         [SerializeField]
         AnimationClip[] m_Animations = new AnimationClip[0];
-        public bool playAutomatically = true;
-        public WrapMode wrapMode;
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
         public AnimationClip clip
@@ -121,29 +112,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetClipCount()
-        {
-            return m_Animations.Length;
-        }
-
-        public AnimationClip GetClip(string name)
-        {
-            AnimationState s = this[name];
-            return s == null ? null : s.clip;
-        }
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            if (clip.name != newName)
-            {
-                AnimationClip named = (AnimationClip)Object.Instantiate(clip);
-                named.name = newName;
-                clip = named;
-            }
-            Array.Resize(ref m_Animations, m_Animations.Length + 1);
-            m_Animations[m_Animations.Length - 1] = clip;
-        }
-
         public bool IsPlaying(string name)
         {
             return false;
@@ -152,11 +120,6 @@ namespace UnityEngine
         public bool Play()
         {
             return m_Animation != null && Play(m_Animation.name);
-        }
-
-        public bool Play(PlayMode mode)
-        {
-            return Play();
         }
 
         public bool Play(string animation)
@@ -177,17 +140,7 @@ namespace UnityEngine
             return Play(animation);
         }
 
-        public void CrossFade(string animation)
-        {
-            Play(animation);
-        }
-
         public void CrossFade(string animation, float fadeLength)
-        {
-            Play(animation);
-        }
-
-        public void CrossFade(string animation, float fadeLength, PlayMode mode)
         {
             Play(animation);
         }
@@ -195,27 +148,6 @@ namespace UnityEngine
         public void Blend(string animation)
         {
             Play(animation);
-        }
-
-        public void Blend(string animation, float targetWeight)
-        {
-            Play(animation);
-        }
-
-        public void Blend(string animation, float targetWeight, float fadeLength)
-        {
-            Play(animation);
-        }
-
-        public AnimationState PlayQueued(string animation)
-        {
-            Play(animation);
-            return this[animation];
-        }
-
-        public AnimationState PlayQueued(string animation, QueueMode queue)
-        {
-            return PlayQueued(animation);
         }
 
         public void Stop()
@@ -231,12 +163,6 @@ namespace UnityEngine
                 s.enabled = false;
         }
 
-        public void Rewind()
-        {
-            foreach (AnimationState s in states.Values)
-                s.time = 0f;
-        }
-
         public void Rewind(string name)
         {
             AnimationState s = this[name];
@@ -247,41 +173,19 @@ namespace UnityEngine
         public void Sample()
         {
         }
-
-        public IEnumerator GetEnumerator()
-        {
-            List<AnimationState> all = new List<AnimationState>();
-            foreach (AnimationClip c in m_Animations)
-                if (c != null && this[c.name] != null)
-                    all.Add(this[c.name]);
-            return all.GetEnumerator();
-        }
     }
 
-    /// <summary>Animator: keeps its parameters; its states don't run.</summary>
+    /// <summary>Animator: keeps its integer parameters; its states don't run, so a trigger is used up at once.</summary>
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        public float speed = 1f;
 
-        public void SetInteger(string name, int value) { ints[name] = value; }
-        public int GetInteger(string name) { int v; return ints.TryGetValue(name, out v) ? v : 0; }
-        public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
-        public void SetBool(string name, bool value) { bools[name] = value; }
-        public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
-
-        /// <summary>A trigger is used up at once, as its transition would take it.</summary>
-        public void SetTrigger(string name) { bools.Remove(name); }
-        public void ResetTrigger(string name) { bools.Remove(name); }
-
-        public void Play(string stateName)
+        public void SetInteger(string name, int value)
         {
+            ints[name] = value;
         }
 
-        public void Play(string stateName, int layer)
+        public void SetTrigger(string name)
         {
         }
     }
@@ -293,22 +197,6 @@ namespace UnityEngine
         public float value;
         public float inTangent;
         public float outTangent;
-
-        public Keyframe(float time, float value)
-        {
-            this.time = time;
-            this.value = value;
-            inTangent = 0f;
-            outTangent = 0f;
-        }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
     }
 
     /// <summary>A curve of keys, evaluated as Hermite segments from the keys' tangents.</summary>
@@ -318,16 +206,7 @@ namespace UnityEngine
         [SerializeField]
         List<Keyframe> m_Keys = new List<Keyframe>();
 
-        public AnimationCurve()
-        {
-        }
-
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            m_Keys.AddRange(keys);
-            m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
-        }
-
+        /// <summary>A copy of the keys, by time.</summary>
         public Keyframe[] keys
         {
             get { return m_Keys.ToArray(); }
@@ -338,21 +217,7 @@ namespace UnityEngine
             }
         }
 
-        public int length
-        {
-            get { return m_Keys.Count; }
-        }
-
-        public Keyframe this[int index]
-        {
-            get { return m_Keys[index]; }
-        }
-
-        public int AddKey(float time, float value)
-        {
-            return AddKey(new Keyframe(time, value));
-        }
-
+        /// <summary>Adds the key in time order; -1 when a key already stands at that time.</summary>
         public int AddKey(Keyframe key)
         {
             for (int i = 0; i < m_Keys.Count; i++)
@@ -390,17 +255,6 @@ namespace UnityEngine
                     + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
             }
             return last.value;
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
     }
 }

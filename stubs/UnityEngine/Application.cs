@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
-        public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
 
         internal static volatile bool quitRequested;
@@ -25,11 +24,6 @@ namespace UnityEngine
             get { return EngineHost.Version; }
         }
 
-        public static string identifier
-        {
-            get { return EngineHost.Identifier; }
-        }
-
         public static bool isPlaying
         {
             get { return true; }
@@ -38,11 +32,6 @@ namespace UnityEngine
         public static bool isEditor
         {
             get { return EngineHost.Platform == RuntimePlatform.WindowsEditor || EngineHost.Platform == RuntimePlatform.OSXEditor || EngineHost.Platform == RuntimePlatform.LinuxEditor; }
-        }
-
-        public static bool isMobilePlatform
-        {
-            get { return EngineHost.Platform == RuntimePlatform.Android || EngineHost.Platform == RuntimePlatform.IPhonePlayer; }
         }
 
         public static NetworkReachability internetReachability
@@ -58,11 +47,6 @@ namespace UnityEngine
         public static string temporaryCachePath
         {
             get { return Folder("cache"); }
-        }
-
-        public static string dataPath
-        {
-            get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); }
         }
 
         static string Folder(string name)
@@ -83,19 +67,11 @@ namespace UnityEngine
             quitRequested = true;
         }
 
-        public static void Quit(int exitCode)
-        {
-            Quit();
-        }
-
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             LogCallback threaded = logMessageReceivedThreaded;
             if (threaded != null)
                 threaded(condition, stackTrace, type);
-            LogCallback main = logMessageReceived;
-            if (main != null)
-                main(condition, stackTrace, type);
         }
     }
 }

@@ -10,13 +10,8 @@ namespace UnityEngine
         [SerializeField]
         byte[] data = new byte[0];
 
-        public TextAsset()
+        TextAsset()
         {
-        }
-
-        public TextAsset(string text)
-        {
-            data = Encoding.UTF8.GetBytes(text ?? string.Empty);
         }
 
         internal TextAsset(string name, byte[] bytes)

@@ -1,4 +1,6 @@
 // Stands in for the Unity engine's script attributes: plain attributes (the Inspector is not here).
+// SerializeField marks the private fields that Instantiate copies and a view description may set;
+// RequireComponent adds the named component with AddComponent.
 using System;
 
 namespace UnityEngine
@@ -16,104 +18,42 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
+        internal readonly Type requiredType;
 
         public RequireComponent(Type requiredComponent)
         {
-            m_Type0 = requiredComponent;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
+            requiredType = requiredComponent;
         }
     }
 
-    public abstract class PropertyAttribute : Attribute
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class RangeAttribute : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class RangeAttribute : PropertyAttribute
-    {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-    public class HeaderAttribute : PropertyAttribute
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-    public class SpaceAttribute : PropertyAttribute
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class SpaceAttribute : Attribute
     {
-        public readonly float height;
-
-        public SpaceAttribute()
-        {
-            height = 8f;
-        }
-
         public SpaceAttribute(float height)
         {
-            this.height = height;
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public class TooltipAttribute : PropertyAttribute
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
-
         public TooltipAttribute(string tooltip)
-        {
-            this.tooltip = tooltip;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class TextAreaAttribute : PropertyAttribute
-    {
-        public TextAreaAttribute()
-        {
-        }
-
-        public TextAreaAttribute(int minLines, int maxLines)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class MultilineAttribute : PropertyAttribute
-    {
-        public MultilineAttribute()
-        {
-        }
-
-        public MultilineAttribute(int lines)
         {
         }
     }
@@ -124,42 +64,9 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute
     {
         public AddComponentMenu(string menuName)
-        {
-        }
-
-        public AddComponentMenu(string menuName, int order)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CreateAssetMenuAttribute : Attribute
-    {
-        public string menuName { get; set; }
-        public string fileName { get; set; }
-        public int order { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-    public sealed class ContextMenu : Attribute
-    {
-        public ContextMenu(string itemName)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class FormerlySerializedAsAttribute : Attribute
-    {
-        public FormerlySerializedAsAttribute(string oldName)
         {
         }
     }

@@ -5,19 +5,11 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length;
-        public int frequency = 44100;
-        public int channels = 2;
     }
 
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
-        public float pitch = 1f;
-        public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
-        public float time;
 
         public bool isPlaying
         {
@@ -28,32 +20,9 @@ namespace UnityEngine
         {
         }
 
-        public void Play(ulong delay)
-        {
-        }
-
-        public void PlayDelayed(float delay)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-        }
-
         public void Stop()
         {
         }
 
-        public void Pause()
-        {
-        }
-
-        public void UnPause()
-        {
-        }
     }
 }

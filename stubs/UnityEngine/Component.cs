@@ -32,55 +32,14 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return gameObjectRef.tag; }
-            set { gameObjectRef.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return gameObjectRef.CompareTag(tag);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return gameObjectRef.GetComponent(type);
-        }
-
         public T GetComponent<T>()
         {
             return gameObjectRef.GetComponent<T>();
         }
 
-        public Component GetComponent(string type)
-        {
-            return gameObjectRef.GetComponent(type);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return gameObjectRef.GetComponents(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return gameObjectRef.GetComponents<T>();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            gameObjectRef.GetComponents(results);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return gameObjectRef.GetComponentInChildren(type);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            return gameObjectRef.GetComponentInChildren(type, includeInactive);
         }
 
         public T GetComponentInChildren<T>()
@@ -93,16 +52,6 @@ namespace UnityEngine
             return gameObjectRef.GetComponentInChildren<T>(includeInactive);
         }
 
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return gameObjectRef.GetComponentsInChildren(type);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            return gameObjectRef.GetComponentsInChildren(type, includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return gameObjectRef.GetComponentsInChildren<T>();
@@ -113,29 +62,9 @@ namespace UnityEngine
             return gameObjectRef.GetComponentsInChildren<T>(includeInactive);
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            gameObjectRef.GetComponentsInChildren(includeInactive, results);
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return gameObjectRef.GetComponentInParent(type);
-        }
-
         public T GetComponentInParent<T>()
         {
             return gameObjectRef.GetComponentInParent<T>();
-        }
-
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-        {
-            return gameObjectRef.GetComponentsInParent(type, includeInactive);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            return gameObjectRef.GetComponentsInParent<T>(includeInactive);
         }
 
         public void SendMessage(string methodName)
@@ -178,10 +107,6 @@ namespace UnityEngine
             gameObjectRef.BroadcastMessage(methodName, parameter, options);
         }
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            gameObjectRef.SendMessageUpwards(methodName, value, options);
-        }
     }
 
     /// <summary>A component that can be enabled and disabled.</summary>

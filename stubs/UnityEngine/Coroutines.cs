@@ -1,9 +1,9 @@
 // Stands in for the Unity engine's coroutines and yield instructions. A coroutine runs at once up to
 // its first yield, then once per frame as its yield asks: null (or any other value) after the next
-// frame's Update, WaitForSeconds on scaled time, WaitForSecondsRealtime on the real clock,
-// WaitForEndOfFrame at the end of the frame, WaitForFixedUpdate after a FixedUpdate step, a nested
-// IEnumerator at once (CustomYieldInstruction and WWW are such enumerators, waiting while keepWaiting),
-// a Coroutine until it ends, an AsyncOperation until isDone.
+// frame's Update, WaitForSeconds on scaled time, WaitForEndOfFrame at the end of the frame, a
+// nested IEnumerator at once (CustomYieldInstruction and WWW are such enumerators, waiting while
+// keepWaiting), a Coroutine until it ends (then its waiter goes on at once), an AsyncOperation
+// until isDone. StopCoroutine(name) stops those started by StartCoroutine(name).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,29 +43,7 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly double until;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-            until = Time.realtimeSinceStartup + time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get { return Time.realtimeSinceStartup < until; }
-        }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 
@@ -89,41 +67,11 @@ namespace UnityEngine
         }
     }
 
-    public class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
-    public class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
-    }
-
     internal static class Coroutines
     {
-        internal enum Wait { NextFrame, Seconds, EndOfFrame, FixedUpdate, Coroutine, Async }
+        internal enum Wait { NextFrame, Seconds, EndOfFrame, Coroutine, Async }
 
-        internal enum Phase { FixedUpdate, AfterUpdate, EndOfFrame }
+        internal enum Phase { AfterUpdate, EndOfFrame }
 
         static readonly List<Coroutine> running = new List<Coroutine>();
 
@@ -202,11 +150,6 @@ namespace UnityEngine
                     co.wait = Wait.EndOfFrame;
                     return;
                 }
-                if (current is WaitForFixedUpdate)
-                {
-                    co.wait = Wait.FixedUpdate;
-                    return;
-                }
                 co.wait = Wait.NextFrame;
                 return;
             }
@@ -248,9 +191,6 @@ namespace UnityEngine
                         break;
                     case Wait.EndOfFrame:
                         resume = phase == Phase.EndOfFrame;
-                        break;
-                    case Wait.FixedUpdate:
-                        resume = phase == Phase.FixedUpdate;
                         break;
                 }
                 if (resume)

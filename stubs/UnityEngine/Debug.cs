@@ -1,16 +1,11 @@
 // Stands in for the Unity engine's Debug: messages go to the console (Log to stdout, warnings,
-// errors and exceptions to stderr) and to Application.logMessageReceived(Threaded).
+// errors and exceptions to stderr) and to Application.logMessageReceivedThreaded.
 using System;
 
 namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild
-        {
-            get { return true; }
-        }
-
         public static void Log(object message)
         {
             Write(LogType.Log, message, null);
@@ -19,11 +14,6 @@ namespace UnityEngine
         public static void Log(object message, Object context)
         {
             Write(LogType.Log, message, null);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write(LogType.Log, string.Format(format, args), null);
         }
 
         public static void LogWarning(object message)
@@ -36,11 +26,6 @@ namespace UnityEngine
             Write(LogType.Warning, message, null);
         }
 
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            Write(LogType.Warning, string.Format(format, args), null);
-        }
-
         public static void LogError(object message)
         {
             Write(LogType.Error, message, null);
@@ -51,11 +36,6 @@ namespace UnityEngine
             Write(LogType.Error, message, null);
         }
 
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            Write(LogType.Error, string.Format(format, args), null);
-        }
-
         public static void LogException(Exception exception)
         {
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.ToString());
@@ -64,18 +44,6 @@ namespace UnityEngine
         public static void LogException(Exception exception, Object context)
         {
             LogException(exception);
-        }
-
-        public static void Assert(bool condition)
-        {
-            if (!condition)
-                Write(LogType.Assert, "Assertion failed", null);
-        }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition)
-                Write(LogType.Assert, message, null);
         }
 
         static void Write(LogType type, object message, string stackTrace)

@@ -15,7 +15,7 @@ namespace UnityEngine
         static readonly List<GameObject> sceneObjects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
-        static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
+        static readonly List<Object> pendingDestroy = new List<Object>();
         static bool quitNotified;
 
         internal static void Register(GameObject go)
@@ -133,9 +133,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay)
+        internal static void ScheduleDestroy(Object obj)
         {
-            pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + Math.Max(0f, delay)));
+            pendingDestroy.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -209,7 +209,6 @@ namespace UnityEngine
             {
                 Time.fixedTime += Time.fixedDeltaTime;
                 CallAll("FixedUpdate");
-                Coroutines.Step(Coroutines.Phase.FixedUpdate);
             }
             CallAll("Update");
             Coroutines.Step(Coroutines.Phase.AfterUpdate);
@@ -261,19 +260,10 @@ namespace UnityEngine
 
         static void ProcessDestroys()
         {
-            for (int guard = 0; guard < 10; guard++)
+            for (int guard = 0; pendingDestroy.Count > 0 && guard < 10; guard++)
             {
-                List<Object> due = new List<Object>();
-                for (int i = 0; i < pendingDestroy.Count; i++)
-                {
-                    if (pendingDestroy[i].Value <= Time.time)
-                    {
-                        due.Add(pendingDestroy[i].Key);
-                        pendingDestroy.RemoveAt(i--);
-                    }
-                }
-                if (due.Count == 0)
-                    return;
+                Object[] due = pendingDestroy.ToArray();
+                pendingDestroy.Clear();
                 foreach (Object o in due)
                     DestroyNow(o);
             }
@@ -303,12 +293,12 @@ namespace UnityEngine
     /// <summary>Calls of methods by name: lifecycle messages, SendMessage, StartCoroutine(string).</summary>
     internal static class Messages
     {
-        static readonly Dictionary<string, MethodInfo> cache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> cache = new Dictionary<(Type, string, int), MethodInfo>();
 
         /// <summary>The instance method of that name and number of parameters, declared on the type or a base below the engine's classes.</summary>
         internal static MethodInfo FindMethod(Type type, string name, int parameterCount)
         {
-            string key = type.AssemblyQualifiedName + "|" + name + "|" + parameterCount;
+            (Type, string, int) key = (type, name, parameterCount);
             MethodInfo found;
             lock (cache)
                 if (cache.TryGetValue(key, out found))

@@ -34,7 +34,6 @@ namespace UnityEngine
 
         public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
         public static string Version { get; set; } = "1.0";
-        public static string Identifier { get; set; } = "com.example.app";
         public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int ScreenWidth { get; set; } = 1280;
         public static int ScreenHeight { get; set; } = 720;

@@ -12,10 +12,10 @@ namespace UnityEngine
         internal bool activeSelfFlag = true;
         internal bool inScene;
         internal bool keepOnLoad;
+        internal string tag = "Untagged";
         Transform transformComponent;
 
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object")
         {
@@ -23,12 +23,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, true)
         {
-        }
-
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components)
-                AddComponent(t);
         }
 
         internal GameObject(string name, bool inScene)
@@ -92,7 +86,7 @@ namespace UnityEngine
             components.Add(c);
         }
 
-        public Component AddComponent(Type componentType)
+        internal Component AddComponent(Type componentType)
         {
             if (destroyed)
                 return null;
@@ -100,10 +94,9 @@ namespace UnityEngine
                 return transformComponent;
             foreach (object attr in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                RequireComponent rc = (RequireComponent)attr;
-                foreach (Type req in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null)
-                        AddComponent(req);
+                Type req = ((RequireComponent)attr).requiredType;
+                if (req != null && GetComponent(req) == null)
+                    AddComponent(req);
             }
             Component c = (Component)Serialization.NewInstance(componentType);
             Serialization.FillDefaults(c, 0);
@@ -118,7 +111,7 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component c in components)
                 if (!c.destroyed && type.IsInstanceOfType(c))
@@ -134,7 +127,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(string type)
+        internal Component GetComponent(string type)
         {
             foreach (Component c in components)
                 if (!c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type))
@@ -142,7 +135,7 @@ namespace UnityEngine
             return null;
         }
 
-        public Component[] GetComponents(Type type)
+        internal Component[] GetComponents(Type type)
         {
             List<Component> list = new List<Component>();
             Collect(this, type, false, true, list);
@@ -154,18 +147,7 @@ namespace UnityEngine
             return Cast<T>(GetComponents(typeof(T)));
         }
 
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
+        internal Component GetComponentInChildren(Type type, bool includeInactive)
         {
             List<Component> list = new List<Component>();
             Collect(this, type, true, includeInactive, list);
@@ -182,12 +164,7 @@ namespace UnityEngine
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
 
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+        internal Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             List<Component> list = new List<Component>();
             Collect(this, type, true, includeInactive, list);
@@ -204,13 +181,7 @@ namespace UnityEngine
             return Cast<T>(GetComponentsInChildren(typeof(T), includeInactive));
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public Component GetComponentInParent(Type type)
+        internal Component GetComponentInParent(Type type)
         {
             for (Transform t = transform; !ReferenceEquals(t, null); t = t.parent)
             {
@@ -226,20 +197,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return (T)(object)GetComponentInParent(typeof(T));
-        }
-
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-        {
-            List<Component> list = new List<Component>();
-            for (Transform t = transform; !ReferenceEquals(t, null); t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy || !t.gameObject.inScene)
-                    Collect(t.gameObject, type, false, true, list);
-            return list.ToArray();
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            return Cast<T>(GetComponentsInParent(typeof(T), includeInactive));
         }
 
         static void Collect(GameObject go, Type type, bool recurse, bool includeInactive, List<Component> list)
@@ -317,20 +274,6 @@ namespace UnityEngine
             return received;
         }
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            for (Transform t = transform; !ReferenceEquals(t, null); t = t.parent)
-                received |= Messages.Send(t.gameObject, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         /// <summary>The first active scene object of that name, or a path "a/b/c" from a root.</summary>
         public static GameObject Find(string name)
         {
@@ -359,21 +302,5 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.AllGameObjects())
-                if (go.tag == tag && go.activeInHierarchy)
-                    return go;
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in Engine.AllGameObjects())
-                if (go.tag == tag && go.activeInHierarchy)
-                    list.Add(go);
-            return list.ToArray();
-        }
     }
 }

@@ -5,7 +5,7 @@ using System.Globalization;
 namespace UnityEngine
 {
     [Serializable]
-    public struct Rect : IEquatable<Rect>
+    public struct Rect
     {
         float m_XMin;
         float m_YMin;
@@ -20,32 +20,16 @@ namespace UnityEngine
             m_Height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
-        {
-        }
-
-        public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
         public float x { get { return m_XMin; } set { m_XMin = value; } }
         public float y { get { return m_YMin; } set { m_YMin = value; } }
         public float width { get { return m_Width; } set { m_Width = value; } }
         public float height { get { return m_Height; } set { m_Height = value; } }
-        public Vector2 position { get { return new Vector2(m_XMin, m_YMin); } set { m_XMin = value.x; m_YMin = value.y; } }
-        public Vector2 size { get { return new Vector2(m_Width, m_Height); } set { m_Width = value.x; m_Height = value.y; } }
-        public Vector2 center { get { return new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f); } }
-        public Vector2 min { get { return new Vector2(xMin, yMin); } }
-        public Vector2 max { get { return new Vector2(xMax, yMax); } }
 
+        /// <summary>The left edge; setting it keeps the right edge where it is.</summary>
         public float xMin
         {
             get { return m_XMin; }
             set { float old = xMax; m_XMin = value; m_Width = old - m_XMin; }
-        }
-
-        public float yMin
-        {
-            get { return m_YMin; }
-            set { float old = yMax; m_YMin = value; m_Height = old - m_YMin; }
         }
 
         public float xMax
@@ -54,34 +38,6 @@ namespace UnityEngine
             set { m_Width = value - m_XMin; }
         }
 
-        public float yMax
-        {
-            get { return m_Height + m_YMin; }
-            set { m_Height = value - m_YMin; }
-        }
-
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            return Contains(new Vector2(point.x, point.y));
-        }
-
-        public bool Overlaps(Rect other)
-        {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-        }
-
-        public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
-        public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }
-
-        public bool Equals(Rect other) { return x.Equals(other.x) && y.Equals(other.y) && width.Equals(other.width) && height.Equals(other.height); }
-        public override bool Equals(object other) { return other is Rect && Equals((Rect)other); }
-        public override int GetHashCode() { return x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1); }
-
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
@@ -89,7 +45,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct Bounds : IEquatable<Bounds>
+    public struct Bounds
     {
         Vector3 m_Center;
         Vector3 m_Extents;
@@ -102,30 +58,13 @@ namespace UnityEngine
 
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
-        public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
-        public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
+        public Vector3 min { get { return m_Center - m_Extents; } }
+        public Vector3 max { get { return m_Center + m_Extents; } }
 
         public void SetMinMax(Vector3 min, Vector3 max)
         {
             m_Extents = (max - min) * 0.5f;
             m_Center = min + m_Extents;
-        }
-
-        public void Encapsulate(Vector3 point)
-        {
-            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-        }
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.center - bounds.extents);
-            Encapsulate(bounds.center + bounds.extents);
-        }
-
-        public void Expand(float amount)
-        {
-            m_Extents += new Vector3(amount, amount, amount) * 0.5f;
         }
 
         public bool Contains(Vector3 point)
@@ -140,13 +79,6 @@ namespace UnityEngine
             return aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z;
         }
 
-        public static bool operator ==(Bounds a, Bounds b) { return a.center == b.center && a.extents == b.extents; }
-        public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
-
-        public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }
-        public override bool Equals(object other) { return other is Bounds && Equals((Bounds)other); }
-        public override int GetHashCode() { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }
-
         public override string ToString()
         {
             return "Center: " + m_Center + ", Extents: " + m_Extents;
@@ -155,17 +87,14 @@ namespace UnityEngine
 
     public struct Ray
     {
-        Vector3 m_Origin;
-        Vector3 m_Direction;
+        readonly Vector3 m_Origin;
+        readonly Vector3 m_Direction;
 
-        public Ray(Vector3 origin, Vector3 direction)
+        internal Ray(Vector3 origin, Vector3 direction)
         {
             m_Origin = origin;
             m_Direction = direction.normalized;
         }
-
-        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
 
         public Vector3 GetPoint(float distance)
         {
@@ -173,16 +102,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>What a ray hit (Physics.Raycast): nothing is hit here, so it stays empty.</summary>
+    /// <summary>What a ray hit (Physics.Raycast): nothing is ever hit here, so it stays empty.</summary>
     public struct RaycastHit
     {
-        internal Collider hitCollider;
-        internal Vector3 hitPoint;
-        internal float hitDistance;
-
-        public Collider collider { get { return hitCollider; } }
-        public Transform transform { get { return hitCollider == null ? null : hitCollider.transform; } }
-        public Vector3 point { get { return hitPoint; } }
-        public float distance { get { return hitDistance; } }
+        public Transform transform
+        {
+            get { return null; }
+        }
     }
 }

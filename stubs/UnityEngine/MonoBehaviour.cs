@@ -69,9 +69,5 @@ namespace UnityEngine
             Coroutines.StopAll(this);
         }
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 }

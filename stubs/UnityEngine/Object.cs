@@ -65,16 +65,12 @@ namespace UnityEngine
             return name + " (" + GetType().FullName + ")";
         }
 
+        /// <summary>Destroys the object at the end of the frame (OnDisable, OnDestroy); until then it is still there.</summary>
         public static void Destroy(Object obj)
-        {
-            Destroy(obj, 0f);
-        }
-
-        public static void Destroy(Object obj, float t)
         {
             if (IsNull(obj))
                 return;
-            Engine.ScheduleDestroy(obj, t);
+            Engine.ScheduleDestroy(obj);
         }
 
         public static void DestroyImmediate(Object obj)
@@ -100,52 +96,12 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Cloner.Instantiate(original, null, false, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, false, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Instantiate(original, parent, instantiateInWorldSpace, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, null, false, new Pose(position, rotation));
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, false, new Pose(position, rotation));
+            return Cloner.Instantiate(original);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Instantiate((Object)original);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation, parent);
         }
 
         public static Object FindObjectOfType(Type type)
@@ -163,10 +119,10 @@ namespace UnityEngine
         /// <summary>Active objects of the scene (GameObjects, or enabled components on active objects) of the type.</summary>
         public static Object[] FindObjectsOfType(Type type)
         {
-            List<Object> found = new List<Object>();
-            foreach (Object o in Engine.FindAll(type))
-                found.Add(o);
-            return found.ToArray();
+            List<Object> found = Engine.FindAll(type);
+            Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(result);
+            return result;
         }
 
         public static T[] FindObjectsOfType<T>()
@@ -175,19 +131,6 @@ namespace UnityEngine
             foreach (Object o in Engine.FindAll(typeof(T)))
                 found.Add((T)(object)o);
             return found.ToArray();
-        }
-    }
-
-    /// <summary>Position and rotation given to Instantiate.</summary>
-    internal struct Pose
-    {
-        public Vector3 position;
-        public Quaternion rotation;
-
-        public Pose(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
         }
     }
 }

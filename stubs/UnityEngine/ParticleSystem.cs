@@ -5,16 +5,11 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         public float duration = 5f;
-        public bool loop = true;
         public Color startColor = Color.white;
-        public float startSize = 1f;
-        public float startSpeed = 5f;
-        public float startLifetime = 5f;
-        public float playbackSpeed = 1f;
-        public bool playOnAwake = true;
         [SerializeField]
         bool emissionEnabled = true;
 
+        /// <summary>The emission settings, a view onto the system's own (as in the engine).</summary>
         public struct EmissionModule
         {
             readonly ParticleSystem system;
@@ -41,21 +36,7 @@ namespace UnityEngine
             get { return false; }
         }
 
-        public bool isStopped
-        {
-            get { return true; }
-        }
-
-        public int particleCount
-        {
-            get { return 0; }
-        }
-
         public void Play()
-        {
-        }
-
-        public void Play(bool withChildren)
         {
         }
 
@@ -63,32 +44,11 @@ namespace UnityEngine
         {
         }
 
-        public void Stop(bool withChildren)
-        {
-        }
-
-        public void Pause()
-        {
-        }
-
         public void Clear()
         {
         }
 
-        public void Clear(bool withChildren)
-        {
-        }
-
-        public void Simulate(float t)
-        {
-        }
-
         public bool IsAlive()
-        {
-            return false;
-        }
-
-        public bool IsAlive(bool withChildren)
         {
             return false;
         }

@@ -14,6 +14,7 @@ namespace UnityEngine
             set { enabledFlag = value; }
         }
 
+        /// <summary>The world-space box the collider covers.</summary>
         public virtual Bounds bounds
         {
             get { return new Bounds(transform.position, Vector3.zero); }
@@ -33,41 +34,15 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
             return false;
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(ray, out hitInfo);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            return Raycast(ray, out hitInfo);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo);
         }
     }
 
     public struct LayerMask
     {
-        int m_Mask;
-
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
-
         static readonly string[] builtIn = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
 
         /// <summary>The layer's number: Unity's built-in layers by name, -1 for any other.</summary>
@@ -77,11 +52,6 @@ namespace UnityEngine
                 if (builtIn[i] == layerName)
                     return i;
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < builtIn.Length ? builtIn[layer] ?? string.Empty : string.Empty;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stands in for the Unity engine's rendering parts: renderers, materials, shaders, textures, meshes,
 // line renderers, text meshes, fonts, cameras and quality settings. They hold their fields and do
-// the plain math (bounds, camera projection); nothing is drawn.
+// the plain math (bounds, an orthographic camera's projection); nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -15,7 +15,6 @@ namespace UnityEngine
         bool materialInstanced;
         public string sortingLayerName = "Default";
         public int sortingOrder;
-        public int sortingLayerID;
 
         public bool enabled
         {
@@ -45,7 +44,7 @@ namespace UnityEngine
             {
                 if (!materialInstanced)
                 {
-                    m_Material = m_Material == null ? new Material((Shader)null) : (Material)Object.Instantiate(m_Material);
+                    m_Material = m_Material == null ? new Material(null) : (Material)Object.Instantiate(m_Material);
                     materialInstanced = true;
                 }
                 return m_Material;
@@ -63,12 +62,6 @@ namespace UnityEngine
             set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
         }
 
-        public Material[] materials
-        {
-            get { return new Material[] { material }; }
-            set { material = value != null && value.Length > 0 ? value[0] : null; }
-        }
-
         public virtual Bounds bounds
         {
             get { return new Bounds(transform.position, Vector3.zero); }
@@ -82,9 +75,10 @@ namespace UnityEngine
             get
             {
                 MeshFilter filter = GetComponent<MeshFilter>();
-                if (filter == null || filter.sharedMesh == null)
+                Mesh mesh = filter == null ? null : filter.m_Mesh;
+                if (mesh == null)
                     return base.bounds;
-                Bounds local = filter.sharedMesh.bounds;
+                Bounds local = mesh.bounds;
                 return new Bounds(transform.TransformPoint(local.center), Vector3.Scale(local.size, transform.lossyScale));
             }
         }
@@ -105,83 +99,62 @@ namespace UnityEngine
         public Shader shader;
         public Color color = Color.white;
         public Texture mainTexture;
-        public Vector2 mainTextureOffset;
-        public Vector2 mainTextureScale = Vector2.one;
         public int renderQueue = -1;
         [SerializeField]
-        List<string> propertyNames = new List<string>();
+        List<string> floatNames = new List<string>();
         [SerializeField]
-        List<Vector4> propertyValues = new List<Vector4>();
+        List<float> floatValues = new List<float>();
+        [SerializeField]
+        List<string> colorNames = new List<string>();
+        [SerializeField]
+        List<Color> colorValues = new List<Color>();
 
-        public Material(Shader shader)
+        internal Material(Shader shader)
         {
             this.shader = shader;
-        }
-
-        public Material(Material source)
-        {
-            name = source.name;
-            shader = source.shader;
-            color = source.color;
-            mainTexture = source.mainTexture;
-            propertyNames.AddRange(source.propertyNames);
-            propertyValues.AddRange(source.propertyValues);
         }
 
         Material()
         {
         }
 
-        void SetProperty(string property, Vector4 value)
-        {
-            int i = propertyNames.IndexOf(property);
-            if (i < 0)
-            {
-                propertyNames.Add(property);
-                propertyValues.Add(value);
-            }
-            else
-            {
-                propertyValues[i] = value;
-            }
-        }
-
-        public bool HasProperty(string property)
-        {
-            return property == "_Color" || property == "_MainTex" || propertyNames.Contains(property);
-        }
-
         public void SetColor(string property, Color value)
         {
             if (property == "_Color")
+            {
                 color = value;
+                return;
+            }
+            int i = colorNames.IndexOf(property);
+            if (i < 0)
+            {
+                colorNames.Add(property);
+                colorValues.Add(value);
+            }
             else
-                SetProperty(property, value);
-        }
-
-        public Color GetColor(string property)
-        {
-            if (property == "_Color")
-                return color;
-            int i = propertyNames.IndexOf(property);
-            return i < 0 ? Color.black : (Color)propertyValues[i];
+            {
+                colorValues[i] = value;
+            }
         }
 
         public void SetFloat(string property, float value)
         {
-            SetProperty(property, new Vector4(value, 0f, 0f, 0f));
+            int i = floatNames.IndexOf(property);
+            if (i < 0)
+            {
+                floatNames.Add(property);
+                floatValues.Add(value);
+            }
+            else
+            {
+                floatValues[i] = value;
+            }
         }
 
         public float GetFloat(string property)
         {
-            int i = propertyNames.IndexOf(property);
-            return i < 0 ? 0f : propertyValues[i].x;
-        }
-
-        public void SetTexture(string property, Texture texture)
-        {
-            if (property == "_MainTex")
-                mainTexture = texture;
+            int i = floatNames.IndexOf(property);
+            return i < 0 ? 0f : floatValues[i];
         }
     }
 
@@ -193,7 +166,6 @@ namespace UnityEngine
         protected int m_Height;
         public FilterMode filterMode = FilterMode.Bilinear;
         public float mipMapBias;
-        public int anisoLevel = 1;
 
         public virtual int width
         {
@@ -213,7 +185,6 @@ namespace UnityEngine
     {
         [SerializeField]
         byte[] imageBytes;
-        public TextureFormat format = TextureFormat.RGBA32;
 
         public Texture2D(int width, int height)
         {
@@ -221,23 +192,11 @@ namespace UnityEngine
             m_Height = height;
         }
 
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
-        {
-            m_Width = width;
-            m_Height = height;
-            format = textureFormat;
-        }
-
         Texture2D()
         {
         }
 
         public bool LoadImage(byte[] data)
-        {
-            return LoadImage(data, false);
-        }
-
-        public bool LoadImage(byte[] data, bool markNonReadable)
         {
             if (data == null || data.Length == 0)
                 return false;
@@ -250,20 +209,7 @@ namespace UnityEngine
             return true;
         }
 
-        public byte[] EncodeToPNG()
-        {
-            return imageBytes;
-        }
-
-        public void Apply()
-        {
-        }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
-        {
-        }
-
-        /// <summary>Width and height of a PNG (IHDR) or baseline/progressive JPEG (SOF marker).</summary>
+        /// <summary>Width and height of a PNG (IHDR) or a JPEG (its SOF marker).</summary>
         internal static bool ImageSize(byte[] d, out int width, out int height)
         {
             width = height = 0;
@@ -298,7 +244,6 @@ namespace UnityEngine
         public Vector3[] vertices = new Vector3[0];
         public int[] triangles = new int[0];
         public Color[] colors = new Color[0];
-        public Vector2[] uv = new Vector2[0];
         public Bounds bounds;
 
         public void RecalculateBounds()
@@ -311,40 +256,23 @@ namespace UnityEngine
             Vector3 min = vertices[0], max = vertices[0];
             foreach (Vector3 v in vertices)
             {
-                min = Vector3.Min(min, v);
-                max = Vector3.Max(max, v);
+                min = new Vector3(Math.Min(min.x, v.x), Math.Min(min.y, v.y), Math.Min(min.z, v.z));
+                max = new Vector3(Math.Max(max.x, v.x), Math.Max(max.y, v.y), Math.Max(max.z, v.z));
             }
             Bounds b = new Bounds();
             b.SetMinMax(min, max);
             bounds = b;
         }
 
-        public void Clear()
-        {
-            vertices = new Vector3[0];
-            triangles = new int[0];
-            colors = new Color[0];
-            uv = new Vector2[0];
-        }
     }
 
     public sealed class MeshFilter : Component
     {
         [SerializeField]
-        Mesh m_Mesh;
+        internal Mesh m_Mesh;
         bool meshInstanced;
 
-        public Mesh sharedMesh
-        {
-            get { return m_Mesh; }
-            set
-            {
-                m_Mesh = value;
-                meshInstanced = false;
-            }
-        }
-
-        /// <summary>This filter's own copy of the shared mesh, made on first use.</summary>
+        /// <summary>This filter's own copy of its mesh, made on first use.</summary>
         public Mesh mesh
         {
             get
@@ -368,21 +296,15 @@ namespace UnityEngine
     {
         [SerializeField]
         Vector3[] m_Positions = new Vector3[0];
+        [SerializeField]
+        Color m_StartColor = Color.white;
+        [SerializeField]
+        Color m_EndColor = Color.white;
         public bool useWorldSpace = true;
-        public Color startColor = Color.white;
-        public Color endColor = Color.white;
-        public float startWidth = 1f;
-        public float endWidth = 1f;
-
-        public int positionCount
-        {
-            get { return m_Positions.Length; }
-            set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
-        }
 
         public void SetVertexCount(int count)
         {
-            positionCount = count;
+            Array.Resize(ref m_Positions, Math.Max(0, count));
         }
 
         public void SetPosition(int index, Vector3 position)
@@ -390,54 +312,32 @@ namespace UnityEngine
             m_Positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index)
-        {
-            return m_Positions[index];
-        }
-
         public void SetColors(Color start, Color end)
         {
-            startColor = start;
-            endColor = end;
-        }
-
-        public void SetWidth(float start, float end)
-        {
-            startWidth = start;
-            endWidth = end;
+            m_StartColor = start;
+            m_EndColor = end;
         }
     }
 
     public sealed class Font : Object
     {
-        public Material material;
-        public int fontSize;
     }
-
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public sealed class TextMesh : Component
     {
         public string text = string.Empty;
         public Color color = Color.white;
-        public Font font;
-        public int fontSize;
-        public float characterSize = 1f;
-        public TextAnchor anchor;
     }
 
-    /// <summary>A camera: its projection maps points between world and screen (Screen's size); nothing is drawn.</summary>
+    /// <summary>A camera looking along its forward axis with an orthographic view of orthographicSize
+    /// (half the view's height) over the whole screen (Screen's size); nothing is drawn.</summary>
     public sealed class Camera : Behaviour
     {
-        public bool orthographic;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
         public float depth;
         public int cullingMask = -1;
-        public Color backgroundColor = Color.black;
-        public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
         public static Camera main
         {
@@ -446,7 +346,7 @@ namespace UnityEngine
                 Camera first = null;
                 foreach (Camera c in allCameras)
                 {
-                    if (c.gameObject.CompareTag("MainCamera"))
+                    if (c.gameObject.tag == "MainCamera")
                         return c;
                     if (first == null)
                         first = c;
@@ -473,19 +373,14 @@ namespace UnityEngine
             }
         }
 
-        public static int allCamerasCount
-        {
-            get { return allCameras.Length; }
-        }
-
         public int pixelWidth
         {
-            get { return (int)(Screen.width * rect.width); }
+            get { return Screen.width; }
         }
 
         public int pixelHeight
         {
-            get { return (int)(Screen.height * rect.height); }
+            get { return Screen.height; }
         }
 
         public float aspect
@@ -493,69 +388,22 @@ namespace UnityEngine
             get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; }
         }
 
-        public Rect pixelRect
-        {
-            get { return new Rect(Screen.width * rect.x, Screen.height * rect.y, pixelWidth, pixelHeight); }
-        }
-
-        /// <summary>Half the view's height at distance z in front of the camera.</summary>
-        float HalfHeight(float z)
-        {
-            return orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-        }
-
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float h = HalfHeight(local.z);
-            if (h == 0f)
-                return new Vector3(0.5f, 0.5f, local.z);
-            return new Vector3(0.5f + local.x / (h * aspect) * 0.5f, 0.5f + local.y / h * 0.5f, local.z);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            float h = HalfHeight(position.z);
-            Vector3 local = new Vector3((position.x - 0.5f) * 2f * h * aspect, (position.y - 0.5f) * 2f * h, position.z);
-            return transform.position + transform.rotation * local;
-        }
-
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
-            Vector3 v = WorldToViewportPoint(position);
-            Rect r = pixelRect;
-            return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
-        }
-
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            Rect r = pixelRect;
-            return new Vector3(r.width == 0f ? 0f : (position.x - r.x) / r.width, r.height == 0f ? 0f : (position.y - r.y) / r.height, position.z);
-        }
-
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            Rect r = pixelRect;
-            return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float h = orthographicSize;
+            float vx = h == 0f ? 0.5f : 0.5f + local.x / (h * aspect) * 0.5f;
+            float vy = h == 0f ? 0.5f : 0.5f + local.y / h * 0.5f;
+            return new Vector3(vx * pixelWidth, vy * pixelHeight, local.z);
         }
 
         public Ray ScreenPointToRay(Vector3 position)
         {
-            Vector3 viewport = ScreenToViewportPoint(position);
-            Vector3 near = ViewportToWorldPoint(new Vector3(viewport.x, viewport.y, nearClipPlane));
-            if (orthographic)
-                return new Ray(near, transform.forward);
-            return new Ray(transform.position, near - transform.position);
-        }
-
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            return ScreenPointToRay(ViewportToScreenPoint(position));
+            float vx = pixelWidth == 0 ? 0f : position.x / pixelWidth;
+            float vy = pixelHeight == 0 ? 0f : position.y / pixelHeight;
+            float h = orthographicSize;
+            Vector3 local = new Vector3((vx - 0.5f) * 2f * h * aspect, (vy - 0.5f) * 2f * h, nearClipPlane);
+            return new Ray(transform.position + transform.rotation * local, transform.forward);
         }
     }
 
@@ -569,17 +417,7 @@ namespace UnityEngine
             get { return (string[])levelNames.Clone(); }
         }
 
-        public static int GetQualityLevel()
-        {
-            return level;
-        }
-
         public static void SetQualityLevel(int index)
-        {
-            SetQualityLevel(index, true);
-        }
-
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges)
         {
             level = Mathf.Clamp(index, 0, levelNames.Length - 1);
         }

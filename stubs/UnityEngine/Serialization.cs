@@ -207,7 +207,7 @@ namespace UnityEngine
     /// <summary>Object.Instantiate.</summary>
     internal static class Cloner
     {
-        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Pose? pose)
+        internal static Object Instantiate(Object original)
         {
             if (Object.IsNull(original))
                 throw new ArgumentException("The Object you want to instantiate is null.");
@@ -238,22 +238,9 @@ namespace UnityEngine
             foreach (Component c in sources)
                 Serialization.AfterLoad(map[c]);
             root.name = sourceGo.name + "(Clone)";
-
-            if (pose.HasValue)
-            {
-                root.transform.localPosition = pose.Value.position;
-                root.transform.localRotation = pose.Value.rotation;
-            }
-            if (!ReferenceEquals(parent, null))
-            {
-                root.transform.SetParent(parent, pose.HasValue || worldPositionStays);
-            }
-            else
-            {
-                Engine.EnterScene(root);
-                if (root.IsLive)
-                    Engine.Activate(root);
-            }
+            Engine.EnterScene(root);
+            if (root.IsLive)
+                Engine.Activate(root);
             return ReferenceEquals(sourceComponent, null) ? (Object)root : map[sourceComponent];
         }
 

@@ -13,7 +13,7 @@ namespace UnityEngine
         static double fixedGameTime;
 
         public static float time { get { return (float)gameTime; } }
-        public static double timeAsDouble { get { return gameTime; } }
+        internal static double timeAsDouble { get { return gameTime; } }
         public static float deltaTime { get { return lastDelta; } }
         public static float unscaledTime { get { return (float)unscaledGameTime; } }
         public static float unscaledDeltaTime { get { return lastUnscaledDelta; } }
@@ -21,7 +21,7 @@ namespace UnityEngine
         public static float timeSinceLevelLoad { get { return (float)(gameTime - levelLoadTime); } }
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
         public static int frameCount { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        internal static float fixedDeltaTime = 0.02f;
 
         public static float fixedTime
         {

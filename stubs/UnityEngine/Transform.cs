@@ -69,7 +69,7 @@ namespace UnityEngine
             return b == 0f ? a : a / b;
         }
 
-        public Transform root
+        internal Transform root
         {
             get
             {
@@ -119,20 +119,12 @@ namespace UnityEngine
             return Find(n);
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; !ReferenceEquals(t, null); t = t.parentTransform)
-                if (ReferenceEquals(t, p))
-                    return true;
-            return false;
-        }
-
         public int GetSiblingIndex()
         {
             return ReferenceEquals(parentTransform, null) ? 0 : Refs.IndexOf(parentTransform.children, this);
         }
 
-        public void SetSiblingIndex(int index)
+        void SetSiblingIndex(int index)
         {
             if (ReferenceEquals(parentTransform, null))
                 return;
@@ -141,20 +133,9 @@ namespace UnityEngine
             list.Insert(Mathf.Clamp(index, 0, list.Count), this);
         }
 
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
         public void SetAsLastSibling()
         {
             SetSiblingIndex(int.MaxValue);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray())
-                c.SetParent(null, true);
         }
 
         public IEnumerator GetEnumerator()
@@ -191,19 +172,20 @@ namespace UnityEngine
             set { localRotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
-
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
+        }
+
+        /// <summary>Maps world points into this transform's local space (as InverseTransformPoint).</summary>
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get
+            {
+                Matrix4x4 local = Matrix4x4.Scale(new Vector3(Div(1f, localScale.x), Div(1f, localScale.y), Div(1f, localScale.z)))
+                    * Matrix4x4.Rotate(Quaternion.Inverse(localRotation)) * Matrix4x4.Translate(-localPosition);
+                return ReferenceEquals(parentTransform, null) ? local : local * parentTransform.worldToLocalMatrix;
+            }
         }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -220,79 +202,5 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d)
-        {
-            return rotation * d;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 d)
-        {
-            return Quaternion.Inverse(rotation) * d;
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z), Space.Self);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Rotate(Vector3 eulers)
-        {
-            Rotate(eulers, Space.Self);
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-                localRotation = localRotation * q;
-            else
-                rotation = q * rotation;
-        }
-
-        public void Rotate(float x, float y, float z)
-        {
-            Rotate(new Vector3(x, y, z), Space.Self);
-        }
-
-        public void Rotate(float x, float y, float z, Space relativeTo)
-        {
-            Rotate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self)
-                localRotation = localRotation * q;
-            else
-                rotation = q * rotation;
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            Vector3 dir = worldPosition - position;
-            if (dir.sqrMagnitude > 0f)
-                rotation = Quaternion.LookRotation(dir, Vector3.up);
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
-        }
     }
 }

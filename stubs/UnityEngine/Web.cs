@@ -36,10 +36,6 @@ namespace UnityEngine
         {
         }
 
-        public WWW(string url, byte[] postData) : this(url, postData, null)
-        {
-        }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             requestUrl = url;
@@ -62,11 +58,6 @@ namespace UnityEngine
             get { return done; }
         }
 
-        public float progress
-        {
-            get { return done ? 1f : 0f; }
-        }
-
         public override bool keepWaiting
         {
             get { return !done; }
@@ -81,11 +72,6 @@ namespace UnityEngine
         public byte[] bytes
         {
             get { return done ? data : new byte[0]; }
-        }
-
-        public int bytesDownloaded
-        {
-            get { return done ? data.Length : 0; }
         }
 
         public string text
@@ -104,7 +90,8 @@ namespace UnityEngine
             get { return done ? headers : new Dictionary<string, string>(); }
         }
 
-        public Texture2D texture
+        /// <summary>The picture downloaded (its size read; see Texture2D).</summary>
+        public Texture2D textureNonReadable
         {
             get
             {
@@ -113,11 +100,6 @@ namespace UnityEngine
                     t.LoadImage(data);
                 return t;
             }
-        }
-
-        public Texture2D textureNonReadable
-        {
-            get { return texture; }
         }
 
         public AssetBundle assetBundle
@@ -130,16 +112,6 @@ namespace UnityEngine
                     bundle = AssetBundle.LoadFromMemory(data);
                 return bundle;
             }
-        }
-
-        public static string EscapeURL(string s)
-        {
-            return Uri.EscapeDataString(s).Replace("%20", "+");
-        }
-
-        public static string UnEscapeURL(string s)
-        {
-            return Uri.UnescapeDataString(s.Replace('+', ' '));
         }
 
         public static WWW LoadFromCacheOrDownload(string url, int version)
@@ -156,11 +128,6 @@ namespace UnityEngine
             }
             Task.Run(() => www.Fetch(null, null));
             return www;
-        }
-
-        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
-        {
-            return LoadFromCacheOrDownload(url, version);
         }
 
         async Task Fetch(byte[] postData, Dictionary<string, string> requestHeaders)
@@ -264,13 +231,6 @@ namespace UnityEngine
             get { return Math.Max(0L, maximumAvailableDiskSpace - spaceOccupied); }
         }
 
-        public static bool CleanCache()
-        {
-            foreach (string f in Directory.GetFiles(Folder))
-                File.Delete(f);
-            return true;
-        }
-
         /// <summary>Keeps one version per URL: the new file replaces the others of its key.</summary>
         internal static void Store(string file, byte[] data)
         {
@@ -292,7 +252,7 @@ namespace UnityEngine
         }
 
         /// <summary>The bundle in a zip archive, or null (with an error logged) when the bytes are not one.</summary>
-        public static AssetBundle LoadFromMemory(byte[] binary)
+        internal static AssetBundle LoadFromMemory(byte[] binary)
         {
             AssetBundle bundle = new AssetBundle();
             try
@@ -336,11 +296,6 @@ namespace UnityEngine
             return new List<string>(entries.Keys).ToArray();
         }
 
-        public bool Contains(string name)
-        {
-            return FindEntry(name) != null;
-        }
-
         string FindEntry(string name)
         {
             if (entries.ContainsKey(name))
@@ -359,15 +314,15 @@ namespace UnityEngine
 
         public Object LoadAsset(string name)
         {
-            return LoadAsset(name, typeof(Object));
+            return Load(name, typeof(Object));
         }
 
         public T LoadAsset<T>(string name) where T : Object
         {
-            return LoadAsset(name, typeof(T)) as T;
+            return Load(name, typeof(T)) as T;
         }
 
-        public Object LoadAsset(string name, Type type)
+        Object Load(string name, Type type)
         {
             string key = FindEntry(name);
             if (key == null)

@@ -240,7 +240,7 @@ namespace Wellezo.Casino.PrivateChat
                 return;
             }
 
-            Dictionary<string, object>.KeyCollection keys = response.unreadCounts.keys;
+            ICollection<string> keys = response.unreadCounts.keys;
             IDictionary<long, int> updatedMessageCounts = new Dictionary<long, int>(keys.Count);
 
             foreach (string key in keys)

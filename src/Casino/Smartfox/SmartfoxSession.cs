@@ -69,7 +69,8 @@ namespace Wellezo.Casino.Smartfox
 		public event LoginFailedHandler loginFailed;
 
 		/// <summary>
-		/// Raised by the heartbeat controller when the server has gone quiet for too long.
+		/// Raised by the heartbeat controller when the server has gone quiet for too long; the
+		/// connection is dropped right after.
 		/// </summary>
 		public event ConnectionTimedOutHandler connectionTimedOut;
 
@@ -208,7 +209,7 @@ namespace Wellezo.Casino.Smartfox
 			}
 			catch (Exception e) when (e is SocketException || e is ObjectDisposedException || e is InvalidOperationException)
 			{
-				InvokeForConnection(generation, () => OnConnectFailed(generation, e));
+				InvokeForConnection(generation, () => OnConnectFailed(e));
 				return;
 			}
 
@@ -220,7 +221,7 @@ namespace Wellezo.Casino.Smartfox
 				}
 				stream = networkStream;
 			}
-			InvokeForConnection(generation, () => OnSocketConnected(generation));
+			InvokeForConnection(generation, OnSocketConnected);
 
 			List<byte> pending = new List<byte>();
 			byte[] buffer = new byte[ReadBufferSize];
@@ -231,7 +232,7 @@ namespace Wellezo.Casino.Smartfox
 					int read = networkStream.Read(buffer, 0, buffer.Length);
 					if (read <= 0)
 					{
-						InvokeForConnection(generation, () => OnConnectionLost(generation, DisconnectReason.ServerClosed, null));
+						InvokeForConnection(generation, () => OnConnectionLost(DisconnectReason.ServerClosed, null));
 						return;
 					}
 					bool queued = false;
@@ -258,7 +259,7 @@ namespace Wellezo.Casino.Smartfox
 			}
 			catch (Exception e) when (e is IOException || e is SocketException || e is ObjectDisposedException)
 			{
-				InvokeForConnection(generation, () => OnConnectionLost(generation, DisconnectReason.SocketError, e));
+				InvokeForConnection(generation, () => OnConnectionLost(DisconnectReason.SocketError, e));
 			}
 		}
 
@@ -277,7 +278,7 @@ namespace Wellezo.Casino.Smartfox
 			});
 		}
 
-		private void OnSocketConnected(int generation)
+		private void OnSocketConnected()
 		{
 			isConnected = true;
 			Singleton<Log>.instance.Channel(Channel, "Connected host={0} port={1}", host, port);
@@ -306,7 +307,7 @@ namespace Wellezo.Casino.Smartfox
 			}
 		}
 
-		private void OnConnectFailed(int generation, Exception e)
+		private void OnConnectFailed(Exception e)
 		{
 			Singleton<Log>.instance.Error("SmartfoxSession could not connect to host={0} port={1}: {2}", host, port, e.Message);
 			CloseSocket();
@@ -317,7 +318,7 @@ namespace Wellezo.Casino.Smartfox
 			RaiseDisconnected(DisconnectReason.ConnectFailed, e);
 		}
 
-		private void OnConnectionLost(int generation, DisconnectReason reason, Exception e)
+		private void OnConnectionLost(DisconnectReason reason, Exception e)
 		{
 			// Messages that arrived before the connection ended are still dispatched.
 			DispatchIncomingMessages();
@@ -432,8 +433,7 @@ namespace Wellezo.Casino.Smartfox
 			catch (Exception e) when (e is IOException || e is ObjectDisposedException)
 			{
 				Singleton<Log>.instance.LogException(e, "SmartfoxSession.SendMessage could not write to the socket", "Smartfox", "Network");
-				int generation = connectionGeneration;
-				OnConnectionLost(generation, DisconnectReason.SocketError, e);
+				OnConnectionLost(DisconnectReason.SocketError, e);
 			}
 		}
 
@@ -640,12 +640,20 @@ namespace Wellezo.Casino.Smartfox
 			}
 		}
 
+		/// <summary>
+		/// Raises connectionTimedOut, then drops the silent connection, which raises disconnected
+		/// with DisconnectReason.TimedOut.
+		/// </summary>
 		public void RaiseConnectionTimedOutEvent(bool sessionResuming)
 		{
 			Singleton<Log>.instance.Channel(Channel, "Connection timed out, sessionResuming={0}", sessionResuming);
 			if (connectionTimedOut != null)
 			{
 				connectionTimedOut(sessionResuming);
+			}
+			if (isConnected && !disposed)
+			{
+				OnConnectionLost(DisconnectReason.TimedOut, null);
 			}
 		}
 

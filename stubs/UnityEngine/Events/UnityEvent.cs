@@ -1,84 +1,63 @@
-// Stands in for the Unity engine's UnityEvent: listeners added in code, called by Invoke.
+// Stands in for the Unity engine's UnityEvent: the calls wired to it in the editor, kept as data
+// (a view description gives them: {"m_Calls":[{"target":{"ref":"Path","component":"Type"},
+// "methodName":"OnSpin"}]}, with "argument" for a method of one bool/int/float/string/enum
+// parameter), made by Invoke on their targets by method name.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
-    public delegate void UnityAction<T0>(T0 arg0);
-
-    public abstract class UnityEventBase
-    {
-    }
-
     [Serializable]
-    public class UnityEvent : UnityEventBase
+    public class UnityEvent
     {
-        [NonSerialized]
-        List<UnityAction> listeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call)
-        {
-            Listeners().Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            Listeners().Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Listeners().Clear();
-        }
+        [SerializeField]
+        List<PersistentCall> m_Calls = new List<PersistentCall>();
 
         public void Invoke()
         {
-            foreach (UnityAction call in Listeners().ToArray())
-                call();
-        }
-
-        List<UnityAction> Listeners()
-        {
-            if (listeners == null)
-                listeners = new List<UnityAction>();
-            return listeners;
+            foreach (PersistentCall call in m_Calls.ToArray())
+                call.Invoke();
         }
     }
 
     [Serializable]
-    public abstract class UnityEvent<T0> : UnityEventBase
+    internal class PersistentCall
     {
-        [NonSerialized]
-        List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+        public Object target;
+        public string methodName;
+        public string argument;
 
-        public void AddListener(UnityAction<T0> call)
+        internal void Invoke()
         {
-            Listeners().Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Listeners().Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Listeners().Clear();
-        }
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> call in Listeners().ToArray())
-                call(arg0);
-        }
-
-        List<UnityAction<T0>> Listeners()
-        {
-            if (listeners == null)
-                listeners = new List<UnityAction<T0>>();
-            return listeners;
+            if (target == null || string.IsNullOrEmpty(methodName))
+                return;
+            int count = argument == null ? 0 : 1;
+            MethodInfo method = null;
+            for (Type t = target.GetType(); method == null && t != null; t = t.BaseType)
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (m.Name == methodName && m.GetParameters().Length == count)
+                        method = m;
+            if (method == null)
+            {
+                Debug.LogError("UnityEvent: " + target.GetType().Name + " has no method " + methodName);
+                return;
+            }
+            object[] args = null;
+            if (count == 1)
+            {
+                Type p = method.GetParameters()[0].ParameterType;
+                args = new object[] { p.IsEnum ? Enum.Parse(p, argument, true) : Convert.ChangeType(argument, p, CultureInfo.InvariantCulture) };
+            }
+            try
+            {
+                Messages.Call(method, target, args);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e, target);
+            }
         }
     }
 }

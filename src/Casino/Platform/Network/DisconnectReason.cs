@@ -24,5 +24,10 @@ namespace Wellezo.Casino.Platform.Network
 		/// Reading or writing the socket failed.
 		/// </summary>
 		SocketError,
+
+		/// <summary>
+		/// The heartbeat found the server silent for too long.
+		/// </summary>
+		TimedOut,
 	}
 }

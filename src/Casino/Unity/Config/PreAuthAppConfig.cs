@@ -9,6 +9,7 @@ using Wellezo.Casino.Utility.DeviceInformation;
 using Wellezo.Zdk;
 
 using Wellezo.Casino.Auth;
+using Wellezo.Casino.Tracking.ZTrack;
 
 namespace Wellezo.Casino.Unity.Config
 {

@@ -8,7 +8,6 @@ using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.Assets;
 using Wellezo.Casino.Unity.Compilation;
-using Wellezo.Casino.Unity.Loader;
 using Wellezo.Casino.Unity.UI.CustomColor;
 using Wellezo.Casino.Utility.DeviceInformation;
 

@@ -3,7 +3,7 @@ using Wellezo.Auth.GooglePlay;
 namespace Wellezo.Poker.Features.GooglePlayAchievements
 {
     /// <summary>
-    /// Winning the final round of a Shootout.
+    /// Winning the final round of a shootout.
     /// </summary>
     public class ShootoutAchievement : GooglePlayAchievement
     {

@@ -3,7 +3,7 @@ using Wellezo.Auth.GooglePlay;
 namespace Wellezo.Poker.Features.GooglePlayAchievements
 {
     /// <summary>
-    /// Finishing first in a Sit &amp; Go tournament.
+    /// Winning a Sit &amp; Go tournament.
     /// </summary>
     public class SitNGoAchievement : GooglePlayAchievement
     {

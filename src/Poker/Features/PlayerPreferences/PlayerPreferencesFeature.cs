@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
 
-using Wellezo.WSDK;
 using Wellezo.Casino;
 using Wellezo.Casino.FeatureFramework;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Config;
 using Wellezo.Casino.Network;
-using Wellezo.Poker.Features.Achievements;
-using Wellezo.Poker.Notices;
 using Wellezo.Poker.Unity;
-using Wellezo.Poker.Useraccount;
 using Wellezo.Poker.Auth;
 
 namespace Wellezo.Poker.Features.PlayerPreferences

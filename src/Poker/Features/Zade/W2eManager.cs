@@ -54,7 +54,7 @@ namespace Wellezo.Poker.Features.Zade {
 			{
 				// The null check keeps this and the properties built on it usable after Dispose.
 				return ( zadeFeatureData != null
-						 && zadeFeatureData.isW2eEnabled
+						 && zadeFeatureData.isRewardedAdEnabled
 						 && ZadeAdManager.IsWifiRequiredAndUsed(zadeFeatureData) );
 			}
 		}
@@ -71,7 +71,7 @@ namespace Wellezo.Poker.Features.Zade {
 		{
 			get 
 			{
-				return ( isEnabled && zadeFeatureData.w2eRemainingViews > 0 );
+				return ( isEnabled && zadeFeatureData.w2ERemainingViews > 0 );
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace Wellezo.Poker.Features.Zade {
 		{
 			get
 			{
-				return zadeFeatureData.w2eChipsPerView;
+				return zadeFeatureData.w2EChipsPerView;
 			}
 		}
 
@@ -315,7 +315,7 @@ namespace Wellezo.Poker.Features.Zade {
 			switch(slot)
 			{
 				case AdSlot.General:
-					return zadeFeatureData.zadeW2eSlot;
+					return zadeFeatureData.zadeRewardedAdSlot;
 			}
 			
 			Singleton<Log>.instance.Error("W2eManager.GetZadeNameForSlot - Requested unknown slot={0}. Returning empty string", slot.ToString());
@@ -326,7 +326,7 @@ namespace Wellezo.Poker.Features.Zade {
 		{
 			// Math.Min lets the server's count only lower the local count. Example: local 2 after
 			// a play, server says 3, count stays 2.
-			zadeFeatureData.w2eRemainingViews = Math.Min(zadeFeatureData.w2eRemainingViews, remainingViews);
+			zadeFeatureData.w2ERemainingViews = Math.Min(zadeFeatureData.w2ERemainingViews, remainingViews);
 		}
 
 		private void OnLuckyBonusDismissed(bool isMega)
@@ -655,9 +655,9 @@ namespace Wellezo.Poker.Features.Zade {
 
 		private void DecrementRemaningViews()
 		{
-			zadeFeatureData.w2eRemainingViews--;
+			zadeFeatureData.w2ERemainingViews--;
 
-			Singleton<Log>.instance.Channel("ZadeAdManagerChannel", "Decremented w2eRemainingViews. Remaining views={0}", zadeFeatureData.w2eRemainingViews);
+			Singleton<Log>.instance.Channel("ZadeAdManagerChannel", "Decremented w2eRemainingViews. Remaining views={0}", zadeFeatureData.w2ERemainingViews);
 		}
 
 		private void TrackVideo(AdSlot slot, ZTrackConst.Family source, ZTrackConst.Genus videoAction)

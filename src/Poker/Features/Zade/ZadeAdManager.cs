@@ -289,8 +289,13 @@ namespace Wellezo.Poker.Features.Zade
 
 		private bool IsWifiRequiredAndUsed()
 		{
+			return IsWifiRequiredAndUsed(zadeFeatureData);
+		}
+
+		public static bool IsWifiRequiredAndUsed(ZadeFeatureData featureData)
+		{
 			// When the wifi-only lever is off, the connection type does not matter.
-			if (zadeFeatureData.wifiOnlyLever)
+			if (featureData.wifiOnlyLever)
 			{
 				return DeviceInfo.currentDevice.IsAppUsingWifi();
 			}

@@ -44,6 +44,19 @@ namespace Wellezo.Poker.Features.Zade
             mglImageUrl = data.GetString (MglButtonImageUrlKey, string.Empty);
             shouldShowMglBadge = data.GetBool (ShouldShowMglBadgeKey, false); 
             mglBadgeText = data.GetString (MglBadgeTextKey, string.Empty);
+            doesUserHaveVariableRewards = data.GetBool(W2EVariableRewardsKey, false);
+            w2eBuyPageRewardText = data.GetString(W2EBuyPageRewardTextKey, string.Empty);
+            noneAvailableBodyText = data.GetString(W2ENoneAvailableTextKey, string.Empty);
+            firstViewBodyText = data.GetString(W2EFirstViewTextKey, string.Empty);
+            secondViewBodyText = data.GetString(W2ESecondViewTextKey, string.Empty);
+            w2eUpdateDelayMs = data.GetLong(W2EUpdateDelayMsKey, DefaultUpdateDelayMs);
+            w2eConsecutiveErrorCap = data.GetInt(W2EConsecutiveErrorCapKey, DefaultConsecutiveErrorCap);
+            cooldownLogWindowSeconds = data.GetLong(W2ECooldownLogWindowKey, DefaultCooldownLogWindowSeconds);
+            postLuckyBonusCooldown = data.GetLong(W2EPostLuckyBonusCooldownKey, DefaultPostLuckyBonusCooldown);
+            w2ePreloadCooldownSeconds = data.GetLong(W2EPreloadCooldownKey, 0);
+            preloadCooldownResetDelta = data.GetLong(W2EPreloadCooldownResetKey, 0);
+            w2eErrorCooldownSeconds = data.GetLong(W2EErrorCooldownKey, DefaultErrorCooldownSeconds);
+            errorCooldownResetDelta = data.GetLong(W2EErrorCooldownResetKey, 0);
         }
         
         //Levers
@@ -83,11 +96,32 @@ namespace Wellezo.Poker.Features.Zade
         private const string W2EBuyPagePlacementKey = "zade_w2e_bp";
         private const string W2ELobbyCalloutKey = "zade_w2e_lc";
         private const string W2EBuyLobbyButtonKey = "zade_w2e_lb";
+        private const string W2EVariableRewardsKey = "zade_w2e_variableRewards";
+        private const string W2EBuyPageRewardTextKey = "zade_w2e_bpRewardText";
+        private const string W2ENoneAvailableTextKey = "zade_w2e_noneAvailableText";
+        private const string W2EFirstViewTextKey = "zade_w2e_firstViewText";
+        private const string W2ESecondViewTextKey = "zade_w2e_secondViewText";
+        private const string W2EUpdateDelayMsKey = "zade_w2e_updateDelayMs";
+        private const string W2EConsecutiveErrorCapKey = "zade_w2e_errorCap";
+        private const string W2ECooldownLogWindowKey = "zade_w2e_cooldownLogWindow";
+        private const string W2EPostLuckyBonusCooldownKey = "zade_w2e_postLuckyBonusCooldown";
+        private const string W2EPreloadCooldownKey = "zade_w2e_preloadCooldown";
+        private const string W2EPreloadCooldownResetKey = "zade_w2e_preloadCooldownReset";
+        private const string W2EErrorCooldownKey = "zade_w2e_errorCooldown";
+        private const string W2EErrorCooldownResetKey = "zade_w2e_errorCooldownReset";
 
         //W2E defaults
         private const int DefaultChipsPerView = 15000;
         public const int DefaultRemainingViews = 0;
         private const int DefaultTimeout = 10;
+        private const long DefaultUpdateDelayMs = 1000;
+        private const int DefaultConsecutiveErrorCap = 3;
+        private const long DefaultCooldownLogWindowSeconds = 60;
+        /// <summary>
+        /// -1 turns the watch-to-earn popup after a lucky bonus off.
+        /// </summary>
+        private const long DefaultPostLuckyBonusCooldown = -1;
+        private const long DefaultErrorCooldownSeconds = 60;
 
         //Levers values
         public bool zadeLever = false;
@@ -119,6 +153,21 @@ namespace Wellezo.Poker.Features.Zade
         public bool shouldShowW2eBuyPagePlacement = false;
         public bool shouldShowW2eLobbyCallout = false;
         public bool shouldShowW2eLobbyButton = false;
+
+        //W2E texts, timing and cooldowns (seconds unless named Ms)
+        public bool doesUserHaveVariableRewards = false;
+        public string w2eBuyPageRewardText = string.Empty;
+        public string noneAvailableBodyText = string.Empty;
+        public string firstViewBodyText = string.Empty;
+        public string secondViewBodyText = string.Empty;
+        public long w2eUpdateDelayMs = DefaultUpdateDelayMs;
+        public int w2eConsecutiveErrorCap = DefaultConsecutiveErrorCap;
+        public long cooldownLogWindowSeconds = DefaultCooldownLogWindowSeconds;
+        public long postLuckyBonusCooldown = DefaultPostLuckyBonusCooldown;
+        public long w2ePreloadCooldownSeconds = 0;
+        public long preloadCooldownResetDelta = 0;
+        public long w2eErrorCooldownSeconds = DefaultErrorCooldownSeconds;
+        public long errorCooldownResetDelta = 0;
 
         //MGLI variables and values
         public string mglImageUrl = string.Empty;

@@ -13,9 +13,9 @@ namespace Tests.Users
     /// <summary>
     /// Each test runs the game as the poker app (PokerApp, whose user data is PokerUserData) with
     /// fresh player prefs, and with the active server pointed at a listener on 127.0.0.1. What it
-    /// replaces (app, server, storage) is put back afterwards.
+    /// replaces (app, server, storage) is put back afterwards. Without an AppConfig in the
+    /// resources, one naming the poker app is written to a folder of the test's own.
     /// </summary>
-    [Collection("Engine")]
     public abstract class UsersTestBase : IDisposable
     {
         private static readonly FieldInfo AppField = typeof(CasinoApp).GetField("internalInstance", BindingFlags.NonPublic | BindingFlags.Static);
@@ -24,6 +24,7 @@ namespace Tests.Users
         private readonly object previousApp;
         private readonly ServerConfig.Server previousServer;
         private readonly string previousDataPath;
+        private readonly string previousResourcesPath;
         private readonly ILocalStorage previousStorage;
         private readonly string dataPath;
 
@@ -31,12 +32,22 @@ namespace Tests.Users
         {
             EngineHost.Reset();
             previousDataPath = EngineHost.DataPath;
+            previousResourcesPath = EngineHost.ResourcesPath;
             dataPath = Path.Combine(Path.GetTempPath(), "users-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dataPath);
             EngineHost.DataPath = dataPath;
 
             previousStorage = LocalStorage.IsInstanceValid() ? LocalStorage.instance : null;
             LocalStorage.instance = new PlayerPrefsStorage();
+
+            if (AppConfig.instance == null)
+            {
+                string resources = Path.Combine(dataPath, "Resources");
+                Directory.CreateDirectory(resources);
+                File.WriteAllText(Path.Combine(resources, "AppConfig.asset.json"),
+                    "{\"type\":\"Wellezo.Casino.Config.AppConfig\",\"fields\":{\"appClass\":\"Wellezo.Poker.PokerApp\",\"featureLevers\":[]}}");
+                EngineHost.ResourcesPath = resources;
+            }
 
             previousApp = AppField.GetValue(null);
             AppField.SetValue(null, new PokerApp());
@@ -62,6 +73,7 @@ namespace Tests.Users
             LocalStorage.instance = previousStorage;
             EngineHost.Reset();
             EngineHost.DataPath = previousDataPath;
+            EngineHost.ResourcesPath = previousResourcesPath;
             server.Dispose();
             try
             {

@@ -1,0 +1,170 @@
+// Stands in for the AJAX actions of friends and profiles: the friend list (poker buddies), buddy
+// requests, likes, referrals and avatars.
+using System.Globalization;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer.Web
+{
+    public partial class AjaxService
+    {
+        private void RegisterSocialActions()
+        {
+            // FriendListFeature: friends [{h: zid, "6": plays poker, ...}].
+            On("FriendList_Get", call =>
+            {
+                Player player = call.RequirePlayer();
+                JsonArray friends = new JsonArray();
+                foreach (string zid in player.buddies)
+                {
+                    Player buddy = GameState.instance.FindPlayer(zid);
+                    if (buddy != null)
+                    {
+                        friends.Add(new JsonObject
+                        {
+                            ["h"] = buddy.uid,
+                            ["6"] = true,
+                            ["sn"] = buddy.snid,
+                            ["uid"] = buddy.uidText,
+                            ["first_name"] = buddy.firstName,
+                            ["last_name"] = buddy.lastName,
+                            ["pic_square"] = buddy.pictureUrl
+                        });
+                    }
+                }
+                return new JsonObject { ["friends"] = friends };
+            });
+
+            On("FriendList_AddPokerBuddyRequest", call =>
+            {
+                Player player = call.RequirePlayer();
+                Player other = FindBySnUid(call.GetString("sn"), call.GetString("uid"));
+                if (other == null || other == player)
+                {
+                    throw new AjaxError(-3, "No such player");
+                }
+                other.pendingBuddyRequests.Add(player.zid);
+                return new JsonObject { ["requested"] = true };
+            });
+
+            // BuddyRequestFeature: requests [{uid, sn, timestamp, first_name, last_name, profile_pic}].
+            On("FriendList_GetPokerBuddyRequests", call =>
+            {
+                Player player = call.RequirePlayer();
+                JsonArray requests = new JsonArray();
+                foreach (string zid in player.pendingBuddyRequests)
+                {
+                    Player from = GameState.instance.FindPlayer(zid);
+                    if (from != null)
+                    {
+                        requests.Add(new JsonObject
+                        {
+                            ["uid"] = from.uidText,
+                            ["sn"] = from.snid,
+                            ["timestamp"] = Now(),
+                            ["first_name"] = from.firstName,
+                            ["last_name"] = from.lastName,
+                            ["profile_pic"] = from.pictureUrl
+                        });
+                    }
+                }
+                return new JsonObject { ["requests"] = requests };
+            });
+
+            On("FriendList_AcceptPokerBuddyRequest", call =>
+            {
+                Player player = call.RequirePlayer();
+                Player from = FindBySnUid(call.GetString("from_sn"), call.GetString("from_uid"));
+                if (from == null || !player.pendingBuddyRequests.Remove(from.zid))
+                {
+                    throw new AjaxError(-3, "No such request");
+                }
+                if (call.GetBool("accept", true))
+                {
+                    player.buddies.Add(from.zid);
+                    from.buddies.Add(player.zid);
+                }
+                return new JsonObject { ["accepted"] = call.GetBool("accept", true) };
+            });
+
+            On("FriendList_RemovePokerBuddy", call =>
+            {
+                Player player = call.RequirePlayer();
+                Player other = FindBySnUid(call.GetString("to_sn"), call.GetString("to_uid"));
+                bool removed = other != null && player.buddies.Remove(other.zid);
+                if (removed)
+                {
+                    other.buddies.Remove(player.zid);
+                }
+                return new JsonObject { ["removed"] = removed };
+            });
+            On("FriendList_BlockPokerPlayer", call => new JsonObject { ["blocked"] = true });
+            On("FriendList_UnblockPokerPlayer", call => new JsonObject { ["unblocked"] = true });
+
+            On("UserProfile_Like", call =>
+            {
+                Player player = call.RequirePlayer();
+                player.liked.Add(call.GetString("sn") + ":" + call.GetString("uid"));
+                return new JsonObject { ["liked"] = true, ["snid"] = call.GetString("sn"), ["uid"] = call.GetString("uid") };
+            });
+            On("UserProfile_Unlike", call =>
+            {
+                Player player = call.RequirePlayer();
+                player.liked.Remove(call.GetString("sn") + ":" + call.GetString("uid"));
+                return new JsonObject { ["liked"] = false, ["snid"] = call.GetString("sn"), ["uid"] = call.GetString("uid") };
+            });
+
+            // ReferralsFeature: code, links for email, text, native share and copy, and whether
+            // redeeming is unlocked.
+            On("Referrals_GetConfig", call =>
+            {
+                Player player = call.RequirePlayer();
+                string code = "R" + player.uidText;
+                string link = GameState.instance.baseUrl + "/r/" + code;
+                return new JsonObject
+                {
+                    ["c"] = code,
+                    ["el"] = link,
+                    ["tl"] = link,
+                    ["nl"] = link,
+                    ["cl"] = link,
+                    ["u"] = true,
+                    ["lm"] = "referrals.locked",
+                    ["pg"] = false,
+                    ["ns"] = false
+                };
+            });
+            // ReferralsPopup: s success, ra reward, m message, st family.
+            On("Referrals_ClaimCode", call =>
+            {
+                Player player = call.RequirePlayer();
+                string code = call.GetString("code", string.Empty);
+                Player owner = code.StartsWith("R") ? GameState.instance.FindPlayerBy(p => "R" + p.uidText == code) : null;
+                if (owner == null || owner == player)
+                {
+                    return new JsonObject { ["s"] = false, ["ra"] = 0, ["m"] = "referrals.invalidCode", ["st"] = "invalid" };
+                }
+                const long reward = 10000;
+                player.chips += reward;
+                return new JsonObject { ["s"] = true, ["ra"] = reward, ["m"] = string.Empty, ["st"] = "claimed" };
+            });
+
+            On("Profile_GetAvatarList", call => new JsonObject { ["allavatars"] = new JsonArray(), ["myavatars"] = new JsonArray(), ["fbavatar"] = new JsonObject() });
+            On("Profile_SelectAvatar", call =>
+            {
+                Player player = call.RequirePlayer();
+                player.avatarId = (int)call.GetLong("avatarId", player.avatarId);
+                return new JsonObject { ["selected"] = player.avatarId };
+            });
+        }
+
+        private static Player FindBySnUid(string sn, string uid)
+        {
+            if (string.IsNullOrEmpty(uid))
+            {
+                return null;
+            }
+            return GameState.instance.FindPlayer(sn + ":" + uid) ?? GameState.instance.FindPlayerBy(p => p.uidText == uid);
+        }
+    }
+}

@@ -1,0 +1,120 @@
+// Stands in for the AJAX actions of start-up and configuration: pre-auth config, levers,
+// experiments, Facebook app id, asset manifests, Zoom connection info, log publishing and the
+// permission tracking. Each answer carries what the client's feature reads of it.
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text.Json.Nodes;
+
+namespace GameServer.Web
+{
+    public partial class AjaxService
+    {
+        public const string FacebookAppId = "100000000000001";
+        public const string GameId = "60";
+
+        /// <summary>
+        /// Anonymous ids handed out, by device (ipid), so a device keeps its id.
+        /// </summary>
+        private readonly Dictionary<string, long> anonymousIds = new Dictionary<string, long>();
+
+        public int publishedLogCount;
+
+        private void RegisterStartActions()
+        {
+            // PreAuthAppConfig: all three keys must be present; anonymousId must not be 1.
+            On("Config_PreAuth", call => new JsonObject
+            {
+                ["FacebookPermissions"] = Json.Strings("email", "user_friends"),
+                ["preAuthLevers"] = new JsonObject(),
+                ["anonymousId"] = AnonymousIdFor(call.request.Get("ipid", string.Empty))
+            });
+
+            On("InternalMapping_GetAnonymousId", call => new JsonObject
+            {
+                ["anonymousId"] = AnonymousIdFor(call.request.Get("ipid", string.Empty))
+            });
+
+            // GetLevers: "featureEnables" lists flags set to true; "featureLevers" holds groups of
+            // levers, each stored as feature.<group>.<name>.
+            On("Config_Levers", call => new JsonObject
+            {
+                ["featureEnables"] = new JsonArray(),
+                ["featureLevers"] = new JsonObject
+                {
+                    ["UnifiedClient"] = new JsonObject
+                    {
+                        ["heartbeatType"] = "ServerDriven",
+                        ["smartfoxProtocolVersionDowngrade"] = 14
+                    }
+                }
+            });
+
+            // GetExperiments: a list of {n: name, v: variant}; this server runs none.
+            On("Experiments_GetExperimentsForUser", call => new JsonObject
+            {
+                ["exps"] = new JsonArray()
+            });
+
+            On("FacebookAppId_Get", call => new JsonObject
+            {
+                ["appId"] = FacebookAppId,
+                ["gameId"] = GameId
+            });
+
+            // PostAuthAppConfig: an empty bundle URL means no asset bundles to load; the feature
+            // then finishes without loading any.
+            On("Config_ManifestsUnity5", call => new JsonObject
+            {
+                ["unity5AssetBundleUrl"] = string.Empty,
+                ["unity5AssetBundleManifestUrl"] = string.Empty,
+                ["unity5WhitelistedAssetBundleVersionIdentifiers"] = new JsonObject()
+            });
+
+            // ZoomFeature: where the presence server listens and the player's hash for it.
+            On("Zoom_GetConnectionInfo", call =>
+            {
+                Player player = call.RequirePlayer();
+                return new JsonObject
+                {
+                    ["host"] = "127.0.0.1",
+                    ["port"] = GameState.instance.zoomPort,
+                    ["hash"] = Zoom.ZoomServer.HashFor(player),
+                    ["timestamp"] = Now()
+                };
+            });
+
+            // SplunkLogReporter: only the success flag is read; the logs are counted.
+            On("Log_PublishLogs", call =>
+            {
+                JsonArray logs = call.requestData["logs"] as JsonArray;
+                int count = logs == null ? 0 : logs.Count;
+                publishedLogCount += count;
+                return new JsonObject { ["published"] = count };
+            });
+
+            On("Permissions_Track", call => new JsonObject { ["tracked"] = true });
+            On("Permissions_RefreshPermissions", call => new JsonObject { ["refreshed"] = true });
+            On("FeatureSubscription", call => new JsonObject { ["subscribed"] = true });
+            On("GoogleGetUserConfirmedUnderAge", call => new JsonObject { ["confirmedUnderAge"] = false });
+            On("GoogleSetUserConfirmedUnderAge", call => new JsonObject { ["confirmedUnderAge"] = call.GetBool("underAge", true) });
+            On("ReCaptchaFlow_Validation", call => new JsonObject { ["valid"] = true });
+            On("ReCaptchaFlow_ContactCS", call => new JsonObject { ["sent"] = true });
+        }
+
+        private long AnonymousIdFor(string ipid)
+        {
+            long id;
+            if (!anonymousIds.TryGetValue(ipid, out id))
+            {
+                id = GameState.instance.NewAnonymousId();
+                anonymousIds[ipid] = id;
+            }
+            return id;
+        }
+
+        private static string Text(long value)
+        {
+            return value.ToString(CultureInfo.InvariantCulture);
+        }
+    }
+}
