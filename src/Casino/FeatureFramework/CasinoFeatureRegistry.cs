@@ -508,6 +508,11 @@ namespace Wellezo.Casino.FeatureFramework
             return null;
         }
 
+        /// <summary>
+        /// The initialized feature registered under the feature name, or null (as GetCached).
+        /// </summary>
+        public TFeature GetLoadedFeature<TFeature>(string name) where TFeature : Feature { return GetCached<TFeature>(name); }
+
         private Feature GetCached(Type type)
         {
             Feature feature;

@@ -2,7 +2,6 @@ using Wellezo.Casino.Auth;
 using Wellezo.Casino.FeatureFramework;
 using Wellezo.Casino.Localization;
 using Wellezo.Casino.Loyalty.DataModels;
-using Wellezo.Casino.Loyalty.RequestHandlers;
 using Wellezo.Casino.Loyalty.Requests;
 using Wellezo.Casino.Network;
 using Wellezo.Casino.Payments;

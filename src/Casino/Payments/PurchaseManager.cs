@@ -218,7 +218,7 @@ namespace Wellezo.Casino.Payments
 
         public void OnLoginCompleted(User user)
         {
-            Marker marker = new ManualMarker("MecoInit", Marker.Lifetime.Global);
+            ManualMarker marker = new ManualMarker("MecoInit", Marker.Lifetime.Global);
             marker.StartTimer();
 
             // The store is created once per run and kept across logins.

@@ -7,13 +7,11 @@ using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.Popups;
-using Wellezo.Casino.Unity.UI.Screens;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker.Auth;
 using Wellezo.Poker.UI.Popups.SpinToWin;
 using System.Collections.Generic;
 using UnityEngine;
-using Wellezo.Poker.Wallet;
 
 namespace Wellezo.Poker.Features.SpinToWin
 {

@@ -51,7 +51,7 @@ namespace Wellezo.Poker.UI.Screens
 			if( user == null
 				|| user.userData == null
 				|| user.userData.snid == null
-				|| user.userData.snid.snid != SNID.Facebook )
+				|| user.userData.snid.snid != (int)SNID.Facebook )
 			{
 				return;
 			}

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Wellezo.Casino.AssetManagement.Unity;
 using Wellezo.Casino.Unity.Assets;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Utility;
