@@ -1,6 +1,5 @@
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino;
-using Wellezo.Casino.Unity.UI.SpriteAnimations;
 
 public class CompetitionEventsOutroPopup : NormalOutroPopup
 {

@@ -5,7 +5,6 @@ using DarkTonic.MasterAudio;
 using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Utility;
-using Wellezo.Casino.Modules.PaytableModule.Zap.Configs;
 
 /// <summary>
 /// Badge view for one spin's multipliers. Each Activate method shows one badge group, sets its

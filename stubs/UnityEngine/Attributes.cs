@@ -18,11 +18,16 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        internal readonly Type requiredType;
+        internal readonly Type[] requiredTypes;
 
         public RequireComponent(Type requiredComponent)
         {
-            requiredType = requiredComponent;
+            requiredTypes = new[] { requiredComponent };
+        }
+
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
+        {
+            requiredTypes = new[] { requiredComponent, requiredComponent2, requiredComponent3 };
         }
     }
 

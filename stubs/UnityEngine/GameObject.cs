@@ -93,11 +93,9 @@ namespace UnityEngine
             if (componentType == typeof(Transform))
                 return transformComponent;
             foreach (object attr in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                Type req = ((RequireComponent)attr).requiredType;
-                if (req != null && GetComponent(req) == null)
-                    AddComponent(req);
-            }
+                foreach (Type req in ((RequireComponent)attr).requiredTypes)
+                    if (req != null && GetComponent(req) == null)
+                        AddComponent(req);
             Component c = (Component)Serialization.NewInstance(componentType);
             Serialization.FillDefaults(c, 0);
             AttachComponent(c);

@@ -1,15 +1,19 @@
 using System;
+using System.IO;
 using DarkTonic.MasterAudio;
 using HutongGames.PlayMaker;
 using UnityEngine;
+using Wellezo.Casino.Config;
+using Wellezo.Casino.Unity;
+using Wellezo.Casino.Unity.Audio;
 using Wellezo.Poker.Slots.Common.UI;
 using Xunit;
 
 namespace Tests.ThirdParty
 {
     /// <summary>
-    /// J89: the PlayMaker audio actions silence and restore every sound group, and the game's
-    /// scripts that play through MasterAudio (the slot reels) follow them.
+    /// The game's sound control through MasterAudio: the PlayMaker audio actions (J89) and the
+    /// loading screen's quieting of sound groups, heard through the slot reels' sounds.
     /// </summary>
     [Collection("Engine")]
     public class GameAudioTests : IDisposable
@@ -18,11 +22,41 @@ namespace Tests.ThirdParty
         private const string SpinSound = "thirdparty_reel_spin";
         private const string StopSound = "thirdparty_reel_stop";
 
+        private readonly ILocalStorage previousStorage;
+        private readonly string previousDataPath;
+        private readonly string dataPath;
+        private readonly ReelSoundHandler reel;
+
+        public GameAudioTests()
+        {
+            EngineHost.Reset();
+            previousDataPath = EngineHost.DataPath;
+            dataPath = Path.Combine(Path.GetTempPath(), "thirdparty-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataPath);
+            EngineHost.DataPath = dataPath;
+            previousStorage = LocalStorage.IsInstanceValid() ? LocalStorage.instance : null;
+            LocalStorage.instance = new PlayerPrefsStorage();
+
+            reel = new GameObject("Reel").AddComponent<ReelSoundHandler>();
+            reel.spinStartSound = StartSound;
+            reel.spinSpinningSound = SpinSound;
+            reel.spinStopSound = StopSound;
+        }
+
         public void Dispose()
         {
             MasterAudio.UnmuteEverything();
             MasterAudio.StopEverything();
+            LocalStorage.instance = previousStorage;
             EngineHost.Reset();
+            EngineHost.DataPath = previousDataPath;
+            try
+            {
+                Directory.Delete(dataPath, true);
+            }
+            catch (IOException)
+            {
+            }
         }
 
         private static bool Playing(string group)
@@ -33,10 +67,6 @@ namespace Tests.ThirdParty
         [Fact]
         public void ReelSoundsFollowTheEverythingMuteAndUnmuteActions()
         {
-            ReelSoundHandler reel = new GameObject("Reel").AddComponent<ReelSoundHandler>();
-            reel.spinStartSound = StartSound;
-            reel.spinSpinningSound = SpinSound;
-            reel.spinStopSound = StopSound;
             reel.PlayReelSound();
             reel.StopReelSound();
             MasterAudio.StopEverything();
@@ -65,6 +95,36 @@ namespace Tests.ThirdParty
             reel.StopReelSound();
             Assert.False(Playing(SpinSound));
             Assert.True(Playing(StopSound));
+        }
+
+        [Fact]
+        public void LoadingScreenFadesRecentSoundsMutesIdleOnesAndRestoresThemWhenItCloses()
+        {
+            LocalStorage.instance.SetBool("SoundEnabled", true);
+            reel.PlayReelSound();
+            EngineHost.RunFrame(6f);
+            // The stop sound has just played; the start and spin sounds played 6 seconds ago.
+            reel.StopReelSound();
+            MasterAudio.StopEverything();
+
+            GameObject loading = new GameObject("Loading");
+            loading.AddComponent<LoadingScreenAudio>();
+            Assert.True(MasterAudio.GetGroupInfo(StartSound).IsMuted);
+            Assert.False(MasterAudio.GetGroupInfo(StopSound).IsMuted);
+            for (int i = 0; i < 6; i++)
+            {
+                EngineHost.RunFrame(0.1f);
+            }
+            Assert.Equal(0f, MasterAudio.GetGroupVolume(StopSound));
+
+            reel.PlayReelSound();
+            Assert.False(Playing(StartSound));
+
+            loading.SetActive(false);
+            Assert.False(MasterAudio.GetGroupInfo(StartSound).IsMuted);
+            Assert.Equal(1f, MasterAudio.GetGroupVolume(StopSound));
+            reel.PlayReelSound();
+            Assert.True(Playing(StartSound));
         }
     }
 }

@@ -26,7 +26,8 @@ namespace Wellezo.Casino.Auth
 
         /// <summary>
         /// Set when the login converts this device's guest account into the Facebook account; sent
-        /// as guest2fb with OAUTH2.
+        /// as guest2fb with OAUTH2. A login on a device that has played as a guest sets it, and a
+        /// completed conversion clears that mark.
         /// </summary>
         public bool guestToFacebook;
 
@@ -76,6 +77,11 @@ namespace Wellezo.Casino.Auth
 
             loginRequestInFlight = true;
             NotifyLoginStarted();
+
+            if (LocalStorage.IsInstanceValid() && LocalStorage.instance.GetBool(GuestUser.PlayedAsUnsecureGuestKey, false))
+            {
+                guestToFacebook = true;
+            }
 
             if (HasStoredCredentials())
             {
@@ -228,6 +234,12 @@ namespace Wellezo.Casino.Auth
             {
                 NotifyLoginFailed(response.errorCode, response.payload);
                 return;
+            }
+
+            if (guestToFacebook && LocalStorage.IsInstanceValid())
+            {
+                LocalStorage.instance.DeleteKey(GuestUser.PlayedAsUnsecureGuestKey);
+                LocalStorage.instance.Save();
             }
 
             NotifyLoginCompleted();

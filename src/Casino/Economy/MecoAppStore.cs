@@ -61,9 +61,7 @@ namespace Wellezo.Casino.Economy
 
         public override void OnLogout(User user)
         {
-            // Store answers still on their way belong to the user who left.
-            CasinoUtility.CancelInvokeByRequester(this);
-            Singleton<Log>.instance.Channel(Channel, "OnLogout");
+            Singleton<Log>.instance.Channel(Channel, "OnLogout zid={0}", user != null ? user.zid : null);
         }
 
         public override void Purchase(PurchaseableItem purchaseableItem, uint quantity = PurchaseQuantity)

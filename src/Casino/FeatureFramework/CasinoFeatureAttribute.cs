@@ -12,6 +12,7 @@ namespace Wellezo.Casino.FeatureFramework
 
 		public readonly string appName;
 		public readonly string name;
+		public readonly uint variant;
 
 		/// <summary>
 		/// Public use always records the app name "Casino". Subclasses can pass another app through

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Wellezo.Casino.HitReaction;
 using Wellezo.Casino.StateMachine;
-using Wellezo.Casino.TaskFlow;
 using Wellezo.Casino.Utility;
 
 namespace Wellezo.Casino.Unity

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Wellezo.Casino.Billboards.Events;
 using Wellezo.Casino.Unity;
 
 namespace Wellezo.Casino.Unity

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Wellezo.Casino.Notifications;
 
 namespace Wellezo.Poker.Notifications
 {

@@ -170,6 +170,15 @@ namespace Wellezo.Poker.StatTracking
             }
 
         }
+        /// <summary>
+        /// The player's chip balance, 0 while there is no poker user data.
+        /// </summary>
+        public static long CurrentTotalChips()
+        {
+            Wellezo.Casino.Auth.User user = CasinoApp.instance.user;
+            Wellezo.Poker.Auth.PokerUserData userData = user != null ? user.userData as Wellezo.Poker.Auth.PokerUserData : null;
+            return userData != null ? userData.totalChips : 0L;
+        }
         public static string AppVersion()
         {
             if (DeviceInfo.currentDevice == null)

@@ -4,7 +4,6 @@ using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.FeatureFramework;
-using Wellezo.Casino.Social.Facebook;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.Assets;
 using Wellezo.Casino.Utility;

@@ -8,7 +8,6 @@ using Wellezo.Poker.StatTracking;
 using Wellezo.Poker.Unity.Profile;
 using Wellezo.Poker.UI.Loyalty;
 using UnityEngine;
-using Wellezo.Casino.CasinoCore;
 using Wellezo.Casino.Loyalty;
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;

@@ -26,7 +26,7 @@ namespace Wellezo.Casino.Social.Feature
 	/// and add to your GameObject that needs data.
 	/// </summary>
 	[CasinoFeature(Name)]
-	public class PlayerPresenceSubscriptionFeature : Feature
+	public class PlayerPresenceSubscriptionFeature : FeatureFramework.Feature
 	{
 		public const string Name = "feature.UnifiedClient.PlayerPresenceSubscriptionFeature";
 		private const string SubscriptionLeverAlways = "feature.UnifiedClient.PreferPlayerPresenceAlways";

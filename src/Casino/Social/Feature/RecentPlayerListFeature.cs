@@ -4,7 +4,6 @@ using Wellezo.Casino.Network;
 using Wellezo.Casino.Platform;
 using Wellezo.Casino.Social.Request;
 using Wellezo.Casino.FeatureFramework;
-using Wellezo.Casino.Platform.ApplicationLifetime;
 using Wellezo.Casino.Utility;
 
 namespace Wellezo.Casino.Social.Feature

@@ -1,10 +1,7 @@
 using UnityEngine;
-using Wellezo.Casino.Caching;
-using Wellezo.Casino.Masks;
 using Wellezo.Casino;
 using Wellezo.Casino.Unity.Assets;
 using Wellezo.Casino.Unity;
-using Wellezo.Casino.Unity.Loader;
 using Wellezo.Casino.Utility;
 using Wellezo.Core.Util;
 using Wellezo.Casino.Unity.UI.CustomColor;

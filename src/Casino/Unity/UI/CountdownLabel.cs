@@ -1,7 +1,6 @@
 using UnityEngine;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Utility;
-using Wellezo.Casino.Shop.ShopUI;
 using Wellezo.Casino;
 using Wellezo.Core.Util;
 

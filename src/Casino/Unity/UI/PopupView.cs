@@ -1,4 +1,3 @@
-using Wellezo.Casino.Unity.UI.ViewManagement;
 
 namespace Wellezo.Casino.Unity.UI
 {

@@ -89,8 +89,8 @@ namespace Wellezo.Casino.Utility.DeviceInformation {
     public static void ActivateHardGate()
     {
       // Removing before adding keeps repeated calls from subscribing twice.
-      BehaviorSingleton<ScreenManager>.instance.onScreenLoaded -= CreateHardGatePopup;
-      BehaviorSingleton<ScreenManager>.instance.onScreenLoaded += CreateHardGatePopup;
+      Unity.BehaviorSingleton<ScreenManager>.instance.onScreenLoaded -= CreateHardGatePopup;
+      Unity.BehaviorSingleton<ScreenManager>.instance.onScreenLoaded += CreateHardGatePopup;
     }
 
     public static void SendSettingsGatingFlowZTrackStat(string phylum, string genus)
@@ -109,7 +109,7 @@ namespace Wellezo.Casino.Utility.DeviceInformation {
     {
       // Unsubscribes first so the popup is created on the first screen load only. If no
       // PreAuthAppConfig is cached, nothing is shown and no later screen load retries.
-      BehaviorSingleton<ScreenManager>.instance.onScreenLoaded -= CreateHardGatePopup;
+      Unity.BehaviorSingleton<ScreenManager>.instance.onScreenLoaded -= CreateHardGatePopup;
       var preAuthConfig = CasinoApp.instance.features.GetCached<PreAuthAppConfig>();
       if (preAuthConfig == null)
       {

@@ -50,7 +50,7 @@ namespace Wellezo.Poker.Auth.Unity
             }
 
             // Create and send request
-            SecureGuestUser user = CasinoApp.instance.user as SecureGuestUser;
+            SecureGuestUser user = Casino.CasinoApp.instance.user as SecureGuestUser;
             SecureGuestUpdatePasswordRequest request =
                 new SecureGuestUpdatePasswordRequest(user.email, user.password, password);
             request.Send(ValidateUpdatePasswordResponse, HandleUpdatePasswordRequestSuccess, HandleUpdatePasswordRequestFailure);
@@ -80,7 +80,7 @@ namespace Wellezo.Poker.Auth.Unity
             // Delete the data because the guest password has changed.
             SecureGuestUser.DeleteCredentials();
 
-            SecureGuestUser user = CasinoApp.instance.user as SecureGuestUser;
+            SecureGuestUser user = Casino.CasinoApp.instance.user as SecureGuestUser;
             SecureGuestLogin.SetupAndLogInSecuredGuest(user.email, passwordInput.value);
         }
 

@@ -5,7 +5,6 @@ using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.Assets;
 using Wellezo.Casino.Unity.UI.Popups;
-using Wellezo.Casino.Unity.UI.Popups.FancyPopups;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker.StatTracking;
 

@@ -693,7 +693,7 @@ namespace Wellezo.Poker.Features.ChipGift
             ZTrackReport report = new ZTrackReport();
             report.Counter(ZTrackConst.Counter.social);
             report.Kingdom(ZTrackConst.Kingdom.chip_gifts);
-            report.Class(DeviceInformation.DeviceInfo.currentDevice.appVersion.ToString());
+            report.Class(Casino.Utility.DeviceInformation.DeviceInfo.currentDevice.appVersion.ToString());
             report.Family(promptAction);
             report.Genus(ZTrackConst.Genus.click);
             report.Value(currentCancelCount);

@@ -18,7 +18,6 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 	using Wellezo.Poker.Auth;
 	using Wellezo.Poker.Features.CompetitionEvents.DataSources;
 	using Wellezo.Poker.Features.Shootout;
-	using Wellezo.Poker.Features.StateTracking;
 	using Wellezo.Poker.Features.TableList;
 	using Wellezo.Poker.Lobby;
 	using Wellezo.Poker.UI.Popups;
@@ -35,6 +34,7 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 	{
 		// Feature Identifier
 		public const string Name = "feature.UnifiedClient.CompetitionEvents";
+		public const string FeatureName = Name;
 
 		// Prefab and Feature Name
 		public const string CompetitionEventsMainPopupName = "CompetitionEventsMainPopup";

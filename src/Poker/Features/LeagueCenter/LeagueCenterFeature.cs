@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Wellezo.Casino;
 using Wellezo.Casino.FeatureFramework;
-using Wellezo.Casino.FeatureFramework.Caching;
 using Wellezo.Casino.Network;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker.Features.LeagueCenter.DataModels;

@@ -238,7 +238,7 @@ namespace Wellezo.Poker.Features.Leagues
         private bool hasRegisteredForUpdates;
         private bool isUpdateInProgress;
         private GetBucketRequest currentGetBucketRequest;
-        private GetFriendsLeaderboardRequest currentGetFriendsLbRequest;
+        private LeaguesV2.GetFriendsLeaderboardRequest currentGetFriendsLbRequest;
         private bool hasSentPlayAHandUpdate;
         private bool hasScheduledCalculatingStateSwitchover;
         private int lastViewedInterval;
@@ -1486,7 +1486,7 @@ namespace Wellezo.Poker.Features.Leagues
                                                    currentGetBucketRequest.Send(currentGetBucketRequest.DefaultResponseValidator, HandleSuccessfulGetBucketResponse, HandleFailedGetBucketResponse);
                                                }
 
-                                               currentGetFriendsLbRequest = new GetFriendsLeaderboardRequest();
+                                               currentGetFriendsLbRequest = new LeaguesV2.GetFriendsLeaderboardRequest();
                                                if (useBackOff)
                                                {
                                                    currentGetFriendsLbRequest.SetBackoff(backoffMilliseconds, 1, 3, true);

@@ -2,7 +2,6 @@ using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity;
-using Wellezo.Poker.Settings;
 using Wellezo.Casino.Unity.DataBinding;
 
 namespace Wellezo.Poker.Features.LeaguesV2

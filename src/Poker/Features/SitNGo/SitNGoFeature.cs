@@ -8,21 +8,10 @@ using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Poker.Features.SitNGo;
 using Wellezo.Poker.Features.TableList;
-using Wellezo.Poker.FloatingCoins;
-using Wellezo.Poker.Hand;
-using Wellezo.Poker.LoginFlow;
-using Wellezo.Poker.Lottery;
 using Wellezo.Poker.Lobby;
-using Wellezo.Poker.Game;
 using Wellezo.Poker.Player;
-using Wellezo.Poker.Server.Data;
 using Wellezo.Poker.Smartfox;
 using Wellezo.Poker.Table;
-using Wellezo.Poker.Table.Data;
-using Wellezo.Poker.Table.Events;
-using Wellezo.Poker.Table.Util;
-using Wellezo.Poker.UI.Popups.Quests;
-using Wellezo.Poker.Wallet;
 using System;
 
 namespace Wellezo.Poker.Features.SitNGo

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.Network;
 using Wellezo.Casino.FeatureFramework;
-using Wellezo.Casino.PokerCore;
 using Wellezo.Casino.Utility;
 
 namespace Wellezo.Poker.Features.TableList

@@ -21,6 +21,7 @@ namespace Wellezo.Poker.Features.TicketRewards
     public class TicketRewardsFeature : AjaxFeature
     {
         public const string Name = "feature.UnifiedClient.TicketRewardsFeature";
+        public const string FeatureId = Name;
 
         public const string ErrorPrefix = ("TicketRewardError:");
 

@@ -50,7 +50,7 @@ public class IncentivizedInvitePopupLoader : PopupCustomLoad
             return;
         }
         
-        this.incentivizedInvitesFeatureRequest = CasinoApp.instance.features.Request<IncentivizedInvites>(this.OnIncentivizedInvitesLoaded, onFail: () =>
+        this.incentivizedInvitesFeatureRequest = CasinoApp.instance.features.Request<IncentivizedInvites>(this.OnIncentivizedInvitesLoaded, failureCallback: () =>
         {
             this.FireLoadCompleteCallback(isSuccess: false);
         });

@@ -9,6 +9,7 @@ using Wellezo.Casino;
 using Wellezo.Casino.Features;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.UI;
+using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.ObjectPool;
 using Wellezo.Casino.Unity.UI.DynamicTable;
 using Wellezo.Casino.Unity.UI.Popups;
@@ -122,7 +123,7 @@ public class IncentivizedInviteRewardPopup : Popup
     protected override PopupDismissedEventArgs OnDismissed()
     {
         // Listeners tell a claim from a close by action id 0 with the claim button as parent.
-        return this.claimButtonPressed ? new PopupDismissedEventArgs(actionPressedId: 0, actionPressedParent: this.claimButton) : PopupDismissedEventArgs.EmptyInstance;
+        return this.claimButtonPressed ? new PopupDismissedEventArgs(0, this.claimButton) : PopupDismissedEventArgs.EmptyInstance;
     }
     
     private List<CheckableDictionary> ConvertInviteRewardsForUserList(IList<InviteReward> inviteRewards)

@@ -4,6 +4,7 @@ using Wellezo.Casino;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Loyalty;
 using Wellezo.Casino.Loyalty.DataModels;
+using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.ObjectPool;
 using Wellezo.Casino.Features;
 using Wellezo.Poker.Auth;

@@ -159,7 +159,7 @@ public abstract class BaseMessagingPopup : Popup, IDelayDisplayRegistration, IMe
     /// Returns false and dismisses the popup when data is empty, the id is missing, "values" is
     /// empty, or a required exit button is absent.
     /// </summary>
-    public bool InitializeFromData(CheckableDictionary data)
+    public virtual bool InitializeFromData(CheckableDictionary data)
     {
         if (data == null || data.Count == 0)
         {

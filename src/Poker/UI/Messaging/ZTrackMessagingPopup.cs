@@ -5,7 +5,6 @@ namespace Wellezo.Poker.UI.Messaging
 	using Wellezo.Casino.Utility;
 	using Wellezo.Casino.Unity;
 	using Wellezo.Casino.Unity.UI.Popups;
-	using Wellezo.Poker.UI.Messaging.Characters;
 	using Wellezo.Poker.StatTracking;
 	using Wellezo.Casino.Tracking.ZTrack;
 

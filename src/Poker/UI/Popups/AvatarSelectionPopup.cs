@@ -6,7 +6,6 @@ using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.UI;
 using Wellezo.Poker.Features.Avatar;
 using Wellezo.Poker.UI.Avatar;
-using Wellezo.Poker.Unity.Avatar;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using Wellezo.Casino;

@@ -200,8 +200,8 @@ namespace Wellezo.Poker.UI.Popups
         protected override PopupDismissedEventArgs OnDismissed()
         {
             // Only the cancel button sets cancelled. Any other dismissal, including the error
-            // paths in InitForEventId, reports eventButtonPressed.
-            return new PopupDismissedEventArgs((cancelled ? PopupDismissedEventArgs.PopupDismissedEvent.eventDismissed : PopupDismissedEventArgs.PopupDismissedEvent.eventButtonPressed));
+            // paths in InitForEventId, reports 0.
+            return new PopupDismissedEventArgs(cancelled ? 1 : 0);
         }
 
         public void OnCancelButtonPressed()

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Wellezo.Casino.Unity.DevHooks;
 using Wellezo.Casino;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Unity;
@@ -11,7 +10,6 @@ using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity.ObjectPool;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.DynamicTable;
-using Wellezo.Casino.Unity.UI.SpriteAnimations;
 using Wellezo.Poker.Auth;
 using Wellezo.Poker.Features.CompetitionEvents.DataSources;
 using Wellezo.Poker.SmartLobby.UI;

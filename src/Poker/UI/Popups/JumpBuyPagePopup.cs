@@ -79,7 +79,7 @@ namespace Wellezo.Poker.UI.Popups
                 }
                 // Read when the popup callback runs, so it reflects whether the purchase was
                 // acknowledged before destruction.
-                tableSelectorPopup.source = purchaseCompleted ? JumpPokerTableSelectorPopup.Source.JUMP_BUY_PAGE : JumpPokerTableSelectorPopup.Source.JUMP_BUY_PAGE_CANCEL;
+                tableSelectorPopup.source = purchaseCompleted ? JumpPokerTableSelectorPopup.Source.Purchase : JumpPokerTableSelectorPopup.Source.BuyPageClosed;
             }, false);
         }
 

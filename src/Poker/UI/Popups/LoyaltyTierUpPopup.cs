@@ -701,7 +701,7 @@ namespace Wellezo.Poker.UI.Popups
             zTrackReport.Kingdom(kingdom); // whether the particular tier up popup was shown or an ftue was shown
             zTrackReport.Phylum(previousTierIndex);
             zTrackReport.Class(currentTierIndex);
-            zTrackReport.Family(DeviceInformation.DeviceInfo.currentDevice.appVersion.ToString());
+            zTrackReport.Family(Casino.Utility.DeviceInformation.DeviceInfo.currentDevice.appVersion.ToString());
             zTrackReport.Genus(genus);
 
             if (message != null)

@@ -151,7 +151,7 @@ namespace Wellezo.Poker.UI.Popups {
         #region private_methods
 
         private void setup() {
-            Behavior.AssertTrue(this.sweepstakesFeature != null, "this.sweepstakesFeature was null", PopupName, "popup", "feature");
+            Casino.Unity.Behavior.AssertTrue(this.sweepstakesFeature != null, "this.sweepstakesFeature was null", PopupName, "popup", "feature");
             // The feature values are copied before anything reads them. AnimateChips and CountDown
             // use only these fields.
             this.countDownTime = this.sweepstakesFeature.countDownTime;

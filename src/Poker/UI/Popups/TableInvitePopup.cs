@@ -5,12 +5,10 @@ using Wellezo.Casino;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Social;
-using Wellezo.Casino.ConfigManagement;
 using Wellezo.Casino.FriendManagement;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Poker.Smartfox;
 using Wellezo.Poker.Table;
-using Wellezo.Uno.Client;
 
 namespace Wellezo.Poker.UI.Popups {
     /// <summary>

@@ -1,5 +1,4 @@
 using Wellezo.Casino;
-using Wellezo.Casino.ConfigManagement;
 using Wellezo.Casino.Unity.Localization;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;
@@ -7,7 +6,6 @@ using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Poker.Unity.Table;
 using UnityEngine;
 using Wellezo.Poker;
-using Wellezo.Poker.Client;
 using Wellezo.Poker.Features.Mtt;
 using Wellezo.Poker.Smartfox;
 using Wellezo.Poker.Table;
@@ -241,7 +239,7 @@ namespace Wellezo.Poker.UI.Popups {
 
             PokerTableFeature tableFeature = casinoApp.features.GetCached<PokerTableFeature>("PokerTableFeature");
 
-            Behavior.AssertTrue(null != tableFeature, "GetVacantSeatNumber, table feature is null", ReconnectedPopupName);
+            Casino.Unity.Behavior.AssertTrue(null != tableFeature, "GetVacantSeatNumber, table feature is null", ReconnectedPopupName);
 
             // Do not do anything if this player is already seated or
             // if the player is standing, but the table config does not support
@@ -267,7 +265,7 @@ namespace Wellezo.Poker.UI.Popups {
         private void SelectNewTable() {
             PokerTableFeature tableFeature = PokerApp.instance.features.GetCached<PokerTableFeature>("PokerTableFeature");
 
-            Behavior.AssertTrue(null != tableFeature, "SelectNewTable, tableFeature is null", ReconnectedPopupName);
+            Casino.Unity.Behavior.AssertTrue(null != tableFeature, "SelectNewTable, tableFeature is null", ReconnectedPopupName);
 
             TableConfiguration currentTableConfig = tableFeature.table.config;
 

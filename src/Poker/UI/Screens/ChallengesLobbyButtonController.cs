@@ -8,11 +8,9 @@ using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity.Audio.Messages;
 
 using Wellezo.Casino.Tracking;
-using Wellezo.Poker.Unity.Challenges;
 using Wellezo.Poker.Features.Challenges;
 using Wellezo.Poker.Features.Challenges.DataModels;
 using Wellezo.Poker.Features.TicketRewards;
-using Wellezo.Poker.Unity.Audio;
 
 namespace Wellezo.Poker.UI.Screens
 {
@@ -132,7 +130,7 @@ namespace Wellezo.Poker.UI.Screens
 			Singleton<Log>.instance.Error(
 				"{0}Feature={1} OnTicketRewardsFeatureFailure() - TicketRewardsFeatureFailedToLoad. " + 
 				"ChallengesLobbyButton will fail to show rewards state",
-				LogError.TicketRewardError, TicketRewardsFeature.FeatureId);
+				LogError.TicketRewardError, TicketRewardsFeature.Name);
 			// Still refreshes so the button leaves its loading state. The reward checks skip
 			// themselves while the cached ticket feature is null.
 			UpdateButtonState();
@@ -159,12 +157,12 @@ namespace Wellezo.Poker.UI.Screens
 				ChallengesHubPopup.OpenChallengesHub();
 				
 				//Mark as seen if the daily challenges lobby entry hasn't already been seen
-				if (!challengesFeature.GetFtueModel().getFtueKey(ChallengesFtueModel.LobbyAppEntryKey)) {
-					challengesFeature.MarkFtueKeySeen(ChallengesFtueModel.LobbyAppEntryKey);
+				if (!challengesFeature.GetFtueModel().getFtueKey(FtueModel.LobbyAppEntryKey)) {
+					challengesFeature.MarkFtueKeySeen(FtueModel.LobbyAppEntryKey);
 					// Inside the unseen-key check, so this FTUE stat fires only on the first open.
 					challengesFeature.FireTrackingStat(
 						ZTrackConst.Counter.challenge_ftue,
-						ChallengesFtueModel.LobbyAppEntryKey,
+						FtueModel.LobbyAppEntryKey,
 						string.Empty,
 						ZTrackConst.Class.click);
 				}
@@ -174,13 +172,13 @@ namespace Wellezo.Poker.UI.Screens
 				if (ticketRewardsFeature == null) {
 					Singleton<Log>.instance.Error(
 						LogError.TicketRewardError + " Ticket Rewards feature was null in OpenHubButton. " + 
-						"Challenges lobby card might not mark the FTUE key=" + ChallengesFtueModel.LobbyPrizeKey + " as seen");
+						"Challenges lobby card might not mark the FTUE key=" + FtueModel.LobbyPrizeKey + " as seen");
 				}
 				if (ticketRewardsFeature != null && 
 					ticketRewardsFeature.GetTicketBalance() >= ticketRewardsFeature.GetLowestRewardCost()) {
 					// Marked only when a reward is affordable, matching the condition that shows
 					// the rewards text and shine.
-					challengesFeature.MarkFtueKeySeen(ChallengesFtueModel.LobbyPrizeKey);
+					challengesFeature.MarkFtueKeySeen(FtueModel.LobbyPrizeKey);
 				}
 				
 				//Set blocker variable to mark they've opened the challenges hub while the pill was shown
@@ -233,7 +231,7 @@ namespace Wellezo.Poker.UI.Screens
 			// 100 shows the rewards text until LobbyPrizeKey is seen. A balance equal to the cost
 			// also counts.
 			if (ticketRewardsFeature != null 
-				&& !challengesFeature.GetFtueModel().getFtueKey(ChallengesFtueModel.LobbyPrizeKey) 
+				&& !challengesFeature.GetFtueModel().getFtueKey(FtueModel.LobbyPrizeKey) 
 				&& ticketRewardsFeature.GetTicketBalance() >= ticketRewardsFeature.GetLowestRewardCost()) {
 				
 				// Setting trackingFamily here is a side effect that OpenHubButton relies on. The
@@ -270,7 +268,7 @@ namespace Wellezo.Poker.UI.Screens
 		/// </summary>
 		private bool shouldShowFtueShine (ChallengesFeature challengesFeature) {
 			//Unclicked FTUE has highest priority
-			if (!challengesFeature.GetFtueModel().getFtueKey(ChallengesFtueModel.LobbyAppEntryKey)) {
+			if (!challengesFeature.GetFtueModel().getFtueKey(FtueModel.LobbyAppEntryKey)) {
 				return true;
 			}
 
@@ -282,18 +280,18 @@ namespace Wellezo.Poker.UI.Screens
 					"show FTUE shine for rewards");
 			}
 			if (ticketRewardsFeature != null 
-				&& !challengesFeature.GetFtueModel().getFtueKey(ChallengesFtueModel.LobbyPrizeKey) 
+				&& !challengesFeature.GetFtueModel().getFtueKey(FtueModel.LobbyPrizeKey) 
 				&& ticketRewardsFeature.GetTicketBalance() >= ticketRewardsFeature.GetLowestRewardCost()) {
 				
 				return true;
 			}
 				
-			if (!challengesFeature.GetFtueModel().getFtueKey(ChallengesFtueModel.LobbyMenuPendingTicketsKey) &&
+			if (!challengesFeature.GetFtueModel().getFtueKey(FtueModel.LobbyMenuPendingTicketsKey) &&
 			    challengesFeature.GetPendingTickets() > 0) {
 				return true;
 			}					
 			
-			if (!challengesFeature.GetFtueModel().getFtueKey(ChallengesFtueModel.LobbyTicketKey) &&
+			if (!challengesFeature.GetFtueModel().getFtueKey(FtueModel.LobbyTicketKey) &&
 			    challengesFeature.GetActiveChallengesByStatus(SupportedChallengeStates.SupportedStatus.Completed).Count > 0) {
 				return true;
 			}

@@ -6,7 +6,6 @@ using Wellezo.Casino.Chat;
 using Wellezo.Casino.Config;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.Assets;
-using Wellezo.Casino.Unity.Tween.Enums;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;

@@ -1,10 +1,8 @@
 using Wellezo.Casino.Config;
-using Wellezo.Casino.Management.Event;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI.Popups;
-using Wellezo.Casino.UI.Levers;
 using Wellezo.Casino.Utility.DeviceInformation;
 using Wellezo.Poker.Auth;
 using Wellezo.Poker.UI.Popups;

@@ -11,7 +11,6 @@ using Wellezo.Casino.Unity;
 
 #if UNITY_EDITOR
 using UnityEditor;
-using Wellezo.Casino.Utility.UnityEditorUtilities;
 #endif
 
 namespace Wellezo.Poker.UI.Screens

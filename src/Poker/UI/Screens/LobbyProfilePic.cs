@@ -8,7 +8,6 @@ using Wellezo.Casino.Utility;
 using Wellezo.Poker.Auth;
 using Wellezo.Poker.Features.Avatar;
 using Wellezo.Poker.Unity.Profile;
-using Wellezo.Casino.Unity.Catalog;
 
 namespace Wellezo.Poker.UI.Screens
 {

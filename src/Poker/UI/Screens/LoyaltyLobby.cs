@@ -8,7 +8,6 @@ using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Utility.DeviceInformation;
-using Wellezo.Poker.Unity.ServiceLocator;
 using Wellezo.Poker.UI.Loyalty;
 using Wellezo.Poker.Unity.Loyalty.VipHub;
 

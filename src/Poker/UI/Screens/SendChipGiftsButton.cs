@@ -3,7 +3,6 @@ using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Unity.UI;
-using Wellezo.Poker.Unity.Tracking;
 using Wellezo.Casino.Tracking.ZTrack;
 
 namespace Wellezo.Poker.UI.Screens

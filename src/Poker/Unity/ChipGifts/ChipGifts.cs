@@ -1,7 +1,6 @@
 using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
-using Wellezo.Casino.Feature;
 using Wellezo.Casino.Loyalty;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI;

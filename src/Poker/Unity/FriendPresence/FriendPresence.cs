@@ -4,21 +4,14 @@ using UnityEngine;
 
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
-using Wellezo.Casino.Feature;
-using Wellezo.Casino.Features.Utils;
 using Wellezo.Casino.FeatureFramework;
-using Wellezo.Casino.Flow;
 using Wellezo.Casino.FriendManagement;
-using Wellezo.Casino.Levers;
 using Wellezo.Casino.MultiServerLobby.MessagesIn;
-using Wellezo.Casino.Rendering.UI;
 using Wellezo.Casino.Social;
-using Wellezo.Casino.Social.FriendList;
 using Wellezo.Casino.Smartfox;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.Assets;
-using Wellezo.Casino.Unity.Bundles;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;
@@ -33,7 +26,7 @@ using Wellezo.Poker.Smartfox;
 using Wellezo.Poker.Unity;
 
 using ServerType = Wellezo.Poker.Smartfox.ServerInformation.ServerType;
-using ZFramework = Wellezo.Casino.Features.Framework;
+using ZFramework = Wellezo.Casino.FeatureFramework;
 
 namespace Wellezo.Poker.Unity.FriendPresence
 {

@@ -18,7 +18,6 @@ namespace Wellezo.Poker.Unity.FriendPresence
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
-	using System.Timers;
 	using UnityEngine;
 
 	/// <summary>

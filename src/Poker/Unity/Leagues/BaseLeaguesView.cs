@@ -8,7 +8,6 @@ using Wellezo.Casino;
 using Wellezo.Casino.Social;
 using Wellezo.Poker.Features.Leagues;
 using Wellezo.Casino.Unity.UI;
-using Wellezo.Poker.PlayerData;
 using Wellezo.Casino.Tracking.ZTrack;
 
 namespace Wellezo.Poker.Unity.Leagues

@@ -4,11 +4,9 @@ using Wellezo.Casino.Unity.UI.DynamicTable;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino;
 using Wellezo.Casino.Social;
-using Wellezo.Casino.Unity.Leaderboards;
 using Wellezo.Poker.Features.Leagues;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Tracking.ZTrack;
-using Wellezo.Casino.Unity.UI.Progression;
 
 namespace Wellezo.Poker.Unity.Leagues
 {

@@ -6,7 +6,6 @@ using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.DynamicTable;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker.Features.Leagues;
-using Wellezo.Poker.Unity.UI;
 using UnityEngine;
 
 /// <summary>

@@ -6,7 +6,6 @@ using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker.Features.Leagues;
-using Wellezo.Poker.Unity.UI;
 
 /// <summary>
 /// # LeaguesSweepstakesRulesView.cs

@@ -6,7 +6,6 @@ namespace Wellezo.Poker.Unity.Profile
     using Wellezo.Casino.FriendManagement;
     using Wellezo.Casino.Tracking.ZTrack;
     using Wellezo.Casino.Unity;
-    using Wellezo.Casino.Unity.Errors;
     using Wellezo.Casino.Utility;
     using Wellezo.Poker.Features.Buddies;
     using Wellezo.Poker.StatTracking;

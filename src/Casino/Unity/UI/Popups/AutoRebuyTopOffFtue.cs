@@ -5,9 +5,7 @@ using Wellezo.Casino.Utility;
 using Wellezo.Casino.Unity.Assets;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI.Popups;
-using Wellezo.Casino.Unity.UI.Audio;
 using Wellezo.Casino.Tracking.ZTrack;
-using Wellezo.Casino.Coin;
 
 using Wellezo.Poker.Auth;
 

@@ -8,7 +8,6 @@ using Wellezo.Casino.UI;
 using Wellezo.Casino.Unity.ObjectPool;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;
-using Wellezo.FeatureService;
 using Wellezo.Poker.Features.LeaguesV2;
 using Wellezo.Poker.UI.Popups;
 using Wellezo.Poker.Unity.LeaguesV2;

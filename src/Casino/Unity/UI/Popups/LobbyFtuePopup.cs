@@ -3,7 +3,6 @@ using UnityEngine;
 using HutongGames.PlayMaker;
 using Wellezo.Casino.UI;
 using Wellezo.Casino.Unity.ObjectPool;
-using Wellezo.Casino.Messaging;
 using Wellezo.Casino.Unity.Localization;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Utility;
@@ -87,7 +86,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
             AnimationState animationState = animator[PopupFadeInAnimation];
             Behavior.AssertTrue(null != animationState, "LobbyFtuePopup missing reference to popup fade in animation");
 
-            User user = CasinoApp.instance.user;
+            Auth.User user = CasinoApp.instance.user;
             Behavior.AssertTrue(user != null, "user is null", "FTUE", "popup");
             PokerUserData pokerUserData = user.userData as PokerUserData;
             Behavior.AssertTrue(pokerUserData != null, "pokerUserData is null", "FTUE", "popup");
@@ -197,7 +196,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
             if (wasSuccessful)
             {
                 Singleton<Log>.instance.Channel(Channel, "Ftue grant chips successful, grant_amount={0}", new object[] { grantAmount });
-                User user = CasinoApp.instance.user;
+                Auth.User user = CasinoApp.instance.user;
                 Behavior.AssertTrue(user != null, "user is null", 
                     "FTUE", "popup", "feature");
                 PokerUserData pokerUserData = user.userData as PokerUserData;

@@ -1,6 +1,4 @@
 using Wellezo.Casino.Unity.UI;
-using Wellezo.Casino.Unity.UI.Components;
-using Wellezo.Casino.ExternalAccountManagement;
 
 namespace Wellezo.Casino.Unity.UI.Popups
 {

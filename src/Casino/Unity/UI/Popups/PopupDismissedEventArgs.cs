@@ -42,7 +42,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
     {
     }
 
-    public PopupDismissedEventArgs(int buttonClicked, GameObject button) : this(buttonClicked, button, string.Empty, null)
+    public PopupDismissedEventArgs(int buttonClicked, GameObject button = null) : this(buttonClicked, button, string.Empty, null)
     {
     }
 

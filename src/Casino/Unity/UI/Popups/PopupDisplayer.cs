@@ -615,7 +615,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
 				}
 
 				// if we are currently displaying any popup, and the popup does not want to go through any transition, simply transition it
-				if (popup.isDisplaying && (popup.transitionBehavior == Popup.TransitionBehavior.Allow))
+				if (popup.isDisplaying && (popup.transitionBehavior == Popup.TransitionBehavior.KeepDisplaying))
 				{
 					PopupManager.instance.TransitionPopup(popup);
 				}

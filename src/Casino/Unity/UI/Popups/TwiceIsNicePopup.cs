@@ -1,7 +1,6 @@
 using System;
 using Wellezo.Core.Util;
 using Wellezo.Casino.Payments;
-using Wellezo.Casino.Dialog;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Tracking.ZTrack;

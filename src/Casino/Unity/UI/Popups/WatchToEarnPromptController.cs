@@ -1,8 +1,5 @@
-using Wellezo.Casino.Messaging;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Utility;
-using Wellezo.Framework;
-using Wellezo.Framework.Model.Core;
 using Wellezo.Poker;
 using Wellezo.Poker.Features.Zade;
 using Wellezo.Poker.UI.Messaging;

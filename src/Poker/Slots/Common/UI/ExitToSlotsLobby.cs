@@ -3,7 +3,6 @@ using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.Popups;
-using Wellezo.Poker.Matchmaking;
 using Wellezo.Poker.Slots;
 using Wellezo.Poker.Slots.Common.Model;
 using Wellezo.Poker.Slots.Common.Smartfox;

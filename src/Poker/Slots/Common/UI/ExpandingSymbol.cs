@@ -3,9 +3,7 @@ using System.Collections;
 using Wellezo.Casino;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Unity;
-using Wellezo.Casino.Memento;
 using Wellezo.Casino.StateMachine;
-using Wellezo.Casino.Unity.UI.SpriteUtilities;
 using Wellezo.Poker.Slots.Common.UI.Popups;
 using Wellezo.Poker.Slots.Common.Smartfox.Packets.Response;
 

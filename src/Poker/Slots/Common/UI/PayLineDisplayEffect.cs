@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Wellezo.Casino.Unity;
-using Wellezo.Slots.EventManagement;
 
 namespace Wellezo.Poker.Slots.Common.UI
 {

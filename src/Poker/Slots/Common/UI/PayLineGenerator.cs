@@ -4,7 +4,6 @@ using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.Assets;
 using Wellezo.Poker.Slots.Common.Model;
-using Wellezo.Slots.EventManagement;
 
 namespace Wellezo.Poker.Slots.Common.UI
 {

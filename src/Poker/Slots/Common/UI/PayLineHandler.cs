@@ -5,10 +5,8 @@ using System.Linq;
 using UnityEngine;
 
 using Wellezo.Casino;
-using Wellezo.Casino.AnimationManagement;
 using Wellezo.Casino.Unity;
 using Wellezo.Poker.Slots.Common.Smartfox.Packets.Response;
-using Wellezo.Slots.EventManagement;
 
 using System.Collections.Generic;
 

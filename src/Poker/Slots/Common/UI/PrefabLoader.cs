@@ -2,7 +2,6 @@ using Wellezo.Casino;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.Assets;
 using Wellezo.Casino.Unity.UI;
-using Wellezo.Casino.Unity.UI.SpriteUtilities;
 
 using UnityEngine;
 

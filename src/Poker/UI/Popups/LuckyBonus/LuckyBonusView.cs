@@ -12,7 +12,6 @@ using Wellezo.Casino.Utility;
 using Wellezo.Poker.Features.LuckyBonus;
 using Wellezo.Poker.Slots.Common.Model;
 using Wellezo.Poker.Slots.Common.UI;
-using Wellezo.Poker.Slots.LuckyBonus;
 
 namespace Wellezo.Poker.UI.Popups.LuckyBonus
 {

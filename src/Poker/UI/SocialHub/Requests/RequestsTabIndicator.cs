@@ -49,7 +49,7 @@ namespace Wellezo.Poker.UI.SocialHub.Requests
 
             foreach (BuddyRequest buddyRequest in buddyRequests)
             {
-                if (buddyRequest.status == BuddyRequest.RequestStatus.Pending)
+                if (buddyRequest.status == BuddyRequest.Status.Pending)
                 {
                     currentCount++;
                 }

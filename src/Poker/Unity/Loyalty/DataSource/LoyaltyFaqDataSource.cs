@@ -1,6 +1,5 @@
 using Wellezo.Casino;
 using System.Collections.Generic;
-using Wellezo.Casino.Feature;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Unity.UI.DynamicTable;
 using Wellezo.Casino.Unity;

@@ -1,5 +1,4 @@
 using Wellezo.Casino;
-using Wellezo.Casino.Feature;
 using Wellezo.Casino.Unity.UI.DynamicTable;
 using Wellezo.Casino.Utility;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.FeatureFramework;
-using Wellezo.Casino.FeatureFramework.Caching;
 using Wellezo.Casino.Utility;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.ObjectPool;

@@ -79,7 +79,7 @@ namespace Wellezo.Poker.Slots.Common.UI.States
         protected void ShowErrorPopup(string title, string body)
         {
             const string prefabName = "Slots_HailCaesar_OneButtonPopup";
-            ButtonHandler okHandler = null;
+            PopupFactory.PopupLoadedHandler okHandler = null;
             
             PopupFactory.instance.CreateOneButtonPopupFromPrefab(prefabName, title, body, PopupFactory.instance.LeftButtonDefault, okHandler);
         }

@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using Wellezo.Casino.FeatureFramework;
+using Wellezo.Casino.Network;
+using Wellezo.Casino.Utility;
+
+namespace Wellezo.Casino.Features.Ftue
+{
+    /// <summary>
+    /// The player's first-time experience: which introductions (FTUE keys) they have already
+    /// seen, as the server keeps them ("ftue": key to seen). Marking a key seen counts at once and
+    /// is sent to the server; when the last unseen key is marked the whole FTUE is done and
+    /// ftueCompleted is raised.
+    /// </summary>
+    [CasinoFeature(FeatureName)]
+    public class FtueFeature : AjaxFeature
+    {
+        public const string FeatureName = "feature.UnifiedClient.FtueFeature";
+        public const string Channel = "Ftue";
+
+        public const string FtueKey = "ftue";
+        public const string HoldemCardKey = "holdemCard";
+
+        public delegate void FtueCompletedHandler();
+
+        public event FtueCompletedHandler ftueCompleted;
+
+        private readonly Dictionary<string, bool> seenKeys = new Dictionary<string, bool>();
+
+        protected override AjaxRequest GetRequest()
+        {
+            return new FtueRequest(FtueRequest.GetAction);
+        }
+
+        protected override bool ValidateResponse(AjaxResponse response)
+        {
+            return AjaxResponse.IsResponseSuccessfulDataNotNullOrEmpty(response)
+                && response.responseData.GetDictionaryCheckable<CheckableDictionary>(FtueKey) != null;
+        }
+
+        protected override void HandleSuccess(AjaxResponse response)
+        {
+            seenKeys.Clear();
+            CheckableDictionary ftue = response.responseData.GetDictionaryCheckable<CheckableDictionary>(FtueKey);
+            foreach (string key in ftue.keys)
+            {
+                seenKeys[key] = ftue.GetBool(key, false);
+            }
+            FinishInitialization(true);
+        }
+
+        protected override void HandleFailure(AjaxResponse response)
+        {
+            Log.instance.Error("FtueError: Feature={0} failed to load, code={1}", FeatureName, response.code);
+            FinishInitialization(false);
+        }
+
+        public bool IsFtueKeySeen(string ftueKey)
+        {
+            bool seen;
+            return seenKeys.TryGetValue(ftueKey, out seen) && seen;
+        }
+
+        /// <summary>
+        /// The hold'em lobby card introduction, after which the other cards are shown.
+        /// </summary>
+        public bool isHoldemCardFtueDone()
+        {
+            return IsFtueKeySeen(HoldemCardKey);
+        }
+
+        public bool IsFtueComplete()
+        {
+            foreach (bool seen in seenKeys.Values)
+            {
+                if (!seen)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        public void MarkFtueKeySeen(string ftueKey)
+        {
+            if (string.IsNullOrEmpty(ftueKey) || IsFtueKeySeen(ftueKey))
+            {
+                return;
+            }
+
+            bool wasComplete = IsFtueComplete();
+            seenKeys[ftueKey] = true;
+
+            FtueRequest request = new FtueRequest(FtueRequest.MarkSeenAction);
+            request.SetFtueKey(ftueKey);
+            request.Send();
+            Log.instance.Channel(Channel, "Marked ftueKey={0} seen", ftueKey);
+
+            if (!wasComplete && IsFtueComplete() && ftueCompleted != null)
+            {
+                ftueCompleted();
+            }
+        }
+
+        private class FtueRequest : AjaxRequest
+        {
+            public const string GetAction = "Ftue_GetFtueData";
+            public const string MarkSeenAction = "Ftue_MarkSeenFtueKey";
+
+            public FtueRequest(string action) : base(action)
+            {
+            }
+
+            public void SetFtueKey(string ftueKey)
+            {
+                AddParameter("ftueKey", ftueKey);
+            }
+        }
+    }
+}
