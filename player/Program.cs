@@ -1,14 +1,15 @@
 // The start of the game without Unity. It does only what the Unity player does: it sets the
-// Resources and data folders, puts the start scene's objects into the scene (the root object with
+// Resources and data folders, loads the start scene "Bootstrap" (whose root object carries
 // PokerBootstrap and the components that Bootstrap.Awake looks up, and the loading screen that
-// PokerBootstrap shows), loads a later scene from its view in Resources when the game asks for it,
-// and runs frames until Application.Quit or until the time given on the command line has passed.
-// All the game's own work starts from the components' Awake.
+// PokerBootstrap shows), loads each later scene the game asks for, and runs frames until
+// Application.Quit or until the time given on the command line has passed. A scene's objects are
+// its view in Resources/Scenes/<name>, as the scene file holds them in the Unity project; all the
+// game's own work starts from their Awake.
 //
 //   Player [--seconds N] [--port P] [--data DIR] [--resources DIR]
 //     --seconds    stop after N seconds of real time (default: run until the app quits)
 //     --port       port of the stand-in game server on 127.0.0.1: replaces the port of every
-//                  address in AppConfig's server list (default: the ports the asset names)
+//                  address in AppConfig's server list (default: the port the asset names)
 //     --data       folder for persistentDataPath and PlayerPrefs (default: UserData next to the program)
 //     --resources  folder that Resources.Load reads (default: Resources next to the program)
 using System;
@@ -19,40 +20,38 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Wellezo.Casino;
 using Wellezo.Casino.Config;
-using Wellezo.Casino.Unity;
-using Wellezo.Casino.Unity.Zdk;
-using Wellezo.Poker.Unity;
 
 namespace Player
 {
     public static class Program
     {
         public const float FrameSeconds = 1f / 30f;
-        public const string StartSceneName = "Bootstrap";
+        public const string StartScene = "Bootstrap";
         public const string ScenesFolder = "Scenes/";
 
         public static int Main(string[] args)
         {
             double seconds = double.PositiveInfinity;
             int port = 0;
-            for (int i = 0; i + 1 < args.Length; i += 2)
+            for (int i = 0; i < args.Length; i += 2)
             {
-                switch (args[i])
+                string value = i + 1 < args.Length ? args[i + 1] : null;
+                switch (value == null ? null : args[i])
                 {
                 case "--seconds":
-                    seconds = double.Parse(args[i + 1], CultureInfo.InvariantCulture);
+                    seconds = double.Parse(value, CultureInfo.InvariantCulture);
                     break;
                 case "--port":
-                    port = int.Parse(args[i + 1], CultureInfo.InvariantCulture);
+                    port = int.Parse(value, CultureInfo.InvariantCulture);
                     break;
                 case "--data":
-                    EngineHost.DataPath = args[i + 1];
+                    EngineHost.DataPath = value;
                     break;
                 case "--resources":
-                    EngineHost.ResourcesPath = args[i + 1];
+                    EngineHost.ResourcesPath = value;
                     break;
                 default:
-                    Console.Error.WriteLine("Player: unknown option " + args[i]);
+                    Console.Error.WriteLine("usage: Player [--seconds N] [--port P] [--data DIR] [--resources DIR]");
                     return 2;
                 }
             }
@@ -63,7 +62,7 @@ namespace Player
         }
 
         /// <summary>
-        /// Points the servers at the port (when given) and loads the start scene.
+        /// Points the servers at the port (when one is given) and loads the start scene.
         /// </summary>
         public static void Start(int port)
         {
@@ -72,11 +71,11 @@ namespace Player
                 PointServersAt(port);
             }
             EngineHost.SceneLoader = LoadSceneObjects;
-            SceneManager.LoadScene(StartSceneName);
+            SceneManager.LoadScene(StartScene);
         }
 
         /// <summary>
-        /// Runs frames at FrameSeconds each until the app quits or seconds of real time have passed,
+        /// Runs frames of FrameSeconds until the app quits or seconds of real time have passed,
         /// then quits as Unity does (OnApplicationQuit to every behaviour, PlayerPrefs saved).
         /// </summary>
         public static void Run(double seconds)
@@ -86,10 +85,10 @@ namespace Player
             {
                 long frameStart = clock.ElapsedMilliseconds;
                 EngineHost.RunFrame(FrameSeconds);
-                int rest = (int)(FrameSeconds * 1000f) - (int)(clock.ElapsedMilliseconds - frameStart);
+                long rest = (long)(FrameSeconds * 1000f) - (clock.ElapsedMilliseconds - frameStart);
                 if (rest > 0)
                 {
-                    Thread.Sleep(rest);
+                    Thread.Sleep((int)rest);
                 }
             }
             if (!EngineHost.QuitRequested)
@@ -101,53 +100,22 @@ namespace Player
             Debug.Log("Player: stopped after " + clock.Elapsed.TotalSeconds.ToString("0.0", CultureInfo.InvariantCulture) + " s");
         }
 
-        /// <summary>
-        /// The start scene's objects are made here; a later scene's objects are its view in
-        /// Resources/Scenes/.
-        /// </summary>
         private static void LoadSceneObjects(string sceneName)
         {
-            if (sceneName == StartSceneName)
-            {
-                CreateStartSceneObjects();
-                return;
-            }
             GameObject view = Resources.Load<GameObject>(ScenesFolder + sceneName);
             if (view == null)
             {
                 Debug.LogError("Player: no view for scene " + sceneName + " in Resources/" + ScenesFolder);
                 return;
             }
+            Debug.Log("Player: loading scene " + sceneName);
             GameObject sceneObject = UnityEngine.Object.Instantiate(view);
-            sceneObject.name = sceneName;
-            Debug.Log("Player: scene " + sceneName + " loaded");
+            sceneObject.name = view.name;
         }
 
         /// <summary>
-        /// What the start scene holds in the Unity project: the loading screen (its view is stored
-        /// inactive, PokerBootstrap shows it) and the root object with PokerBootstrap and the
-        /// components that Bootstrap.Awake looks up.
-        /// </summary>
-        private static void CreateStartSceneObjects()
-        {
-            GameObject loadingScreen = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("LoadingScreen"));
-            loadingScreen.name = "LoadingScreen";
-
-            // Made inactive so that every component and field is in place before the first Awake,
-            // as when Unity loads a scene.
-            GameObject root = new GameObject("PokerBootstrap");
-            root.SetActive(false);
-            root.AddComponent<NetReachabilityMonitor>();
-            root.AddComponent<CasinoZDKComponent>();
-            PokerBootstrap bootstrap = root.AddComponent<PokerBootstrap>();
-            bootstrap.loadingScreen = loadingScreen;
-            Debug.Log("Player: scene " + StartSceneName + " loaded, waking PokerBootstrap");
-            root.SetActive(true);
-        }
-
-        /// <summary>
-        /// The setting that points the game's addresses at the stand-in server: the port of every
-        /// address of AppConfig's server list becomes port.
+        /// The setting that points the game's addresses at the stand-in server: every address of
+        /// AppConfig's server list gets this port.
         /// </summary>
         private static void PointServersAt(int port)
         {

@@ -32,7 +32,7 @@ namespace AssemblyCSharp
         private void OnBuyPageDisplayed(Popup sender, PopupDisplayedEventArgs e)
         {
             //track leagues counter
-            if (buyPagePopup.displaySuccess == BuyPagePopup.TransactionInitResult.SUCCESS_CONDITIONS_MET)
+            if (buyPagePopup.displaySuccess == BuyPagePopup.DisplaySuccess.Complete)
             {
                 TrackLeaguesBuyPageStat();
             }

@@ -1,6 +1,6 @@
 // Stands in for NGUI's UILabel: a widget showing text. It holds the text, the colours (the
-// widget's colour and the gradient's top and bottom) and whether [rrggbb]-style markup in the
-// text is read; nothing is drawn.
+// widget's colour and the gradient's top and bottom), its dynamic font and size, and whether
+// [rrggbb]-style markup in the text is read; nothing is drawn.
 using UnityEngine;
 
 public class UILabel : UIWidget
@@ -9,6 +9,8 @@ public class UILabel : UIWidget
     [SerializeField] private bool mEncoding = true;
     [SerializeField] private Color mGradientTop = Color.white;
     [SerializeField] private Color mGradientBottom = new Color(0.7f, 0.7f, 0.7f);
+    [SerializeField] private Font mTrueTypeFont;
+    [SerializeField] private int mFontSize = 16;
 
     public string text
     {
@@ -40,5 +42,17 @@ public class UILabel : UIWidget
     {
         get { return mGradientBottom; }
         set { mGradientBottom = value; }
+    }
+
+    public Font trueTypeFont
+    {
+        get { return mTrueTypeFont; }
+        set { mTrueTypeFont = value; }
+    }
+
+    public int fontSize
+    {
+        get { return mFontSize; }
+        set { mFontSize = value; }
     }
 }

@@ -23,14 +23,14 @@ namespace Wellezo.Casino.FeatureFramework
         {
             if (isInitialized)
             {
-                FinishInitialization(successful: true, consume: true);
+                FinishInitialization(true, true);
                 return;
             }
 
             request = GetRequest();
             if (request == null)
             {
-                FinishInitialization(successful: false, consume: true);
+                FinishInitialization(false, true);
                 return;
             }
 

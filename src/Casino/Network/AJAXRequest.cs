@@ -111,7 +111,7 @@ namespace Wellezo.Casino.Network
         }
 
 
-        public virtual void Send(AjaxResponseDataValidator validator, AjaxResponseHandler onSuccess, AjaxResponseHandler onFailure)
+        public virtual void Send(AjaxResponseDataValidator validator, AjaxResponseHandler onSuccess = null, AjaxResponseHandler onFailure = null)
         {
             Log.instance.Channel(Channel, "Action={0}, AjaxRequest.Send called w/ callbacks", this.actionName);
             // Clearing the flag allows a request that was cancelled earlier to be sent again.

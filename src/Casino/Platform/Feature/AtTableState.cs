@@ -1,6 +1,8 @@
 using Wellezo.Casino.Smartfox;
 using Wellezo.Casino.StateMachine;
+using Wellezo.Casino.Platform.SmartFox;
 using Wellezo.Casino.Platform.SmartFox.Packets.Request;
+using Wellezo.Casino.Platform.SmartFox.Packets.Response;
 using Wellezo.Poker.Smartfox;
 using Wellezo.Poker.Smartfox.States;
 
@@ -9,8 +11,9 @@ namespace Wellezo.Casino.Platform.Feature
 	/// <summary>
 	/// State of the poker session's state machine while the player is at a table. A request to
 	/// return to the lobby joins the lobby room and hands over to LobbyState, whose join reply
-	/// raises "ReturnedToLobby". Table requests are not taken here: a player changes tables
-	/// through the lobby.
+	/// raises "ReturnedToLobby". A table join the server makes on its own (a tournament moving
+	/// the player) goes to FindingTableState. Table requests are not taken here: a player changes
+	/// tables through the lobby.
 	/// </summary>
 	public class AtTableState : State, IStateEventHandler
 	{
@@ -19,30 +22,60 @@ namespace Wellezo.Casino.Platform.Feature
 			get { return "SFXAtTable"; }
 		}
 
+		private PokerSession session
+		{
+			get
+			{
+				PokerSession pokerSession = SmartfoxConnectionManager.instance.activeSession as PokerSession;
+				parentStateMachine = pokerSession != null ? pokerSession.stateMachine : null;
+				return pokerSession;
+			}
+		}
+
 		public override void OnEnter()
 		{
 			AddEventHandler(PokerStateMachine.RequestLobby, this);
+			PokerSession s = session;
+			if (s != null)
+			{
+				s.AddResponseHandler(JoinOk.Command, OnJoinOk);
+			}
 		}
 
 		public override void OnExit()
 		{
 			RemoveEventHandler(PokerStateMachine.RequestLobby, this);
+			PokerSession s = session;
+			if (s != null)
+			{
+				s.RemoveResponseHandler(JoinOk.Command, OnJoinOk);
+			}
 		}
 
 		public void Execute(State requestingState, string eventKey, object eventData)
 		{
-			PokerSession session = SmartfoxConnectionManager.instance.activeSession as PokerSession;
-			if (session == null)
+			PokerSession s = session;
+			if (s == null)
 			{
 				Log.instance.Error("AtTableState: Got eventKey={0}, but there is no active poker session!", eventKey);
 				return;
 			}
-			parentStateMachine = session.stateMachine;
 
 			SuperJoin joinLobby = new SuperJoin();
-			joinLobby.roomToJoin = session.lobbyId;
-			session.SendMessage(joinLobby);
-			session.stateMachine.RequestState(new LobbyState());
+			joinLobby.roomToJoin = s.lobbyId;
+			s.SendMessage(joinLobby);
+			s.stateMachine.RequestState(new LobbyState());
+		}
+
+		private void OnJoinOk(string commandName, ISmartFoxPacket packet)
+		{
+			JoinOk joinOk = packet as JoinOk;
+			PokerSession s = session;
+			if (joinOk == null || s == null || joinOk.isJoiningLobby)
+			{
+				return;
+			}
+			s.stateMachine.RequestState(new FindingTableState(joinOk, true));
 		}
 	}
 }

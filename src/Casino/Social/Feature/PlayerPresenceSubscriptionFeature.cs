@@ -163,13 +163,13 @@ namespace Wellezo.Casino.Social.Feature
 			}
 
 			friendListFeature.FriendListUpdated += OnFriendListUpdated;
-			FinishInitialization();
+			FinishInitialization(true);
 		}
 
 		private void OnFeatureFailed()
 		{
 			// Shared by both requests: either one failing ends initialization unsuccessfully.
-			FinishInitialization(initSuccess: false);
+			FinishInitialization(false);
 		}
 
 		private void OnFriendListUpdated(FriendListFeature feature)

@@ -251,7 +251,7 @@ namespace Wellezo.Poker.Features.LeaguesV2
 			}
 		}
 
-		public void OptInOut(bool state, AjaxResponseHandler optInOutHandler)
+		public void OptInOut(bool state, AjaxResponseHandler optInOutHandler = null)
 		{
 			// A new opt request cancels the previous one, and its handler replaces the earlier
 			// caller's handler.

@@ -167,7 +167,7 @@ public sealed class ReferralsFeature : AjaxFeature
         /// Fires a flow counter for the referral popup; nothing is sent without a user or
         /// PokerUserData.
         /// </summary>
-        public void TrackReferralActions(object trackClass, object family, object genus, object value, object milestone = null)
+        public void TrackReferralActions(object trackClass, object family, object genus, object value = null, object milestone = null)
         {
             // get the user
             var user = CasinoApp.instance.user;

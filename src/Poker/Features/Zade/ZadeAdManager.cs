@@ -153,7 +153,7 @@ namespace Wellezo.Poker.Features.Zade
 		{
 			// A failed fetch finishes initialization as unsuccessful, so the CanShow checks that
 			// read isInitialized return false.
-			FinishInitialization(finishedSuccessfully: false);
+			FinishInitialization(false);
 		}
 
 		protected override void HandleSuccess(AjaxResponse response)
@@ -166,13 +166,13 @@ namespace Wellezo.Poker.Features.Zade
 			if (!zadeFeatureData.zadeLever)
 			{
 				Log.instance.Channel(ZadeAdManager.Channel, "ZadeLever is set to false.");
-				FinishInitialization(finishedSuccessfully: false);
+				FinishInitialization(false);
 				return;
 			}
 			// The SDK runner is set up before anything is precached. The ad slots are created
 			// against it.
 			SetUpZadeSDK();
-			FinishInitialization(finishedSuccessfully: true);
+			FinishInitialization(true);
 			Bootstrap.instance.AppQuit += OnAppQuitEvent;
 			BehaviorSingleton<ScreenManager>.instance.onScreenLoaded += OnScreenLoaded;
 			Credit.CreditAvailable += OnCreditAvailable;

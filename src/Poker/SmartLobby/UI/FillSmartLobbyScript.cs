@@ -123,7 +123,7 @@ namespace Wellezo.Poker.SmartLobby.UI
 
 		void OnAppResumed()
 		{
-			CasinoApp.instance.features.Request<SmartLobbyFeature>("SmartLobby", null, true);
+			CasinoApp.instance.features.Request<SmartLobbyFeature>("SmartLobby", true);
 		}
 
 		void OnDestroy()

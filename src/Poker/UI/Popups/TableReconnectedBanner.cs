@@ -135,7 +135,7 @@ namespace Wellezo.Poker.UI.Popups {
                 .Kingdom(ZTrackConst.Kingdom.disconnect_banner)
                 .PhylumStrict(Wellezo.Poker.StatTracking.ZTrackUtil.CurrentLocation())
                 .Class(trackClass)
-                .Family(DeviceInformation.DeviceInfo.currentDevice.appVersion.ToString())
+                .Family(Casino.Utility.DeviceInformation.DeviceInfo.currentDevice.appVersion.ToString())
                 .Genus(trackGenus);
         }
 

@@ -46,7 +46,7 @@ namespace Wellezo.Poker.UI.Screens
 			}
 			else
 			{
-				popupName = FeedbackPopup.ClassName;
+				popupName = FeedbackPopup.PopupName;
 			}
 		}
 		private void InitLegacyExperience()
@@ -55,7 +55,7 @@ namespace Wellezo.Poker.UI.Screens
 			// GameSkuVersion. A new version shows the button again. A null value means feedback
 			// was never recorded.
 			string legacyFeedbackGiven = LocalStorage.instance.GetString("FeedBackGiven");
-			popupName = LegacyFeedbackPopup.ClassName;
+			popupName = LegacyFeedbackPopup.PopupName;
 			isActive = true;
 			if (legacyFeedbackGiven != null && legacyFeedbackGiven == WellezoConstants.GameSkuVersion)
 			{

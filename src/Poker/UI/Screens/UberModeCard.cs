@@ -132,7 +132,7 @@ namespace Wellezo.Poker.UI.Screens
                 smallBlind,
                 bigBlind,
                 speed,
-                joinAtMaxBuyIn: false
+                buyInAtMax: false
             );
         }
 
@@ -143,7 +143,7 @@ namespace Wellezo.Poker.UI.Screens
                 smallBlind,
                 bigBlind,
                 speed,
-                joinAtMaxBuyIn: true 
+                buyInAtMax: true 
             );
         }
 

@@ -48,8 +48,8 @@ namespace Wellezo.Poker.UI.Uber {
         }
       };
 
-      // useCached: false forces a new feature fetch instead of reusing the cached one.
-      registry.Request<Uber>(feature => deathSuccessCallback(feature), () => deathFailureCallback(), useCached: false);
+      // refresh: true forces a new feature fetch instead of reusing the cached one.
+      registry.Request<Uber>(feature => deathSuccessCallback(feature), () => deathFailureCallback(), refresh: true);
       
       return handle;
     }

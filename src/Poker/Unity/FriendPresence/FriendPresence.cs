@@ -309,7 +309,7 @@ namespace Wellezo.Poker.Unity.FriendPresence
 			if (ScreenManager.instance.isScreenLoading)
 			{
 				ScreenManager.ScreenLoad onScreenLoaded = null;
-				onScreenLoaded = (string screenName) =>
+				onScreenLoaded = (string screenName, bool loadSuccess) =>
 				{
 					ScreenManager.instance.onScreenLoaded -= onScreenLoaded;
 					DisplaySeatUnavailableBanner(friendSnuid, reasons);
@@ -599,7 +599,7 @@ namespace Wellezo.Poker.Unity.FriendPresence
 		{
 			FriendPresenceFeature friendPresence = CasinoApp.instance.features.GetLoadedFeature<FriendPresenceFeature>("FriendPresenceFeature");
 
-			double currentTime = Utility.CasinoUtility.CurrentEpochTimeSeconds();
+			double currentTime = CasinoUtility.CurrentEpochTimeSeconds();
 			
 			if (friendPresence.buddyBannerTimestamps.ContainsKey(snUid))
 			{
@@ -645,7 +645,7 @@ namespace Wellezo.Poker.Unity.FriendPresence
 				return false;
 			}
 
-			double currentTime = Utility.CasinoUtility.CurrentEpochTimeSeconds();
+			double currentTime = CasinoUtility.CurrentEpochTimeSeconds();
 
 			// check to see if we can show a banner globally
 			double lastAnyBannerTime = friendPresence.timeBetweenBuddyBanners;

@@ -106,7 +106,7 @@ namespace Wellezo.Poker.Unity.FriendPresence
         private void JoinFriend()
         {
             var featureRegistry = CasinoApp.instance.features;
-            var playerPresence = featureRegistry.InvokeOnCached<PlayerPresenceFeature, PlayerPresence>(playerPresenceFeature =>
+            var playerPresence = featureRegistry.InvokeOnCached<PlayerPresenceFeature, Casino.Platform.SmartFox.Packets.Model.PlayerPresence>(playerPresenceFeature =>
                 {
                     return playerPresenceFeature.GetLastKnownPresenceOfPlayer(snuid);
                 });

@@ -186,7 +186,7 @@ namespace  Wellezo.Poker.Unity.Table
             sender.dismissed -= OnBuyInPopupDismissed;
 
             // Ok means the user bought in. Null args also leave the user seated.
-            if(args == null || args.buttonClicked == (int)Popup.ButtonId.Ok)
+            if(args == null || args.buttonClicked == BuyInPopup.DismissedByBuyIn)
             {
                 return;
             }
@@ -208,7 +208,7 @@ namespace  Wellezo.Poker.Unity.Table
             // The user stays seated unless Close was clicked or chips are below the minimum
             // buy-in. For example, with minimumBuyIn 1000: 500 chips stands up after any button,
             // and 2000 chips with a button other than Close stays seated.
-            if(args == null || (args.buttonClicked != (int)Popup.ButtonId.Close && chips >= minimumBuyIn))
+            if(args == null || (args.buttonClicked != Popup.CancelButtonClicked && chips >= minimumBuyIn))
             {
                 return;
             }

@@ -85,7 +85,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
 		}
 
 
-		public void CreatePopup(string popupName, PopupLoadedHandler callback, bool allowMultipleLoading = false)
+		public void CreatePopup(string popupName, PopupLoadedHandler callback = null, bool allowMultipleLoading = false)
 		{
 			CreatePopup(popupName, callback, false, allowMultipleLoading, false);
 		}
@@ -212,7 +212,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
 			currentlyLoadingPopupName = new List<string>();
 		}
 
-		public void CreateBuyInPopup(int seatNumber, PopupLoadedHandler callback)
+		public void CreateBuyInPopup(int seatNumber, PopupLoadedHandler callback = null)
 		{
 			// Buy-in and the other typed popups skip the single-load gate and the loading list
 			// entirely. Each request loads and shows independently.
@@ -427,6 +427,39 @@ namespace Wellezo.Casino.Unity.UI.Popups
 		}
 
 		/// <summary>
+		/// Loads the "OneButtonPersistentPopup" prefab and fills it as CreateOneButtonPopupFromPrefab
+		/// does; the popup's button does not dismiss it.
+		/// </summary>
+		public void CreateOneButtonPersistentPopup(string title, string body, string button1Text, PopupLoadedHandler callback)
+		{
+			AssetManager.instance.Load<GameObject>(this, "OneButtonPersistentPopup", delegate(string name, UnityEngine.Object loadedObject) {
+
+				CasinoUtility.InvokeOnNextFrame(this, delegate() {
+
+					GameObject popup = GameObject.Instantiate(loadedObject) as GameObject;
+
+					OneButtonPersistentPopup popupComp = popup.GetComponent<OneButtonPersistentPopup>();
+					if(null == popupComp)
+					{
+						Log.instance.Error("PopupFactory.CreateOneButtonPersistentPopup encountered popup named={0} missing script component of type={1}, aborting", popup.name, typeof(OneButtonPersistentPopup));
+						return;
+					}
+
+					AddPopupToScreenObject(popup);
+
+					popupComp.titleLabel.text = title;
+					popupComp.bodyLabel.text = body;
+					popupComp.button.GetComponentInChildren<UILabel>().text = button1Text;
+
+					if(callback != null)
+					{
+						callback(popup);
+					}
+				});
+			});
+		}
+
+		/// <summary>
 		/// Creates a popup with no callback. Will call CreateOneButtonTextInputPopup internally with right arguments
 		/// </summary>
 		/// <param name="title">Title - title label of the popup</param>
@@ -624,7 +657,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
 			});
 		}
 
-		public void CreateBanner(string popupName, PopupLoadedHandler callback)
+		public void CreateBanner(string popupName, PopupLoadedHandler callback = null)
 		{
 			AssetManager.instance.Load<GameObject>(this, popupName, delegate(string name, UnityEngine.Object loadedObject) {
 

@@ -109,7 +109,7 @@ namespace Wellezo.Poker.Slots.Common.Smartfox
 			this.gameEvent -= listener.OnGameEvent;
 		}
 
-		private event Wellezo.Casino.StateMachine.State.EventHandler gameEvent;
+		private event System.Action<string, CheckableDictionary> gameEvent;
 		#endregion
 
 	}

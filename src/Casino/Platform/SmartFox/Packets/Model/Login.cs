@@ -7,7 +7,8 @@ using Wellezo.Casino.Platform.SmartFox.Packets.Request;
 namespace Wellezo.Casino.Platform.SmartFox.Packets.Model
 {
 	/// <summary>
-	/// The zone login, &lt;login z='zone'&gt;&lt;nick&gt;zid&lt;/nick&gt;&lt;pword&gt;hash&lt;/pword&gt;&lt;dataObj&gt;...&lt;/dataObj&gt;&lt;/login&gt;.
+	/// The zone login: &lt;login z='zone'&gt; holding &lt;nick&gt;zid&lt;/nick&gt;,
+	/// &lt;pword&gt;hash&lt;/pword&gt; and &lt;dataObj&gt;...&lt;/dataObj&gt;.
 	/// The data object carries the client's details and the variables the web server hands over
 	/// for the game server (phpToSfxVars). The poker zone answers with logOK or logKO.
 	/// </summary>

@@ -1,7 +1,8 @@
 namespace Wellezo.Casino.Platform.SmartFox.Packets.Request
 {
 	/// <summary>
-	/// Asks for the prices of one gift category when sending a gift to a player; the answer is "giftPrices2". Category 0 is the master list.
+	/// Asks for the prices of one gift category when sending a gift to a player; the answer is
+	/// "giftPrices2". Category 0 is the master list.
 	/// </summary>
 	public class GetGiftPrices : XtRequestBase
 	{

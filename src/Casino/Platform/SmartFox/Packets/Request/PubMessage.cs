@@ -3,9 +3,9 @@ using System.Text;
 namespace Wellezo.Casino.Platform.SmartFox.Packets.Request
 {
 	/// <summary>
-	/// Sends a public chat message to the current room, as the system message
-	/// &lt;body action='pubMsg' r='room'&gt;&lt;txt&gt;&lt;![CDATA[text]]&gt;&lt;/txt&gt;&lt;/body&gt;. The server
-	/// passes it to everyone in the room as pubMsg.
+	/// Sends a public chat message to the current room, as the system message pubMsg whose body
+	/// is &lt;txt&gt;&lt;![CDATA[text]]&gt;&lt;/txt&gt;. The server passes it to everyone in the room
+	/// as pubMsg.
 	/// </summary>
 	public class PubMessage : SystemRequestBase
 	{

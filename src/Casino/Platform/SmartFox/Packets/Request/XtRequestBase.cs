@@ -3,7 +3,8 @@ using System.Text;
 namespace Wellezo.Casino.Platform.SmartFox.Packets.Request
 {
 	/// <summary>
-	/// An extension request, &lt;msg t='xt'&gt;&lt;body action='xtReq' r='room'&gt;&lt;![CDATA[&lt;dataObj&gt;...&lt;/dataObj&gt;]]&gt;&lt;/body&gt;&lt;/msg&gt;.
+	/// An extension request: &lt;msg t='xt'&gt;&lt;body action='xtReq' r='room'&gt; holding
+	/// &lt;![CDATA[&lt;dataObj&gt;...&lt;/dataObj&gt;]]&gt;.
 	/// The data object holds the extension name under NameKey, the command under CommandKey and
 	/// the command's parameters as an object under ParamKey; each request fills it in
 	/// PopulateDataObject.

@@ -3,8 +3,8 @@ using Wellezo.Casino.Platform;
 namespace Wellezo.Casino.Platform.SmartFox.Packets.Response
 {
 	/// <summary>
-	/// A public chat message in the room, sent by the server as the system message
-	/// &lt;body action='pubMsg' r='room'&gt;&lt;user id='sender'/&gt;&lt;txt&gt;&lt;![CDATA[text]]&gt;&lt;/txt&gt;&lt;/body&gt;.
+	/// A public chat message in the room, sent by the server as the system message pubMsg whose
+	/// body is &lt;user id='sender'/&gt;&lt;txt&gt;&lt;![CDATA[text]]&gt;&lt;/txt&gt;.
 	/// </summary>
 	[SmartFoxPacket]
 	public class PubMessage : XmlResponseBase, ISmartFoxXmlResponsePacket

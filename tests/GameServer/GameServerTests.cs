@@ -25,7 +25,8 @@ namespace Tests.GameServer
 
         /// <summary>
         /// J02: the pre-auth config gives the anonymous id sent on later requests, the levers go
-        /// into the configuration and the Facebook app id feature takes the server's ids.
+        /// into the configuration and the Facebook app id feature takes the server's ids when the
+        /// active server is set.
         /// </summary>
         [Fact]
         public void StartConfigurationComesFromTheServer()
@@ -44,12 +45,15 @@ namespace Tests.GameServer
                 appIdFeature = f;
                 ready++;
             });
-            RunFramesUntil(() => ready == 3 && appIdFeature.appId != null);
+            RunFramesUntil(() => ready == 3);
+            // The app id is asked for whenever the active server changes (J85).
+            ServerConfig.activeServer = ServerConfig.activeServer;
+            RunFramesUntil(() => appIdFeature.appId == StandIn.Web.AjaxService.FacebookAppId);
 
             Assert.NotNull(UserData.anonymousId);
             Assert.NotEqual("1", UserData.anonymousId.zLiveId);
             Assert.Equal("ServerDriven", CasinoApp.instance.levers.Get<string>("feature.UnifiedClient.heartbeatType", null));
-            Assert.Equal(StandIn.Web.AjaxService.FacebookAppId, appIdFeature.appId);
+            Assert.Equal(StandIn.Web.AjaxService.GameId, appIdFeature.gameId);
         }
 
         /// <summary>
