@@ -13,7 +13,7 @@
 //     --data       folder for persistentDataPath and PlayerPrefs (default: UserData next to the program)
 //     --resources  folder that Resources.Load reads (default: Resources next to the program)
 using System;
-using System.Diagnostics;
+using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Globalization;
 using System.Threading;
 using UnityEngine;
