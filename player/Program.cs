@@ -15,6 +15,7 @@
 using System;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Globalization;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -28,6 +29,7 @@ namespace Player
         public const float FrameSeconds = 1f / 30f;
         public const string StartScene = "Bootstrap";
         public const string ScenesFolder = "Scenes/";
+        public const string ScriptsAssembly = "Assembly-CSharp";
 
         public static int Main(string[] args)
         {
@@ -62,10 +64,14 @@ namespace Player
         }
 
         /// <summary>
-        /// Points the servers at the port (when one is given) and loads the start scene.
+        /// Loads the game's scripts, points the servers at the port (when one is given) and loads
+        /// the start scene.
         /// </summary>
         public static void Start(int port)
         {
+            // Unity loads the game's scripts before the first scene: the scene's components are
+            // found by name in the loaded assemblies.
+            Assembly.Load(ScriptsAssembly);
             if (port > 0)
             {
                 PointServersAt(port);

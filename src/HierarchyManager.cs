@@ -22,9 +22,31 @@ public class HierarchyManager : MonoBehaviour
         get { return calculator; }
     }
 
+    void Awake()
+    {
+        _instance = this;
+        SetupCalculator();
+        SetupAutomationServerCommands();
+        socket = new HierarchySocketCommunicationServer(this);
+        LookForConnections();
+    }
+
     void Start()
     {
         Destroy(this);
+    }
+
+    void OnDestroy()
+    {
+        if (_instance == this)
+        {
+            _instance = null;
+        }
+        if (socket != null)
+        {
+            socket.Close();
+            socket = null;
+        }
     }
 
     protected virtual void SetupAutomationServerCommands()
@@ -56,10 +78,20 @@ public class HierarchyManager : MonoBehaviour
 
 	public void LateUpdate()
 	{
+		// Commands arrive on the socket's thread and run here, on the main thread.
+		IAutomationServerResponse command = System.Threading.Interlocked.Exchange(ref callback, null);
+		if (command != null)
+		{
+			StartCoroutine(command.Execute());
+		}
 	}
 
+    /// <summary>
+    /// Gives a driver timeout seconds to connect; with none connected by then the server closes.
+    /// </summary>
     public void LookForConnections()
     {
+        StartCoroutine(CloseWindow());
     }
 
     IEnumerator CloseWindow()
@@ -72,15 +104,30 @@ public class HierarchyManager : MonoBehaviour
         if (!socket.IsSocketActive())
         {
             socket.Close();
+            socket = null;
             Destroy(this);
         }
     }
 
     public void TellServer(string message)
     {
+        socket.SocketWrite(message);
     }
 
+    /// <summary>
+    /// The command's name is the text before the first ':'; the command reads its arguments from
+    /// the whole line. It runs in the next LateUpdate, and its reply goes back through TellServer.
+    /// </summary>
     public void ParseDriverCommand(string cmd)
     {
+        factoryMethod factory;
+        if (commandAbstractFactory.TryGetValue(cmd.Split(':')[0], out factory))
+        {
+            callback = factory(calculator, TellServer, cmd);
+        }
+        else
+        {
+            Debug.LogWarning("HierarchyManager.ParseDriverCommand unknown command: " + cmd);
+        }
     }
 }

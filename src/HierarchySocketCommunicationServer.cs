@@ -15,6 +15,7 @@ public class HierarchySocketCommunicationServer : IHierarchySocketCommunication
         server = new TCPSocketServer(port, maxConnections);
         server.messageListener += Log;
         server.messageListener += SocketRead;
+        server.connectionClosed += SocketClosed;
         server.Start();
     }
 

@@ -14,8 +14,11 @@ namespace Tests.Users
     /// Each test runs the game as the poker app (PokerApp, whose user data is PokerUserData) with
     /// fresh player prefs, and with the active server pointed at a listener on 127.0.0.1. What it
     /// replaces (app, server, storage) is put back afterwards. Without an AppConfig in the
-    /// resources, one naming the poker app is written to a folder of the test's own.
+    /// resources, one naming the poker app is written to a folder of the test's own. The tests
+    /// share the engine scene, so they run one at a time (one collection, also when this area's
+    /// tests are built alone).
     /// </summary>
+    [Collection("Engine")]
     public abstract class UsersTestBase : IDisposable
     {
         private static readonly FieldInfo AppField = typeof(CasinoApp).GetField("internalInstance", BindingFlags.NonPublic | BindingFlags.Static);

@@ -114,7 +114,7 @@ namespace Wellezo.Poker.Features.FriendPresence
 
         private void OnPartyInviteReply(string commandName, ISmartFoxPacket packet)
         {
-            PartyInviteReplyReceived reply = packet as PartyInviteReplyReceived;
+            PartyInviteAnswer reply = packet as PartyInviteAnswer;
             if (reply == null)
             {
                 return;
@@ -182,7 +182,7 @@ namespace Wellezo.Poker.Features.FriendPresence
 
             RemoveResponseHandlers(session);
             session.AddResponseHandler(PartyInvite.Command, OnPartyInvite);
-            session.AddResponseHandler(PartyInviteReplyReceived.Command, OnPartyInviteReply);
+            session.AddResponseHandler(PartyInviteAnswer.Command, OnPartyInviteReply);
             session.AddResponseHandler(PartyDead.Command, OnPartyDead);
         }
 
@@ -194,7 +194,7 @@ namespace Wellezo.Poker.Features.FriendPresence
             }
 
             session.RemoveResponseHandler(PartyInvite.Command, OnPartyInvite);
-            session.RemoveResponseHandler(PartyInviteReplyReceived.Command, OnPartyInviteReply);
+            session.RemoveResponseHandler(PartyInviteAnswer.Command, OnPartyInviteReply);
             session.RemoveResponseHandler(PartyDead.Command, OnPartyDead);
         }
 

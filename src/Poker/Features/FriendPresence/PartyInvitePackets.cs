@@ -82,7 +82,7 @@ namespace Wellezo.Poker.Features.FriendPresence
     /// "partyInviteReply": another member of the party answered.
     /// </summary>
     [SmartFoxPacket]
-    public class PartyInviteReplyReceived : PartyResponseBase
+    public class PartyInviteAnswer : PartyResponseBase
     {
         public const string Command = "partyInviteReply";
 

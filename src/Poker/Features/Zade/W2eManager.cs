@@ -160,7 +160,7 @@ namespace Wellezo.Poker.Features.Zade {
 			zTrackReport.Phylum(ZTrackConst.Phylum.zade_w2e);
 			
 			grantValidator.GrantComplete += OnGrantComplete;
-			LuckyBonusView.OnLuckyBonusDismissed += OnLuckyBonusDismissed;
+			LuckyBonusView.AnyLuckyBonusDismissed += OnLuckyBonusDismissed;
 			
 			//This schedules an update to happen once we're in the Update & begin Precaching
 			CasinoUtility.InvokeOnNextFrame(this, SendDataNotification);
@@ -180,7 +180,7 @@ namespace Wellezo.Poker.Features.Zade {
 			// Pending callbacks receive false.
 			DisposeAllVideos();
 			
-			LuckyBonusView.OnLuckyBonusDismissed -= OnLuckyBonusDismissed;
+			LuckyBonusView.AnyLuckyBonusDismissed -= OnLuckyBonusDismissed;
 			grantValidator.GrantComplete -= OnGrantComplete;
 			grantValidator.Dispose();
 			grantValidator = null;

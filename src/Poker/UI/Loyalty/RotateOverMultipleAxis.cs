@@ -21,6 +21,11 @@ public class RotateOverMultipleAxis : Behavior
         isRotating = true;
     }
 
+    public void StopRotating()
+    {
+        isRotating = false;
+    }
+
     private void Update()
     {
         if (!isRotating)

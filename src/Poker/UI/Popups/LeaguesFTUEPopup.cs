@@ -120,7 +120,7 @@ namespace Wellezo.Poker.UI.Popups {
 
       // Load Grand Prize Image
       if (currentSeason.sweepstakesGrandPrize != null) {
-        AssetManager.instance.LoadExternalAsset<Texture2D>(this, currentSeason.sweepstakesGrandPrize.imageUrl, this.GrandPrizeLoaded);
+        AssetManager.instance.LoadExternalAsset<Texture2D>(this, currentSeason.sweepstakesGrandPrize.imageUrl, this.GrandPrizeLoaded, DefaultCacheStrategy.Name);
       }
 
       int count = this.normalPrizeTextures.Length;
@@ -132,7 +132,7 @@ namespace Wellezo.Poker.UI.Popups {
           break;
         }
 
-        AssetManager.instance.LoadExternalAsset<Texture2D>(this, sweepstakesPrizes[i].imageUrl, this.SweepstakesPrizeLoaded);
+        AssetManager.instance.LoadExternalAsset<Texture2D>(this, sweepstakesPrizes[i].imageUrl, this.SweepstakesPrizeLoaded, DefaultCacheStrategy.Name);
       }
     }
 

@@ -81,7 +81,7 @@ namespace Wellezo.Poker.Unity.Leagues
 			string zoneGroup = null;
 			string screen = ScreenManager.instance.GetCurrentScreen();
 
-			if (screen == nameof(LobbyScreen))
+			if (screen == "LobbyScreen")
 			{
 				zoneGroup = "lobby";
 			}

@@ -406,7 +406,7 @@ namespace Wellezo.Poker.Unity.Leagues
                 return;
             }
 
-            global::Wellezo.Poker.Features.Leagues.LeaguesFeature.BadgeImageData imageData = leaguesFeature.GetImageForSubTier(subTier);
+            global::Wellezo.Poker.Features.Leagues.LeaguesFeature.BadgeImageData imageData = leaguesFeature.GetImageForSubTier(false, subTier);
             if (imageData == null)
             {
                 global::Wellezo.Casino.Singleton<global::Wellezo.Casino.Log>.instance.Error("Badge image data for subtier={0} is null", subTier);

@@ -73,7 +73,7 @@ namespace Wellezo.Poker.Unity.Leagues
       }
       else
       {
-        this.timeRemainingLabel.countdownTimeInSeconds = leaguesFeature.interval.timeRemainingInSeconds;
+        this.timeRemainingLabel.countdownTimeInSeconds = (long)leaguesFeature.interval.timeRemainingInSeconds;
       }
 
       int currentTier = leaguesFeature.currentTier;
@@ -200,7 +200,7 @@ namespace Wellezo.Poker.Unity.Leagues
       }
       else
       {
-        this.timeRemainingLabel.countdownTimeInSeconds = leaguesFeature.interval.timeRemainingInSeconds;
+        this.timeRemainingLabel.countdownTimeInSeconds = (long)leaguesFeature.interval.timeRemainingInSeconds;
       }
 
       int currentTier = leaguesFeature.currentTier;

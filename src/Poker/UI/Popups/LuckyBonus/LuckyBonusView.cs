@@ -92,6 +92,11 @@ namespace Wellezo.Poker.UI.Popups.LuckyBonus
         public int winAnimationDelayInMilliseconds = 600; // et a delay for sparkles, win labels into view etc. to happen as machine stops
         public delegate void LuckyBonusDimissedHandler();
         public event LuckyBonusDimissedHandler OnLuckyBonusDismissed;
+        /// <summary>
+        /// Raised with isMega when any lucky bonus popup is dismissed, for listeners that hold no
+        /// view (W2eManager).
+        /// </summary>
+        public static event System.Action<bool> AnyLuckyBonusDismissed;
 
         /// <summary>
         /// Workaround to maintain state for clicking of the pay table button since Underlying games are singletons. 
@@ -260,6 +265,10 @@ namespace Wellezo.Poker.UI.Popups.LuckyBonus
             if (OnLuckyBonusDismissed != null)
             {
                 OnLuckyBonusDismissed();
+            }
+            if (AnyLuckyBonusDismissed != null)
+            {
+                AnyLuckyBonusDismissed(isMega);
             }
 
             return PopupDismissedEventArgs.EmptyInstance;

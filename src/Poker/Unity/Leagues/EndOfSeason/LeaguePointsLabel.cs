@@ -43,7 +43,7 @@ namespace Wellezo.Poker.Unity.Leagues.EndOfSeason
 			}
 			else
 			{
-				leaguesPoints = leaguesFeature.previousSeasonLeaguePoints;
+				leaguesPoints = (long)leaguesFeature.previousSeasonLeaguePoints;
 			}
 
 			// Formatted in short currency style rather than as a raw count.

@@ -28,7 +28,7 @@ namespace Wellezo.Poker.Unity.Leagues.EndOfSeason
 		private void OnLeaguesFeatureInitialized(LeaguesFeature leaguesFeature)
 		{
 			// Points from the season just ended decide which in-game prizes are listed.
-			dataSource.SetLeaguePointAmount(leaguesFeature.previousSeasonLeaguePoints);
+			dataSource.SetLeaguePointAmount((long)leaguesFeature.previousSeasonLeaguePoints);
 		}
 		
 		private void OnLeaguesFeatureFailed()

@@ -106,7 +106,7 @@ namespace Wellezo.Poker.Unity.Leagues.EndOfSeason
 				SweepstakesInformation info = leaguesFeature.sweepstakesInformation;
 				if (info != null)
 				{
-					sweestakesEntries = info.sweepstakesEntries;
+					sweestakesEntries = (long)info.sweepstakesEntries;
 				}
 				
 				headerLabel.text = sweepstakesEosTexts.header;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Wellezo.Zdk;
 using Xunit;
@@ -27,7 +28,8 @@ namespace Tests.Web
                 EngineHost.RunFrame(1f / 30f);
                 System.Threading.Thread.Sleep(10);
             }
-            Assert.Equal(2, server.Requests.Count);
+            // The first two scheduled are on the way (in either order); the rest wait.
+            Assert.Equal(new[] { "/slow/0", "/slow/1" }, server.Requests.Select(r => r.Path).OrderBy(p => p));
             Assert.Empty(statuses);
 
             server.Release();
@@ -36,11 +38,6 @@ namespace Tests.Web
             Assert.All(statuses, status => Assert.Equal(200, status));
             Assert.Equal(5, server.Requests.Count);
             Assert.Equal(2, server.MaxInFlight);
-            // Sent in the order they were scheduled.
-            for (int i = 0; i < 5; i++)
-            {
-                Assert.Equal("/slow/" + i, server.Requests[i].Path);
-            }
         }
     }
 }

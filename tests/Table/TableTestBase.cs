@@ -41,21 +41,26 @@ namespace Tests.Table
             Directory.CreateDirectory(dataPath);
             EngineHost.DataPath = dataPath;
 
-            // The app settings the game reads from Resources: the poker app, with the table feature's
-            // switch on.
+            // The app settings the game reads from Resources, unless an earlier test has loaded them
+            // (AppConfig keeps the first it reads): the poker app, no extra levers.
             previousResourcesPath = EngineHost.ResourcesPath;
-            string resources = Path.Combine(dataPath, "Resources");
-            Directory.CreateDirectory(resources);
-            File.WriteAllText(Path.Combine(resources, "AppConfig.asset.json"),
-                "{\"type\":\"Wellezo.Casino.Config.AppConfig\",\"fields\":{\"appClass\":\"Wellezo.Poker.PokerApp, Assembly-CSharp\",\"featureLevers\":[\"" + PokerTableFeature.Name + "\"]}}");
-            EngineHost.ResourcesPath = resources;
+            if (AppConfig.instance == null)
+            {
+                string resources = Path.Combine(dataPath, "Resources");
+                Directory.CreateDirectory(resources);
+                File.WriteAllText(Path.Combine(resources, "AppConfig.asset.json"),
+                    "{\"type\":\"Wellezo.Casino.Config.AppConfig\",\"fields\":{\"appClass\":\"Wellezo.Poker.PokerApp, Assembly-CSharp\",\"featureLevers\":[]}}");
+                EngineHost.ResourcesPath = resources;
+            }
 
             previousStorage = LocalStorage.IsInstanceValid() ? LocalStorage.instance : null;
             LocalStorage.instance = new PlayerPrefsStorage();
 
             previousApp = AppField.GetValue(null);
             AppField.SetValue(null, new PokerApp());
-            // Features are built only for the apps listed here; the game's own are "Casino".
+            // The table feature's switch is on, and features are built only for the apps listed in
+            // "client.fallbackApps" (the game's own are "Casino"): the levers the server would send.
+            CasinoApp.instance.levers.Set(PokerTableFeature.Name, true);
             CasinoApp.instance.levers.Set("client.fallbackApps", new[] { "Casino" });
         }
 

@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Wellezo.Casino;
-using Wellezo.Casino.Config;
 using Xunit;
 
 namespace Tests.Web
@@ -14,27 +12,17 @@ namespace Tests.Web
 
     /// <summary>
     /// Each web test gets a fresh engine scene, a listener on 127.0.0.1 and the active server
-    /// pointed at it (the one before is put back afterwards). Without an AppConfig in the
-    /// resources, one naming the base app is written to a folder of the test's own.
+    /// pointed at it (the one before is put back afterwards).
     /// </summary>
     [Collection("Engine")]
     public abstract class WebTestBase : IDisposable
     {
         protected readonly ListenerServer server = new ListenerServer();
-        private readonly ServerConfig.Server previousServer;
+        private readonly ServerConfig.Server previousServer = ServerConfig.activeServer;
 
         protected WebTestBase()
         {
             EngineHost.Reset();
-            if (AppConfig.instance == null)
-            {
-                string folder = Path.Combine(Path.GetTempPath(), "web-tests-resources-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(folder);
-                File.WriteAllText(Path.Combine(folder, "AppConfig.asset.json"),
-                    "{\"type\":\"Wellezo.Casino.Config.AppConfig\",\"fields\":{\"appClass\":\"Wellezo.Casino.CasinoApp\",\"featureLevers\":[]}}");
-                EngineHost.ResourcesPath = folder;
-            }
-            previousServer = ServerConfig.activeServer;
             string root = server.BaseUrl;
             ServerConfig.activeServer = new ServerConfig.Server("listener", root, root + "/ajax", root + "/img", root + "/api");
         }
@@ -46,10 +34,7 @@ namespace Tests.Web
 
         public void Dispose()
         {
-            if (previousServer != null)
-            {
-                ServerConfig.activeServer = previousServer;
-            }
+            ServerConfig.activeServer = previousServer;
             EngineHost.Reset();
             server.Dispose();
         }
