@@ -66,14 +66,14 @@ public class NetworkTestHarness : Wellezo.Casino.Unity.Behavior
 					{
 						isSuspended = false;
 						
-						SendMessageToAll("OnApplicationPause", true);
+						SendMessageToAll("OnApplicationPause", false);
 					}
 				}
 				else if (GUI.Button(secondRect, "Suspend Application"))
 				{
 					isSuspended = true;
 					
-					SendMessageToAll("OnApplicationPause", false);
+					SendMessageToAll("OnApplicationPause", true);
 				}
 				
 				if (GUI.Button(thirdRect, "Load Bootstrap"))

@@ -105,11 +105,12 @@ public class TCPSocketServer
     private void AcceptCallback(IAsyncResult ar)
     {
         Socket listener = (Socket)ar.AsyncState;
-        Socket handler = listener.EndAccept(ar);
         if (!isAlive)
         {
+            //Stop closed the listener, which ends the pending accept
             return;
         }
+        Socket handler = listener.EndAccept(ar);
         
         //create the state object
         TcpClientData client = new TcpClientData();
@@ -131,7 +132,16 @@ public class TCPSocketServer
         //retrieve the state object and the handler socket from the asynchronous state object.
         TcpClientData client = (TcpClientData)ar.AsyncState;
         Socket handler = client.workSocket;
-        int bytesRead = handler.EndReceive(ar);
+        int bytesRead = 0;
+        try
+        {
+            bytesRead = handler.EndReceive(ar);
+        }
+        catch (Exception)
+        {
+            //the socket was closed here (Stop, or a send found it disconnected) or reset by the
+            //client: the client is gone, as when it closes
+        }
         if (bytesRead > 0)
         {
             client.sb.Append(Encoding.ASCII.GetString(client.buffer, 0, bytesRead));

@@ -3,7 +3,6 @@ using Wellezo.Casino;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker.Features.Challenges;
 using Wellezo.Poker.Features.Challenges.DataModels;
-using UnityEngine;
 using Xunit;
 
 namespace Tests.UI
@@ -13,6 +12,7 @@ namespace Tests.UI
     /// server's answer to Challenges_GetChallengesData and tells the server of the introductions
     /// the player has seen.
     /// </summary>
+    [Collection(UiCollection.Name)]
     public class ChallengesFeatureTests : UiTestBase
     {
         private const string Answer =
@@ -31,8 +31,6 @@ namespace Tests.UI
             ChallengesFeature loaded = null;
             bool failed = false;
             CasinoApp.instance.features.Request<ChallengesFeature>(feature => loaded = feature, () => failed = true);
-            EngineHost.RunUntil(() => loaded != null || failed, 3f);
-            System.Console.WriteLine("DBG calls=" + string.Join(",", server.Calls.ConvertAll(c => c.Key)) + " frame=" + UnityEngine.Time.frameCount + " cached=" + (CasinoApp.instance.features.GetCached<ChallengesFeature>() != null));
             RunFramesUntil(() => loaded != null || failed);
 
             Assert.False(failed);

@@ -16,6 +16,16 @@ using Xunit;
 namespace Tests.UI
 {
     /// <summary>
+    /// The UI tests share the engine's frames, the app and the packet maps, so they run one at a
+    /// time.
+    /// </summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class UiCollection
+    {
+        public const string Name = "UI";
+    }
+
+    /// <summary>
     /// Each test runs as the poker app with fresh player prefs and the active server pointed at a
     /// listener on 127.0.0.1 that answers each AJAX action with what the test gives. What it
     /// replaces (app, server, storage, engine scene) is put back afterwards.

@@ -9,6 +9,7 @@ namespace Tests.UI
     /// A messaging popup pushed by the game server ("umtPopup", JSON xt) is read by the game's
     /// packet processor into the popup data the SmartFox messaging manager shows.
     /// </summary>
+    [Collection(UiCollection.Name)]
     public class UmtPopupTests
     {
         public UmtPopupTests()

@@ -426,7 +426,7 @@ namespace Wellezo.Poker.Smartfox.States
 
             TableConfiguration.GameType gameType = TableConfiguration.ParseGameType(tableData.GetString(TableConfiguration.GameTypeKey, null), TableConfiguration.GameType.Challenge);
             PokerStateMachine machine = session.stateMachine;
-            machine.RequestState(new LobbyState());
+            machine.RequestState(new Wellezo.Casino.Platform.Feature.AtTableState());
             machine.SendEvent(gameType == TableConfiguration.GameType.Jump ? PokerStateMachine.JoinedJumpTable : PokerStateMachine.JoinedNormalTable, tableData);
         }
 
