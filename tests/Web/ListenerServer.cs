@@ -13,8 +13,9 @@ namespace Tests.Web
 {
     /// <summary>
     /// An HTTP listener on 127.0.0.1 for the web tests: it records every request and answers with
-    /// what Respond returns. After Hold, answers wait until Release; MaxInFlight is the most
-    /// requests it was answering at once.
+    /// what Respond returns. After Hold(path), requests to that path wait until Release;
+    /// MaxInFlight is the most of them it was answering at once. (Features left subscribed by
+    /// earlier tests may send their own requests here: tests look at their own paths.)
     /// </summary>
     public sealed class ListenerServer : IDisposable
     {
@@ -29,6 +30,7 @@ namespace Tests.Web
         private readonly HttpListener listener = new HttpListener();
         private readonly List<Received> received = new List<Received>();
         private readonly ManualResetEventSlim released = new ManualResetEventSlim(true);
+        private string heldPath;
         private int inFlight;
 
         public Func<Received, KeyValuePair<int, string>> Respond = r => new KeyValuePair<int, string>(200, "{}");
@@ -57,12 +59,19 @@ namespace Tests.Web
 
         public int MaxInFlight { get; private set; }
 
-        public List<Received> Requests
+        public List<Received> RequestsTo(string pathStart)
         {
-            get { lock (received) { return new List<Received>(received); } }
+            lock (received)
+            {
+                return received.FindAll(r => r.Path.StartsWith(pathStart, StringComparison.Ordinal));
+            }
         }
 
-        public void Hold() { released.Reset(); }
+        public void Hold(string pathStart)
+        {
+            heldPath = pathStart;
+            released.Reset();
+        }
 
         public void Release() { released.Set(); }
 
@@ -73,18 +82,25 @@ namespace Tests.Web
             request.Path = context.Request.Url.AbsolutePath;
             request.Query = context.Request.QueryString;
             request.Form = HttpUtility.ParseQueryString(new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd());
+            bool held = heldPath != null && request.Path.StartsWith(heldPath, StringComparison.Ordinal);
             lock (received)
             {
                 received.Add(request);
-                MaxInFlight = Math.Max(MaxInFlight, ++inFlight);
+                if (held)
+                {
+                    MaxInFlight = Math.Max(MaxInFlight, ++inFlight);
+                }
             }
 
-            released.Wait(TimeSpan.FromSeconds(20));
-            KeyValuePair<int, string> answer = Respond(request);
-            lock (received)
+            if (held)
             {
-                inFlight--;
+                released.Wait(TimeSpan.FromSeconds(20));
+                lock (received)
+                {
+                    inFlight--;
+                }
             }
+            KeyValuePair<int, string> answer = Respond(request);
             byte[] bytes = Encoding.UTF8.GetBytes(answer.Value);
             context.Response.StatusCode = answer.Key;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);

@@ -26,9 +26,8 @@ namespace Tests.Web
             Assert.True(answer.success);
             Assert.Equal(7, answer.responseData.GetDictionaryCheckable<Wellezo.Casino.Utility.CheckableDictionary>("levers").GetInt("x", 0));
 
-            ListenerServer.Received sent = server.Requests.Single();
+            ListenerServer.Received sent = server.RequestsTo("/ajax/Config_Levers.php").Single();
             Assert.Equal("POST", sent.Method);
-            Assert.Equal("/ajax/Config_Levers.php", sent.Path);
             Assert.Equal(((int)DeviceInfo.currentDevice.platformId).ToString(), sent.Query["platformid"]);
             Assert.Equal(DeviceInfo.currentDevice.uniqueDeviceId, sent.Query["ipid"]);
             Assert.Equal(DeviceInfo.currentDevice.resolutionSize, sent.Query["resolution"]);
@@ -55,9 +54,8 @@ namespace Tests.Web
             Assert.True(answer.wasSuccessful);
             Assert.Equal(1, answer.payload.GetArrayCheckable("sfxlist").Count);
 
-            ListenerServer.Received sent = server.Requests.Single();
+            ListenerServer.Received sent = server.RequestsTo("/ep.php").Single();
             Assert.Equal("POST", sent.Method);
-            Assert.Equal("/ep.php", sent.Path);
             Assert.Equal("SFX", sent.Query["cmd"]);
             Assert.False(string.IsNullOrEmpty(sent.Query["zsig"]));
             Assert.Equal(DeviceInfo.currentDevice.deviceModel.Replace(",", string.Empty), sent.Query["model"]);
@@ -79,8 +77,9 @@ namespace Tests.Web
             Assert.False(failure.wasSuccessful);
             Assert.Equal(0, failure.errorCode);
             // The first attempt and the three retries of the default backoff.
-            Assert.Equal(4, server.Requests.Count);
-            Assert.All(server.Requests, r => Assert.Equal("SFX", r.Query["cmd"]));
+            List<ListenerServer.Received> sent = server.RequestsTo("/ep.php");
+            Assert.Equal(4, sent.Count);
+            Assert.All(sent, r => Assert.Equal("SFX", r.Query["cmd"]));
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Tests.Web
         {
             WebRequestManager manager = WebRequestManager.Singleton;
             manager.MaxConcurrentRequests = 2;
-            server.Hold();
+            server.Hold("/slow/");
 
             List<int> statuses = new List<int>();
             for (int i = 0; i < 5; i++)
@@ -22,21 +22,21 @@ namespace Tests.Web
                 manager.ScheduleRequest(request);
             }
 
-            RunFramesUntil(() => server.Requests.Count >= 2, 5f);
+            RunFramesUntil(() => server.RequestsTo("/slow/").Count >= 2, 5f);
             for (int frame = 0; frame < 10; frame++)
             {
                 EngineHost.RunFrame(1f / 30f);
                 System.Threading.Thread.Sleep(10);
             }
             // The first two scheduled are on the way (in either order); the rest wait.
-            Assert.Equal(new[] { "/slow/0", "/slow/1" }, server.Requests.Select(r => r.Path).OrderBy(p => p));
+            Assert.Equal(new[] { "/slow/0", "/slow/1" }, server.RequestsTo("/slow/").Select(r => r.Path).OrderBy(p => p));
             Assert.Empty(statuses);
 
             server.Release();
             RunFramesUntil(() => statuses.Count == 5);
 
             Assert.All(statuses, status => Assert.Equal(200, status));
-            Assert.Equal(5, server.Requests.Count);
+            Assert.Equal(5, server.RequestsTo("/slow/").Count);
             Assert.Equal(2, server.MaxInFlight);
         }
     }

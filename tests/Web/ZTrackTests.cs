@@ -21,11 +21,11 @@ namespace Tests.Web
             // A strict level left empty: logged, not sent.
             new ZTrackReport().Counter(ZTrackConst.Counter.table).KingdomStrict(null).Genus(ZTrackConst.Genus.view).Report();
 
-            RunFramesUntil(() => server.Requests.Count > 0);
+            string path = "/" + ZTrackDispatcher.Endpoint;
+            RunFramesUntil(() => server.RequestsTo(path).Count > 0);
 
-            ListenerServer.Received sent = server.Requests.Single();
+            ListenerServer.Received sent = server.RequestsTo(path).Single();
             Assert.Equal("POST", sent.Method);
-            Assert.Equal("/" + ZTrackDispatcher.Endpoint, sent.Path);
             List<object> stats = (List<object>)Json.Deserialize(sent.Form[ZTrackDispatcher.StatsField]);
             Assert.Equal(2, stats.Count);
 
