@@ -180,6 +180,7 @@ namespace Wellezo.Poker
         public void BeginAuthFlow(AuthFlowTracker.AuthFlowSource source)
         {
             authFlowSource = source;
+            AuthFlowTracker.instance.BeginAuthFlow(source);
             SubscribeToUser(CasinoApp.instance.user);
         }
 

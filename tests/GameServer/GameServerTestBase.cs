@@ -78,6 +78,7 @@ namespace Tests.GameServer
             {
                 ServerConfig.activeServer = previousServer;
             }
+            CasinoApp.instance.features.ClearAllCached();
             AppField.SetValue(null, previousApp);
             LocalStorage.instance = previousStorage;
             EngineHost.Reset();

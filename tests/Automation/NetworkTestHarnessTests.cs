@@ -1,0 +1,69 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using UnityEngine;
+using Wellezo.Casino.Platform.SmartFox;
+using Wellezo.Casino.Smartfox;
+using Xunit;
+using UserInfoResponse = Wellezo.Casino.Platform.SmartFox.Packets.Response.UserInfo;
+
+namespace Tests.Automation
+{
+    [Collection(AutomationCollection.Name)]
+    public sealed class NetworkTestHarnessTests
+    {
+        /// <summary>
+        /// The harness's "Set Packet Drop Rate" button sets TestSmartfoxConnection.FailureRate (its
+        /// buttons are drawn, so the test sets the rate as the button does): at 100% the session,
+        /// connected to a game server on 127.0.0.1, drops what it receives; back at 0% it hands it
+        /// on.
+        /// </summary>
+        [Fact]
+        public void PacketDropRateMakesTheSessionDropWhatItReceives()
+        {
+            EngineHost.Reset();
+            SmartFoxPacketCollection.Release();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var session = new SmartfoxSession();
+            TcpClient server = null;
+            try
+            {
+                UserInfoResponse received = null;
+                session.AddResponseHandler(UserInfoResponse.Command, (commandName, packet) => received = packet as UserInfoResponse);
+                Task<TcpClient> accept = listener.AcceptTcpClientAsync();
+                session.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+                Assert.True(EngineHost.RunUntil(() => session.isConnected && accept.IsCompleted));
+                server = accept.Result;
+                Action<int> sendUserInfo = level =>
+                {
+                    byte[] bytes = Encoding.UTF8.GetBytes("%xt%userInfo%1%{\"level\":" + level + ",\"xp\":3400,\"xpLevelEnd\":5000,\"casino_gold\":20,\"rake\":true}%\0");
+                    server.GetStream().Write(bytes, 0, bytes.Length);
+                };
+
+                TestSmartfoxConnection.FailureRate = 1f;
+                sendUserInfo(3);
+                // Short frames, so that the wait stays short in game time too.
+                Assert.False(EngineHost.RunUntil(() => received != null, 0.5f, 0.001f));
+
+                TestSmartfoxConnection.FailureRate = 0f;
+                sendUserInfo(12);
+                Assert.True(EngineHost.RunUntil(() => received != null));
+                Assert.Equal(12, received.level);
+            }
+            finally
+            {
+                TestSmartfoxConnection.FailureRate = 0f;
+                session.Dispose();
+                if (server != null)
+                {
+                    server.Close();
+                }
+                listener.Stop();
+                EngineHost.Reset();
+            }
+        }
+    }
+}
