@@ -82,7 +82,8 @@ namespace Player
 
         /// <summary>
         /// Runs frames of FrameSeconds until the app quits or seconds of real time have passed,
-        /// then quits as Unity does (OnApplicationQuit to every behaviour, PlayerPrefs saved).
+        /// then quits as Unity does: OnApplicationQuit to every behaviour, then every object
+        /// destroyed (OnDestroy), then PlayerPrefs saved.
         /// </summary>
         public static void Run(double seconds)
         {
@@ -102,6 +103,7 @@ namespace Player
                 Application.Quit();
                 EngineHost.RunFrame(FrameSeconds);
             }
+            EngineHost.Reset();
             PlayerPrefs.Save();
             Debug.Log("Player: stopped after " + clock.Elapsed.TotalSeconds.ToString("0.0", CultureInfo.InvariantCulture) + " s");
         }

@@ -56,13 +56,14 @@ public class TCPSocketServer
     public void Stop()
     {
         isAlive = false;
+        //the listener first, so that the port is free even if a client is leaving meanwhile
+        listener.Close();
+        listener = null;
         foreach (TcpClientData c in clients)
         {
             c.workSocket.Close();
         }
         clients = new List<TcpClientData>();
-        listener.Close();
-        listener = null;
     }
 
     public void Broadcast(string data)
@@ -115,8 +116,9 @@ public class TCPSocketServer
         //create the state object
         TcpClientData client = new TcpClientData();
         client.workSocket = handler;
-        handler.BeginReceive(client.buffer, 0, TcpClientData.BufferSize, 0, new AsyncCallback(ReadCallback), client);
+        //listed before its first read, so that the reply to a command sent at once reaches it
         clients.Add(client);
+        handler.BeginReceive(client.buffer, 0, TcpClientData.BufferSize, 0, new AsyncCallback(ReadCallback), client);
         if (connectionCompleted != null)
         {
             connectionCompleted(client);

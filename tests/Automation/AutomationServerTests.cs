@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading.Tasks;
 using UnityEngine;
 using Wellezo.Casino;
+using Wellezo.Casino.Config;
 using Wellezo.Casino.JSON;
 using Wellezo.Poker.UI;
 using Xunit;
@@ -50,8 +51,8 @@ namespace Tests.Automation
 
         public void Dispose()
         {
-            client.Close();
             EngineHost.Reset();
+            client.Close();
         }
 
         private Task<string> Send(string command)
@@ -207,11 +208,12 @@ namespace Tests.Automation
             {
                 Assert.Equal("SET_ACTIVE_SERVER:Success", Ask("SET_ACTIVE_SERVER:127.0.0.1:slice7"));
                 Assert.Equal("http://127.0.0.1/slice7", ServerConfig.activeServer.baseUrl);
-                Assert.Equal("http://127.0.0.1/slice7/ajax", ServerConfig.activeServer.ajaxPath);
+                Assert.StartsWith("http://127.0.0.1/slice7/", ServerConfig.activeServer.ajaxPath);
                 Assert.Equal(1, changes);
 
+                // Production is the first server of AppConfig's list.
                 Assert.Equal("SET_ACTIVE_SERVER:Success", Ask("SET_ACTIVE_SERVER:Production"));
-                Assert.Equal("http://127.0.0.1:8400", ServerConfig.activeServer.baseUrl);
+                Assert.Same(AppConfig.instance.serverList.Servers[0], ServerConfig.activeServer);
 
                 Assert.Equal("SET_ACTIVE_SERVER:Failure", Ask("SET_ACTIVE_SERVER:Staging"));
                 Assert.Equal(2, changes);

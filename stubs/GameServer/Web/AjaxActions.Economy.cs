@@ -9,6 +9,22 @@ namespace GameServer.Web
     {
         public const long WelcomeGrant = 10000;
 
+        /// <summary>
+        /// The switches of the chip, purchase and ad features, which the levers answer lists as
+        /// featureEnables.
+        /// </summary>
+        public static readonly string[] EconomyFeatures =
+        {
+            "ChipGifts",
+            "SaleItemsFeature",
+            "TwiceIsNice",
+            "DailyDrip",
+            "feature.UnifiedClient.Vault",
+            "Sweepstakes",
+            "feature.UnifiedClient.TrialPay",
+            "feature.UnifiedClient.ZadeAdManager"
+        };
+
         private void RegisterEconomyActions()
         {
             On("GenericPopup_GetConfiguration", call => new JsonObject { ["GenericPopupConfiguration"] = new JsonObject() });

@@ -12,6 +12,24 @@ namespace GameServer.Web
         /// </summary>
         public static readonly string[] LobbyCards = { "HoldemCard", "JumpCard", "SitngoCard", "ShootoutCard", "MttCard", "CasinoSlotsCard" };
 
+        /// <summary>
+        /// The switches of the lobby, table finding, reconnect and first-time features, which the
+        /// levers answer lists as featureEnables.
+        /// </summary>
+        public static readonly string[] LobbyFeatures =
+        {
+            "SmartLobby",
+            "feature.UnifiedClient.TableList",
+            "PlayNow",
+            "feature.UnifiedClient.JumpPoker",
+            "feature.UnifiedClient.Uber",
+            "TableDisconnectManager",
+            "LuckyBonusReplacementGrant",
+            "LobbyFtueGetGrantAmount",
+            "feature.UnifiedClient.FtueFeature",
+            "feature.UnifiedClient.FtueStatusFeature"
+        };
+
         private void RegisterLobbyActions()
         {
             // SmartLobbyAjaxHandlerV1 reads smartLobbyCards as prefab names; V2 as dictionaries

@@ -8,6 +8,33 @@ namespace GameServer.Web
 {
     public partial class AjaxService
     {
+        /// <summary>
+        /// The switches of the chat, friends and profile features, which the levers answer lists
+        /// as featureEnables.
+        /// </summary>
+        public static readonly string[] SocialFeatures =
+        {
+            "UnifiedChat",
+            "MutedUsers",
+            "feature.UnifiedClient.TableQuickChat",
+            "ChatAutoPopFeature",
+            "feature.UnifiedClient.PrivateChat",
+            "FriendList",
+            "BuddyRequests",
+            "feature.UnifiedClient.PlayerPresenceFeature",
+            "feature.UnifiedClient.PlayerPresenceSubscriptionFeature",
+            "feature.UnifiedClient.RecentPlayerListFeature",
+            "feature.UnifiedClient.UseSocialHub",
+            "Zoom",
+            "FriendPresenceFeature",
+            "LiveJoinFeature",
+            "LiveJoinPartyFeature",
+            "UserProfile",
+            "AvatarsListFeature",
+            "feature.UnifiedClient.Referrals",
+            "feature.UnifiedClient.IncentivizedInvites"
+        };
+
         private void RegisterSocialActions()
         {
             // FriendListFeature: friends [{h: zid, "6": plays poker, ...}].

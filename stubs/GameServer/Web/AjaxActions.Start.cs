@@ -38,7 +38,7 @@ namespace GameServer.Web
             // levers, each stored as feature.<group>.<name>.
             On("Config_Levers", call => new JsonObject
             {
-                ["featureEnables"] = new JsonArray(),
+                ["featureEnables"] = Json.Strings(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(EconomyFeatures, SocialFeatures), LobbyFeatures), TablePlayFeatures))),
                 ["featureLevers"] = new JsonObject
                 {
                     ["UnifiedClient"] = new JsonObject

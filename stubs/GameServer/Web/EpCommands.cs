@@ -80,7 +80,13 @@ namespace GameServer.Web
 
         private static List<string> IdList(string json)
         {
-            JsonArray ids = Json.Parse(json) as JsonArray;
+            JsonNode parsed = Json.Parse(json);
+            if (parsed is JsonObject giftToSender)
+            {
+                // ZMC_ACCEPT_AND_SEND_ALL names its gifts as the keys of {gift id: sender zid}.
+                return giftToSender.Select(pair => pair.Key).ToList();
+            }
+            JsonArray ids = parsed as JsonArray;
             if (ids == null)
             {
                 return new List<string>(json.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));

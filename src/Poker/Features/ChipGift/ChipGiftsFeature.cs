@@ -201,7 +201,7 @@ namespace Wellezo.Poker.Features.ChipGift
 
         void HandleChipGiftsSendRequestSuccess(EPResponse response)
         {
-            string[] friendIds = response.payload.GetArray(FriendIdsKey).ToArray() as string[];
+            string[] friendIds = response.payload.GetArray(FriendIdsKey).ConvertAll(id => id as string).ToArray();
 
             if (null != ChipGiftsSent)
             {

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Wellezo.Casino;
+using Wellezo.Casino.Auth;
+using Wellezo.Casino.Platform.SmartFox;
+using Wellezo.Casino.Smartfox;
+using Wellezo.Casino.Unity.UI.Popups;
+using Wellezo.Casino.Utility;
+using Wellezo.Poker;
+using Wellezo.Poker.Auth;
+using Wellezo.Poker.Smartfox;
+using Wellezo.Poker.Smartfox.States;
+using Xunit;
+using StandIn = global::GameServer;
+
+namespace Tests.Events
+{
+    /// <summary>
+    /// The loyalty, league, challenge and tournament jobs run as the poker app against the game
+    /// server stand-in: a guest logs in through the router, which opens the SmartFox session
+    /// (server list, socket, login, lobby) the way the game does after its login screen.
+    /// </summary>
+    public abstract class EventsTestBase : Tests.GameServer.GameServerTestBase
+    {
+        protected EventsTestBase()
+        {
+            Singleton<PokerRouter>.Release();
+            Singleton<PopupFactory>.Release();
+            Singleton<PopupManager>.Release();
+            Application.logMessageReceivedThreaded += DebugLog; // DEBUG-EVENTS
+        }
+
+        private static void DebugLog(string text, string trace, LogType type) // DEBUG-EVENTS
+        {
+            if (type != LogType.Log) System.IO.File.AppendAllText("/tmp/events-log.txt", type + ": " + text + "\n");
+        }
+
+        protected PokerSession session
+        {
+            get { return SmartfoxConnectionManager.instance.activeSession as PokerSession; }
+        }
+
+        protected StandIn.Player player
+        {
+            get
+            {
+                PokerUserData data = (PokerUserData)CasinoApp.instance.user.userData;
+                return StandIn.GameState.instance.FindPlayer(data.sfxZid);
+            }
+        }
+
+        /// <summary>
+        /// The guest login of the login screen, then the session the router opens for it, up to
+        /// the lobby (LobbyState, the lobby room joined).
+        /// </summary>
+        protected void LogInToLobby()
+        {
+            CasinoApp.instance.SetupUserInstance<GuestUser>();
+            Singleton<PokerRouter>.instance.OnLoginInitiatedByUser();
+            bool failed = false;
+            CasinoApp.instance.user.loginFailed += (u, code, result) => failed = true;
+            CasinoApp.instance.user.LogIn();
+            RunFramesUntil(() => failed || (session != null && session.isLoggedIn && session.roomId == PokerSession.LobbyRoomId
+                && session.stateMachine.currentState is LobbyState));
+            Assert.False(failed);
+        }
+
+        /// <summary>
+        /// Turns the named features on, as the levers answer does after login.
+        /// </summary>
+        protected static void EnableFeatures(params string[] names)
+        {
+            foreach (string name in names)
+            {
+                CasinoApp.instance.levers.Set(name, true);
+            }
+        }
+
+        /// <summary>
+        /// Requests a feature through the app's registry and waits for its outcome; null when it
+        /// failed.
+        /// </summary>
+        protected static T RequestFeature<T>() where T : Wellezo.Casino.FeatureFramework.Feature
+        {
+            T loaded = null;
+            bool failed = false;
+            CasinoApp.instance.features.Request<T>(f => loaded = f, () => failed = true);
+            RunFramesUntil(() => loaded != null || failed);
+            return loaded;
+        }
+
+        /// <summary>
+        /// A popup context for the lobby screen, so that popups made by the factory are shown.
+        /// </summary>
+        protected static void OpenLobbyPopupContext()
+        {
+            GameObject screen = new GameObject("LobbyScreen");
+            screen.AddComponent<PopupDisplayer>();
+            PopupContext context = screen.AddComponent<PopupContext>();
+            context.identifier = "LobbyScreen";
+        }
+
+        /// <summary>
+        /// Sends a packet from the stand-in to this player's socket, as the game server pushes it.
+        /// </summary>
+        protected void Push(string message)
+        {
+            StandIn.Sfx.SfxServer.instance.FindClient(player).Send(message);
+        }
+
+        public override void Dispose()
+        {
+            Application.logMessageReceivedThreaded -= DebugLog; // DEBUG-EVENTS
+            Singleton<PokerRouter>.Release();
+            base.Dispose();
+            Singleton<PopupFactory>.Release();
+            Singleton<PopupManager>.Release();
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Wellezo.Casino;
+using Wellezo.Casino.Auth;
+using Wellezo.Casino.Config;
+using Wellezo.Casino.Smartfox;
+using Wellezo.Poker;
+using Wellezo.Poker.Auth;
+using Wellezo.Poker.Smartfox;
+using Xunit;
+
+namespace Tests.Lobby
+{
+    /// <summary>
+    /// The lobby jobs as the program runs them against the game server stand-in: a guest logs in
+    /// as the login screen's button does it, the router starts the SmartFox session, which logs in
+    /// and reaches the lobby, and the screens the router asks for are loaded from their views in
+    /// Resources/Scenes as the player loads them.
+    /// </summary>
+    public abstract class LobbyTestBase : Tests.GameServer.GameServerTestBase
+    {
+        /// <summary>
+        /// The scenes these tests load; others the router asks for (the login screen) are not.
+        /// </summary>
+        private static readonly HashSet<string> Scenes = new HashSet<string> { "LobbyScreen", "HoldemScreen", "SlotMachineSelectorScreen", "SlotMachineScreen" };
+
+        private readonly Action<string> previousSceneLoader;
+
+        protected LobbyTestBase()
+        {
+            Singleton<PokerRouter>.Release();
+            // The switch AppConfig's featureLevers gives the app: the server's levers load after login.
+            CasinoApp.instance.levers.Set(GetLevers.Name, true);
+            previousSceneLoader = EngineHost.SceneLoader;
+            EngineHost.SceneLoader = LoadScene;
+        }
+
+        protected static PokerSession session
+        {
+            get { return SmartfoxConnectionManager.instance.activeSession as PokerSession; }
+        }
+
+        protected static PokerUserData userData
+        {
+            get { return (PokerUserData)CasinoApp.instance.user.userData; }
+        }
+
+        private static void LoadScene(string sceneName)
+        {
+            if (!Scenes.Contains(sceneName))
+            {
+                return;
+            }
+            GameObject view = Resources.Load<GameObject>("Scenes/" + sceneName);
+            if (view != null)
+            {
+                UnityEngine.Object.Instantiate(view).name = view.name;
+            }
+        }
+
+        /// <summary>
+        /// A guest logs in from the login screen, up to a logged-in session in the lobby room.
+        /// </summary>
+        protected void LogInToLobby()
+        {
+            CasinoApp.instance.SetupUserInstance<GuestUser>();
+            Singleton<PokerRouter>.instance.OnLoginInitiatedByUser();
+            CasinoApp.instance.user.LogIn();
+            RunFramesUntil(() => session != null && session.isLoggedIn && session.roomId == session.lobbyId);
+        }
+
+        /// <summary>
+        /// The component of the loaded scene objects, once there is one.
+        /// </summary>
+        protected static T WaitFor<T>(float seconds = 15f) where T : Component
+        {
+            T found = null;
+            RunFramesUntil(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null, seconds);
+            return found;
+        }
+
+        public override void Dispose()
+        {
+            Singleton<PokerRouter>.Release();
+            EngineHost.SceneLoader = previousSceneLoader;
+            base.Dispose();
+        }
+    }
+}
