@@ -119,10 +119,10 @@ namespace Wellezo.Casino.Unity.Assets
         }
 
         // Use this for initialization
-        private void Start()
+        private void Awake()
         {
-            // These collections exist only after Start, so load requests and LoadAsset must come
-            // after it.
+            // These collections exist from Awake, so a load request or LoadAsset made by the first
+            // caller of the singleton (in the frame it is created) finds them.
             shortPathToFullPath = new Dictionary<string, string>();
             fullPathToAssetBundle = new Dictionary<string, AssetBundle>();
             assetBundleNames = new Dictionary<string, string>();
