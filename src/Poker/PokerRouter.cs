@@ -263,6 +263,8 @@ namespace Wellezo.Poker
 
         private void OnLeversLoaded(Wellezo.Casino.Config.GetLevers levers)
         {
+            // The store and its products need the user's levers (the sale items feature's switch).
+            PurchaseManager.instance.OnLoginCompleted(CasinoApp.instance.user);
             if (leversLoaded != null)
             {
                 leversLoaded();
@@ -742,6 +744,7 @@ namespace Wellezo.Poker
             PurchaseManager.instance.purchaseFailed += OnPurchaseFailed;
             PurchaseManager.instance.purchaseCanceled += OnPurchaseEnded;
             PurchaseManager.instance.purchaseFailedPreAppStore += OnPurchaseFailedPreAppStore;
+            PurchaseManager.instance.purchaseVerificationFailed += OnPurchaseVerificationFailed;
         }
 
         public void ShowPurchaseConfirmationPopup(long amount, long quantity, long loyaltyPoints, PurchaseableItem.ProductType productType)
@@ -773,6 +776,11 @@ namespace Wellezo.Poker
             OnPurchaseEnded(item);
         }
 
+        private void OnPurchaseVerificationFailed(PurchaseableItem item, string message)
+        {
+            OnPurchaseEnded(item);
+        }
+
         private void OnPurchaseEnded(PurchaseableItem item)
         {
             isWaitingForPurchase = false;
@@ -780,6 +788,7 @@ namespace Wellezo.Poker
             PurchaseManager.instance.purchaseFailed -= OnPurchaseFailed;
             PurchaseManager.instance.purchaseCanceled -= OnPurchaseEnded;
             PurchaseManager.instance.purchaseFailedPreAppStore -= OnPurchaseFailedPreAppStore;
+            PurchaseManager.instance.purchaseVerificationFailed -= OnPurchaseVerificationFailed;
             PopupFactory.instance.DestroyLoadingOverlay();
         }
 

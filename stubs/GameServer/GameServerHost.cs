@@ -20,6 +20,7 @@ namespace GameServer
         public int httpPort { get { return http == null ? 0 : http.port; } }
         public int sfxPort { get { return sfx == null ? 0 : sfx.port; } }
         public int zoomPort { get { return zoom == null ? 0 : zoom.port; } }
+        public Sfx.SfxServer sfxServer { get { return sfx; } }
 
         /// <summary>
         /// The serverList entry the client's AppConfig needs: every URL on this host's HTTP port.

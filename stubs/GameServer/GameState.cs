@@ -39,6 +39,8 @@ namespace GameServer
         public readonly HashSet<string> buddies = new HashSet<string>();
         public readonly HashSet<string> pendingBuddyRequests = new HashSet<string>();
         public readonly HashSet<string> liked = new HashSet<string>();
+        public readonly List<Web.TableInvitePush> tableInvites = new List<Web.TableInvitePush>();
+        public readonly List<int> ownedGifts = new List<int>();
         public readonly Dictionary<string, object> preferences = new Dictionary<string, object>();
         public readonly Dictionary<string, int> notificationOptIns = new Dictionary<string, int>();
         public readonly List<ChipGift> giftsReceived = new List<ChipGift>();

@@ -193,11 +193,9 @@ namespace UnityEngine
                     list.Add(CopyValue(item, map, depth + 1));
                 return list;
             }
-            if (t.IsValueType)
-                return value;
             if (!t.IsSerializable)
                 return value;
-            object instance = NewInstance(t);
+            object instance = t.IsValueType ? value : NewInstance(t);
             foreach (FieldInfo f in NestedFields(t))
                 f.SetValue(instance, CopyValue(f.GetValue(value), map, depth + 1));
             return instance;

@@ -20,13 +20,14 @@ namespace Tests.Economy
         protected StandIn.Player player;
 
         /// <summary>
-        /// Warnings the game logged during the test: a failure handler's only trace.
+        /// Warnings and errors the game logged during the test: a failure handler's only trace.
         /// </summary>
         protected readonly List<string> warnings = new List<string>();
 
         protected EconomyTestBase()
         {
             Singleton<Log>.instance.WarningLog += OnWarning;
+            Singleton<Log>.instance.ErrorLog += OnWarning;
         }
 
         private void OnWarning(string channel, string message, string stackTrace)
@@ -45,6 +46,7 @@ namespace Tests.Economy
         public override void Dispose()
         {
             Singleton<Log>.instance.WarningLog -= OnWarning;
+            Singleton<Log>.instance.ErrorLog -= OnWarning;
             base.Dispose();
         }
 

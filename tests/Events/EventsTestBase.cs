@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
@@ -28,12 +29,6 @@ namespace Tests.Events
             Singleton<PokerRouter>.Release();
             Singleton<PopupFactory>.Release();
             Singleton<PopupManager>.Release();
-            Application.logMessageReceivedThreaded += DebugLog; // DEBUG-EVENTS
-        }
-
-        private static void DebugLog(string text, string trace, LogType type) // DEBUG-EVENTS
-        {
-            if (type != LogType.Log) System.IO.File.AppendAllText("/tmp/events-log.txt", type + ": " + text + "\n");
         }
 
         protected PokerSession session
@@ -52,7 +47,8 @@ namespace Tests.Events
 
         /// <summary>
         /// The guest login of the login screen, then the session the router opens for it, up to
-        /// the lobby (LobbyState, the lobby room joined).
+        /// the lobby (LobbyState, the lobby room joined, the lobby screen loaded: objects made
+        /// before it would go with the scene it replaces).
         /// </summary>
         protected void LogInToLobby()
         {
@@ -62,7 +58,9 @@ namespace Tests.Events
             CasinoApp.instance.user.loginFailed += (u, code, result) => failed = true;
             CasinoApp.instance.user.LogIn();
             RunFramesUntil(() => failed || (session != null && session.isLoggedIn && session.roomId == PokerSession.LobbyRoomId
-                && session.stateMachine.currentState is LobbyState));
+                && session.stateMachine.currentState is LobbyState
+                && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "LobbyScreen"
+                && !Wellezo.Casino.Unity.BehaviorSingleton<Wellezo.Casino.Unity.UI.ScreenManager>.instance.isScreenLoading));
             Assert.False(failed);
         }
 
@@ -91,12 +89,21 @@ namespace Tests.Events
         }
 
         /// <summary>
-        /// A popup context for the lobby screen, so that popups made by the factory are shown.
+        /// A popup displayer with its default queue, as a scene holds it, and a popup context for
+        /// the lobby screen, so that popups made by the factory are shown.
         /// </summary>
         protected static void OpenLobbyPopupContext()
         {
             GameObject screen = new GameObject("LobbyScreen");
-            screen.AddComponent<PopupDisplayer>();
+            screen.SetActive(false);
+            PopupQueue queue = screen.AddComponent<PopupQueue>();
+            queue.collectionTag = "default";
+            PopupDisplayer displayer = screen.AddComponent<PopupDisplayer>();
+            typeof(PopupDisplayer).GetField("collections", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(displayer, new List<PopupCollection> { queue });
+            typeof(PopupDisplayer).GetField("defaultCollection", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(displayer, queue);
+            screen.SetActive(true);
+            screen.AddComponent<Camera>();
+            screen.AddComponent<UICamera>();
             PopupContext context = screen.AddComponent<PopupContext>();
             context.identifier = "LobbyScreen";
         }
@@ -111,7 +118,6 @@ namespace Tests.Events
 
         public override void Dispose()
         {
-            Application.logMessageReceivedThreaded -= DebugLog; // DEBUG-EVENTS
             Singleton<PokerRouter>.Release();
             base.Dispose();
             Singleton<PopupFactory>.Release();

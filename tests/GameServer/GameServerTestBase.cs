@@ -69,6 +69,9 @@ namespace Tests.GameServer
 
         public virtual void Dispose()
         {
+            // Features are disposed while the user is still there: some (PlayNow) store per-user
+            // values when disposed, as they do in the program on a refresh.
+            CasinoApp.instance.features.ClearAllCached();
             if (SmartfoxConnectionManager.IsInstanceValid())
             {
                 SmartfoxConnectionManager.instance.activeSession = null;
@@ -78,7 +81,6 @@ namespace Tests.GameServer
             {
                 ServerConfig.activeServer = previousServer;
             }
-            CasinoApp.instance.features.ClearAllCached();
             AppField.SetValue(null, previousApp);
             LocalStorage.instance = previousStorage;
             EngineHost.Reset();

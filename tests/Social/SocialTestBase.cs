@@ -1,10 +1,14 @@
 using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
 using Tests.GameServer;
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
+using Wellezo.Casino.Config;
 using Wellezo.Casino.Platform.SmartFox;
 using Wellezo.Casino.Platform.SmartFox.Packets.Model;
 using Wellezo.Casino.Smartfox;
+using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Poker;
 using Wellezo.Poker.Auth;
 using Wellezo.Poker.Smartfox;
@@ -26,11 +30,11 @@ namespace Tests.Social
         protected SocialTestBase()
         {
             Singleton<PokerRouter>.Release();
-            // DEBUG
-            Log.instance.ErrorLog += (c, m, t) => System.IO.File.AppendAllText("/tmp/social-log.txt", "E " + m + "\n");
-            Log.instance.WarningLog += (c, m, t) => System.IO.File.AppendAllText("/tmp/social-log.txt", "W " + m + "\n");
-            Log.instance.ExceptionLog += (c, e, m) => System.IO.File.AppendAllText("/tmp/social-log.txt", "X " + m + " " + e + "\n");
-            Log.instance.UnhandledExceptionLog += (c, e, m) => System.IO.File.AppendAllText("/tmp/social-log.txt", "U " + m + " " + e + "\n");
+            // Popups still loading or shown in earlier tests would block this test's popups.
+            Singleton<PopupFactory>.Release();
+            Singleton<PopupManager>.Release();
+            // The switch AppConfig's featureLevers gives the app: the server's levers load after login.
+            CasinoApp.instance.levers.Set(GetLevers.Name, true);
         }
 
         protected PokerSession session
@@ -60,6 +64,24 @@ namespace Tests.Social
             Singleton<PokerRouter>.instance.OnLoginInitiatedByUser();
             CasinoApp.instance.user.LogIn();
             RunFramesUntil(() => session != null && session.isLoggedIn && session.roomId == PokerSession.LobbyRoomId);
+        }
+
+        /// <summary>
+        /// A popup displayer with its default queue and the popup context of the named screen, as
+        /// the screen's scene holds them, so that popups made by the factory are shown.
+        /// </summary>
+        protected static void OpenPopupContext(string screenName)
+        {
+            GameObject screen = new GameObject(screenName);
+            screen.SetActive(false);
+            PopupQueue queue = screen.AddComponent<PopupQueue>();
+            queue.collectionTag = "default";
+            PopupDisplayer displayer = screen.AddComponent<PopupDisplayer>();
+            typeof(PopupDisplayer).GetField("collections", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(displayer, new List<PopupCollection> { queue });
+            typeof(PopupDisplayer).GetField("defaultCollection", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(displayer, queue);
+            screen.SetActive(true);
+            PopupContext context = screen.AddComponent<PopupContext>();
+            context.identifier = screenName;
         }
 
         /// <summary>
@@ -132,6 +154,8 @@ namespace Tests.Social
             }
             base.Dispose();
             Singleton<PokerRouter>.Release();
+            Singleton<PopupFactory>.Release();
+            Singleton<PopupManager>.Release();
         }
     }
 }

@@ -4,6 +4,7 @@ using Wellezo.Casino;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.Config;
 using Wellezo.Casino.Smartfox;
+using Wellezo.Casino.Unity.UI;
 using Wellezo.Poker;
 using Wellezo.Poker.Auth;
 using Wellezo.Poker.Smartfox;
@@ -81,7 +82,7 @@ namespace Tests.TablePlay
 
         /// <summary>
         /// A guest logs in from the login screen: the web login, then the router's SmartFox
-        /// session, logged in and in the lobby room.
+        /// session, logged in and in the lobby room, with the lobby screen loaded.
         /// </summary>
         protected void LogInToLobby()
         {
@@ -91,7 +92,8 @@ namespace Tests.TablePlay
             RunRealTimeUntil(() =>
             {
                 session = SmartfoxConnectionManager.instance.activeSession as PokerSession;
-                return session != null && session.isLoggedIn && session.roomId == session.lobbyId;
+                return session != null && session.isLoggedIn && session.roomId == session.lobbyId
+                    && !(ScreenManager.IsInstanceValid() && ScreenManager.instance.isScreenLoading);
             });
         }
 

@@ -21,7 +21,7 @@ namespace Tests.Users
         [Fact]
         public void PurchaseAttemptEndsUnpaidAndGrantsNothing()
         {
-            WellezoConstants.GameSkuId = (int)GameSku.Android;
+            Singleton<PurchaseManager>.Release(); WellezoConstants.GameSkuId = (int)GameSku.Android;
             CasinoApp.instance.SetupUserInstance<GuestUser>();
             PurchaseManager purchaseManager = Singleton<PurchaseManager>.instance;
             purchaseManager.OnLoginCompleted(CasinoApp.instance.user);

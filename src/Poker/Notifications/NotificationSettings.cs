@@ -348,7 +348,7 @@ namespace Wellezo.Poker.Notifications
                 {
                     // A type with no saved value defaults to opted in. Opt-ins are only read when
                     // storage is valid; otherwise the dictionary stays empty.
-                    optInSettings[value] = LocalStorage.instance.GetBool(GetStorageKeyForNotificationOptIn(value), true);
+                    optInSettings[value] = LocalStorage.instance.GetBoolForUser(GetStorageKeyForNotificationOptIn(value), true);
                 }
             }
 

@@ -89,6 +89,7 @@ namespace Wellezo.Poker.Unity
             CasinoNotificationManager.instance.CancelAllScheduledLocalNotifications();
 
             CrashDetector.instance.Init();
+            EmulatorTracking.instance.Initialize();
             FeatureRefreshListener.instance.Init();
 
             // kick off get preAuth and then within it, login

@@ -272,7 +272,15 @@ namespace GameServer.Sfx
         public string ChildText(XElement parent, string name)
         {
             XElement child = parent == null ? null : parent.Element(name);
-            return child == null ? string.Empty : child.Value;
+            if (child == null)
+            {
+                return string.Empty;
+            }
+            // Parse dropped the CDATA markers, which decoded the text once: take it from raw.
+            string open = "<" + name + "><![CDATA[";
+            int start = raw == null ? -1 : raw.IndexOf(open, StringComparison.Ordinal);
+            int end = start < 0 ? -1 : raw.IndexOf("]]></" + name + ">", start, StringComparison.Ordinal);
+            return end < 0 ? child.Value : raw.Substring(start + open.Length, end - start - open.Length);
         }
     }
 

@@ -2,7 +2,8 @@
 // joiners the table (tableState), and deals plain Texas hold'em hands so that the client's table
 // packets come in the order it handles them: dealHoles, callOption to the player to act,
 // call/bet/allin/fold, flop, street, river, defaultWinner or winners, clear. A lone player gets a
-// house player to play against, who checks and calls. Not a poker server: no side pots (an
+// house player to play against, who checks and calls. Tournament blinds rise (bC); a test can stack
+// the next deck and buy table gifts (boughtGift2). Not a poker server: no side pots (an
 // all-in player plays for the whole pot), no tournaments beyond the buy-in.
 using System;
 using System.Collections.Generic;
@@ -34,6 +35,11 @@ namespace GameServer.Sfx
         /// </summary>
         public const long TournamentStack = 1500;
 
+        /// <summary>
+        /// At a tournament table the blinds double every this many hands (bC to the room).
+        /// </summary>
+        public const int HandsPerBlindLevel = 5;
+
         private readonly Room room;
         private readonly Dictionary<int, Card[]> holeCards = new Dictionary<int, Card[]>();
         private readonly Dictionary<int, long> roundBets = new Dictionary<int, long>();
@@ -49,6 +55,7 @@ namespace GameServer.Sfx
         private long handNumber;
         private int turnToken;
         private bool handStartScheduled;
+        private List<Card> stackedCards;
 
         public TableGame(Room room)
         {
@@ -257,6 +264,64 @@ namespace GameServer.Sfx
             }
         }
 
+        /// <summary>
+        /// New blinds for the table (the small blind half the big one), pushed to the room as bC;
+        /// they take effect at the next hand.
+        /// </summary>
+        public void RaiseBlinds(long newBigBlind)
+        {
+            lock (GameState.instance.sync)
+            {
+                room.bigBlind = newBigBlind;
+                room.smallBlind = Math.Max(1, newBigBlind / 2);
+                Broadcast(SfxMessages.XtString("bC", room.id, newBigBlind));
+            }
+        }
+
+        /// <summary>
+        /// A table gift bought by the player at one seat for the one at another (or itself): the
+        /// price comes off the buyer's chips, the receiver owns the gift, and the room gets
+        /// boughtGift2. The game's gift shop sends no purchase request, so a test calls this.
+        /// </summary>
+        public bool BuyGift(int fromSeat, int toSeat, int giftId)
+        {
+            lock (GameState.instance.sync)
+            {
+                Web.TableGift gift = Web.AjaxService.TableGifts.FirstOrDefault(g => g.id == giftId);
+                Player buyer = GameState.instance.FindPlayer(room.seats[fromSeat].zid);
+                if (gift == null || buyer == null || room.seats[toSeat].isEmpty || buyer.chips < gift.price)
+                {
+                    return false;
+                }
+                buyer.chips -= gift.price;
+                Player receiver = GameState.instance.FindPlayer(room.seats[toSeat].zid);
+                if (receiver != null && !receiver.ownedGifts.Contains(giftId))
+                {
+                    receiver.ownedGifts.Add(giftId);
+                }
+                Broadcast(SfxMessages.XtString("boughtGift2", room.id, new SfxData()
+                    .Add("giftId", giftId)
+                    .Add("fromChips", buyer.chips)
+                    .Add("toSit", toSeat)
+                    .Add("fromSit", fromSeat)));
+                server.SendPoints(buyer);
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// For tests, which can't fix the shuffle: the next hand deals these cards first, in
+        /// order: two to each seat dealt in (by seat number), then the flop, turn and river. The
+        /// rest of the deck is shuffled as usual.
+        /// </summary>
+        public void StackNextDeck(params Card[] cards)
+        {
+            lock (GameState.instance.sync)
+            {
+                stackedCards = cards.ToList();
+            }
+        }
+
         #endregion
 
         #region Table state
@@ -359,6 +424,10 @@ namespace GameServer.Sfx
                 }
             }
 
+            if (room.entryFee > 0 && handNumber > 0 && handNumber % HandsPerBlindLevel == 0)
+            {
+                RaiseBlinds(room.bigBlind * 2);
+            }
             isHandInProgress = true;
             handNumber++;
             holeCards.Clear();
@@ -427,6 +496,15 @@ namespace GameServer.Sfx
                 Card swap = deck[i];
                 deck[i] = deck[j];
                 deck[j] = swap;
+            }
+            if (stackedCards != null)
+            {
+                deck.RemoveAll(c => stackedCards.Any(t => t.rank == c.rank && t.suit == c.suit));
+                for (int i = stackedCards.Count - 1; i >= 0; i--)
+                {
+                    deck.Add(stackedCards[i]);
+                }
+                stackedCards = null;
             }
         }
 

@@ -1,5 +1,6 @@
 // Stands in for the AJAX actions of chips and bonuses: generic popups and their chip grants,
-// replacement and first-time grants, the lucky bonus pay table, the vault, spin-to-win,
+// replacement and first-time grants, the buy page's products and receipt verification (refused: no
+// store can confirm a payment), the lucky bonus pay table, the vault, spin-to-win,
 // sweepstakes and the ad network (whose videos never play here, so no grant is validated).
 using System.Text.Json.Nodes;
 
@@ -42,7 +43,7 @@ namespace GameServer.Web
                 JsonArray table = new JsonArray();
                 foreach (long amount in new long[] { 1000, 2500, 5000, 10000, 25000 })
                 {
-                    table.Add(new JsonObject { ["amount"] = amount, ["goldMultiplier"] = new JsonObject { ["5"] = 4 } });
+                    table.Add(new JsonObject { ["amount"] = amount, ["goldMultiplier"] = new JsonObject { ["2"] = 4, ["3"] = 6, ["6"] = 12 } });
                 }
                 return new JsonObject { ["LuckyBonusPaytableResponse"] = new JsonObject { ["res"] = table } };
             });
@@ -58,24 +59,127 @@ namespace GameServer.Web
                 ["details"] = new JsonObject { ["days"] = 7, ["dailyChips"] = 10000, ["pid"] = "vault_7_days" }
             });
 
-            On("SpinToWin_Get", call => new JsonObject { ["hudOn"] = false, ["multipliers"] = new JsonArray() });
-            On("Sweepstakes_GetInfo", call => new JsonObject
+            // PokerSaleItemsFeature: ChipProductsResponse.res {buy_page_details, <version>: {res:
+            // {products}}} and GetTextsResponse with the buy page texts.
+            On("Payments_GetChipProducts", call =>
             {
-                ["SweepstakesInfo"] = new JsonObject { ["daily_end_time"] = 0, ["prize_amount"] = 0, ["is_active"] = false }
+                JsonObject texts = new JsonObject();
+                JsonArray keys = call.requestData["purchaseTextKeys"] as JsonArray;
+                if (keys != null)
+                {
+                    foreach (JsonNode key in keys)
+                    {
+                        texts[key.GetValue<string>()] = "Buy";
+                    }
+                }
+                return new JsonObject
+                {
+                    ["ChipProductsResponse"] = new JsonObject
+                    {
+                        ["res"] = new JsonObject
+                        {
+                            ["buy_page_details"] = new JsonObject { ["chip_title"] = "Chips", ["gold_title"] = "Gold" },
+                            ["chip_products"] = Products("chips", ChipProducts),
+                            ["gold_products"] = Products("gold", GoldProducts)
+                        }
+                    },
+                    ["GetTextsResponse"] = texts
+                };
             });
 
-            On("Zade_ZadeAdManager", call => new JsonObject { ["zadeLevers"] = new JsonObject(), ["zade_shouldShowMglBadge"] = false });
+            // No store can be asked whether a receipt was paid, so no receipt is accepted and
+            // nothing is granted.
+            On("Payments_VerifyPurchase", call =>
+            {
+                call.RequirePlayer();
+                throw new AjaxError(ReceiptRefusedCode, "The receipt could not be verified with the store");
+            });
+
+            On("SpinToWin_Get", call => new JsonObject { ["hudOn"] = false, ["multipliers"] = new JsonArray() });
+            // SweepstakesFeature: the daily draw, with the seconds left until it ends at midnight UTC.
+            On("Sweepstakes_GetInfo", call => new JsonObject
+            {
+                ["SweepstakesInfo"] = new JsonObject
+                {
+                    ["daily_end_time"] = SweepstakesSecondsLeft(),
+                    ["prize_amount"] = SweepstakesPrize,
+                    ["is_active"] = true
+                }
+            });
+
+            // ZadeFeatureData: ads on, with a slot per kind, watch-to-earn on, the More Games badge
+            // shown; nothing precached.
+            On("Zade_ZadeAdManager", call => new JsonObject
+            {
+                ["zadeLevers"] = new JsonObject
+                {
+                    ["zade"] = true,
+                    ["zade_moreGames"] = true,
+                    ["zade_interstitialAd"] = true,
+                    ["zade_prestitialAd"] = true,
+                    ["zade_w2e_enabled"] = true,
+                    ["moreGamesListAdSlot"] = MoreGamesAdSlot,
+                    ["interstitialAdSlot"] = InterstitialAdSlot,
+                    ["prestitialAdSlot"] = PrestitialAdSlot,
+                    ["w2eAdSlot"] = RewardedAdSlot,
+                    ["zade_w2e_chipsPerView"] = W2eChipsPerView,
+                    ["zade_w2e_remainingViews"] = 3,
+                    ["zade_shouldShowMglBadge"] = true,
+                    ["zade_MGLBadgeText"] = "New"
+                }
+            });
             On("Zade_ValidateGrant", call => new JsonObject
             {
                 ["grantStatus"] = "Failure",
-                ["w2eImpressionId"] = call.GetString("impressionId", string.Empty),
+                ["w2eImpressionId"] = call.GetString("w2eImpressionId", string.Empty),
                 ["zade_w2e_remainingViews"] = 0,
                 ["grantAmount"] = 0
             });
             On("Zade_VideoFinished", call => new JsonObject { ["recorded"] = true });
-            On("Zade_MglPressed", call => new JsonObject { ["recorded"] = true });
+            // The More Games badge goes once its list was seen.
+            On("Zade_MglPressed", call => new JsonObject { ["zade_shouldShowMglBadge"] = false });
             On("AdNetwork_UpdateViews", call => new JsonObject { ["recorded"] = true });
             On("AdNetwork_UpdateViewsPreVideo", call => new JsonObject { ["recorded"] = true });
+        }
+
+        public const int ReceiptRefusedCode = 2001;
+
+        public const string MoreGamesAdSlot = "poker_mgl";
+        public const string InterstitialAdSlot = "poker_interstitial";
+        public const string PrestitialAdSlot = "poker_prestitial";
+        public const string RewardedAdSlot = "poker_w2e";
+        public const int W2eChipsPerView = 500;
+        public const long SweepstakesPrize = 1000000000;
+
+        public static long SweepstakesSecondsLeft()
+        {
+            return 24 * 3600 - Now() % (24 * 3600);
+        }
+
+        /// <summary>
+        /// The buy page's products: pid and amount.
+        /// </summary>
+        public static readonly (string pid, long amount)[] ChipProducts =
+        {
+            ("chips_pack_1", 100000),
+            ("chips_pack_2", 500000),
+            ("chips_pack_3", 2000000)
+        };
+
+        public static readonly (string pid, long amount)[] GoldProducts =
+        {
+            ("gold_pack_1", 50),
+            ("gold_pack_2", 250)
+        };
+
+        private static JsonObject Products(string amountKey, (string pid, long amount)[] products)
+        {
+            JsonArray list = new JsonArray();
+            foreach ((string pid, long amount) in products)
+            {
+                list.Add(new JsonObject { ["pid"] = pid, ["name"] = pid, [amountKey] = amount });
+            }
+            return new JsonObject { ["res"] = new JsonObject { ["products"] = list } };
         }
 
         private static JsonObject WelcomeGrantAnswer(Player player)

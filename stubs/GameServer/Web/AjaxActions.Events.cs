@@ -65,33 +65,58 @@ namespace GameServer.Web
                 return new JsonObject { ["seen"] = true };
             });
 
-            // TicketRewardsFeature: tickets and the rewards per tier; a redeem answers the
-            // tickets left (apt) and the reward (c chips, xp, g gold).
-            On("TicketRewards_GetTickets", call => new JsonObject
+            // TicketRewardsFeature: tickets and, per reward tier, its cost in tickets and texts; a
+            // redeem spends the tier's tickets and answers the tickets left (apt) and the reward
+            // (c chips, xp, g gold), which the player's balances take.
+            On("TicketRewards_GetTickets", call =>
             {
-                ["tickets"] = call.RequirePlayer().tickets,
-                ["rewardsLocalizedData"] = new JsonObject
+                JsonObject tiers = new JsonObject();
+                for (int i = 0; i < TicketTierKeys.Length; i++)
                 {
-                    ["b"] = new JsonObject { ["c"] = 1000, ["xp"] = 10, ["g"] = 0 },
-                    ["s"] = new JsonObject { ["c"] = 5000, ["xp"] = 50, ["g"] = 1 },
-                    ["g"] = new JsonObject { ["c"] = 20000, ["xp"] = 200, ["g"] = 5 }
+                    tiers[TicketTierKeys[i]] = new JsonObject
+                    {
+                        ["ticketAmount"] = TicketTierCosts[i],
+                        ["localizedTitle"] = TicketTierTitles[i] + " reward",
+                        ["localizedGetMoreText"] = "Get " + TicketTierCosts[i] + " tickets"
+                    };
                 }
+                return new JsonObject { ["tickets"] = call.RequirePlayer().tickets, ["rewardsLocalizedData"] = tiers };
             });
             On("TicketRewards_RedeemTicketsForRewards", call =>
             {
                 Player player = call.RequirePlayer();
-                if (player.tickets <= 0)
+                int tier = Array.IndexOf(TicketTierKeys, call.GetString("rewardTier"));
+                if (tier < 0)
                 {
-                    throw new AjaxError(-3, "No tickets");
+                    throw new AjaxError(-2, "Unknown reward tier");
                 }
-                player.tickets--;
-                player.chips += 1000;
-                return new JsonObject { ["apt"] = player.tickets, ["rewardData"] = new JsonObject { ["c"] = 1000, ["xp"] = 10, ["g"] = 0 } };
+                if (player.tickets < TicketTierCosts[tier])
+                {
+                    throw new AjaxError(-3, "Not enough tickets");
+                }
+                player.tickets -= TicketTierCosts[tier];
+                player.chips += TicketTierChips[tier];
+                player.gold += TicketTierGold[tier];
+                return new JsonObject
+                {
+                    ["apt"] = player.tickets,
+                    ["rewardData"] = new JsonObject { ["c"] = TicketTierChips[tier], ["xp"] = TicketTierXp[tier], ["g"] = TicketTierGold[tier] }
+                };
             });
 
             On("TournamentOutroTreatment_Get", call => new JsonObject { ["td"] = new JsonArray() });
         }
-            /// <summary>
+        /// <summary>
+        /// The ticket reward tiers (bronze, silver, gold): cost in tickets and what each gives.
+        /// </summary>
+        public static readonly string[] TicketTierKeys = { "b", "s", "g" };
+        private static readonly string[] TicketTierTitles = { "Bronze", "Silver", "Gold" };
+        public static readonly int[] TicketTierCosts = { 5, 15, 40 };
+        public static readonly long[] TicketTierChips = { 1000, 5000, 20000 };
+        private static readonly int[] TicketTierXp = { 10, 50, 200 };
+        public static readonly int[] TicketTierGold = { 0, 1, 5 };
+
+        /// <summary>
         /// The loyalty tiers, lowest first, and the points each starts at.
         /// </summary>
         public static readonly string[] LoyaltyTierNames = { "Bronze", "Silver", "Gold", "Platinum" };

@@ -87,8 +87,6 @@ namespace GameServer.Web
             On("Uber_GetStatus", call => new JsonObject { ["u"] = false, ["a"] = false });
             On("Uber_Deauth", call => new JsonObject { ["u"] = false, ["a"] = false });
 
-            On("Feedback_GetFeedbackOptions", call => new JsonObject { ["FeedbackOptions"] = new JsonArray(), ["received"] = true });
-            On("Feedback_GiveFeedback", call => new JsonObject { ["received"] = true });
 
             On("Casino_Slots_GetMachineInfo", call => new JsonObject { ["machine"] = new JsonObject { ["name"] = call.GetString("themeName", "classic") } });
         }

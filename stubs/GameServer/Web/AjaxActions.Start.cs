@@ -13,11 +13,25 @@ namespace GameServer.Web
         public const string GameId = "60";
 
         /// <summary>
+        /// Features of sign-in and account checks that the levers switch on: the age gate.
+        /// </summary>
+        public static readonly string[] AuthFeatures =
+        {
+            "GoogleGetUserConfirmedUnderAge",
+            "GoogleSetUserConfirmedUnderAge"
+        };
+
+        /// <summary>
         /// Anonymous ids handed out, by device (ipid), so a device keeps its id.
         /// </summary>
         private readonly Dictionary<string, long> anonymousIds = new Dictionary<string, long>();
 
         public int publishedLogCount;
+
+        /// <summary>
+        /// Players the age gate flagged as under age, by zid.
+        /// </summary>
+        private readonly HashSet<string> underAgeZids = new HashSet<string>();
 
         private void RegisterStartActions()
         {
@@ -26,7 +40,8 @@ namespace GameServer.Web
             {
                 ["FacebookPermissions"] = Json.Strings("email", "user_friends"),
                 ["preAuthLevers"] = new JsonObject(),
-                ["anonymousId"] = AnonymousIdFor(call.request.Get("ipid", string.Empty))
+                ["anonymousId"] = AnonymousIdFor(call.request.Get("ipid", string.Empty)),
+                ["locOverrideData"] = LocOverrideData()
             });
 
             On("InternalMapping_GetAnonymousId", call => new JsonObject
@@ -38,13 +53,16 @@ namespace GameServer.Web
             // levers, each stored as feature.<group>.<name>.
             On("Config_Levers", call => new JsonObject
             {
-                ["featureEnables"] = Json.Strings(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(EconomyFeatures, SocialFeatures), LobbyFeatures), TablePlayFeatures))),
+                ["featureEnables"] = Json.Strings(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(EconomyFeatures, SocialFeatures), LobbyFeatures), TablePlayFeatures), System.Linq.Enumerable.Concat(BonusFeatures, AuthFeatures)))),
                 ["featureLevers"] = new JsonObject
                 {
                     ["UnifiedClient"] = new JsonObject
                     {
                         ["heartbeatType"] = "ServerDriven",
-                        ["smartfoxProtocolVersionDowngrade"] = 14
+                        ["smartfoxProtocolVersionDowngrade"] = 14,
+                        ["allUnifiedGiftCategories"] = AllGiftCategoriesLever(),
+                        ["activeTableGiftsCategories"] = GiftShopCategoriesLever(),
+                        ["trophyCategories"] = TrophyCategoriesLever()
                     }
                 }
             });
@@ -95,8 +113,14 @@ namespace GameServer.Web
             On("Permissions_Track", call => new JsonObject { ["tracked"] = true });
             On("Permissions_RefreshPermissions", call => new JsonObject { ["refreshed"] = true });
             On("FeatureSubscription", call => new JsonObject { ["subscribed"] = true });
-            On("GoogleGetUserConfirmedUnderAge", call => new JsonObject { ["confirmedUnderAge"] = false });
-            On("GoogleSetUserConfirmedUnderAge", call => new JsonObject { ["confirmedUnderAge"] = call.GetBool("underAge", true) });
+            // The age gate: Set flags the player as confirmed under age (the request carries
+            // nothing else); Get answers keyIsSet while the flag is there.
+            On("GoogleGetUserConfirmedUnderAge", call => new JsonObject { ["keyIsSet"] = underAgeZids.Contains(call.RequirePlayer().zid) });
+            On("GoogleSetUserConfirmedUnderAge", call =>
+            {
+                underAgeZids.Add(call.RequirePlayer().zid);
+                return new JsonObject { ["keyIsSet"] = true };
+            });
             On("ReCaptchaFlow_Validation", call => new JsonObject { ["valid"] = true });
             On("ReCaptchaFlow_ContactCS", call => new JsonObject { ["sent"] = true });
         }

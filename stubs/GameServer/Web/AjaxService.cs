@@ -1,6 +1,6 @@
 // Stands in for the game's AJAX backend: <ajaxPath>/<Action>.php with the form field
 // zpAjaxRequest = {"action","actionOption","requestData"}. Every answer is the envelope the
-// client's AjaxResponse reads: action, responseSuccess, responseCode, responseMessage,
+// client's AjaxResponse reads: action, requestData (the request's, echoed), responseSuccess, responseCode, responseMessage,
 // responseData. The actions themselves are in AjaxActions*.cs.
 using System;
 using System.Collections.Generic;
@@ -78,6 +78,8 @@ namespace GameServer.Web
             RegisterSocialActions();
             RegisterEconomyActions();
             RegisterEventActions();
+            RegisterBonusActions();
+            RegisterTablePlayActions();
         }
 
         private void On(string action, Func<AjaxCall, JsonObject> handler)
@@ -118,20 +120,21 @@ namespace GameServer.Web
                     data = handler(call) ?? new JsonObject();
                 }
                 ServerLog.Line("ajax", "{0} player={1} -> {2}", action, call.player == null ? "-" : call.player.zid, data.ToJsonString());
-                return Envelope(action, true, 0, "OK", data);
+                return Envelope(action, true, 0, "OK", data, call.requestData);
             }
             catch (AjaxError e)
             {
                 ServerLog.Line("ajax", "{0} player={1} -> error {2} {3}", action, call.player == null ? "-" : call.player.zid, e.code, e.Message);
-                return Envelope(action, false, e.code, e.Message, new JsonObject());
+                return Envelope(action, false, e.code, e.Message, new JsonObject(), call.requestData);
             }
         }
 
-        private static JsonObject Envelope(string action, bool success, int code, string message, JsonObject data)
+        private static JsonObject Envelope(string action, bool success, int code, string message, JsonObject data, JsonObject requestData = null)
         {
             return new JsonObject
             {
                 ["action"] = action,
+                ["requestData"] = requestData == null ? new JsonObject() : requestData.DeepClone(),
                 ["responseSuccess"] = success,
                 ["responseCode"] = code,
                 ["responseMessage"] = message,

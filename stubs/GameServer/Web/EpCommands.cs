@@ -1,7 +1,7 @@
 // Stands in for the EP commands besides the logins and the server list: the table list, chip
 // gifts (ZMC_*), the lucky bonus slot (SLOTS_*), the daily drip, notification opt-ins, device
 // tokens and local notifications, and the commands whose answer the client only checks for
-// success (invites, guest settings, unban, warnings).
+// success (social pushes, guest settings, unban, warnings).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,6 +21,7 @@ namespace GameServer.Web
         private void RegisterOtherCommands()
         {
             commands["TABLELIST"] = TableList;
+            commands["INVITE_PN"] = TableInvite;
             commands["ZMC_LIST"] = ChipGiftList;
             commands["ZMC_ACCEPT"] = ChipGiftAccept;
             commands["ZMC_ACCEPT_ALL"] = request => ChipGiftAcceptMany(request, false);
@@ -35,8 +36,8 @@ namespace GameServer.Web
             commands["DAILYDRIP_CLAIM"] = DailyDripClaim;
             commands["GET_OPT_IN"] = GetOptIns;
             commands["SET_OPT_IN"] = SetOptIns;
-            commands["LOCAL_NOTIF"] = request => new JsonObject();
-            foreach (string acknowledged in new[] { "SET_DEVICE_TOKEN", "SET_WPNS_DEVICE_TOKEN", "SEND_SOCIAL_PN", "INVITE_PN", "GUEST_SET_OPT", "ABUSE_UNBAN", "WARNING_ACKNOWLEDGEMENT" })
+            commands["LOCAL_NOTIF"] = LocalNotifTemplates;
+            foreach (string acknowledged in new[] { "SET_DEVICE_TOKEN", "SET_WPNS_DEVICE_TOKEN", "SEND_SOCIAL_PN", "GUEST_SET_OPT", "ABUSE_UNBAN", "WARNING_ACKNOWLEDGEMENT" })
             {
                 commands[acknowledged] = request => new JsonObject { ["ok"] = true };
             }
@@ -235,13 +236,15 @@ namespace GameServer.Web
         private JsonNode Spin(WebRequest request, bool paid)
         {
             Player player = RequirePlayer(request);
+            long stake;
+            stake = long.TryParse(request.Get("goldAmount"), NumberStyles.Integer, CultureInfo.InvariantCulture, out stake) && stake > 0 ? stake : PaidSpinGold;
             if (paid)
             {
-                if (player.gold < PaidSpinGold)
+                if (player.gold < stake)
                 {
                     throw new EpError("Not enough gold");
                 }
-                player.gold -= PaidSpinGold;
+                player.gold -= stake;
             }
             else if (DateTime.UtcNow < player.nextFreeSpin)
             {
@@ -252,7 +255,7 @@ namespace GameServer.Web
                 player.nextFreeSpin = DateTime.UtcNow.AddHours(FreeSpinHours);
             }
             int multiplier = Math.Max(1, player.level);
-            long granted = FreeSpinChips * (paid ? 4 : 1) * multiplier;
+            long granted = FreeSpinChips * (paid ? 2 * stake : 1) * multiplier;
             player.chips += granted;
             Random random = GameState.instance.random;
             JsonArray combos = new JsonArray();
@@ -301,8 +304,8 @@ namespace GameServer.Web
                     {
                         ["eligible"] = !player.dailyDripClaimed,
                         ["awarded"] = awarded,
-                        ["preMult"] = 1,
-                        ["postMult"] = 2,
+                        ["preMult"] = 2,
+                        ["postMult"] = 4,
                         ["nextClaimTime"] = AjaxService.Now() + 24 * 3600
                     }
                 }
@@ -317,6 +320,14 @@ namespace GameServer.Web
         {
             Player player = RequirePlayer(request);
             JsonArray optIns = new JsonArray();
+            if (player.notificationOptIns.Count == 0)
+            {
+                // A player who never chose is opted in to every kind of notification.
+                foreach (int id in new[] { 1, 2, 6, 8, 16, 32, 64, 128 })
+                {
+                    optIns.Add(id);
+                }
+            }
             foreach (KeyValuePair<string, int> entry in player.notificationOptIns)
             {
                 int id;

@@ -174,6 +174,56 @@ namespace Wellezo.Casino.Unity.Assets
 			}
 		}
 		
+		/// <summary>
+		/// Downloads a file from a URL, uncached, and hands the callback the web response, or null
+		/// when the request could not be made or did not answer 200. The request is queued like the
+		/// others, so RemoveRequestHandlersForObject drops its callback.
+		/// </summary>
+		/// <param name="url">URL of the file.</param>
+		/// <param name="callback">Callback given the URL and the IWebResponse.</param>
+		public void LoadAssetFromUrl(object requester, string url, Action<string, object> callback)
+		{
+			if (string.IsNullOrEmpty(url))
+			{
+				Singleton<Log>.instance.Error("AssetManager.LoadAssetFromUrl called with invalid url, aborting");
+				return;
+			}
+
+			IWebResponse response = null;
+			assetRequests.Add(new AssetRequest(requester, url, (path, asset) => callback(path, response)));
+			StartCoroutine(Download());
+
+			IEnumerator Download()
+			{
+				Singleton<Log>.instance.Channel(LogChannel, "LoadAssetFromUrl with url={0}", url);
+				IWebRequest request = null;
+				try
+				{
+					request = WebService.CreateRequest("GET", url, RequestTimeoutSeconds, null);
+				}
+				catch (Exception e)
+				{
+					Singleton<Log>.instance.LogException(e, "Encountered exception in AssetManager.LoadAssetFromUrl", "Asset", "Network");
+				}
+
+				if (request != null && !string.IsNullOrEmpty(request.Url))
+				{
+					WaitForIWebRequest.WebResponseContainer responseContainer = new WaitForIWebRequest.WebResponseContainer();
+					yield return StartCoroutine(WaitForIWebRequest.SendAndWait(request, responseContainer));
+					if (responseContainer.response != null && responseContainer.response.Status == 200)
+					{
+						response = responseContainer.response;
+					}
+				}
+
+				if (response == null)
+				{
+					Singleton<Log>.instance.Error("AssetManager: Unable to load file from url={0}", url);
+				}
+				NotifyCallbackForPath<UnityEngine.Object>(url, null);
+			}
+		}
+
 		// true if the path can be loaded externally.
 		public bool AssetIsLoadable(string path)
 		{

@@ -100,6 +100,12 @@ namespace Wellezo.Casino.Unity.Config
             InitFacebookPermissions(response);
             SetPreAuthLevers(response);
             SetAnonymousId(response);
+            Gating.ParseGatingData(response);
+            if (Gating.isClientHardgated)
+            {
+                Gating.ActivateHardGate();
+            }
+            CasinoApp.instance.features.Request<OverrideLocFeature>(feature => feature.SetLocOverride(response.responseData.GetDictionaryCheckable<CheckableDictionary>(OverrideLocFeature.AjaxResponseLocOverrideDataKey)));
             string deviceType = DeviceInfo.currentDevice.appVersion.ToString();
             ProcessZtrack(ZTrackClassStart, deviceType);
             FinishInitialization(true);

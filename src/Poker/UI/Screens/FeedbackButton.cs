@@ -71,7 +71,7 @@ namespace Wellezo.Poker.UI.Screens
 			{
 				// Defaults to false: the button is hidden unless the lever enables it.
 				bool showFeedbackButton = CasinoApp.instance.levers.Get<bool>(FeedbackButton.CanShowGiveFeedbackLeverName, false);
-				SetActive(showFeedbackButton);
+				isActive = showFeedbackButton;
 			}
 			SetActive(isActive); 
 		}

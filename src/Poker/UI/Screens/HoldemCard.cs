@@ -139,8 +139,9 @@ namespace Wellezo.Poker.UI.Screens
 
 			if (gameSpeedLabel != null)
 			{
-				// Any speed other than "normal", null included, shows the fast label.
-				if (gameSpeed == "normal")
+				// Any speed other than normal (saved as the enum name "Normal"), null included,
+				// shows the fast label.
+				if (string.Equals(gameSpeed, "normal", System.StringComparison.OrdinalIgnoreCase))
 				{
 					gameSpeedLabel.text = gameSpeedNormal;
 				}

@@ -33,6 +33,7 @@ namespace Wellezo.Poker.UI.Tracking {
 
     private void OnDestroy() {
       this.ftueFeatureRequest.Cancel();
+      UserData.AnonymousIdChanged -= OnAnonymousIdChanged;
 
       FtueFeature feature = CasinoApp.instance.features.GetCached<FtueFeature>();
       if (feature != null) {
