@@ -265,6 +265,9 @@ namespace Wellezo.Poker
         {
             // The store and its products need the user's levers (the sale items feature's switch).
             PurchaseManager.instance.OnLoginCompleted(CasinoApp.instance.user);
+            // The asset bundles the post-login config (switched on by the levers) names load into the cache.
+            CasinoApp.instance.features.Request<Wellezo.Casino.Unity.Config.PostAuthAppConfig>(config =>
+                Wellezo.Casino.Unity.Assets.AssetBundleLoaderUnity5.instance.LoadAssetBundles(config.assetPath, config.bundleManifestPath, config.bundleVersionNumber));
             if (leversLoaded != null)
             {
                 leversLoaded();

@@ -39,9 +39,12 @@ namespace GameServer
         public readonly HashSet<string> buddies = new HashSet<string>();
         public readonly HashSet<string> pendingBuddyRequests = new HashSet<string>();
         public readonly HashSet<string> liked = new HashSet<string>();
+        public readonly List<string> abuseReports = new List<string>();
+        public readonly List<string> permissionReports = new List<string>();
         public readonly List<Web.TableInvitePush> tableInvites = new List<Web.TableInvitePush>();
         public readonly List<int> ownedGifts = new List<int>();
         public readonly Dictionary<string, object> preferences = new Dictionary<string, object>();
+        public readonly Dictionary<string, bool> ftueSeen = new Dictionary<string, bool>();
         public readonly Dictionary<string, int> notificationOptIns = new Dictionary<string, int>();
         public readonly List<ChipGift> giftsReceived = new List<ChipGift>();
         public readonly HashSet<string> giftsSentToday = new HashSet<string>();
@@ -176,6 +179,14 @@ namespace GameServer
         public string imageUrl = "http://127.0.0.1:8080/images";
         public int sfxPort = 9339;
         public int zoomPort = 9340;
+
+        /// <summary>
+        /// Where the asset bundles and their manifest are served, and the versions of the bundles
+        /// to load by name (the manifest's under its file name); none unless set.
+        /// </summary>
+        public string assetBundleUrl = string.Empty;
+        public string assetBundleManifestUrl = string.Empty;
+        public readonly Dictionary<string, string> assetBundleVersions = new Dictionary<string, string>();
 
         private GameState()
         {

@@ -4,7 +4,12 @@ using Wellezo.Casino;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.Config;
 using Wellezo.Casino.FeatureFramework;
+using Wellezo.Casino.Unity;
+using Wellezo.Casino.Unity.Notifications;
+using Wellezo.Casino.Unity.UI;
 using Wellezo.Poker.Auth;
+using Wellezo.Poker.UI.Screens;
+using Wellezo.Poker.Unity;
 using Xunit;
 using StandIn = global::GameServer;
 
@@ -20,6 +25,10 @@ namespace Tests.Bonus
         protected PokerUserData userData;
         protected StandIn.Player player;
 
+        private bool started;
+        private readonly List<string[]> previousServers = new List<string[]>();
+        private readonly Wellezo.Core.ZLogger.Config previousLogConfig = Wellezo.Core.ZLogger.Config.Current;
+
         /// <summary>
         /// Warnings and errors the game logged during the test: a failure handler's only trace.
         /// </summary>
@@ -32,28 +41,25 @@ namespace Tests.Bonus
         }
 
         /// <summary>
-        /// The app's root object as the start scene holds it (its pause and quit events, the
-        /// network monitor), for the parts that reach it through Bootstrap.instance.
+        /// Starts the game as the player starts it (Player.Program.Start against the stand-in
+        /// server) and runs frames until the login screen is up, for the parts that reach the
+        /// start scene's root object through Bootstrap.instance (its pause and quit events).
         /// </summary>
-        protected static void OpenBootstrap()
+        protected void StartGame()
         {
-            UnityEngine.GameObject root = new UnityEngine.GameObject("Bootstrap");
-            root.SetActive(false);
-            root.AddComponent<Wellezo.Casino.Unity.NetReachabilityMonitor>();
-            root.AddComponent<SceneBootstrap>();
-            root.SetActive(true);
-            Assert.IsType<SceneBootstrap>(Bootstrap.instance);
-        }
-
-        private sealed class SceneBootstrap : Bootstrap
-        {
-            protected override void EnableChannelLogs()
+            started = true;
+            foreach (ServerConfig.Server server in AppConfig.instance.serverList.servers)
             {
+                previousServers.Add(new[] { server.baseUrl, server.ajaxPath, server.imagePath, server.apiUrl });
             }
-
-            public override void BootstrapAwake()
-            {
-            }
+            // A new process has no notification manager yet: one left by an earlier start is
+            // tied to that start's root object.
+            Singleton<CasinoNotificationManager>.Release();
+            global::Player.Program.Start(host.httpPort);
+            RunFramesUntil(() => BehaviorSingleton<ScreenManager>.IsInstanceValid()
+                && ScreenManager.instance.GetCurrentScreen() == LoginScreen.Name
+                && !ScreenManager.instance.isScreenLoading, 20f);
+            Assert.IsType<PokerBootstrap>(Bootstrap.instance);
         }
 
         private void OnWarning(string channel, string message, string stackTrace)
@@ -66,11 +72,27 @@ namespace Tests.Bonus
 
         public override void Dispose()
         {
-            Singleton<Wellezo.Casino.Unity.Notifications.CasinoNotificationManager>.Release();
+            Singleton<Log>.instance.WarningLog -= OnWarning;
+            Singleton<Log>.instance.ErrorLog -= OnWarning;
+            Singleton<CasinoNotificationManager>.Release();
             // The root object's network monitor goes with the scene; requests no longer ask it.
             Wellezo.Zdk.WebRequestManager.Singleton.SetNetStatusInstance(null);
             Wellezo.Zdk.DapiClientV2.Singleton.SetNetStatusInstance(null);
             base.Dispose();
+            if (started)
+            {
+                Wellezo.Core.ZLogger.Config.Current = previousLogConfig;
+                List<ServerConfig.Server> servers = AppConfig.instance.serverList.servers;
+                for (int i = 0; i < previousServers.Count; i++)
+                {
+                    servers[i].baseUrl = previousServers[i][0];
+                    servers[i].ajaxPath = previousServers[i][1];
+                    servers[i].imagePath = previousServers[i][2];
+                    servers[i].apiUrl = previousServers[i][3];
+                }
+                UserData.anonymousId = null;
+                Singleton<Wellezo.Poker.PokerRouter>.Release();
+            }
         }
 
         protected void LogInGuest()

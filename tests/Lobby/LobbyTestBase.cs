@@ -5,9 +5,12 @@ using Wellezo.Casino;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.Config;
 using Wellezo.Casino.Smartfox;
+using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Poker;
 using Wellezo.Poker.Auth;
 using Wellezo.Poker.Smartfox;
+using Wellezo.Poker.SmartLobby.UI;
+using Wellezo.Poker.UI.Screens;
 using Xunit;
 
 namespace Tests.Lobby
@@ -30,6 +33,9 @@ namespace Tests.Lobby
         protected LobbyTestBase()
         {
             Singleton<PokerRouter>.Release();
+            // The popups of earlier tests' screens (displayer, context, loads in flight) go.
+            Singleton<PopupManager>.Release();
+            Singleton<PopupFactory>.Release();
             // The switch AppConfig's featureLevers gives the app: the server's levers load after login.
             CasinoApp.instance.levers.Set(GetLevers.Name, true);
             previousSceneLoader = EngineHost.SceneLoader;
@@ -46,9 +52,18 @@ namespace Tests.Lobby
             get { return (PokerUserData)CasinoApp.instance.user.userData; }
         }
 
-        private static void LoadScene(string sceneName)
+        /// <summary>
+        /// False leaves the lobby's view unloaded: with it loaded, the table's auto-sit
+        /// (SitAtTableOnStart) does not seat the player.
+        /// </summary>
+        protected virtual bool loadsLobbyScreen
         {
-            if (!Scenes.Contains(sceneName))
+            get { return true; }
+        }
+
+        private void LoadScene(string sceneName)
+        {
+            if (!Scenes.Contains(sceneName) || (!loadsLobbyScreen && sceneName == PokerRouter.LobbyScreenName))
             {
                 return;
             }
@@ -68,6 +83,19 @@ namespace Tests.Lobby
             Singleton<PokerRouter>.instance.OnLoginInitiatedByUser();
             CasinoApp.instance.user.LogIn();
             RunFramesUntil(() => session != null && session.isLoggedIn && session.roomId == session.lobbyId);
+        }
+
+        /// <summary>
+        /// Logs in and waits for the lobby's Hold'em card to show its Play Now stakes.
+        /// </summary>
+        protected HoldemCard ShowHoldemCard()
+        {
+            LogInToLobby();
+            FillSmartLobbyScript lobby = WaitFor<FillSmartLobbyScript>();
+            RunFramesUntil(() => lobby.loadedSmartLobbyCards != null && lobby.GetHoldemTableCard() != null);
+            HoldemCard card = lobby.GetHoldemTableCard();
+            RunFramesUntil(() => !string.IsNullOrEmpty(card.blindsLabel.text));
+            return card;
         }
 
         /// <summary>

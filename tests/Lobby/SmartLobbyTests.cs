@@ -16,16 +16,6 @@ namespace Tests.Lobby
     /// </summary>
     public class SmartLobbyTests : LobbyTestBase
     {
-        private HoldemCard ShowHoldemCard()
-        {
-            LogInToLobby();
-            FillSmartLobbyScript lobby = WaitFor<FillSmartLobbyScript>();
-            RunFramesUntil(() => lobby.loadedSmartLobbyCards != null && lobby.GetHoldemTableCard() != null);
-            HoldemCard card = lobby.GetHoldemTableCard();
-            RunFramesUntil(() => !string.IsNullOrEmpty(card.blindsLabel.text));
-            return card;
-        }
-
         [Fact]
         public void LobbyShowsTheCardsWithStakes()
         {

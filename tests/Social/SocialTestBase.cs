@@ -67,6 +67,17 @@ namespace Tests.Social
         }
 
         /// <summary>
+        /// Logs a guest in and runs until the lobby screen is loaded (objects made before it would
+        /// go with the scene it replaces).
+        /// </summary>
+        protected void EnterLobbyScreen()
+        {
+            EnterLobby();
+            RunFramesUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "LobbyScreen"
+                && !Wellezo.Casino.Unity.BehaviorSingleton<Wellezo.Casino.Unity.UI.ScreenManager>.instance.isScreenLoading);
+        }
+
+        /// <summary>
         /// A popup displayer with its default queue and the popup context of the named screen, as
         /// the screen's scene holds them, so that popups made by the factory are shown.
         /// </summary>

@@ -27,11 +27,12 @@ namespace Tests.TablePlay
         {
             LogInToLobby();
             PlayNow();
+            // Seated once the table's scene has loaded, which replaces the objects before it.
+            RunRealTimeUntil(() => table.isUserSeated, 20f);
             GameObject notification = new GameObject("BustOutNotification");
             notification.AddComponent<BustOutNotification>();
             List<object> buyPageRequests = new List<object>();
             Singleton<PokerRouter>.instance.AddDestination("BuyPage", (destination, data) => buyPageRequests.Add(data));
-            RunRealTimeUntil(() => table.isUserSeated, 20f);
 
             // The player's two cards lose to the house's aces on a board of kings.
             StandIn.Room room = StandIn.GameState.instance.rooms[session.roomId];

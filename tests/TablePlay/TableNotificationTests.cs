@@ -19,6 +19,8 @@ namespace Tests.TablePlay
         {
             LogInToLobby();
             PlayNow();
+            // Seated once the table's scene has loaded, which replaces the objects before it.
+            RunRealTimeUntil(() => table.isUserSeated, 20f);
             GameObject notification = new GameObject("BlindsChangeNotification");
             notification.AddComponent<BlindsChangeNotification>();
             StandIn.Room room = StandIn.GameState.instance.rooms[session.roomId];
@@ -38,7 +40,7 @@ namespace Tests.TablePlay
             table.SetTournamentState(PokerTableModel.TournamentState.Started);
             room.game.RaiseBlinds(bigBlind * 4);
             BannerPopup banner = null;
-            RunRealTimeUntil(() => (banner = Object.FindObjectOfType<BannerPopup>()) != null);
+            RunRealTimeUntil(() => (banner = Object.FindObjectOfType<BannerPopup>()) != null && !string.IsNullOrEmpty(banner.bodyLabel.text));
             string expected = "Blinds are now " + StringFormatUtility.FormatLongForShortCurrency(bigBlind * 2)
                 + "/" + StringFormatUtility.FormatLongForShortCurrency(bigBlind * 4);
             Assert.Equal(expected, banner.bodyLabel.text);

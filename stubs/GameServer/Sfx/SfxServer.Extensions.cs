@@ -68,7 +68,7 @@ namespace GameServer.Sfx
                     ServerLog.Line("sfx", "{0}: rake disabled", client.name);
                     break;
                 default:
-                    if (!HandleTablePlayExtension(client, request)) HandleSocialExtension(client, request);
+                    if (!HandleTablePlayExtension(client, request) && !HandleEventsExtension(client, request)) HandleSocialExtension(client, request);
                     break;
             }
         }

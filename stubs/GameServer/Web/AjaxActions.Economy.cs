@@ -1,6 +1,6 @@
 // Stands in for the AJAX actions of chips and bonuses: generic popups and their chip grants,
 // replacement and first-time grants, the buy page's products and receipt verification (refused: no
-// store can confirm a payment), the lucky bonus pay table, the vault, spin-to-win,
+// store can confirm a payment), the custom sale, the lucky bonus pay table, the vault, spin-to-win,
 // sweepstakes and the ad network (whose videos never play here, so no grant is validated).
 using System.Text.Json.Nodes;
 
@@ -22,6 +22,7 @@ namespace GameServer.Web
             "DailyDrip",
             "feature.UnifiedClient.Vault",
             "Sweepstakes",
+            "feature.UnifiedClient.CustomizedSale",
             "feature.UnifiedClient.TrialPay",
             "feature.UnifiedClient.ZadeAdManager"
         };
@@ -95,6 +96,41 @@ namespace GameServer.Web
                 throw new AjaxError(ReceiptRefusedCode, "The receipt could not be verified with the store");
             });
 
+            // BaseCustomizedSaleFeature: the one sale this server runs (the chips button's
+            // "customizedSale"), a day's chip packs ending at midnight UTC, in
+            // SaleConfiguration; another sale type is refused.
+            On("CustomSale_GetConfiguration", call =>
+            {
+                call.RequirePlayer();
+                string source = call.GetString("source", string.Empty);
+                if (source != CustomSaleType)
+                {
+                    throw new AjaxError(NoSuchSaleCode, "No sale of type " + source);
+                }
+                JsonArray packages = new JsonArray();
+                foreach ((string pid, long amount) in ChipProducts)
+                {
+                    packages.Add(new JsonObject { ["pid"] = pid, ["name"] = pid, ["chips"] = amount * 2, ["oldChips"] = amount });
+                }
+                return new JsonObject
+                {
+                    ["SaleConfiguration"] = new JsonObject
+                    {
+                        ["popupPrefab"] = "CustomSalePopup",
+                        ["packagesPrefab"] = "CustomSalePackage",
+                        ["titleText"] = "Double chips",
+                        ["bodyText"] = "Twice the chips on every pack today",
+                        ["buyPageButtonText"] = "More packs",
+                        ["time_remaining_in_seconds"] = SweepstakesSecondsLeft(),
+                        ["isCacheable"] = true,
+                        ["packages"] = packages
+                    }
+                };
+            });
+            // CustomSalePopup and PurchasablePackage: the sale stays valid until it ends.
+            On("CustomSale_PopupViewed", call => new JsonObject { ["isSaleStillValid"] = SweepstakesSecondsLeft() > 0 });
+            On("CustomSale_ItemPurchased", call => new JsonObject { ["isSaleStillValid"] = SweepstakesSecondsLeft() > 0 });
+
             On("SpinToWin_Get", call => new JsonObject { ["hudOn"] = false, ["multipliers"] = new JsonArray() });
             // SweepstakesFeature: the daily draw, with the seconds left until it ends at midnight UTC.
             On("Sweepstakes_GetInfo", call => new JsonObject
@@ -143,6 +179,8 @@ namespace GameServer.Web
         }
 
         public const int ReceiptRefusedCode = 2001;
+        public const int NoSuchSaleCode = 2002;
+        public const string CustomSaleType = "customizedSale";
 
         public const string MoreGamesAdSlot = "poker_mgl";
         public const string InterstitialAdSlot = "poker_interstitial";

@@ -2,6 +2,7 @@
 // (configurations, competition events, outros): what each player has of them is kept beside the
 // player (EventsPlayer) and goes with the players when the state is reset.
 using System;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
 
@@ -104,8 +105,353 @@ namespace GameServer.Web
                 };
             });
 
-            On("TournamentOutroTreatment_Get", call => new JsonObject { ["td"] = new JsonArray() });
+            // TournamentOutroFeature: the outros of a tournament table of maxPlayers seats, by the
+            // highest rank each is for: the winner, the paid places (the top three of a larger
+            // table) and everyone else.
+            On("TournamentOutroTreatment_Get", call =>
+            {
+                long seats = Math.Max(1, call.GetLong("maxPlayers", 1));
+                JsonArray treatments = new JsonArray { OutroTreatment(1, "You won the " + call.GetString("tournamentType", "tournament") + "!", "FFD700") };
+                if (seats > 3)
+                {
+                    treatments.Add(OutroTreatment(3, "You finished in the money!", "C0C0C0"));
+                }
+                if (seats > 1)
+                {
+                    treatments.Add(OutroTreatment(seats, "Better luck next time", "808080"));
+                }
+                return new JsonObject { ["td"] = treatments };
+            });
+
+            // ChallengesFeature: the challenges with the player's progress (Completed once the
+            // goal is reached, Claimed once its tickets are collected), the introductions seen and
+            // the tickets waiting; a claim adds the tickets of the completed challenges named (and
+            // the waiting ones when asked) to the player's tickets.
+            On("Challenges_GetChallengesData", call =>
+            {
+                EventsPlayer events = EventsOf(call.RequirePlayer());
+                JsonArray challenges = new JsonArray();
+                for (int i = 0; i < ChallengeIds.Length; i++)
+                {
+                    challenges.Add(new JsonObject
+                    {
+                        ["id"] = ChallengeIds[i],
+                        ["isDaily"] = ChallengeDaily[i],
+                        ["status"] = ChallengeStatus(events, i),
+                        ["goal"] = ChallengeGoals[i],
+                        ["currentProgress"] = Math.Min(ChallengeGoals[i], ChallengeProgress(events, i)),
+                        ["rewardAmount"] = ChallengeTickets[i],
+                        ["deltaExpirationTime"] = ChallengeDaily[i] ? 24 * 3600 : 7 * 24 * 3600
+                    });
+                }
+                JsonObject ftue = new JsonObject();
+                foreach (string key in ChallengeFtueKeys)
+                {
+                    ftue[key] = events.challengeFtueSeen.Contains(key);
+                }
+                return new JsonObject { ["challenges"] = challenges, ["ftue"] = ftue, ["pendingTickets"] = events.pendingChallengeTickets };
+            });
+            On("Challenges_MarkSeenFtueKey", call =>
+            {
+                EventsOf(call.RequirePlayer()).challengeFtueSeen.Add(call.GetString("ftueKey", string.Empty));
+                return new JsonObject { ["seen"] = true };
+            });
+            On("Challenges_ClaimTickets", call =>
+            {
+                Player player = call.RequirePlayer();
+                EventsPlayer events = EventsOf(player);
+                JsonArray claimed = new JsonArray();
+                JsonArray ids = call.requestData["claimIds"] as JsonArray;
+                if (ids != null)
+                {
+                    foreach (JsonNode node in ids)
+                    {
+                        int i = Array.IndexOf(ChallengeIds, node == null ? null : node.ToString());
+                        if (i >= 0 && ChallengeStatus(events, i) == "Completed")
+                        {
+                            events.challengesClaimed.Add(ChallengeIds[i]);
+                            player.tickets += ChallengeTickets[i];
+                            claimed.Add(ChallengeIds[i]);
+                        }
+                    }
+                }
+                if (call.GetBool("claimPending"))
+                {
+                    player.tickets += events.pendingChallengeTickets;
+                    events.pendingChallengeTickets = 0;
+                }
+                return new JsonObject { ["claimedIds"] = claimed, ["tickets"] = player.tickets, ["pendingTickets"] = events.pendingChallengeTickets };
+            });
+
+            // LeaguesCareerButton: the career of the player named by sn and uid, as "h", the
+            // weeks finished in each tier.
+            On("Leagues_V2_GetUserCareer", call =>
+            {
+                call.RequirePlayer();
+                long snid = call.GetLong("sn", -1);
+                long uid = call.GetLong("uid", -1);
+                Player viewed = GameState.instance.FindPlayerBy(p => p.snid == snid && p.uid == uid);
+                if (viewed == null)
+                {
+                    throw new AjaxError(-2, "Unknown player");
+                }
+                JsonArray history = new JsonArray();
+                foreach (int weeks in EventsOf(viewed).leagueTierWeeks)
+                {
+                    history.Add(weeks);
+                }
+                return new JsonObject { ["h"] = history };
+            });
+
+            // Competition event leaderboard (eid): the players with points in the event, most
+            // first, each with name, picture, mastery level (one per CompetitionPointsPerLevel
+            // points), progress to the next level and whether it is the caller (im); ec 0.
+            On("CompetitionEvents_V2_Get_Leaderboard", call =>
+            {
+                Player caller = call.RequirePlayer();
+                int eventId = (int)call.GetLong("eid", -1);
+                List<KeyValuePair<Player, long>> ranked = new List<KeyValuePair<Player, long>>();
+                lock (GameState.instance.sync)
+                {
+                    foreach (Player other in GameState.instance.playersByZid.Values)
+                    {
+                        long points;
+                        if (EventsOf(other).competitionPoints.TryGetValue(eventId, out points))
+                        {
+                            ranked.Add(new KeyValuePair<Player, long>(other, points));
+                        }
+                    }
+                }
+                ranked.Sort((a, b) => b.Value.CompareTo(a.Value));
+                JsonArray board = new JsonArray();
+                foreach (KeyValuePair<Player, long> entry in ranked)
+                {
+                    long progress = entry.Value % CompetitionPointsPerLevel;
+                    board.Add(new JsonObject
+                    {
+                        ["n"] = entry.Key.firstName,
+                        ["u"] = string.Empty,
+                        ["lvl"] = entry.Value / CompetitionPointsPerLevel + 1,
+                        ["pr"] = progress,
+                        ["prm"] = CompetitionPointsPerLevel,
+                        ["tnl"] = progress + "/" + CompetitionPointsPerLevel,
+                        ["im"] = entry.Key == caller
+                    });
+                }
+                return new JsonObject { ["ec"] = 0, ["lb"] = board };
+            });
+
+            // LeaguesV2Feature: the tiers, the player's options and, unless the player opted
+            // out, this week's bucket (the players of the player's tier by score) and the friends
+            // board (the player and the buddies by score).
+            On("Leagues_V2_GetUserLeaderboards", call =>
+            {
+                Player player = call.RequirePlayer();
+                EventsPlayer events = EventsOf(player);
+                JsonArray tiers = new JsonArray();
+                for (int i = 0; i < LeagueTierCount; i++)
+                {
+                    tiers.Add(new JsonObject
+                    {
+                        ["n"] = LeagueTierNames[i].ToLowerInvariant(),
+                        ["loc"] = LeagueTierNames[i],
+                        ["p"] = i < LeagueTierCount - 1 ? 3 : 0,
+                        ["pt"] = 5 * (i + 1),
+                        ["d"] = i > 0 ? LeagueBucketSize - 3 : LeagueBucketSize,
+                        ["dt"] = i + 1,
+                        ["st"] = 2 * (i + 1),
+                        ["g"] = 10000L * (i + 1),
+                        ["ipt"] = 10 * (i + 1)
+                    });
+                }
+                long weekSeconds = 7 * 24 * 3600;
+                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                JsonObject leagues = new JsonObject
+                {
+                    ["config"] = new JsonObject
+                    {
+                        ["t"] = tiers,
+                        ["iid"] = "week" + (now / weekSeconds),
+                        ["oi"] = events.leagueOptedIn,
+                        ["lcf"] = events.leagueCenterFtue,
+                        ["locked"] = false,
+                        ["rr"] = 300,
+                        ["rtl"] = true
+                    }
+                };
+                List<Player> bucket = new List<Player>();
+                List<Player> friends = new List<Player>();
+                lock (GameState.instance.sync)
+                {
+                    foreach (Player other in GameState.instance.playersByZid.Values)
+                    {
+                        EventsPlayer otherEvents = EventsOf(other);
+                        if (!otherEvents.leagueOptedIn)
+                        {
+                            continue;
+                        }
+                        if (otherEvents.leagueTier == events.leagueTier)
+                        {
+                            bucket.Add(other);
+                        }
+                        if (other == player || player.buddies.Contains(other.zid))
+                        {
+                            friends.Add(other);
+                        }
+                    }
+                }
+                leagues["leagueLB"] = new JsonObject
+                {
+                    ["bs"] = LeagueBucketSize,
+                    ["tier"] = events.leagueTier,
+                    ["tr"] = weekSeconds - now % weekSeconds,
+                    ["bucket"] = LeagueBoard(bucket)
+                };
+                leagues["friendLB"] = new JsonObject { ["omitted"] = false, ["friends"] = LeagueBoard(friends) };
+                return new JsonObject { ["newState"] = false, ["error"] = !events.leagueOptedIn, ["leagues"] = leagues };
+            });
+            On("Leagues_V2_OptInOut", call =>
+            {
+                EventsPlayer events = EventsOf(call.RequirePlayer());
+                events.leagueOptedIn = call.GetBool("action", events.leagueOptedIn);
+                return new JsonObject { ["oi"] = events.leagueOptedIn };
+            });
+
+            // ShootoutFeature: the shootouts, three rounds each (players, winners and prizes per
+            // round, the buy-in and the gold it costs to skip to rounds 2 and 3).
+            On("Tournaments_ShootoutConfigs", call =>
+            {
+                call.RequirePlayer();
+                JsonArray configs = new JsonArray();
+                for (int i = 0; i < ShootoutIds.Length; i++)
+                {
+                    long buyIn = ShootoutBuyIns[i];
+                    configs.Add(new JsonObject
+                    {
+                        ["id"] = ShootoutIds[i],
+                        ["rounds"] = 3,
+                        ["buyin"] = buyIn,
+                        ["players"] = new JsonArray(6, 6, 6),
+                        ["winner_count"] = new JsonArray(1, 1, 3),
+                        ["payouts"] = new JsonArray(new JsonArray(0L), new JsonArray(0L), new JsonArray(buyIn * 100, buyIn * 50, buyIn * 25)),
+                        ["skip_costs"] = new JsonObject
+                        {
+                            ["2"] = new JsonObject { ["cost"] = ShootoutSkipGold[0], ["currency"] = "gold" },
+                            ["3"] = new JsonObject { ["cost"] = ShootoutSkipGold[1], ["currency"] = "gold" }
+                        }
+                    });
+                }
+                return new JsonObject { ["configs"] = configs };
+            });
+
+            // MttFeature: the next multi-table tournament of group MttGroupId starts at the next
+            // MttIntervalMinutes boundary; players check in from the boundary before it on.
+            On("MultiTableTournament_Get", call =>
+            {
+                call.RequirePlayer();
+                long interval = MttIntervalMinutes * 60 * 1000L;
+                long nowMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                long start = (nowMs / interval + 1) * interval;
+                return new JsonObject
+                {
+                    ["tournamentId"] = MttGroupId.ToString(System.Globalization.CultureInfo.InvariantCulture),
+                    ["startTimestamp"] = start,
+                    ["joinableTimestamp"] = start - interval,
+                    ["tournamentState"] = "checkingIn",
+                    ["infoPage"] = new JsonObject { ["title"] = "Hourly Freeroll", ["buyIn"] = 0, ["prizePool"] = 100000 }
+                };
+            });
         }
+
+        /// <summary>
+        /// An outro as TournamentOutroTreatmentModel reads it: rank, prefab, colour, title, button
+        /// text and the images to preload (none).
+        /// </summary>
+        private static JsonObject OutroTreatment(long rank, string title, string color)
+        {
+            return new JsonObject
+            {
+                ["r"] = rank,
+                ["pn"] = "NormalOutroPopup",
+                ["tc"] = color,
+                ["tt"] = title,
+                ["but"] = "Play again",
+                ["url"] = new JsonObject()
+            };
+        }
+
+        public const long CompetitionPointsPerLevel = 100;
+
+        public static readonly string[] LeagueTierNames = { "Bronze", "Silver", "Gold", "Platinum", "Diamond" };
+        public const int LeagueBucketSize = 30;
+
+        /// <summary>
+        /// A leaderboard as LeaderboardPlayer reads it: rank, score, first name, picture, zid and
+        /// tier, highest score first.
+        /// </summary>
+        private static JsonArray LeagueBoard(List<Player> players)
+        {
+            players.Sort((a, b) => EventsOf(b).leagueScore.CompareTo(EventsOf(a).leagueScore));
+            JsonArray board = new JsonArray();
+            for (int i = 0; i < players.Count; i++)
+            {
+                EventsPlayer events = EventsOf(players[i]);
+                board.Add(new JsonObject
+                {
+                    ["r"] = i + 1,
+                    ["s"] = events.leagueScore,
+                    ["f"] = players[i].firstName,
+                    ["p"] = string.Empty,
+                    ["z"] = players[i].zid,
+                    ["t"] = events.leagueTier
+                });
+            }
+            return board;
+        }
+
+        /// <summary>
+        /// The league tiers of the career history.
+        /// </summary>
+        public const int LeagueTierCount = 5;
+
+        /// <summary>
+        /// The challenges the stand-in gives every player: daily or weekly, the goal and the
+        /// tickets they earn.
+        /// </summary>
+        public static readonly string[] ChallengeIds = { "winHands", "playHands", "playTournament" };
+        private static readonly bool[] ChallengeDaily = { true, true, false };
+        private static readonly long[] ChallengeGoals = { 3, 10, 1 };
+        public static readonly int[] ChallengeTickets = { 2, 3, 5 };
+        private static readonly string[] ChallengeFtueKeys = { "lobbyAppEntry", "lobbyMenuTapChallenge", "lobbyMenuStakesSlider", "tableProgress", "tableMenuProgress", "lobbyTicket", "tableTicket", "lobbyPrize", "lobbyMenuPrize", "lobbyMenuPendingTickets" };
+
+        private static long ChallengeProgress(EventsPlayer events, int index)
+        {
+            long progress;
+            return events.challengeProgress.TryGetValue(ChallengeIds[index], out progress) ? progress : 0;
+        }
+
+        private static string ChallengeStatus(EventsPlayer events, int index)
+        {
+            if (events.challengesClaimed.Contains(ChallengeIds[index]))
+            {
+                return "Claimed";
+            }
+            return ChallengeProgress(events, index) >= ChallengeGoals[index] ? "Completed" : "InProgress";
+        }
+
+        /// <summary>
+        /// The shootouts the stand-in runs (the first is the default), their buy-ins and the gold
+        /// a skip to round 2 and to round 3 costs.
+        /// </summary>
+        public static readonly int[] ShootoutIds = { 11, 12 };
+        public static readonly long[] ShootoutBuyIns = { 1000, 10000 };
+        public static readonly int[] ShootoutSkipGold = { 10, 25 };
+
+        /// <summary>
+        /// The multi-table tournament group the stand-in runs, and how often it starts.
+        /// </summary>
+        public const int MttGroupId = 7;
+        public const int MttIntervalMinutes = 30;
         /// <summary>
         /// The ticket reward tiers (bronze, silver, gold): cost in tickets and what each gives.
         /// </summary>

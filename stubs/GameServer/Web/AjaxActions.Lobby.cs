@@ -13,6 +13,12 @@ namespace GameServer.Web
         public static readonly string[] LobbyCards = { "HoldemCard", "JumpCard", "SitngoCard", "ShootoutCard", "MttCard", "CasinoSlotsCard" };
 
         /// <summary>
+        /// On, the table selector opens as HoldemTableSelectorPopup (off: the older popup, which
+        /// this server's client has no view of).
+        /// </summary>
+        public const string SelectorPopupLever = "feature.UnifiedClient.UseAutoRebuyTopoff";
+
+        /// <summary>
         /// The switches of the lobby, table finding, reconnect and first-time features, which the
         /// levers answer lists as featureEnables.
         /// </summary>
@@ -20,6 +26,7 @@ namespace GameServer.Web
         {
             "SmartLobby",
             "feature.UnifiedClient.TableList",
+            SelectorPopupLever,
             "PlayNow",
             "feature.UnifiedClient.JumpPoker",
             "feature.UnifiedClient.Uber",
@@ -29,6 +36,23 @@ namespace GameServer.Web
             "feature.UnifiedClient.FtueFeature",
             "feature.UnifiedClient.FtueStatusFeature"
         };
+
+        /// <summary>
+        /// The introductions a new player has not seen: the welcome grant popup and the Hold'em
+        /// lobby card.
+        /// </summary>
+        public static readonly string[] FtueKeys = { "appEntryGrantPopup", "holdemCard" };
+
+        private static JsonObject MarkFtue(AjaxCall call)
+        {
+            Player player = call.RequirePlayer();
+            string key = call.GetString("ftueKey");
+            if (!string.IsNullOrEmpty(key))
+            {
+                player.ftueSeen[key] = true;
+            }
+            return new JsonObject { ["ftueKey"] = key };
+        }
 
         private void RegisterLobbyActions()
         {
@@ -87,6 +111,22 @@ namespace GameServer.Web
             On("Uber_GetStatus", call => new JsonObject { ["u"] = false, ["a"] = false });
             On("Uber_Deauth", call => new JsonObject { ["u"] = false, ["a"] = false });
 
+
+            // FtueFeature: ftue is {key: seen} over the introductions of a new player; a key
+            // marked seen (Ftue_MarkSeenFtueKey) or a flow marked complete stays so.
+            On("Ftue_GetFtueData", call =>
+            {
+                Player player = call.RequirePlayer();
+                JsonObject ftue = new JsonObject();
+                foreach (string key in FtueKeys)
+                {
+                    bool seen;
+                    ftue[key] = player.ftueSeen.TryGetValue(key, out seen) && seen;
+                }
+                return new JsonObject { ["ftue"] = ftue };
+            });
+            On("Ftue_MarkSeenFtueKey", call => MarkFtue(call));
+            On("Ftue_MarkFtueComplete", call => MarkFtue(call));
 
             On("Casino_Slots_GetMachineInfo", call => new JsonObject { ["machine"] = new JsonObject { ["name"] = call.GetString("themeName", "classic") } });
         }

@@ -37,7 +37,7 @@ namespace GameServer.Web
 
         private void RegisterSocialActions()
         {
-            // FriendListFeature: friends [{h: zid, "6": plays poker, ...}].
+            // FriendListFeature: friends [{h: zid, "6": plays poker, "i": snid, "5": uid, "1"/"2": names, "pic", "e": poker buddy, ...}].
             On("FriendList_Get", call =>
             {
                 Player player = call.RequirePlayer();
@@ -53,6 +53,12 @@ namespace GameServer.Web
                             ["6"] = true,
                             ["sn"] = buddy.snid,
                             ["uid"] = buddy.uidText,
+                            ["i"] = buddy.snid,
+                            ["5"] = buddy.uidText,
+                            ["1"] = buddy.firstName,
+                            ["2"] = buddy.lastName,
+                            ["pic"] = buddy.pictureUrl,
+                            ["e"] = true,
                             ["first_name"] = buddy.firstName,
                             ["last_name"] = buddy.lastName,
                             ["pic_square"] = buddy.pictureUrl
@@ -141,6 +147,69 @@ namespace GameServer.Web
                 return new JsonObject { ["liked"] = false, ["snid"] = call.GetString("sn"), ["uid"] = call.GetString("uid") };
             });
 
+            // UserProfile: the lasting part of a profile (who, picture, likes) and its changing
+            // part (level, xp, chips, online), merged into the profile popup's data binding, whose
+            // labels read the figures as text.
+            On("UserProfile_Get", call =>
+            {
+                Player player = call.RequirePlayer();
+                Player profile = FindBySnUid(call.GetString("sn"), call.GetString("uid"));
+                if (profile == null)
+                {
+                    throw new AjaxError(-3, "No such player");
+                }
+                string likedKey = profile.snid + ":" + profile.uidText;
+                return new JsonObject
+                {
+                    ["zid"] = profile.zid,
+                    ["snid"] = profile.snid,
+                    ["uid"] = profile.uidText,
+                    ["name"] = profile.fullName,
+                    ["first_name"] = profile.firstName,
+                    ["profile_pic"] = profile.pictureUrl,
+                    ["likes"] = LikesOf(likedKey).ToString(CultureInfo.InvariantCulture),
+                    ["liked"] = player.liked.Contains(likedKey),
+                    ["buddy"] = player.buddies.Contains(profile.zid)
+                };
+            });
+            On("UserProfile_GetDynamic", call =>
+            {
+                call.RequirePlayer();
+                Player profile = FindBySnUid(call.GetString("sn"), call.GetString("uid"));
+                if (profile == null)
+                {
+                    throw new AjaxError(-3, "No such player");
+                }
+                return new JsonObject
+                {
+                    ["level"] = profile.level.ToString(CultureInfo.InvariantCulture),
+                    ["xp"] = profile.xp.ToString(CultureInfo.InvariantCulture),
+                    ["bankroll"] = profile.chips.ToString(CultureInfo.InvariantCulture),
+                    ["online"] = profile.roomId >= 0
+                };
+            });
+
+            // ReportAbuseButton / GetAbuseCategoryAjaxRequest: categories, and a report kept for
+            // moderation.
+            On("GetAbuseCategory", call => new JsonObject
+            {
+                ["categories"] = new JsonArray(
+                    new JsonObject { ["code"] = 1, ["name"] = "reportAbuse.category.chat" },
+                    new JsonObject { ["code"] = 2, ["name"] = "reportAbuse.category.name" },
+                    new JsonObject { ["code"] = 3, ["name"] = "reportAbuse.category.cheating" })
+            });
+            On("ReportAbuse", call =>
+            {
+                Player player = call.RequirePlayer();
+                string abuser = call.GetString("zid_abuser", string.Empty);
+                if (GameState.instance.FindPlayer(abuser) == null)
+                {
+                    throw new AjaxError(-3, "No such player");
+                }
+                player.abuseReports.Add(abuser + ":" + call.GetString("reason", string.Empty) + ":" + call.GetLong("category_code").ToString(CultureInfo.InvariantCulture));
+                return new JsonObject { ["reported"] = true };
+            });
+
             // ReferralsFeature: code, links for email, text, native share and copy, and whether
             // redeeming is unlocked.
             On("Referrals_GetConfig", call =>
@@ -176,13 +245,50 @@ namespace GameServer.Web
                 return new JsonObject { ["s"] = true, ["ra"] = reward, ["m"] = string.Empty, ["st"] = "claimed" };
             });
 
-            On("Profile_GetAvatarList", call => new JsonObject { ["allavatars"] = new JsonArray(), ["myavatars"] = new JsonArray(), ["fbavatar"] = new JsonObject() });
+            // AvatarsListFeature: allavatars [{avatarid (text), name, displayorder, highlight,
+            // img_huge, img_big, img_small, selected}]; a guest has no Facebook picture.
+            On("Profile_GetAvatarList", call =>
+            {
+                Player player = call.RequirePlayer();
+                JsonArray all = new JsonArray();
+                for (int id = 0; id < AvatarCount; id++)
+                {
+                    string image = "avatar_" + id.ToString(CultureInfo.InvariantCulture);
+                    all.Add(new JsonObject
+                    {
+                        ["avatarid"] = id.ToString(CultureInfo.InvariantCulture),
+                        ["name"] = "Avatar " + (id + 1).ToString(CultureInfo.InvariantCulture),
+                        ["displayorder"] = id,
+                        ["highlight"] = false,
+                        ["img_huge"] = image + "_huge.png",
+                        ["img_big"] = image + "_big.png",
+                        ["img_small"] = image + "_small.png",
+                        ["selected"] = id == player.avatarId
+                    });
+                }
+                JsonObject answer = new JsonObject { ["allavatars"] = all, ["myavatars"] = new JsonArray() };
+                if (player.snid == Player.SnidFacebook)
+                {
+                    answer["fbavatar"] = new JsonObject { ["avatarid"] = "-1", ["img"] = player.pictureUrl, ["selected"] = false };
+                }
+                return answer;
+            });
             On("Profile_SelectAvatar", call =>
             {
                 Player player = call.RequirePlayer();
                 player.avatarId = (int)call.GetLong("avatarId", player.avatarId);
                 return new JsonObject { ["selected"] = player.avatarId };
             });
+        }
+
+        private const int AvatarCount = 8;
+
+        private static int LikesOf(string likedKey)
+        {
+            lock (GameState.instance.sync)
+            {
+                return GameState.instance.playersByZid.Values.Count(p => p.liked.Contains(likedKey));
+            }
         }
 
         private static Player FindBySnUid(string sn, string uid)

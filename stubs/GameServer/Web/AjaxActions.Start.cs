@@ -13,10 +13,12 @@ namespace GameServer.Web
         public const string GameId = "60";
 
         /// <summary>
-        /// Features of sign-in and account checks that the levers switch on: the age gate.
+        /// Features of sign-in and account checks that the levers switch on: the post-login
+        /// config (asset bundles) and the age gate.
         /// </summary>
         public static readonly string[] AuthFeatures =
         {
+            "PostAuthAppConfig",
             "GoogleGetUserConfirmedUnderAge",
             "GoogleSetUserConfirmedUnderAge"
         };
@@ -79,13 +81,21 @@ namespace GameServer.Web
                 ["gameId"] = GameId
             });
 
-            // PostAuthAppConfig: an empty bundle URL means no asset bundles to load; the feature
-            // then finishes without loading any.
-            On("Config_ManifestsUnity5", call => new JsonObject
+            // PostAuthAppConfig: the bundles the state names; an empty bundle URL means no asset
+            // bundles to load, and the feature then finishes without loading any.
+            On("Config_ManifestsUnity5", call =>
             {
-                ["unity5AssetBundleUrl"] = string.Empty,
-                ["unity5AssetBundleManifestUrl"] = string.Empty,
-                ["unity5WhitelistedAssetBundleVersionIdentifiers"] = new JsonObject()
+                JsonObject versions = new JsonObject();
+                foreach (KeyValuePair<string, string> version in GameState.instance.assetBundleVersions)
+                {
+                    versions[version.Key] = version.Value;
+                }
+                return new JsonObject
+                {
+                    ["unity5AssetBundleUrl"] = GameState.instance.assetBundleUrl,
+                    ["unity5AssetBundleManifestUrl"] = GameState.instance.assetBundleManifestUrl,
+                    ["unity5WhitelistedAssetBundleVersionIdentifiers"] = versions
+                };
             });
 
             // ZoomFeature: where the presence server listens and the player's hash for it.
@@ -110,7 +120,12 @@ namespace GameServer.Web
                 return new JsonObject { ["published"] = count };
             });
 
-            On("Permissions_Track", call => new JsonObject { ["tracked"] = true });
+            // The steps of the Facebook permission flow, kept on the player as counter/kingdom/phylum.
+            On("Permissions_Track", call =>
+            {
+                call.RequirePlayer().permissionReports.Add(call.GetString("counter") + "/" + call.GetString("kingdom") + "/" + call.GetString("phylum"));
+                return new JsonObject { ["tracked"] = true };
+            });
             On("Permissions_RefreshPermissions", call => new JsonObject { ["refreshed"] = true });
             On("FeatureSubscription", call => new JsonObject { ["subscribed"] = true });
             // The age gate: Set flags the player as confirmed under age (the request carries

@@ -115,14 +115,6 @@ namespace Wellezo.Poker.UI.Popups
                 chipCountLabel.text = ChipCountLocKey.ZLocalize(StringFormatUtility.FormatLongForDollarCurrency(userData.totalChips, true));
             }
 
-            tableStakesSlider.includeChallengesPins = requester == "challenges";
-            if (!tableStakesSlider.InitSlider())
-            {
-                Log.instance.Error("HoldemTableSelectorPopup: the table list could not be loaded");
-                Dismiss();
-                return;
-            }
-
             List<int> playerCounts = new List<int>(tableStakesSlider.playerCountToTableStakes.Keys);
             playerCounts.Sort();
             if (playerCounts.Count == 0)
@@ -133,6 +125,15 @@ namespace Wellezo.Poker.UI.Popups
             }
 
             int playerCount = ChoosePlayerCount(playerCounts);
+            tableStakesSlider.currentPlayerCount = playerCount;
+            tableStakesSlider.includeChallengesPins = requester == "challenges";
+            if (!tableStakesSlider.InitSlider())
+            {
+                Log.instance.Error("HoldemTableSelectorPopup: the table list could not be loaded");
+                Dismiss();
+                return;
+            }
+
             playerCountSelector.defaultIndex = playerCounts.IndexOf(playerCount);
             playerCountSelector.SetValidPlayerCounts(playerCounts);
             gameSpeedSelector.SetSpeed(ChooseGameSpeed());

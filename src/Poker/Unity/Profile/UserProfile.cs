@@ -17,7 +17,7 @@ namespace Wellezo.Poker.Unity.Profile
     /// Opens a player's profile: the profile (UserProfile_Get) is fetched once per player and
     /// kept until invalidated (after a like or a buddy change), the changing part
     /// (UserProfile_GetDynamic) is fetched each time, and both go into the profile popup's data
-    /// binding. sn and uid name the player whose profile is shown last.
+    /// binding (every UpdateFromDictionary of the popup). sn and uid name the player whose profile is shown last.
     /// </summary>
     [CasinoFeature(Name)]
     public class UserProfile : InstantFeature
@@ -190,14 +190,8 @@ namespace Wellezo.Poker.Unity.Profile
                     return;
                 }
 
-                foreach (MonoBehaviour component in popup.GetComponents<MonoBehaviour>())
-                {
-                    IDictionaryDataBindingUpdater updater = component as IDictionaryDataBindingUpdater;
-                    if (updater != null)
-                    {
-                        updater.UpdateFromDictionary(profile);
-                    }
-                }
+                // Reaches the popup's labels and its like, buddy and report buttons below it.
+                popup.BroadcastMessage("UpdateFromDictionary", profile, SendMessageOptions.DontRequireReceiver);
             });
         }
     }

@@ -1,0 +1,74 @@
+// Stands in for the SmartFox server's tournament extensions of the events group: where the
+// player stands in each shootout (getUserShootoutState -> userShootoutState,
+// getUserShootoutStates -> userShootoutStates) and a skip of rounds paid with gold
+// (buyRoundSkipping), from the shootouts of the AJAX stand-in
+// (AjaxService.ShootoutIds) and the player's rounds (EventsPlayer).
+using System.Text.Json.Nodes;
+using GameServer.Web;
+
+namespace GameServer.Sfx
+{
+    public partial class SfxServer
+    {
+        /// <summary>
+        /// Answers the shootout state commands; false for other commands.
+        /// </summary>
+        private bool HandleEventsExtension(SfxClient client, SfxRequest request)
+        {
+            switch (request.command)
+            {
+                case "getUserShootoutState":
+                    int id = (int)request.parameters.GetLong("shootout_id", AjaxService.ShootoutIds[0]);
+                    client.Send(SfxMessages.XtString("userShootoutState", client.roomId, ShootoutState(client.player, id)));
+                    return true;
+                case "getUserShootoutStates":
+                    JsonArray states = new JsonArray();
+                    foreach (int shootoutId in AjaxService.ShootoutIds)
+                    {
+                        states.Add(ShootoutState(client.player, shootoutId));
+                    }
+                    client.Send(SfxMessages.XtString("userShootoutStates", client.roomId, states));
+                    return true;
+                case "buyRoundSkipping":
+                    BuyRoundSkipping(client, (int)request.parameters.GetLong("shootoutId", AjaxService.ShootoutIds[0]), (int)request.parameters.GetLong("round", 1));
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// A skip to round 2 or 3 of a shootout costs that round's gold (AjaxService.ShootoutSkipGold):
+        /// paid, the player's round becomes it and the new state is sent; without the gold the
+        /// answer is buyRoundSkippingTooExpensive with the price and the player's gold.
+        /// </summary>
+        private void BuyRoundSkipping(SfxClient client, int shootoutId, int round)
+        {
+            Player player = client.player;
+            int price = round >= 2 && round <= 3 ? AjaxService.ShootoutSkipGold[round - 2] : int.MaxValue;
+            if (System.Array.IndexOf(AjaxService.ShootoutIds, shootoutId) < 0 || price > player.gold)
+            {
+                client.Send(SfxMessages.XtString("buyRoundSkippingTooExpensive", client.roomId, price == int.MaxValue ? 0 : price, player.gold));
+                return;
+            }
+            player.gold -= price;
+            AjaxService.EventsOf(player).shootoutRounds[shootoutId] = round;
+            client.Send(SfxMessages.XtString("userShootoutState", client.roomId, ShootoutState(player, shootoutId)));
+        }
+
+        /// <summary>
+        /// A state as ShootoutUserState reads it: shootout_id, round (from 1) and playing (seated
+        /// at a shootout table now).
+        /// </summary>
+        private JsonObject ShootoutState(Player player, int shootoutId)
+        {
+            Room room = GameState.instance.GetRoom(player.roomId);
+            return new JsonObject
+            {
+                ["shootout_id"] = shootoutId,
+                ["round"] = AjaxService.EventsOf(player).ShootoutRound(shootoutId),
+                ["playing"] = room != null && room.tableType == "shootout"
+            };
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using UnityEngine;
+using Wellezo.Casino;
+using Wellezo.Casino.Config;
+using Wellezo.Casino.Unity.UI;
+using Wellezo.Casino.Utility;
+using Wellezo.Casino.Unity.UI.Popups;
+using Wellezo.Poker;
+using Wellezo.Poker.Auth.Unity;
+using Wellezo.Poker.UI.Screens;
+using Xunit;
+using StandIn = global::GameServer;
+
+namespace Tests.Users
+{
+    /// <summary>
+    /// J08 through the popup views: the login screen's "forgot password" opens the text-input
+    /// popup; an empty address brings an error popup whose button opens the text input again; an
+    /// address sends the restore request and the retrieval screen follows.
+    /// </summary>
+    public class PasswordRestorePopupTests : Tests.GameServer.GameServerTestBase
+    {
+        private readonly Action<string> previousSceneLoader;
+
+        public PasswordRestorePopupTests()
+        {
+            Singleton<PokerRouter>.Release();
+            CasinoApp.instance.levers.Set(GetLevers.Name, true);
+            previousSceneLoader = EngineHost.SceneLoader;
+            EngineHost.SceneLoader = LoadScene;
+        }
+
+        public override void Dispose()
+        {
+            Singleton<PokerRouter>.Release();
+            EngineHost.SceneLoader = previousSceneLoader;
+            base.Dispose();
+        }
+
+        private static void LoadScene(string sceneName)
+        {
+            if (sceneName != SecureGuestLoginScreen.Name && sceneName != SecureGuestPasswordRetrievalScreen.Name)
+            {
+                return;
+            }
+            GameObject view = Resources.Load<GameObject>("Scenes/" + sceneName);
+            UnityEngine.Object.Instantiate(view).name = view.name;
+        }
+
+        private static T WaitForPopup<T>() where T : Popup
+        {
+            T popup = null;
+            RunFramesUntil(() => (popup = UnityEngine.Object.FindObjectOfType<T>()) != null && popup.isDisplaying);
+            return popup;
+        }
+
+        [Fact]
+        public void AnEmptyAddressIsRefusedAndAKnownOneLeadsToTheRetrievalScreen()
+        {
+            StandIn.Player player = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidSecureGuest, "eve");
+            player.email = "eve@example.org";
+            ScreenManager.instance.RequestScreenAsync(SecureGuestLoginScreen.Name);
+            GameObject screen = null;
+            RunFramesUntil(() => !ScreenManager.instance.isScreenLoading && (screen = GameObject.Find(SecureGuestLoginScreen.Name)) != null);
+
+            Assert.True(UICamera.Click(screen.transform.Find("Form/ForgotPasswordButton").gameObject));
+            OneButtonTextInputPopup input = WaitForPopup<OneButtonTextInputPopup>();
+            Assert.True(UICamera.Click(input.button));
+
+            OneButtonPopup error = WaitForPopup<OneButtonPopup>();
+            Assert.Equal(SecureGuestLocalizationKeys.ResetPasswordEmptyKey.ZLocalize(), error.bodyLabel.text);
+            Assert.True(UICamera.Click(error.button));
+
+            input = WaitForPopup<OneButtonTextInputPopup>();
+            input.textInput.value = "eve@example.org";
+            Assert.True(UICamera.Click(input.button));
+
+            RunFramesUntil(() => ScreenManager.instance.GetCurrentScreen() == SecureGuestPasswordRetrievalScreen.Name
+                && !ScreenManager.instance.isScreenLoading);
+        }
+    }
+}
