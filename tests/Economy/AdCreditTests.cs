@@ -44,6 +44,7 @@ namespace Tests.Economy
                 servers[i].apiUrl = previousServers[i][3];
             }
             Singleton<Wellezo.Poker.PokerRouter>.Release();
+            Singleton<Wellezo.Casino.Unity.Notifications.CasinoNotificationManager>.Release();
         }
 
         /// <summary>

@@ -84,6 +84,10 @@ namespace Tests.GameServer
             AppField.SetValue(null, previousApp);
             LocalStorage.instance = previousStorage;
             EngineHost.Reset();
+            // A screen's popup displayer is kept across scene loads; the next test's screens
+            // register their own.
+            Singleton<Wellezo.Casino.Unity.UI.Popups.PopupManager>.Release();
+            Singleton<Wellezo.Casino.Unity.UI.Popups.PopupFactory>.Release();
             EngineHost.DataPath = previousDataPath;
             EngineHost.ResourcesPath = previousResourcesPath;
             host.Dispose();

@@ -8,10 +8,12 @@ using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.Config;
+using Wellezo.Casino.Smartfox;
 using Wellezo.Casino.Tracking;
 using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI;
+using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Metrics.UserAcquisition;
 using Wellezo.UserAcquisition.Unity;
 using Wellezo.Poker;
@@ -37,6 +39,7 @@ namespace Tests.Infra
         private readonly ILocalStorage previousStorage;
         private readonly Wellezo.Core.ZLogger.Config previousLogConfig;
         private readonly List<string[]> previousServers = new List<string[]>();
+        private readonly ServerConfig.Server previousServer;
         private readonly string dataPath;
         private readonly StandIn.GameServerHost host;
         protected readonly FileHost web = new FileHost();
@@ -61,7 +64,13 @@ namespace Tests.Infra
             // A new process starts with no stats waiting: those that earlier tests left in the
             // batch would be sent with this start's.
             Singleton<ZTrackPhpWrapper>.Release();
+            Singleton<PopupFactory>.Release();
+            Singleton<PopupManager>.Release();
             Tracker.TearDown();
+            // As in a new process, the active server is AppConfig's first, which the start points
+            // at the stand-in.
+            previousServer = ServerConfig.activeServer;
+            ServerConfig.activeServer = AppConfig.instance.serverList.servers[0];
 
             StandIn.ServerLog.enabled = false;
             StandIn.GameState.instance.Reset();
@@ -80,6 +89,10 @@ namespace Tests.Infra
         public virtual void Dispose()
         {
             Tracker.TearDown();
+            if (SmartfoxConnectionManager.IsInstanceValid())
+            {
+                SmartfoxConnectionManager.instance.activeSession = null;
+            }
             if (CasinoApp.IsInstanceValid())
             {
                 CasinoApp.instance.UnsetEstablishedUserType();
@@ -105,6 +118,12 @@ namespace Tests.Infra
             Singleton<PokerRouter>.Release();
             Singleton<EmulatorTracking>.Release();
             Singleton<ZTrackPhpWrapper>.Release();
+            Singleton<PopupFactory>.Release();
+            Singleton<PopupManager>.Release();
+            if (previousServer != null)
+            {
+                ServerConfig.activeServer = previousServer;
+            }
             web.Dispose();
             host.Dispose();
             try

@@ -5,7 +5,7 @@ using Wellezo.Casino;
 using Wellezo.Casino.Auth;
 using Wellezo.Casino.Config;
 using Wellezo.Casino.Smartfox;
-using Wellezo.Casino.Unity.UI.Popups;
+using Wellezo.Casino.Unity.UI;
 using Wellezo.Poker;
 using Wellezo.Poker.Auth;
 using Wellezo.Poker.Smartfox;
@@ -33,9 +33,6 @@ namespace Tests.Lobby
         protected LobbyTestBase()
         {
             Singleton<PokerRouter>.Release();
-            // The popups of earlier tests' screens (displayer, context, loads in flight) go.
-            Singleton<PopupManager>.Release();
-            Singleton<PopupFactory>.Release();
             // The switch AppConfig's featureLevers gives the app: the server's levers load after login.
             CasinoApp.instance.levers.Set(GetLevers.Name, true);
             previousSceneLoader = EngineHost.SceneLoader;
@@ -94,7 +91,7 @@ namespace Tests.Lobby
             FillSmartLobbyScript lobby = WaitFor<FillSmartLobbyScript>();
             RunFramesUntil(() => lobby.loadedSmartLobbyCards != null && lobby.GetHoldemTableCard() != null);
             HoldemCard card = lobby.GetHoldemTableCard();
-            RunFramesUntil(() => !string.IsNullOrEmpty(card.blindsLabel.text));
+            RunFramesUntil(() => !string.IsNullOrEmpty(card.blindsLabel.text) && !ScreenManager.instance.isScreenLoading);
             return card;
         }
 
@@ -112,6 +109,14 @@ namespace Tests.Lobby
         {
             Singleton<PokerRouter>.Release();
             EngineHost.SceneLoader = previousSceneLoader;
+            // The lobby view's popup displayer is kept across loads: the next test's screens
+            // register their own.
+            Wellezo.Casino.Unity.UI.Popups.PopupDisplayer displayer = Singleton<Wellezo.Casino.Unity.UI.Popups.PopupManager>.instance.popupDisplayer;
+            if (displayer != null)
+            {
+                UnityEngine.Object.DestroyImmediate(displayer.gameObject);
+            }
+            Singleton<Wellezo.Casino.Unity.UI.Popups.PopupManager>.Release();
             base.Dispose();
         }
     }

@@ -16,17 +16,13 @@ namespace Tests.Social
         [Fact]
         public void ChosenAvatarBecomesThePlayersPicture()
         {
-            Application.logMessageReceivedThreaded += (c, s, t) => System.IO.File.AppendAllText("/tmp/social-log.txt", t + ": " + c + (t == LogType.Log ? "" : "\n" + s) + "\n"); // DEBUG-TEMP
             EnterLobbyScreen();
-            OpenPopupContext("LobbyScreen");
-            // The lobby's camera, whose clip planes bound the depth of queued popups.
-            new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<UICamera>();
+            OpenLobbyPopupContext();
             myAccount.avatarId = 3;
 
             PopupFactory.instance.CreatePopup("AvatarSelectionPopup");
             AvatarSelectionPopup popup = null;
             RunFramesUntil(() => (popup = Object.FindObjectOfType<AvatarSelectionPopup>()) != null && popup.contentGrid.transform.childCount == 8, 5f);
-            System.IO.File.AppendAllText("/tmp/social-log.txt", "FOUND\n"); // DEBUG-TEMP
             AvatarSelector[] tiles = popup.contentGrid.GetComponentsInChildren<AvatarSelector>();
             Assert.Equal(3, tiles[0].avatar.avatarId);
 

@@ -35,7 +35,7 @@ namespace Tests.Social
         public void ProfileOfAnotherPlayerShowsTheirStatsAndLikesThem()
         {
             EnterLobbyScreen();
-            OpenPopupContext("LobbyScreen");
+            OpenLobbyPopupContext();
             StandIn.Player bob = NewAccount("Bob");
             bob.level = 7;
             bob.xp = 1234;
@@ -60,7 +60,7 @@ namespace Tests.Social
         public void LobbyPictureOpensOwnProfile()
         {
             EnterLobbyScreen();
-            OpenPopupContext("LobbyScreen");
+            OpenLobbyPopupContext();
             myAccount.level = 3;
 
             GameObject go = new GameObject("LobbyProfilePic");

@@ -78,6 +78,16 @@ namespace Tests.Social
         }
 
         /// <summary>
+        /// The lobby screen's popup context with the lobby's camera, whose clip planes bound the
+        /// depth of queued popups.
+        /// </summary>
+        protected static void OpenLobbyPopupContext()
+        {
+            OpenPopupContext("LobbyScreen");
+            new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<UICamera>();
+        }
+
+        /// <summary>
         /// A popup displayer with its default queue and the popup context of the named screen, as
         /// the screen's scene holds them, so that popups made by the factory are shown.
         /// </summary>

@@ -80,6 +80,7 @@ namespace Tests.Start
             AppField.SetValue(null, previousApp);
             UserData.anonymousId = null;
             Singleton<PokerRouter>.Release();
+            Singleton<Wellezo.Casino.Unity.Notifications.CasinoNotificationManager>.Release();
             try
             {
                 Directory.Delete(dataPath, true);

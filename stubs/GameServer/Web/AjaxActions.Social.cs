@@ -210,8 +210,9 @@ namespace GameServer.Web
                 return new JsonObject { ["reported"] = true };
             });
 
-            // ReferralsFeature: code, links for email, text, native share and copy, and whether
-            // redeeming is unlocked.
+            // ReferralsFeature: code, the texts shown as given (rewards, terms, sharing, email
+            // subject), links for email, text, native share and copy, and whether redeeming is
+            // unlocked.
             On("Referrals_GetConfig", call =>
             {
                 Player player = call.RequirePlayer();
@@ -220,12 +221,18 @@ namespace GameServer.Web
                 return new JsonObject
                 {
                     ["c"] = code,
+                    ["rt"] = "Invite friends with your code.",
+                    ["rb"] = "Each friend who joins brings you both chips.",
+                    ["tc"] = "A code can be redeemed once, by a player other than its owner.",
+                    ["st"] = "Play poker with me",
+                    ["sm"] = "Join me with my code " + code + ": " + link,
+                    ["es"] = "Join me at the poker table",
                     ["el"] = link,
                     ["tl"] = link,
                     ["nl"] = link,
                     ["cl"] = link,
                     ["u"] = true,
-                    ["lm"] = "referrals.locked",
+                    ["lm"] = "Redeeming codes unlocks at a later level.",
                     ["pg"] = false,
                     ["ns"] = false
                 };

@@ -13,15 +13,24 @@ namespace GameServer.Web
         public const string GameId = "60";
 
         /// <summary>
-        /// Features of sign-in and account checks that the levers switch on: the post-login
-        /// config (asset bundles) and the age gate.
+        /// Features of sign-in and account checks that the levers switch on: the age gate.
         /// </summary>
         public static readonly string[] AuthFeatures =
         {
-            "PostAuthAppConfig",
             "GoogleGetUserConfirmedUnderAge",
             "GoogleSetUserConfirmedUnderAge"
         };
+
+        /// <summary>
+        /// The sign-in features, with the post-login config (asset bundles) while the state names
+        /// where bundles are served.
+        /// </summary>
+        private static IEnumerable<string> AuthFeaturesOn()
+        {
+            return string.IsNullOrEmpty(GameState.instance.assetBundleUrl)
+                ? AuthFeatures
+                : System.Linq.Enumerable.Append(AuthFeatures, "PostAuthAppConfig");
+        }
 
         /// <summary>
         /// Anonymous ids handed out, by device (ipid), so a device keeps its id.
@@ -55,7 +64,7 @@ namespace GameServer.Web
             // levers, each stored as feature.<group>.<name>.
             On("Config_Levers", call => new JsonObject
             {
-                ["featureEnables"] = Json.Strings(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(EconomyFeatures, SocialFeatures), LobbyFeatures), TablePlayFeatures), System.Linq.Enumerable.Concat(BonusFeatures, AuthFeatures)))),
+                ["featureEnables"] = Json.Strings(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(EconomyFeatures, SocialFeatures), LobbyFeatures), TablePlayFeatures), System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(BonusFeatures, EventsFeatures), AuthFeaturesOn())))),
                 ["featureLevers"] = new JsonObject
                 {
                     ["UnifiedClient"] = new JsonObject
@@ -81,8 +90,8 @@ namespace GameServer.Web
                 ["gameId"] = GameId
             });
 
-            // PostAuthAppConfig: the bundles the state names; an empty bundle URL means no asset
-            // bundles to load, and the feature then finishes without loading any.
+            // PostAuthAppConfig (switched on by the levers while the state names a bundle URL): the
+            // bundles the state names and their whitelisted versions.
             On("Config_ManifestsUnity5", call =>
             {
                 JsonObject versions = new JsonObject();

@@ -44,6 +44,11 @@ namespace GameServer.Web
         public bool leagueOptedIn = true;
         public bool leagueCenterFtue = true;
 
+        /// <summary>
+        /// Leagues (v1): whether the player opted out.
+        /// </summary>
+        public bool leaguesV1OptedOut;
+
         public int ShootoutRound(int shootoutId)
         {
             int round;
