@@ -115,17 +115,5 @@ namespace Tests.Bonus
             RunFramesUntil(() => leversLoaded);
         }
 
-        /// <summary>
-        /// The feature as the program gets it: requested through the app's feature registry.
-        /// Null when the registry refuses it (switched off or failed to initialize).
-        /// </summary>
-        protected T RequestFeature<T>() where T : Feature
-        {
-            T feature = null;
-            bool done = false;
-            CasinoApp.instance.features.Request<T>(f => { feature = f; done = true; }, () => done = true);
-            RunFramesUntil(() => done);
-            return feature;
-        }
     }
 }

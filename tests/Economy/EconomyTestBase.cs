@@ -71,19 +71,6 @@ namespace Tests.Economy
             RunFramesUntil(() => leversLoaded);
         }
 
-        /// <summary>
-        /// The feature as the program gets it: requested through the app's feature registry.
-        /// Null when the registry refuses it (switched off or failed to initialize).
-        /// </summary>
-        protected T RequestFeature<T>() where T : Feature
-        {
-            T feature = null;
-            bool done = false;
-            CasinoApp.instance.features.Request<T>(f => { feature = f; done = true; }, () => done = true);
-            RunFramesUntil(() => done);
-            return feature;
-        }
-
         protected static void RunFrames(int count)
         {
             for (int i = 0; i < count; i++)

@@ -76,19 +76,6 @@ namespace Tests.Events
         }
 
         /// <summary>
-        /// Requests a feature through the app's registry and waits for its outcome; null when it
-        /// failed.
-        /// </summary>
-        protected static T RequestFeature<T>() where T : Wellezo.Casino.FeatureFramework.Feature
-        {
-            T loaded = null;
-            bool failed = false;
-            CasinoApp.instance.features.Request<T>(f => loaded = f, () => failed = true);
-            RunFramesUntil(() => loaded != null || failed);
-            return loaded;
-        }
-
-        /// <summary>
         /// A popup displayer with its default queue, as a scene holds it, and a popup context for
         /// the lobby screen, so that popups made by the factory are shown.
         /// </summary>

@@ -67,6 +67,19 @@ namespace Tests.GameServer
             Assert.True(EngineHost.RunUntil(done, seconds), "condition not met within " + seconds + "s");
         }
 
+        /// <summary>
+        /// The feature as the program gets it: requested through the app's feature registry.
+        /// Null when the registry refuses it (switched off or failed to initialize).
+        /// </summary>
+        protected static T RequestFeature<T>() where T : Wellezo.Casino.FeatureFramework.Feature
+        {
+            T feature = null;
+            bool done = false;
+            CasinoApp.instance.features.Request<T>(f => { feature = f; done = true; }, () => done = true);
+            RunFramesUntil(() => done);
+            return feature;
+        }
+
         public virtual void Dispose()
         {
             // Features are disposed while the user is still there: some (PlayNow) store per-user
