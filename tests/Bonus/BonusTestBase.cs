@@ -114,6 +114,5 @@ namespace Tests.Bonus
             CasinoApp.instance.features.Request<GetLevers>(f => leversLoaded = true, () => leversLoaded = true, true);
             RunFramesUntil(() => leversLoaded);
         }
-
     }
 }
