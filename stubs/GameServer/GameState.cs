@@ -13,7 +13,7 @@ namespace GameServer
     /// One account. Its game-server id is "snid:uid" (what the login answer gives as sfx_zid and
     /// the SmartFox packets carry as zid).
     /// </summary>
-    public class Player
+    public partial class Player
     {
         public const int SnidFacebook = 1;
         public const int SnidGuest = 24;
@@ -150,7 +150,7 @@ namespace GameServer
         }
     }
 
-    public class GameState
+    public partial class GameState
     {
         public const int LobbyRoomId = 1;
         public const long StartingChips = 20000;

@@ -109,7 +109,6 @@ namespace Tests.Bonus
             userData = (PokerUserData)user.userData;
             player = StandIn.GameState.instance.FindPlayer(userData.sfxZid);
 
-            CasinoApp.instance.levers.Set(GetLevers.Name, true);
             bool leversLoaded = false;
             CasinoApp.instance.features.Request<GetLevers>(f => leversLoaded = true, () => leversLoaded = true, true);
             RunFramesUntil(() => leversLoaded);

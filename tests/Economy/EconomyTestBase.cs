@@ -64,8 +64,6 @@ namespace Tests.Economy
             userData = (PokerUserData)user.userData;
             player = StandIn.GameState.instance.FindPlayer(userData.sfxZid);
 
-            // The switch that AppConfig's featureLevers turns on in the app.
-            CasinoApp.instance.levers.Set(GetLevers.Name, true);
             bool leversLoaded = false;
             CasinoApp.instance.features.Request<GetLevers>(f => leversLoaded = true, () => leversLoaded = true, true);
             RunFramesUntil(() => leversLoaded);

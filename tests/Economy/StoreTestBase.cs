@@ -39,7 +39,6 @@ namespace Tests.Economy
         /// </summary>
         protected PurchaseManager LogInWithStore()
         {
-            CasinoApp.instance.levers.Set(GetLevers.Name, true);
             CasinoApp.instance.SetupUserInstance<GuestUser>();
             Singleton<PokerRouter>.instance.OnLoginInitiatedByUser();
             CasinoApp.instance.user.LogIn();

@@ -35,7 +35,6 @@ namespace Tests.GameServer
             UserData.anonymousId = null;
             // The feature switches that AppConfig's featureLevers turns on in the app.
             CasinoApp.instance.levers.Set(PreAuthAppConfig.Name, true);
-            CasinoApp.instance.levers.Set(GetLevers.Name, true);
             CasinoApp.instance.levers.Set(FacebookAppIdFeature.Name, true);
             CasinoApp.instance.features.Request<PreAuthAppConfig>(f => ready++);
             CasinoApp.instance.features.Request<GetLevers>(f => ready++);

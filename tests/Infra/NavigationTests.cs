@@ -4,13 +4,15 @@ using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Poker.UI.Screens;
 using Xunit;
+using StandIn = global::GameServer;
 
 namespace Tests.Infra
 {
     /// <summary>
-    /// J87 from the start the player makes: the screen manager takes a guest from the login screen
-    /// to the lobby, whose view holds the popup queue, displayer and context, and popups made by
-    /// the popup factory there are shown one at a time.
+    /// J87 from the start the player makes, by taps: the screen manager takes a guest from the
+    /// login screen to the lobby (the login screen's objects gone) and on to the table, the user's
+    /// levers load the lobby's cards with their amounts as money, and popups show on every screen,
+    /// one at a time.
     /// </summary>
     public class NavigationTests : ProgramStartTestBase
     {
@@ -27,11 +29,38 @@ namespace Tests.Infra
         }
 
         [Fact]
+        public void GuestReachesTheLobbyAndPlayNowSeatsThemAtTheTable()
+        {
+            TapGuestLogin();
+            WaitForText("$50/$100");
+            Assert.Null(Find("GuestLoginButton"));
+
+            Tap("HoldemCard/Play");
+            WaitForScreen("HoldemScreen");
+            Assert.NotNull(Find("HoldemScreen"));
+            Assert.Null(Find("SmartLobby"));
+            StandIn.Player player = StandIn.GameState.instance.FindPlayerBy(p => p.snid == StandIn.Player.SnidGuest);
+            Assert.True(EngineHost.RunUntil(() => Array.Exists(StandIn.GameState.instance.rooms[player.roomId].seats, s => s.zid == player.zid), 10f),
+                "the player was not seated");
+        }
+
+        [Fact]
+        public void SecureGuestSignUpWithAnInvalidEmailShowsItsErrorInWords()
+        {
+            Tap("SecureGuestButton");
+            WaitForScreen("SecureGuestCreateScreen");
+            Type("EmailInput", "not-an-email");
+            Type("PasswordInput", "secret123");
+            Type("ConfirmInput", "secret123");
+            Tap("CreateButton");
+            WaitForText("Please enter a valid e-mail address.");
+            Assert.Contains("Sign-up problem", Labels());
+        }
+
+        [Fact]
         public void LobbyShowsTheFactorysPopupsOneAtATime()
         {
-            LogInAsGuest();
-            Assert.True(EngineHost.RunUntil(() => ScreenManager.instance.GetCurrentScreen() == LobbyScreen.Name && !ScreenManager.instance.isScreenLoading, 20f),
-                "the lobby screen was not loaded");
+            TapGuestLogin();
             Assert.Equal(LobbyScreen.Name, PopupManager.instance.currentContext.identifier);
 
             PopupFactory.instance.CreateOneButtonPopup("First", "one");

@@ -136,6 +136,107 @@ namespace Tests.Infra
         }
 
         /// <summary>
+        /// The stand-in server the program talks to (its state and sockets, for what a test checks).
+        /// </summary>
+        protected StandIn.GameServerHost server
+        {
+            get { return host; }
+        }
+
+        /// <summary>
+        /// The active object named so, or whose path of names ends so ("Card/Play"); null if none.
+        /// </summary>
+        protected static GameObject Find(string name)
+        {
+            GameObject found = GameObject.Find(name);
+            if (found != null && found.activeInHierarchy)
+            {
+                return found;
+            }
+            foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+            {
+                if (go.activeInHierarchy && (go.name == name || PathOf(go).EndsWith("/" + name)))
+                {
+                    return go;
+                }
+            }
+            return null;
+        }
+
+        protected static string PathOf(GameObject go)
+        {
+            string path = go.name;
+            for (Transform t = go.transform.parent; t != null; t = t.parent)
+            {
+                path = t.gameObject.name + "/" + path;
+            }
+            return path;
+        }
+
+        /// <summary>The texts of the active labels.</summary>
+        protected static List<string> Labels()
+        {
+            List<string> texts = new List<string>();
+            foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+            {
+                if (label.gameObject.activeInHierarchy && label.text != null)
+                {
+                    texts.Add(label.text);
+                }
+            }
+            return texts;
+        }
+
+        /// <summary>Runs frames until the active object exists; returns it.</summary>
+        protected static GameObject WaitFor(string name, float seconds = 20f)
+        {
+            GameObject found = null;
+            Assert.True(EngineHost.RunUntil(() => (found = Find(name)) != null, seconds), "no object " + name + " appeared");
+            return found;
+        }
+
+        /// <summary>Runs frames until an active label's text contains the text.</summary>
+        protected static void WaitForText(string text, float seconds = 20f)
+        {
+            Assert.True(EngineHost.RunUntil(() => Labels().Exists(l => l.Contains(text)), seconds),
+                "no label shows \"" + text + "\"; labels: " + string.Join(" | ", Labels()));
+        }
+
+        /// <summary>Runs frames until the screen manager has loaded the screen.</summary>
+        protected static void WaitForScreen(string screen, float seconds = 20f)
+        {
+            Assert.True(EngineHost.RunUntil(() => ScreenManager.instance.GetCurrentScreen() == screen && !ScreenManager.instance.isScreenLoading, seconds),
+                "the screen " + screen + " was not loaded (now " + ScreenManager.instance.GetCurrentScreen() + ")");
+        }
+
+        /// <summary>Taps the active object as a user does (waiting for it first) and runs a frame.</summary>
+        protected static void Tap(string name)
+        {
+            GameObject go = WaitFor(name);
+            Assert.True(UICamera.Click(go), "the object can't be tapped: " + name);
+            EngineHost.RunFrame(1f / 30f);
+        }
+
+        /// <summary>Types the text into the UIInput on the object (or under it).</summary>
+        protected static void Type(string name, string text)
+        {
+            GameObject go = WaitFor(name);
+            UIInput input = go.GetComponent<UIInput>() ?? go.GetComponentInChildren<UIInput>();
+            Assert.True(input != null, "no input on " + name);
+            input.value = text;
+            EngineHost.RunFrame(1f / 30f);
+        }
+
+        /// <summary>
+        /// A guest logs in by the login screen's button, as a new user does; returns at the lobby.
+        /// </summary>
+        protected static void TapGuestLogin()
+        {
+            Tap("GuestLoginButton");
+            WaitForScreen(LobbyScreen.Name);
+        }
+
+        /// <summary>
         /// A guest logs in as the login screen's button has it done: the router is told, then the
         /// user logs in; returns once the login has completed.
         /// </summary>

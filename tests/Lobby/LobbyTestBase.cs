@@ -33,8 +33,6 @@ namespace Tests.Lobby
         protected LobbyTestBase()
         {
             Singleton<PokerRouter>.Release();
-            // The switch AppConfig's featureLevers gives the app: the server's levers load after login.
-            CasinoApp.instance.levers.Set(GetLevers.Name, true);
             previousSceneLoader = EngineHost.SceneLoader;
             EngineHost.SceneLoader = LoadScene;
         }

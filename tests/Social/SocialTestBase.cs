@@ -33,8 +33,6 @@ namespace Tests.Social
             // Popups still loading or shown in earlier tests would block this test's popups.
             Singleton<PopupFactory>.Release();
             Singleton<PopupManager>.Release();
-            // The switch AppConfig's featureLevers gives the app: the server's levers load after login.
-            CasinoApp.instance.levers.Set(GetLevers.Name, true);
         }
 
         protected PokerSession session

@@ -25,7 +25,6 @@ namespace Tests.Users
         public AssetBundleTests()
         {
             Singleton<PokerRouter>.Release();
-            CasinoApp.instance.levers.Set(GetLevers.Name, true);
             Directory.CreateDirectory(cdn);
         }
 

@@ -24,7 +24,6 @@ namespace Tests.Users
         public FacebookFlowTests()
         {
             Singleton<PokerRouter>.Release();
-            CasinoApp.instance.levers.Set(GetLevers.Name, true);
         }
 
         public override void Dispose()

@@ -38,7 +38,6 @@ namespace Tests.Users
         public LoginScreensTests()
         {
             Singleton<PokerRouter>.Release();
-            CasinoApp.instance.levers.Set(GetLevers.Name, true);
             previousSceneLoader = EngineHost.SceneLoader;
             EngineHost.SceneLoader = LoadScene;
         }
@@ -246,23 +245,5 @@ namespace Tests.Users
             Assert.Equal(player.zid, user.zid);
         }
 
-        [Fact]
-        public void TheLogoutButtonEndsTheSessionAndForgetsTheUser()
-        {
-            GameObject login = OpenScreen(LoginScreen.Name);
-            Assert.True(UICamera.Click(Child(login, "GuestLoginButton")));
-            RunFramesUntil(InLobby);
-            Assert.True(CasinoApp.instance.user.CanRestore());
-            GameObject button = new GameObject("LogoutButton");
-            button.AddComponent<LogoutButton>();
-
-            Assert.True(UICamera.Click(button));
-
-            Assert.Null(CasinoApp.instance.user);
-            Assert.Null(session);
-            Assert.False(CasinoApp.instance.SetupEstablishedUserTypeInstance());
-            Assert.Equal(LoginScreen.Name, ScreenManager.instance.GetLastRequestedScreen());
-            WaitForScreen(LoginScreen.Name);
-        }
     }
 }

@@ -27,7 +27,6 @@ namespace Tests.Users
         public PasswordRestorePopupTests()
         {
             Singleton<PokerRouter>.Release();
-            CasinoApp.instance.levers.Set(GetLevers.Name, true);
             previousSceneLoader = EngineHost.SceneLoader;
             EngineHost.SceneLoader = LoadScene;
         }

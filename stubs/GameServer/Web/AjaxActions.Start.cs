@@ -44,6 +44,20 @@ namespace GameServer.Web
         /// </summary>
         private readonly HashSet<string> underAgeZids = new HashSet<string>();
 
+        /// <summary>
+        /// Each area's part of the levers: the flags it switches on (featureEnables) and the values
+        /// of its lever groups (featureLevers, each group an object of name: value).
+        /// </summary>
+        partial void AddAuthLevers(List<string> enables, JsonObject featureLevers);
+        partial void AddSettingsLevers(List<string> enables, JsonObject featureLevers);
+        partial void AddLobbyLevers(List<string> enables, JsonObject featureLevers);
+        partial void AddSocialLevers(List<string> enables, JsonObject featureLevers);
+        partial void AddEconomyLevers(List<string> enables, JsonObject featureLevers);
+        partial void AddLoyaltyLevers(List<string> enables, JsonObject featureLevers);
+        partial void AddEventsLevers(List<string> enables, JsonObject featureLevers);
+        partial void AddTableLevers(List<string> enables, JsonObject featureLevers);
+        partial void AddInfraLevers(List<string> enables, JsonObject featureLevers);
+
         private void RegisterStartActions()
         {
             // PreAuthAppConfig: all three keys must be present; anonymousId must not be 1.
@@ -62,10 +76,10 @@ namespace GameServer.Web
 
             // GetLevers: "featureEnables" lists flags set to true; "featureLevers" holds groups of
             // levers, each stored as feature.<group>.<name>.
-            On("Config_Levers", call => new JsonObject
+            On("Config_Levers", call =>
             {
-                ["featureEnables"] = Json.Strings(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(EconomyFeatures, SocialFeatures), LobbyFeatures), TablePlayFeatures), System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(BonusFeatures, EventsFeatures), AuthFeaturesOn())))),
-                ["featureLevers"] = new JsonObject
+                List<string> enables = new List<string>(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(EconomyFeatures, SocialFeatures), LobbyFeatures), TablePlayFeatures), System.Linq.Enumerable.Concat(System.Linq.Enumerable.Concat(BonusFeatures, EventsFeatures), AuthFeaturesOn())));
+                JsonObject featureLevers = new JsonObject
                 {
                     ["UnifiedClient"] = new JsonObject
                     {
@@ -75,7 +89,21 @@ namespace GameServer.Web
                         ["activeTableGiftsCategories"] = GiftShopCategoriesLever(),
                         ["trophyCategories"] = TrophyCategoriesLever()
                     }
-                }
+                };
+                AddAuthLevers(enables, featureLevers);
+                AddSettingsLevers(enables, featureLevers);
+                AddLobbyLevers(enables, featureLevers);
+                AddSocialLevers(enables, featureLevers);
+                AddEconomyLevers(enables, featureLevers);
+                AddLoyaltyLevers(enables, featureLevers);
+                AddEventsLevers(enables, featureLevers);
+                AddTableLevers(enables, featureLevers);
+                AddInfraLevers(enables, featureLevers);
+                return new JsonObject
+                {
+                    ["featureEnables"] = Json.Strings(enables.ToArray()),
+                    ["featureLevers"] = featureLevers
+                };
             });
 
             // GetExperiments: a list of {n: name, v: variant}; this server runs none.

@@ -347,8 +347,8 @@ namespace Wellezo.Casino.Unity.UI
         }
         
         /// <summary>
-        /// Returns the first IScreen found that is not the LoadingScreen; screenId plays no part in
-        /// the match.
+        /// Returns the first IScreen found that is neither the LoadingScreen nor the outgoing screen,
+        /// which is kept alive through the load; screenId plays no part in the match.
         /// </summary>
         private GameObject GetScreenObject(string screenId)
         {
@@ -359,7 +359,7 @@ namespace Wellezo.Casino.Unity.UI
 
             foreach (var screen in screens)
             {
-                if (!(screen is LoadingScreen))
+                if (!(screen is LoadingScreen) && screen != outgoingScreen)
                 {
                     return screen.gameObject;
                 }
@@ -468,7 +468,7 @@ namespace Wellezo.Casino.Unity.UI
             if (outgoingScreen)
             {
                 Log.instance.Channel(ScreenManagerChannel, "Removing outgoing screen " + outgoingScreen.gameObject.name);
-                Destroy(outgoingScreen);
+                Destroy(outgoingScreen.gameObject);
             }
 
             // Destroy takes effect at the end of the frame, so unloading waits a frame to include
