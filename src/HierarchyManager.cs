@@ -33,7 +33,10 @@ public class HierarchyManager : MonoBehaviour
 
     void Start()
     {
+        // A release build switches the automation server off here; an automation build keeps it.
+#if !AUTOMATION
         Destroy(this);
+#endif
     }
 
     void OnDestroy()

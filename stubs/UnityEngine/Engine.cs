@@ -214,6 +214,7 @@ namespace UnityEngine
             Coroutines.Step(Coroutines.Phase.AfterUpdate);
             RunPendingStarts();
             CallAll("LateUpdate");
+            CallAll("OnGUI");
             Coroutines.Step(Coroutines.Phase.EndOfFrame);
             ProcessDestroys();
             if (Application.quitRequested && !quitNotified)

@@ -5,7 +5,8 @@
 //                  there) and temporaryCachePath (<DataPath>/cache); default <program folder>/UserData
 //   ResourcesPath  folder read by Resources.Load; default <program folder>/Resources
 //   RunFrame(dt)   one frame: Start of new components, FixedUpdate steps, Update, coroutines,
-//                  LateUpdate, WaitForEndOfFrame coroutines, then destroys
+//                  LateUpdate, OnGUI, WaitForEndOfFrame coroutines, then destroys
+//   PressGuiButton the GUI.Button drawn with this text answers true once
 //   RunUntil       frames until a condition holds (web requests finish on other threads)
 //   QuitRequested  Application.Quit was called
 //   Reset()        destroys every scene object (DontDestroyOnLoad ones too), stops coroutines
@@ -60,6 +61,12 @@ namespace UnityEngine
         {
             Engine.RunFrame(deltaTime);
             KeysDown.Clear();
+        }
+
+        /// <summary>Presses the immediate-mode GUI button (GUI.Button) drawn with this text in the next frames' OnGUI.</summary>
+        public static void PressGuiButton(string text)
+        {
+            GUI.pressed = text;
         }
 
         /// <summary>Runs frames of deltaTime until done() holds or timeoutSeconds of real time pass; true if done.

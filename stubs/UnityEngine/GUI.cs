@@ -1,5 +1,5 @@
 // Stands in for the Unity engine's immediate-mode GUI, the clipboard and the on-screen keyboard.
-// Nothing is shown: buttons are never pressed; the keyboard opens and holds the text, done and
+// Nothing is shown: a button is pressed only by its text, as a host says (EngineHost.PressGuiButton); the keyboard opens and holds the text, done and
 // canceled flags that a host or test sets.
 namespace UnityEngine
 {
@@ -9,9 +9,16 @@ namespace UnityEngine
 
     public class GUI
     {
+        /// <summary>The text of the button a host pressed (EngineHost.PressGuiButton), until drawn.</summary>
+        internal static string pressed;
+
+        /// <summary>Nothing is drawn: a button answers true once, when drawn with the text a host pressed.</summary>
         public static bool Button(Rect position, string text)
         {
-            return false;
+            if (pressed == null || pressed != text)
+                return false;
+            pressed = null;
+            return true;
         }
     }
 

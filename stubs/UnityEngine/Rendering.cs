@@ -409,8 +409,9 @@ namespace UnityEngine
 
     public sealed class QualitySettings
     {
-        static readonly string[] levelNames = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-        static int level = 3;
+        // The project's quality levels (its settings), as the start names them.
+        static readonly string[] levelNames = { "HalfRezNoAA", "FullRezNoAA" };
+        static int level = 1;
 
         public static string[] names
         {

@@ -14,45 +14,33 @@ using Xunit;
 namespace Tests.Automation
 {
     /// <summary>
-    /// The game's manager with its server kept on: in this build its Start switches the server
-    /// off (Destroy(this)); a host that wants the server keeps the component. Everything else is
-    /// the game's PokerHierarchyManager.
-    /// </summary>
-    public class DriverHierarchyManager : PokerHierarchyManager
-    {
-        void Start()
-        {
-        }
-    }
-
-    /// <summary>
-    /// A test driver on 127.0.0.1 talks to the automation server that the manager opens on port
-    /// 9001 when it wakes: one command a line, and the reply, a line too, written once the command
-    /// has run on the frame thread.
+    /// J83-J85 from the start the player makes: the Bootstrap view's PokerHierarchyManager opens
+    /// the automation server on port 9001, and a driver on 127.0.0.1 sends one command a line and
+    /// reads the reply, a line too, written once the command has run on the frame thread.
     /// </summary>
     [Collection(AutomationCollection.Name)]
-    public sealed class AutomationServerTests : IDisposable
+    public sealed class AutomationServerTests : Tests.Infra.ProgramStartTestBase
     {
         private const int Port = 9001;
 
-        private readonly HierarchyManager manager;
-        private readonly TcpClient client;
-        private readonly StreamReader reader;
-        private readonly NetworkStream stream;
+        private TcpClient client;
+        private StreamReader reader;
+        private NetworkStream stream;
 
-        public AutomationServerTests()
+        public override void Dispose()
         {
-            EngineHost.Reset();
-            manager = new GameObject("Automation").AddComponent<DriverHierarchyManager>();
+            if (client != null)
+            {
+                client.Close();
+            }
+            base.Dispose();
+        }
+
+        private void Connect()
+        {
             client = new TcpClient("127.0.0.1", Port);
             stream = client.GetStream();
             reader = new StreamReader(stream, Encoding.ASCII);
-        }
-
-        public void Dispose()
-        {
-            EngineHost.Reset();
-            client.Close();
         }
 
         private Task<string> Send(string command)
@@ -83,6 +71,20 @@ namespace Tests.Automation
             return null;
         }
 
+        /// <summary>The node down the path of names (each node's name is the object's name and a number).</summary>
+        private static Dictionary<string, object> Find(List<object> nodes, string[] path, int depth)
+        {
+            foreach (object o in nodes)
+            {
+                var node = (Dictionary<string, object>)o;
+                if (((string)node["inDriverName"]).StartsWith(path[depth] + "_"))
+                {
+                    return depth == path.Length - 1 ? node : Find((List<object>)node["children"], path, depth + 1);
+                }
+            }
+            return null;
+        }
+
         private static GameObject Widget<T>(string name, Transform parent, Vector3 position, int width, int height) where T : UIWidget
         {
             var go = new GameObject(name);
@@ -95,32 +97,36 @@ namespace Tests.Automation
         [Fact]
         public void DriverChecksLivenessAndReadsDeviceIdAndScreenSize()
         {
-            string previousDataPath = EngineHost.DataPath;
-            string previousId = EngineHost.DeviceUniqueIdentifier;
-            string dataPath = Path.Combine(Path.GetTempPath(), "automation-" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                EngineHost.DataPath = dataPath;
-                EngineHost.DeviceUniqueIdentifier = "automation-device-7";
-                EngineHost.ScreenWidth = 1024;
-                EngineHost.ScreenHeight = 768;
+            Connect();
+            Assert.Equal("PING", Ask("PING"));
+            Assert.Equal("GETIPID:" + EngineHost.DeviceUniqueIdentifier, Ask("GETIPID"));
+            Assert.Equal("GETDEVICEDIMENSIONS:1280,720", Ask("GETDEVICEDIMENSIONS"));
+            Assert.IsType<PokerHierarchyManager>(HierarchyManager.Instance);
+        }
 
-                Assert.Equal("PING", Ask("PING"));
-                Assert.Equal("GETIPID:automation-device-7", Ask("GETIPID"));
-                Assert.Equal("GETDEVICEDIMENSIONS:1024,768", Ask("GETDEVICEDIMENSIONS"));
-                Assert.Same(manager, HierarchyManager.Instance);
-            }
-            finally
-            {
-                EngineHost.DataPath = previousDataPath;
-                EngineHost.DeviceUniqueIdentifier = previousId;
-                EngineHost.ScreenWidth = 1280;
-                EngineHost.ScreenHeight = 720;
-                if (Directory.Exists(dataPath))
-                {
-                    Directory.Delete(dataPath, true);
-                }
-            }
+        /// <summary>
+        /// At the lobby REFRESH describes the shipped view within the 1280x720 screen, and
+        /// WAITFOROBJECT answers once the table's screen shows after Play Now.
+        /// </summary>
+        [Fact]
+        public void RefreshDescribesTheLobbyOnScreenAndWaitForObjectAnswersAtTheTable()
+        {
+            TapGuestLogin();
+            WaitFor("HoldemCard/Play");
+            Connect();
+            string reply = Ask("REFRESH");
+            Assert.StartsWith("REFRESH:", reply);
+            var roots = (List<object>)Json.Deserialize(reply.Substring("REFRESH:".Length));
+            var play = Find(roots, "LobbyScreen/SmartLobby/Grid/HoldemCard/Play".Split('/'), 0);
+            Assert.NotNull(play);
+            Assert.InRange(float.Parse((string)play["x"]), 0f, 1280f);
+            Assert.InRange(float.Parse((string)play["y"]), 0f, 720f);
+            Assert.InRange(float.Parse((string)play["w"]), 1f, 1280f);
+
+            Task<string> waited = Send("WAITFOROBJECT:HoldemScreen");
+            Tap("HoldemCard/Play");
+            Assert.True(EngineHost.RunUntil(() => waited.IsCompleted, 20f), "WAITFOROBJECT did not answer");
+            Assert.Equal("WAITFOROBJECT:HoldemScreen", waited.Result);
         }
 
         /// <summary>
@@ -131,6 +137,9 @@ namespace Tests.Automation
         [Fact]
         public void RefreshDescribesTheVisibleHierarchyAndWaitForObjectAnswersOnceItShows()
         {
+            EngineHost.Reset();
+            new GameObject("Automation").AddComponent<PokerHierarchyManager>();
+            Connect();
             var camera = new GameObject("Main Camera").AddComponent<Camera>();
             camera.orthographicSize = 360f;
             var lobby = new GameObject("Lobby").transform;
@@ -200,6 +209,7 @@ namespace Tests.Automation
         [Fact]
         public void SetActiveServerSwitchesTheBackend()
         {
+            Connect();
             ServerConfig.Server previous = ServerConfig.activeServer;
             int changes = 0;
             Action counter = () => changes++;

@@ -11,6 +11,43 @@ using UserInfoResponse = Wellezo.Casino.Platform.SmartFox.Packets.Response.UserI
 
 namespace Tests.Automation
 {
+    /// <summary>
+    /// J86 from the start: the Bootstrap view's NetworkTestHarness draws its buttons each frame; a
+    /// host presses them by their text.
+    /// </summary>
+    [Collection(AutomationCollection.Name)]
+    public sealed class NetworkTestHarnessButtonTests : Tests.Infra.ProgramStartTestBase
+    {
+        [Fact]
+        public void HarnessButtonsSetTheDropRateSuspendAndResumeAndReloadTheBootstrap()
+        {
+            TapGuestLogin();
+            int paused = 0, resumed = 0;
+            Bootstrap.instance.AppPaused += () => paused++;
+            Bootstrap.instance.AppResumed += () => resumed++;
+            try
+            {
+                EngineHost.PressGuiButton("Set Packet Drop Rate to 10%");
+                EngineHost.RunFrame(1f / 30f);
+                Assert.Equal(0.1f, TestSmartfoxConnection.FailureRate);
+
+                EngineHost.PressGuiButton("Suspend Application");
+                EngineHost.RunFrame(1f / 30f);
+                EngineHost.PressGuiButton("Resume Application");
+                EngineHost.RunFrame(1f / 30f);
+                Assert.Equal(1, paused);
+                Assert.Equal(1, resumed);
+
+                EngineHost.PressGuiButton("Load Bootstrap");
+                Assert.True(EngineHost.RunUntil(() => Find("LobbyScreen") == null, 10f), "the Bootstrap scene was not loaded");
+            }
+            finally
+            {
+                TestSmartfoxConnection.FailureRate = 0f;
+            }
+        }
+    }
+
     [Collection(AutomationCollection.Name)]
     public sealed class NetworkTestHarnessTests
     {
