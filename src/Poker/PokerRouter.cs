@@ -50,6 +50,7 @@ namespace Wellezo.Poker
         private const string FindTableFailedBodyKey = "findtable.failed.body";
         private const string FindTableFailedButtonKey = "findtable.failed.button";
         private const string LoginFailedTitleKey = "login.failed.title";
+        private const string LoginFailedBodyKey = "login.failed.body";
 
         /// <summary>
         /// What began the SmartFox session being created, as SmartfoxTracker reports it.
@@ -255,6 +256,14 @@ namespace Wellezo.Poker
                 }
             }
 
+            // The server asks for a new password first: the reset screen logs in again with it.
+            Auth.PokerUserData userData = user.userData as Auth.PokerUserData;
+            if (userData != null && userData.needsPasswordReset)
+            {
+                ScreenManager.instance.RequestScreenAsync(SecureGuestPasswordResetScreen.Name);
+                return;
+            }
+
             CasinoApp.instance.features.Request<Wellezo.Casino.Config.GetLevers>(OnLeversLoaded, OnLeversFailed, true);
 
             SessionSource source = hasCreatedSession ? SessionSource.Source_LogoutLogin : SessionSource.Source_ColdStart;
@@ -287,7 +296,12 @@ namespace Wellezo.Poker
         {
             Singleton<Log>.instance.Channel(Channel, "Login failed, errorCode={0}", errorCode);
             isPermissionRefreshFlow = false;
-            ScreenManager.instance.RequestScreenAsync(LoginScreen.Name);
+            PopupFactory.instance.CreateOneButtonErrorPopup(LoginFailedTitleKey.ZLocalize(), LoginFailedBodyKey.ZLocalize());
+            // A secure guest keeps the login form to try again.
+            if (ScreenManager.instance.GetCurrentScreen() != SecureGuestLoginScreen.Name)
+            {
+                ScreenManager.instance.RequestScreenAsync(LoginScreen.Name);
+            }
         }
 
         private void OnLogout(User user, User.LogoutReason reason)

@@ -1,6 +1,7 @@
 // Stands in for the Unity engine's bridge to Java on Android devices and for Handheld. There is no
 // Java here: every call is logged and returns the default value of its type, except that a call
-// returning a Java object gives a stand-in AndroidJavaObject (whose own calls are logged the same way).
+// returning a Java object gives a stand-in AndroidJavaObject (whose own calls are logged the same way)
+// and that other apps' shared preferences are answered by AndroidSharedPreferences.
 using System;
 
 namespace UnityEngine
@@ -32,6 +33,12 @@ namespace UnityEngine
 
         T Answer<T>(string kind, string member, object[] args)
         {
+            object stored;
+            if (AndroidSharedPreferences.Answer(className, member, args, out stored))
+            {
+                Debug.Log("AndroidJava " + className + "." + member + Describe(args) + " [" + kind + "] -> " + (stored == null ? "null" : "a stored value"));
+                return (T)stored;
+            }
             Debug.Log("AndroidJava " + className + "." + member + Describe(args) + " [" + kind + "] -> default");
             if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T)))
                 return (T)(object)(typeof(T) == typeof(AndroidJavaClass) ? new AndroidJavaClass(className + "." + member, true) : new AndroidJavaObject(className + "." + member, true));

@@ -1,48 +1,48 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Wellezo.Casino;
-using Wellezo.Casino.Utility;
-using Wellezo.Poker.Features.ClassicXPromo;
+using Wellezo.Casino.Auth;
+using Wellezo.Poker.UI.Screens;
 using Xunit;
+using StandIn = global::GameServer;
 
 namespace Tests.Users
 {
     /// <summary>
-    /// J10: the start asks the ClassicXPromo feature for the login the other app left on the
-    /// device. Its Android driver reads that app's shared preferences through Java; the device
-    /// stand-in answers nothing stored, so nothing is imported and nothing is deleted.
+    /// J10 from the start: once the other ("Classic") app has left its login in its shared
+    /// preferences on the device, the next start signs in as that account with no tap and
+    /// removes what it read.
     /// </summary>
-    public class ClassicXPromoTests : UsersTestBase
+    public class ClassicXPromoTests : UsersStartTestBase
     {
         [Fact]
-        public void WithNothingStoredByTheClassicAppNoLoginIsImported()
+        public void AStartSignsInAsTheLoginTheClassicAppLeftAndRemovesIt()
         {
-            List<string> javaCalls = new List<string>();
+            List<string> removed = new List<string>();
             Application.LogCallback listener = (message, stack, type) =>
             {
-                if (message.Contains("com.wellezo.livepoker.util.AccessSharedPreferences."))
+                if (message.Contains("AccessSharedPreferences.remove(com.wellezo.livepokerclassic, LivePokerDevicePreferencesSharedWithUnity, xpromoCreds)"))
                 {
-                    lock (javaCalls)
+                    lock (removed)
                     {
-                        javaCalls.Add(message);
+                        removed.Add(message);
                     }
                 }
             };
             Application.logMessageReceivedThreaded += listener;
             try
             {
-                ClassicXPromoFeature feature = null;
-                bool failed = false;
-                CasinoApp.instance.features.Request<ClassicXPromoFeature>(f => feature = f, () => failed = true);
-                RunFramesUntil(() => feature != null || failed);
-                Assert.NotNull(feature);
+                Environment.SetEnvironmentVariable(XPromoSetting, "{\"sn\":1,\"uid\":\"30001\",\"accessToken\":\"token-30001\"}");
 
-                Assert.Null(feature.ConsumeClassicLoginCredentials());
+                Restart();
 
-                string read = Assert.Single(javaCalls);
-                Assert.Contains(".readString(com.wellezo.livepokerclassic, LivePokerDevicePreferencesSharedWithUnity, xpromoCreds)", read);
-                Assert.False(SecureGuestUser.HasEmailKey());
-                Assert.False(CasinoApp.instance.SetupEstablishedUserTypeInstance());
+                WaitForScreen(LobbyScreen.Name);
+                StandIn.Player player = StandIn.GameState.instance.FindPlayerBy(p => p.accessToken == "token-30001");
+                Assert.NotNull(player);
+                Assert.IsType<FacebookUser>(CasinoApp.instance.user);
+                Assert.Equal(player.zid, CasinoApp.instance.user.zid);
+                Assert.Single(removed);
             }
             finally
             {

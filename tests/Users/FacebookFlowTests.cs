@@ -4,7 +4,6 @@ using Wellezo.Casino.Auth;
 using Wellezo.Casino.Config;
 using Wellezo.Casino.Smartfox;
 using Wellezo.Casino.Unity.UI;
-using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Poker;
 using Wellezo.Poker.Auth.Unity;
 using Wellezo.Poker.Smartfox;
@@ -14,10 +13,8 @@ using StandIn = global::GameServer;
 namespace Tests.Users
 {
     /// <summary>
-    /// J05 from its buttons against the game server stand-in: the Facebook login popup's button
-    /// hands the login to the router, whose Facebook user takes the sign-in's token to EP OAUTH2
-    /// and goes on to the lobby room; the upgrade button logs a guest out and in again through
-    /// Facebook, the account taking over the guest's chips.
+    /// J05's upgrade half against the game server stand-in: the upgrade button logs a guest out
+    /// and in again through Facebook, the account taking over the guest's chips.
     /// </summary>
     public class FacebookFlowTests : Tests.GameServer.GameServerTestBase
     {
@@ -57,31 +54,6 @@ namespace Tests.Users
             RunFramesUntil(() => InLobby() && ScreenManager.instance.GetCurrentScreen() == PokerRouter.LobbyScreenName
                 && !ScreenManager.instance.isScreenLoading);
             EngineHost.RunFrame(1f / 30f);
-        }
-
-        [Fact]
-        public void TheLoginPopupButtonLogsInThroughFacebookAndReachesTheLobby()
-        {
-            FB.SetTestUser("20001", "token-20001");
-            GameObject screen = new GameObject("LoginScreen");
-            screen.AddComponent<FacebookLogin>();
-            GameObject popupObject = new GameObject("FacebookLoginPopup");
-            popupObject.transform.parent = screen.transform;
-            GameObject background = new GameObject("Background");
-            background.transform.parent = popupObject.transform;
-            FacebookLoginPopup popup = popupObject.AddComponent<FacebookLoginPopup>();
-            popup.backgroundGameObject = background;
-            EngineHost.RunFrame(1f / 30f);
-
-            popup.LoginButtonPressed();
-
-            FacebookUser user = Assert.IsType<FacebookUser>(CasinoApp.instance.user);
-            RunFramesUntil(InLobby);
-            StandIn.Player player = StandIn.GameState.instance.FindPlayerBy(p => p.accessToken == "token-20001");
-            Assert.NotNull(player);
-            Assert.Equal(StandIn.Player.SnidFacebook, player.snid);
-            Assert.Equal(player.zid, user.zid);
-            Assert.True(user.CanRestore());
         }
 
         [Fact]

@@ -69,6 +69,7 @@ namespace Wellezo.Casino.FacebookAppId
             Log.instance.Channel(Channel, "FLOW: FacebookAppIdFeature: Init");
 
 			ServerConfig.activeServerChanged += SendAppIdRequest;
+			SendAppIdRequest();
 			FinishInitialization(true);
         }
 

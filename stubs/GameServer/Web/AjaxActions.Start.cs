@@ -66,7 +66,8 @@ namespace GameServer.Web
                 ["FacebookPermissions"] = Json.Strings("email", "user_friends"),
                 ["preAuthLevers"] = new JsonObject(),
                 ["anonymousId"] = AnonymousIdFor(call.request.Get("ipid", string.Empty)),
-                ["locOverrideData"] = LocOverrideData()
+                ["locOverrideData"] = LocOverrideData(),
+                ["hardGateData"] = GatingData(call)
             });
 
             On("InternalMapping_GetAnonymousId", call => new JsonObject
@@ -175,6 +176,7 @@ namespace GameServer.Web
             });
             On("ReCaptchaFlow_Validation", call => new JsonObject { ["valid"] = true });
             On("ReCaptchaFlow_ContactCS", call => new JsonObject { ["sent"] = true });
+            RegisterAuthActions();
         }
 
         private long AnonymousIdFor(string ipid)

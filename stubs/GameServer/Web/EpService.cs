@@ -162,7 +162,7 @@ namespace GameServer.Web
                 throw new EpError("Wrong email or password");
             }
             JsonObject result = LoginResult(player);
-            result["needs_password_reset"] = false;
+            result["needs_password_reset"] = player.passwordRestored;
             return result;
         }
 
@@ -195,6 +195,10 @@ namespace GameServer.Web
             return new JsonObject { ["created"] = true, ["uid"] = player.uidText };
         }
 
+        /// <summary>
+        /// The account gets a temporary password, mailed to it (here: written to the log); the
+        /// login with it asks for a new one.
+        /// </summary>
         private JsonNode SecureGuestRestore(WebRequest request)
         {
             string email = request.Get("email", string.Empty);
@@ -203,7 +207,9 @@ namespace GameServer.Web
             {
                 throw new EpError("No account with this email");
             }
-            ServerLog.Line("ep", "password of {0} would be mailed to {1}", player.zid, email);
+            player.password = GameState.RandomToken(4);
+            player.passwordRestored = true;
+            ServerLog.Line("ep", "mail to {0}: your temporary password is {1}", email, player.password);
             return new JsonObject { ["sent"] = true };
         }
 
@@ -221,6 +227,7 @@ namespace GameServer.Web
                 throw new EpError("Invalid password length", -2);
             }
             player.password = newPassword;
+            player.passwordRestored = false;
             return new JsonObject { ["updated"] = true };
         }
 

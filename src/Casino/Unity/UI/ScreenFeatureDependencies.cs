@@ -68,6 +68,13 @@ namespace Wellezo.Casino.Unity.UI
 
         public void LoadFeatures()
         {
+            // A view that names its features only by FeatureDependency components (not compiled
+            // by the screen compiler) has them registered here.
+            if(allFeaturesPending.Count == 0)
+            {
+                RegisterFeatureDependencies();
+            }
+
             // With no dependencies, the loaded event fires at once, inside this call.
             if(allFeaturesPending.Count == 0)
             {

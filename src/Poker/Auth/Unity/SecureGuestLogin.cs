@@ -46,6 +46,9 @@ public class SecureGuestLogin : Behavior {
     private void OnDestroy() {
         CasinoApp.instance.userChanged -= HandleUserChanged;
         UnsubscribeUserEvents( CasinoApp.instance.user );
+        if (CasinoApp.instance.user != null) {
+            CasinoApp.instance.user.loginFailed -= LoginFailed;
+        }
     }
 
     /// <summary>
@@ -184,7 +187,7 @@ public class SecureGuestLogin : Behavior {
     private void LoginFailed(Wellezo.Casino.Auth.User user, int errorCode, CheckableDictionary payload) {
         UnsubscribeUserEvents(user);
 
-        if (toggleObjects.IsActivated()) {
+        if (!toggleObjects.IsActivated()) {
             toggleObjects.Toggle();
         }
     }
@@ -192,6 +195,12 @@ public class SecureGuestLogin : Behavior {
     private void HandleUserChanged(Wellezo.Casino.Auth.User oldUser, Wellezo.Casino.Auth.User newUser) {
         UnsubscribeUserEvents(oldUser);
         SubscribeUserEvents(newUser);
+        if (oldUser != null) {
+            oldUser.loginFailed -= LoginFailed;
+        }
+        if (newUser != null) {
+            newUser.loginFailed += LoginFailed;
+        }
     }
 
     private static void SubscribeUserEvents(Wellezo.Casino.Auth.User user) {

@@ -1,0 +1,92 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Wellezo.Casino;
+using Wellezo.Casino.Auth;
+using Wellezo.Casino.Config;
+using Wellezo.Casino.Smartfox;
+using Wellezo.Casino.Tracking;
+using Wellezo.Casino.Tracking.ZTrack;
+using Wellezo.Casino.Unity.UI.Popups;
+using Wellezo.Metrics.UserAcquisition;
+using Wellezo.Poker;
+using Xunit;
+using StandIn = global::GameServer;
+
+namespace Tests.Users
+{
+    /// <summary>
+    /// The sign-in jobs from the start the player makes: besides the fresh start at the login
+    /// screen, a test can quit and start again on the same device (Restart). The stand-in's and
+    /// the sign-in services' settings a test changes are put back afterwards.
+    /// </summary>
+    public abstract class UsersStartTestBase : Tests.Infra.ProgramStartTestBase
+    {
+        private static readonly FieldInfo AppField = typeof(CasinoApp).GetField("internalInstance", BindingFlags.NonPublic | BindingFlags.Static);
+
+        public const string XPromoSetting = "ANDROID_PREF_xpromoCreds";
+
+        public override void Dispose()
+        {
+            StandIn.GameState state = StandIn.GameState.instance;
+            state.newPlayersAgeUnconfirmed = false;
+            state.newPlayersWarned = false;
+            state.termsVersion = 0;
+            state.minimumClientVersion = 0f;
+            state.latestClientVersion = 0f;
+            Environment.SetEnvironmentVariable(XPromoSetting, null);
+            FB.SetTestUser(null, null);
+            FB.Logout();
+            base.Dispose();
+        }
+
+        /// <summary>
+        /// The player quits and starts the app again: what it kept on the device stays.
+        /// </summary>
+        protected void Restart()
+        {
+            Application.Quit();
+            EngineHost.RunFrame(1f / 30f);
+            PlayerPrefs.Save();
+            Tracker.TearDown();
+            if (SmartfoxConnectionManager.IsInstanceValid())
+            {
+                SmartfoxConnectionManager.instance.activeSession = null;
+            }
+            CasinoApp.instance.features.ClearAllCached();
+            EngineHost.Reset();
+            AppField.SetValue(null, null);
+            UserData.anonymousId = null;
+            Singleton<PokerRouter>.Release();
+            Singleton<EmulatorTracking>.Release();
+            Singleton<ZTrackPhpWrapper>.Release();
+            Singleton<PopupFactory>.Release();
+            Singleton<PopupManager>.Release();
+            ServerConfig.activeServer = AppConfig.instance.serverList.servers[0];
+            global::Player.Program.Start(web.Port);
+        }
+
+        /// <summary>The account the stand-in keeps for the logged-in user.</summary>
+        protected static StandIn.Player CurrentPlayer()
+        {
+            return StandIn.GameState.instance.FindPlayer(CasinoApp.instance.user.zid);
+        }
+
+        protected static StandIn.Player CreateSecureGuest(string email, string password)
+        {
+            StandIn.Player player = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidSecureGuest, email.Substring(0, email.IndexOf('@')));
+            player.email = email;
+            player.password = password;
+            return player;
+        }
+
+        /// <summary>Runs frames until a popup of the type shows; returns it.</summary>
+        protected static T WaitForPopup<T>() where T : Popup
+        {
+            T popup = null;
+            Assert.True(EngineHost.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<T>()) != null && popup.isDisplaying, 20f),
+                "no " + typeof(T).Name + " was shown");
+            return popup;
+        }
+    }
+}
