@@ -10,6 +10,7 @@ using Wellezo.Casino.Platform.SmartFox.Packets.Model;
 using Wellezo.Casino.Platform.SmartFox.Packets.Response;
 using Wellezo.Casino.Smartfox;
 using Wellezo.Casino.Tracking.ZTrack.Tracker;
+using Wellezo.Casino.Unity.Notifications;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;
@@ -268,6 +269,9 @@ namespace Wellezo.Poker
             // The asset bundles the post-login config (switched on by the levers) names load into the cache.
             CasinoApp.instance.features.Request<Wellezo.Casino.Unity.Config.PostAuthAppConfig>(config =>
                 Wellezo.Casino.Unity.Assets.AssetBundleLoaderUnity5.instance.LoadAssetBundles(config.assetPath, config.bundleManifestPath, config.bundleVersionNumber));
+            // The push registration reads the user's levers (the sender id) and the user's storage.
+            CasinoNotificationManager.instance.RegisterForRemoteNotifications(CasinoNotificationWrappers.CasinoPushNotificationType.Alert
+                | CasinoNotificationWrappers.CasinoPushNotificationType.Badge | CasinoNotificationWrappers.CasinoPushNotificationType.Sound);
             if (leversLoaded != null)
             {
                 leversLoaded();

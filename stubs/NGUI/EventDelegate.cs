@@ -1,6 +1,7 @@
 // Stands in for NGUI's EventDelegate: a call kept in a list (a button's onClick, an input's
-// onSubmit...). It holds either a C# callback or a target behaviour and the name of a method
-// without parameters, found by reflection when it runs.
+// onSubmit...). It holds either a C# callback or a target behaviour and the name of a method,
+// found by reflection when it runs, with its parameters (each an object, or that object's field
+// or property named by field) read at the call.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -13,6 +14,34 @@ public class EventDelegate
 
     [SerializeField] private MonoBehaviour mTarget;
     [SerializeField] private string mMethodName;
+    [SerializeField] private Parameter[] mParameters;
+
+    /// <summary>An argument of the call: obj itself, or its field or property named field.</summary>
+    [Serializable]
+    public class Parameter
+    {
+        public UnityEngine.Object obj;
+        public string field;
+
+        public object value
+        {
+            get
+            {
+                if (obj == null || string.IsNullOrEmpty(@field))
+                {
+                    return obj;
+                }
+                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+                FieldInfo f = obj.GetType().GetField(@field, flags);
+                if (f != null)
+                {
+                    return f.GetValue(obj);
+                }
+                PropertyInfo p = obj.GetType().GetProperty(@field, flags);
+                return p == null ? null : p.GetValue(obj, null);
+            }
+        }
+    }
 
     [NonSerialized] private Callback mCallback;
 
@@ -48,14 +77,16 @@ public class EventDelegate
         {
             return false;
         }
+        int count = mParameters == null ? 0 : mParameters.Length;
         for (Type type = mTarget.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
         {
-            MethodInfo method = type.GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            MethodInfo method = Array.Find(type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly),
+                m => m.Name == mMethodName && m.GetParameters().Length == count);
             if (method != null)
             {
                 try
                 {
-                    method.Invoke(mTarget, null);
+                    method.Invoke(mTarget, count == 0 ? null : Array.ConvertAll(mParameters, p => p.value));
                 }
                 catch (TargetInvocationException e)
                 {
@@ -64,7 +95,7 @@ public class EventDelegate
                 return true;
             }
         }
-        Debug.LogError("EventDelegate: no method " + mMethodName + "() on " + mTarget.GetType().Name);
+        Debug.LogError("EventDelegate: no method " + mMethodName + " with " + count + " parameters on " + mTarget.GetType().Name);
         return false;
     }
 

@@ -8,10 +8,12 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         internal readonly string className;
+        internal readonly object[] constructorArgs;
 
         public AndroidJavaObject(string className, params object[] args)
         {
             this.className = className;
+            constructorArgs = args;
             Debug.Log("AndroidJavaObject new " + className + Describe(args));
         }
 
@@ -50,6 +52,12 @@ namespace UnityEngine
 
         public void CallStatic(string methodName, params object[] args)
         {
+            // The game's notification plugin has its stand-in on the device.
+            if (className == AndroidNotificationsPlugin.ClassName)
+            {
+                AndroidNotificationsPlugin.Call(methodName, args);
+                return;
+            }
             Answer<object>("static call", methodName, args);
         }
 

@@ -8,7 +8,8 @@
 //                  LateUpdate, WaitForEndOfFrame coroutines, then destroys
 //   RunUntil       frames until a condition holds (web requests finish on other threads)
 //   QuitRequested  Application.Quit was called
-//   Reset()        destroys every scene object (DontDestroyOnLoad ones too), stops coroutines
+//   Reset()        destroys every scene object (DontDestroyOnLoad ones too), stops coroutines,
+//                  forgets the device's scheduled reminders
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -90,6 +91,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Touches.Clear();
             KeysDown.Clear();
+            AndroidNotificationsPlugin.Reset();
         }
     }
 }

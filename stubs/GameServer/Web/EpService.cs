@@ -49,7 +49,10 @@ namespace GameServer.Web
             commands["LOGOUT"] = Logout;
             commands["SFX"] = SmartfoxServers;
             RegisterOtherCommands();
+            RegisterSettingsCommands();
         }
+
+        partial void RegisterSettingsCommands();
 
         public JsonObject Answer(WebRequest request)
         {

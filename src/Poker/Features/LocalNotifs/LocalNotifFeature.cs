@@ -94,6 +94,7 @@ namespace Wellezo.Poker.Features.LocalNotifs
 		{
 			if (type == NotificationOptInType.LocalNotification)
 			{
+				notificationsEnabled = newValue;
 				if (newValue)
 				{
 					ScheduleLocalNotifications();

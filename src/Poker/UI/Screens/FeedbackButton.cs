@@ -74,6 +74,9 @@ namespace Wellezo.Poker.UI.Screens
 				isActive = showFeedbackButton;
 			}
 			SetActive(isActive); 
+			// Registered here and removed in OnDestroy, so the router opens the popup only while
+			// this button exists.
+			Singleton<PokerRouter>.instance.AddDestination(feedbackDestination, (destination, data) => ShowFeedbackPopup());
 		}
 
 		//
@@ -87,6 +90,12 @@ namespace Wellezo.Poker.UI.Screens
 			// Acts only on release, and only while the touch is still on this button.
 			if (!isDown && UICamera.currentTouch.current == gameObject)
 			{
+				ShowFeedbackPopup();
+			}
+		}
+
+		private void ShowFeedbackPopup()
+		{
 				if (feedbackPopup == null)
 				{
 					PokerUserData userData = PokerApp.instance.user.userData as PokerUserData;
@@ -126,7 +135,6 @@ namespace Wellezo.Poker.UI.Screens
 					// While a popup is held, a press dismisses it instead of opening another.
 					feedbackPopup.Dismiss();
 				}
-			}
 		}
 		//
 		// OnDestroy
@@ -134,6 +142,7 @@ namespace Wellezo.Poker.UI.Screens
 		// If we were created, deregister our event handler so we don't crash all our apps
 		public void OnDestroy()
 		{
+			Singleton<PokerRouter>.instance.RemoveDestination(feedbackDestination);
 			if (feedbackPopup != null)
 			{
 				feedbackPopup.ratingSubmitted -= OnRatingSubmitted;
