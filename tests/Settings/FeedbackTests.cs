@@ -1,0 +1,33 @@
+using Xunit;
+using StandIn = global::GameServer;
+
+namespace Tests.Settings
+{
+    /// <summary>
+    /// J75: the lobby's feedback button opens the rating popup; four hearts and submit record the
+    /// rating on the server, thank the player and hide the button; the settings menu's rate link
+    /// opens the store's page.
+    /// </summary>
+    public class FeedbackTests : SettingsTestBase
+    {
+        [Fact]
+        public void ARatingIsRecordedAndTheStoreOpens()
+        {
+            TapGuestLogin();
+            Tap("FeedbackButton");
+            Tap("Heart4");
+            WaitForText("I like it");
+            Tap("SubmitButton");
+
+            WaitForText("Thanks for your feedback!");
+            WaitForServer(() => StandIn.Web.AjaxService.FeedbackRatingsOf(Account()).Contains(4), "the rating was not recorded");
+            Assert.Null(Find("FeedbackButton"));
+
+            Tap("DoneButton");
+            Tap("SettingsButton");
+            Tap("CustomerSupportButton");
+            Tap("RateAppButton");
+            Assert.Contains(openedUrls, u => u.StartsWith("market://details?id="));
+        }
+    }
+}
