@@ -9,10 +9,12 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         internal readonly string className;
+        internal readonly object[] constructorArgs;
 
         public AndroidJavaObject(string className, params object[] args)
         {
             this.className = className;
+            constructorArgs = args;
             Debug.Log("AndroidJavaObject new " + className + Describe(args));
         }
 
@@ -57,6 +59,12 @@ namespace UnityEngine
 
         public void CallStatic(string methodName, params object[] args)
         {
+            // The game's notification plugin has its stand-in on the device.
+            if (className == AndroidNotificationsPlugin.ClassName)
+            {
+                AndroidNotificationsPlugin.Call(methodName, args);
+                return;
+            }
             Answer<object>("static call", methodName, args);
         }
 

@@ -9,7 +9,8 @@
 //   PressGuiButton the GUI.Button drawn with this text answers true once
 //   RunUntil       frames until a condition holds (web requests finish on other threads)
 //   QuitRequested  Application.Quit was called
-//   Reset()        destroys every scene object (DontDestroyOnLoad ones too), stops coroutines
+//   Reset()        destroys every scene object (DontDestroyOnLoad ones too), stops coroutines,
+//                  forgets the device's scheduled reminders
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -97,6 +98,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Touches.Clear();
             KeysDown.Clear();
+            AndroidNotificationsPlugin.Reset();
         }
     }
 }
