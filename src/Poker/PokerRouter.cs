@@ -269,13 +269,13 @@ namespace Wellezo.Poker
             // The asset bundles the post-login config (switched on by the levers) names load into the cache.
             CasinoApp.instance.features.Request<Wellezo.Casino.Unity.Config.PostAuthAppConfig>(config =>
                 Wellezo.Casino.Unity.Assets.AssetBundleLoaderUnity5.instance.LoadAssetBundles(config.assetPath, config.bundleManifestPath, config.bundleVersionNumber));
-            // The push registration reads the user's levers (the sender id) and the user's storage.
-            CasinoNotificationManager.instance.RegisterForRemoteNotifications(CasinoNotificationWrappers.CasinoPushNotificationType.Alert
-                | CasinoNotificationWrappers.CasinoPushNotificationType.Badge | CasinoNotificationWrappers.CasinoPushNotificationType.Sound);
             if (leversLoaded != null)
             {
                 leversLoaded();
             }
+            // The push registration reads the user's levers (the sender id) and the user's storage.
+            CasinoNotificationManager.instance.RegisterForRemoteNotifications(CasinoNotificationWrappers.CasinoPushNotificationType.Alert
+                | CasinoNotificationWrappers.CasinoPushNotificationType.Badge | CasinoNotificationWrappers.CasinoPushNotificationType.Sound);
         }
 
         private void OnLeversFailed()
