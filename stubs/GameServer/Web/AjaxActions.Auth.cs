@@ -1,8 +1,8 @@
 // Stands in for the account side of the game's AJAX backend: the levers of the sign-in features
-// (experiments, messaging), the version gating of the pre-auth config, and the messaging popups
-// (UnifiedMessaging) of the account checks: at each app entry a player whose age is unconfirmed
-// gets the age gate, else a warned one the chip-fraud warning, else one behind on the terms the
-// terms update; each stops once the player accepts it.
+// (experiments, messaging, request throttles), the version gating of the pre-auth config, and
+// the messaging popups (UnifiedMessaging) of the account checks: at each app entry a player whose
+// age is unconfirmed gets the age gate, else a warned one the chip-fraud warning, else one behind
+// on the terms the terms update; each stops once the player accepts it.
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
@@ -19,6 +19,11 @@ namespace GameServer.Web
         {
             enables.Add("feature.ExperimentRetriever");
             enables.Add("UnifiedMessaging");
+            // RequestThrottler: one AuthenticationComplete trigger a session (the age gate's).
+            featureLevers["UnifiedClient_RequestThrottling"] = new JsonObject
+            {
+                ["Throttles"] = "{\"throttles\":[{\"key\":\"AuthenticationComplete\",\"count\":1,\"timescale\":\"Session\",\"duration\":1}]}"
+            };
         }
 
         /// <summary>
