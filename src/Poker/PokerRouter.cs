@@ -255,10 +255,13 @@ namespace Wellezo.Poker
                 }
             }
 
-            CasinoApp.instance.features.Request<Wellezo.Casino.Config.GetLevers>(OnLeversLoaded, OnLeversFailed, true);
-
+            // The session (and with it the lobby, whose features the levers switch on) starts once
+            // the levers are in.
             SessionSource source = hasCreatedSession ? SessionSource.Source_LogoutLogin : SessionSource.Source_ColdStart;
-            CreateSmartfoxSession(source, 0.0);
+            CasinoApp.instance.features.Request<Wellezo.Casino.Config.GetLevers>(
+                levers => { OnLeversLoaded(levers); CreateSmartfoxSession(source, 0.0); },
+                () => { OnLeversFailed(); CreateSmartfoxSession(source, 0.0); },
+                true);
         }
 
         private void OnLeversLoaded(Wellezo.Casino.Config.GetLevers levers)

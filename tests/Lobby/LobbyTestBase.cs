@@ -1,121 +1,79 @@
-using System;
-using System.Collections.Generic;
 using UnityEngine;
-using Wellezo.Casino;
-using Wellezo.Casino.Auth;
-using Wellezo.Casino.Config;
-using Wellezo.Casino.Smartfox;
-using Wellezo.Casino.Unity.UI;
-using Wellezo.Poker;
-using Wellezo.Poker.Auth;
-using Wellezo.Poker.Smartfox;
-using Wellezo.Poker.SmartLobby.UI;
-using Wellezo.Poker.UI.Screens;
 using Xunit;
+using StandIn = global::GameServer;
 
 namespace Tests.Lobby
 {
     /// <summary>
-    /// The lobby jobs as the program runs them against the game server stand-in: a guest logs in
-    /// as the login screen's button does it, the router starts the SmartFox session, which logs in
-    /// and reaches the lobby, and the screens the router asks for are loaded from their views in
-    /// Resources/Scenes as the player loads them.
+    /// The lobby jobs from the program's start, by taps: a guest logs in by the login screen's
+    /// button and reaches the lobby's cards.
     /// </summary>
-    public abstract class LobbyTestBase : Tests.GameServer.GameServerTestBase
+    public abstract class LobbyTestBase : Tests.Infra.ProgramStartTestBase
     {
+        protected const string FtuePopup = "LobbyFtuePopup(Clone)";
+
         /// <summary>
-        /// The scenes these tests load; others the router asks for (the login screen) are not.
+        /// A new guest at the lobby, the welcome popup closed unclaimed.
         /// </summary>
-        private static readonly HashSet<string> Scenes = new HashSet<string> { "LobbyScreen", "HoldemScreen", "SlotMachineSelectorScreen", "SlotMachineScreen" };
-
-        private readonly Action<string> previousSceneLoader;
-
-        protected LobbyTestBase()
+        protected static void EnterLobby()
         {
-            Singleton<PokerRouter>.Release();
-            previousSceneLoader = EngineHost.SceneLoader;
-            EngineHost.SceneLoader = LoadScene;
+            TapGuestLogin();
+            Tap(FtuePopup + "/Content/CloseButton");
+            WaitGone(FtuePopup);
         }
 
-        protected static PokerSession session
+        /// <summary>Runs frames until no active object has the name.</summary>
+        protected static void WaitGone(string name, float seconds = 10f)
         {
-            get { return SmartfoxConnectionManager.instance.activeSession as PokerSession; }
-        }
-
-        protected static PokerUserData userData
-        {
-            get { return (PokerUserData)CasinoApp.instance.user.userData; }
+            Assert.True(EngineHost.RunUntil(() => Find(name) == null, seconds), name + " is still there");
         }
 
         /// <summary>
-        /// False leaves the lobby's view unloaded: with it loaded, the table's auto-sit
-        /// (SitAtTableOnStart) does not seat the player.
+        /// The guest as the stand-in server keeps them.
         /// </summary>
-        protected virtual bool loadsLobbyScreen
+        protected static StandIn.Player guest
         {
-            get { return true; }
+            get { return StandIn.GameState.instance.FindPlayerBy(p => p.snid == StandIn.Player.SnidGuest); }
         }
 
-        private void LoadScene(string sceneName)
+        /// <summary>
+        /// Drags the slider on the object to the position (0 to 1), as a user's finger does.
+        /// </summary>
+        protected static void Drag(string name, float position)
         {
-            if (!Scenes.Contains(sceneName) || (!loadsLobbyScreen && sceneName == PokerRouter.LobbyScreenName))
+            UISlider slider = WaitFor(name).GetComponent<UISlider>();
+            Assert.True(slider != null, "no slider on " + name);
+            slider.value = position;
+            EngineHost.RunFrame(1f / 30f);
+        }
+
+        /// <summary>
+        /// Frames at about the pace of real time, so that the session's and router's timers keep
+        /// pace with the sockets.
+        /// </summary>
+        protected static void RunRealTimeUntil(System.Func<bool> done, float seconds, string what)
+        {
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            double last = 0;
+            while (!done())
             {
-                return;
-            }
-            GameObject view = Resources.Load<GameObject>("Scenes/" + sceneName);
-            if (view != null)
-            {
-                UnityEngine.Object.Instantiate(view).name = view.name;
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, what);
+                System.Threading.Thread.Sleep(30);
+                double now = clock.Elapsed.TotalSeconds;
+                EngineHost.RunFrame((float)(now - last));
+                last = now;
             }
         }
 
         /// <summary>
-        /// A guest logs in from the login screen, up to a logged-in session in the lobby room.
+        /// Runs frames until the guest sits in a room of the server that is not the lobby; returns it.
         /// </summary>
-        protected void LogInToLobby()
+        protected static StandIn.Room WaitForTable()
         {
-            CasinoApp.instance.SetupUserInstance<GuestUser>();
-            Singleton<PokerRouter>.instance.OnLoginInitiatedByUser();
-            CasinoApp.instance.user.LogIn();
-            RunFramesUntil(() => session != null && session.isLoggedIn && session.roomId == session.lobbyId);
-        }
-
-        /// <summary>
-        /// Logs in and waits for the lobby's Hold'em card to show its Play Now stakes.
-        /// </summary>
-        protected HoldemCard ShowHoldemCard()
-        {
-            LogInToLobby();
-            FillSmartLobbyScript lobby = WaitFor<FillSmartLobbyScript>();
-            RunFramesUntil(() => lobby.loadedSmartLobbyCards != null && lobby.GetHoldemTableCard() != null);
-            HoldemCard card = lobby.GetHoldemTableCard();
-            RunFramesUntil(() => !string.IsNullOrEmpty(card.blindsLabel.text) && !ScreenManager.instance.isScreenLoading);
-            return card;
-        }
-
-        /// <summary>
-        /// The component of the loaded scene objects, once there is one.
-        /// </summary>
-        protected static T WaitFor<T>(float seconds = 15f) where T : Component
-        {
-            T found = null;
-            RunFramesUntil(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null, seconds);
-            return found;
-        }
-
-        public override void Dispose()
-        {
-            Singleton<PokerRouter>.Release();
-            EngineHost.SceneLoader = previousSceneLoader;
-            // The lobby view's popup displayer is kept across loads: the next test's screens
-            // register their own.
-            Wellezo.Casino.Unity.UI.Popups.PopupDisplayer displayer = Singleton<Wellezo.Casino.Unity.UI.Popups.PopupManager>.instance.popupDisplayer;
-            if (displayer != null)
-            {
-                UnityEngine.Object.DestroyImmediate(displayer.gameObject);
-            }
-            Singleton<Wellezo.Casino.Unity.UI.Popups.PopupManager>.Release();
-            base.Dispose();
+            StandIn.Room room = null;
+            Assert.True(EngineHost.RunUntil(() => (room = StandIn.GameState.instance.GetRoom(guest.roomId)) != null && !room.isLobby, 20f),
+                "the guest joined no table");
+            return room;
         }
     }
 }

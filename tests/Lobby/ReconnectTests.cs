@@ -1,80 +1,54 @@
-using UnityEngine;
-using Wellezo.Casino;
-using Wellezo.Casino.Unity.UI;
-using Wellezo.Poker;
-using Wellezo.Poker.Smartfox;
 using Xunit;
 using StandIn = global::GameServer;
 
 namespace Tests.Lobby
 {
     /// <summary>
-    /// J12 and J13: a lost game-server connection is seen by the session, the router starts a new
-    /// one at once, which logs in again, and its login's rejoinRoom takes a seated player back to
-    /// the table.
+    /// J12 and J13: a connection the network drops is seen at once; the reconnect banner shows
+    /// while a new session logs in, a refused login (logKO) shows in the banner as a failed
+    /// attempt that is tried again, and the session that gets in takes the player back to their
+    /// seat.
     /// </summary>
     public class ReconnectTests : LobbyTestBase
     {
-        protected override bool loadsLobbyScreen
+        private const string Banner = "ReconnectBanner(Clone)";
+
+        [Fact]
+        public void DroppedConnectionShowsTheBannerUntilANewSessionIsIn()
         {
-            get { return false; }
+            EnterLobby();
+            Assert.True(server.sfxServer.DropConnection(guest.zid));
+            RunRealTimeUntil(() => Labels().Contains("Reconnecting..."), 10f, "no reconnect banner");
+            RunRealTimeUntil(() => Find(Banner) == null && guest.roomId == StandIn.GameState.LobbyRoomId, 20f, "the session did not log in again");
         }
 
-        /// <summary>
-        /// Frames at about the pace of real time, so that the session and router timers keep pace.
-        /// </summary>
-        private static void RunRealTimeUntil(System.Func<bool> done, float seconds)
+        [Fact]
+        public void RefusedLoginShowsInTheBannerAndTheNextAttemptRejoinsTheSeat()
         {
-            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-            double last = 0;
-            while (!done())
+            EnterLobby();
+            WaitForText("$50/$100");
+            Tap("HoldemCard/Play");
+            StandIn.Room room = WaitForTable();
+            RunRealTimeUntil(() => room.game.SeatOf(guest.zid) != null, 20f, "the guest was not seated");
+
+            string hash;
+            lock (StandIn.GameState.instance.sync)
             {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, "condition not met within " + seconds + "s");
-                System.Threading.Thread.Sleep(30);
-                double now = clock.Elapsed.TotalSeconds;
-                EngineHost.RunFrame((float)(now - last));
-                last = now;
+                hash = guest.sfxHash;
+                guest.sfxHash = "revoked";
             }
-        }
+            Assert.True(server.sfxServer.DropConnection(guest.zid));
+            RunRealTimeUntil(() => Labels().Contains("Trying to reconnect..."), 20f, "the refused login did not reach the banner");
+            Assert.Equal("HoldemScreen", Wellezo.Casino.Unity.UI.ScreenManager.instance.GetCurrentScreen());
 
-        [Fact]
-        public void DroppedConnectionReconnectsTheSession()
-        {
-            LogInToLobby();
-            string zid = CasinoApp.instance.user.zid;
-            bool reconnectStarted = false;
-            Singleton<PokerRouter>.instance.ReconnectStarting += usingBanner => reconnectStarted = true;
-            PokerSession lost = session;
-
-            Assert.True(host.sfxServer.DropConnection(zid));
-            RunRealTimeUntil(() => session != lost && session.isLoggedIn && session.roomId == session.lobbyId, 20f);
-
-            Assert.True(reconnectStarted);
-            Assert.False(lost.isConnected);
-            Assert.False(Singleton<PokerRouter>.instance.isReconnectInProgress);
-        }
-
-        [Fact]
-        public void DroppedConnectionReconnectsToTheSameSeat()
-        {
-            LogInToLobby();
-            RunFramesUntil(() => !ScreenManager.instance.isScreenLoading);
-            string zid = CasinoApp.instance.user.zid;
-            bool reconnectStarted = false;
-            Singleton<PokerRouter>.instance.ReconnectStarting += usingBanner => reconnectStarted = true;
-            session.JoinRoom();
-            RunFramesUntil(() => session.roomId != session.lobbyId);
-            int roomId = session.roomId;
-            StandIn.Room room = StandIn.GameState.instance.GetRoom(roomId);
-            RunRealTimeUntil(() => room.game.SeatOf(zid) != null, 20f);
-            PokerSession lost = session;
-
-            Assert.True(host.sfxServer.DropConnection(zid));
-            RunRealTimeUntil(() => session != lost && session.isLoggedIn && session.roomId == roomId, 20f);
-
-            Assert.True(reconnectStarted);
-            Assert.False(Singleton<PokerRouter>.instance.isReconnectInProgress);
-            Assert.NotNull(room.game.SeatOf(zid));
+            lock (StandIn.GameState.instance.sync)
+            {
+                guest.sfxHash = hash;
+            }
+            RunRealTimeUntil(() => Labels().Contains("You're back at your table and still in your seat."), 20f, "no banner told the guest they are back in their seat");
+            Assert.Null(Find(Banner));
+            Assert.Equal(room.id, guest.roomId);
+            Assert.NotNull(room.game.SeatOf(guest.zid));
         }
     }
 }

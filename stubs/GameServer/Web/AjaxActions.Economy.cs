@@ -33,10 +33,11 @@ namespace GameServer.Web
             On("GenericPopup_PopupViewed", call => new JsonObject { ["viewed"] = true });
             On("GenericPopup_ChipGrant", call => new JsonObject { ["didGrantChips"] = false, ["chipsAdded"] = 0 });
 
-            // LuckyBonusReplacementGrant and LobbyFtueGetGrantAmount: grantSuccessful, grantAmount;
-            // the welcome grant is given once.
+            // LuckyBonusReplacementGrant: grantSuccessful, grantAmount; the welcome grant is given
+            // once.
             On("Slots_ClaimReplacementLuckyBonusGrant", call => WelcomeGrantAnswer(call.RequirePlayer()));
-            On("LobbyFtue_LobbyFtueGrant", call => WelcomeGrantAnswer(call.RequirePlayer()));
+            // LobbyFtueGetGrantAmount: the welcome grant still to claim (the claim above grants it).
+            On("LobbyFtue_LobbyFtueGrant", call => new JsonObject { ["grantSuccessful"] = !call.RequirePlayer().lobbyFtueGranted, ["grantAmount"] = WelcomeGrant });
 
             // LuckyBonusFeature: LuckyBonusPaytableResponse.res, entries {amount, goldMultiplier}.
             On("Slots_LuckyBonusPayoutTable", call =>
@@ -226,12 +227,8 @@ namespace GameServer.Web
             if (granted)
             {
                 player.lobbyFtueGranted = true;
+                // No pointsUpdate: the client adds the granted chips itself (LobbyFtuePopup).
                 player.chips += WelcomeGrant;
-                Sfx.SfxServer server = Sfx.SfxServer.instance;
-                if (server != null)
-                {
-                    server.SendPoints(player);
-                }
             }
             return new JsonObject { ["grantSuccessful"] = granted, ["grantAmount"] = granted ? WelcomeGrant : 0 };
         }

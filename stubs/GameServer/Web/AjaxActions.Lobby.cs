@@ -10,7 +10,7 @@ namespace GameServer.Web
         /// <summary>
         /// The lobby cards, by prefab name, in the order shown.
         /// </summary>
-        public static readonly string[] LobbyCards = { "HoldemCard", "JumpCard", "SitngoCard", "ShootoutCard", "MttCard", "CasinoSlotsCard" };
+        public static readonly string[] LobbyCards = { "HoldemCard", "UberModeCard", "JumpCard", "SitngoCard", "ShootoutCard", "MttCard", "CasinoSlotsCard" };
 
         /// <summary>
         /// On, the table selector opens as HoldemTableSelectorPopup (off: the older popup, which
@@ -42,6 +42,14 @@ namespace GameServer.Web
         /// lobby card.
         /// </summary>
         public static readonly string[] FtueKeys = { "appEntryGrantPopup", "holdemCard" };
+
+        /// <summary>
+        /// The Uber login page the link button opens in its web view.
+        /// </summary>
+        partial void AddLobbyLevers(List<string> enables, JsonObject featureLevers)
+        {
+            featureLevers["UnifiedClient"]["UberLoginUrl"] = GameState.instance.baseUrl + "/uber/login";
+        }
 
         private static JsonObject MarkFtue(AjaxCall call)
         {
@@ -108,8 +116,14 @@ namespace GameServer.Web
             // TableGiftFeature: categories by id; this server sells none.
             On("TableGifts_Get", call => new JsonObject { ["tableGifts"] = new JsonObject() });
 
-            On("Uber_GetStatus", call => new JsonObject { ["u"] = false, ["a"] = false });
-            On("Uber_Deauth", call => new JsonObject { ["u"] = false, ["a"] = false });
+            // Uber: u, Uber mode offered (to every player); a, the player's Uber account linked.
+            // Unlinking clears the link; linking happens on Uber's side (the player's state).
+            On("Uber_GetStatus", call => new JsonObject { ["u"] = true, ["a"] = call.RequirePlayer().uberLinked });
+            On("Uber_Deauth", call =>
+            {
+                call.RequirePlayer().uberLinked = false;
+                return new JsonObject { ["u"] = true, ["a"] = false };
+            });
 
 
             // FtueFeature: ftue is {key: seen} over the introductions of a new player; a key

@@ -74,7 +74,7 @@ namespace GameServer.Web
                 sitngo.Add(new JsonObject { ["size"] = 6, ["buyIn"] = buyIn, ["fee"] = buyIn / 10, ["smBlind"] = 10, ["bgBlind"] = 20 });
                 shootout.Add(new JsonObject { ["size"] = 6, ["buyIn"] = buyIn, ["fee"] = buyIn / 10, ["smBlind"] = 10, ["bgBlind"] = 20 });
             }
-            return new JsonObject { ["holdem"] = holdem, ["normal"] = holdem.DeepClone(), ["jump"] = jump, ["sitngo"] = sitngo, ["shootout"] = shootout };
+            return new JsonObject { ["holdem"] = holdem, ["normal"] = holdem.DeepClone(), ["jump"] = jump, ["unifiedJump"] = jump.DeepClone(), ["sitngo"] = sitngo, ["shootout"] = shootout };
         }
 
         #region Chip gifts

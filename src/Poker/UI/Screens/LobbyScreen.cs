@@ -5,7 +5,10 @@ using Wellezo.Casino.Unity.Notifications;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;
+using Wellezo.Casino.Features.Ftue;
+using Wellezo.Poker.Features.LobbyFtue;
 using Wellezo.Poker.Features.TrialPay;
+using Wellezo.Poker.SmartLobby.UI;
 using Wellezo.Poker.Notifications;
 using UnityEngine;
 
@@ -20,6 +23,9 @@ namespace Wellezo.Poker.UI.Screens
 		public const string LeaveGamePopupTitleKey = "lobby.leavegamepopup.title";
 		public const string LeaveGamePopupButton1Key = "lobby.leavegamepopup.button.yes";
 		public const string LeaveGamePopupButton2Key = "lobby.leavegamepopup.button.no";
+
+		private const string AppEntryGrantFtueKey = "appEntryGrantPopup";
+		private const string LobbyFtuePopupName = "LobbyFtuePopup";
         
         public GameObject ObjectToShowOnGuestLogin;
 
@@ -27,6 +33,7 @@ namespace Wellezo.Poker.UI.Screens
         /// Starts as an empty cancelable so OnDestroy can call Cancel even if Start never ran.
         /// </summary>
         private ICancelable trialPayFeatureRequest = EmptyCancelable.Instance;
+        private ICancelable ftueFeatureRequest = EmptyCancelable.Instance;
 
         private void Start()
         {
@@ -36,6 +43,7 @@ namespace Wellezo.Poker.UI.Screens
             }
 
             this.trialPayFeatureRequest = CasinoApp.instance.features.Request<TrialPay>(TrialPayCompletedLoading, false);
+            this.ftueFeatureRequest = CasinoApp.instance.features.Request<FtueFeature>(FtueLoaded, false);
 
             // Entering the lobby clears the app icon badge count.
             CasinoNotificationManager.instance.SetAppBadgeNumber(0);
@@ -44,7 +52,34 @@ namespace Wellezo.Poker.UI.Screens
         protected override void OnDestroy()
         {
             this.trialPayFeatureRequest.Cancel();
+            this.ftueFeatureRequest.Cancel();
             base.OnDestroy();
+        }
+
+        /// <summary>
+        /// A player who has not had the welcome grant gets the lobby FTUE popup with its amount;
+        /// once it closes, the arrows point at the lobby's cards.
+        /// </summary>
+        private void FtueLoaded(FtueFeature ftue)
+        {
+            if (!ftue.IsFtueKeySeen(AppEntryGrantFtueKey))
+            {
+                this.ftueFeatureRequest = CasinoApp.instance.features.Request<LobbyFtueGetGrantAmount>(ShowLobbyFtue, false);
+            }
+        }
+
+        private void ShowLobbyFtue(LobbyFtueGetGrantAmount grant)
+        {
+            if (!grant.wasGrantSuccessful)
+            {
+                return;
+            }
+            PopupFactory.instance.CreatePopup(LobbyFtuePopupName, popupObj =>
+            {
+                LobbyFtuePopup popup = popupObj.GetComponent<LobbyFtuePopup>();
+                popup.SetBonusAmount(grant.grantAmount);
+                popup.dismissed += (sender, e) => GetComponentInChildren<FtueArrowDisplayer>().SetSmartLobbyContainer(GetComponentInChildren<FillSmartLobbyScript>());
+            });
         }
 
         private void TrialPayCompletedLoading(TrialPay trialPay)

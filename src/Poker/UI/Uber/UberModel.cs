@@ -63,7 +63,7 @@ namespace Wellezo.Poker.UI.Uber {
         this.OnFeatureReady(uber);
       };
 
-      CasinoApp.instance.features.Request<Uber>("feature.UnifiedClient.Uber", featureReady, refresh: false);
+      CasinoApp.instance.features.Request<Uber>("feature.UnifiedClient.Uber", featureReady, refresh: true);
 
       return OnReady(callback);
     }

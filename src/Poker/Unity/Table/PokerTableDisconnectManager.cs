@@ -3,6 +3,7 @@ using Wellezo.Casino.FeatureFramework;
 using Wellezo.Poker.Smartfox;
 using Wellezo.Poker.Table;
 using Wellezo.Poker.Table.State;
+using Wellezo.Poker.UI.Popups;
 
 namespace Wellezo.Poker.Unity.Table
 {
@@ -49,6 +50,8 @@ namespace Wellezo.Poker.Unity.Table
             // two lists in step, or the instance stays referenced.
             Wellezo.Casino.Singleton<PokerRouter>.instance.ReconnectStarting += OnReconnectStarting;
             TableState.TableStateReceived += OnNewTableState;
+            // The outcome of a table reconnect is shown to the player in the reconnected banner.
+            TableReconnected += TableReconnectedBanner.ShowBanner;
         }
 
         /// <summary>
