@@ -68,7 +68,9 @@ namespace UnityEngine
                 return IsKept(t.GetGenericArguments()[0], 1);
             if (t.IsValueType)
                 return !t.IsGenericType || t.IsSerializable;
-            return t.IsClass && !t.IsAbstract && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t)
+            // The elements of a list or array may be of an abstract [Serializable] class (a PlayMaker
+            // state's actions): each is kept as its own class.
+            return t.IsClass && (!t.IsAbstract || depth > 0) && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t)
                 && !typeof(IDictionary).IsAssignableFrom(t) && !t.IsArray;
         }
 

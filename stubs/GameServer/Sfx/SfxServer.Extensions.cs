@@ -16,6 +16,11 @@ namespace GameServer.Sfx
                 ServerLog.Line("sfx", "{0}: {1} before login is not answered", client.name, request.command);
                 return;
             }
+            if (client.zone == CasinoZone)
+            {
+                HandleCasinoExtension(client, request);
+                return;
+            }
             Room room = GameState.instance.GetRoom(client.roomId);
             TableGame game = room == null ? null : room.game;
             SfxData p = request.parameters;

@@ -290,6 +290,11 @@ namespace GameServer.Sfx
 
             client.player = player;
             client.zone = zone;
+            if (zone == CasinoZone)
+            {
+                CasinoLoggedIn(client);
+                return;
+            }
 
             Room rejoin = GameState.instance.GetRoom(player.lastTableRoomId);
             bool canRejoin = rejoin != null && rejoin.game != null && rejoin.game.SeatOf(player.zid) != null;

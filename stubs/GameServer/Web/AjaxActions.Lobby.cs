@@ -44,10 +44,17 @@ namespace GameServer.Web
         public static readonly string[] FtueKeys = { "appEntryGrantPopup", "holdemCard" };
 
         /// <summary>
-        /// The Uber login page the link button opens in its web view.
+        /// The bets a slot machine offers, smallest first.
+        /// </summary>
+        public static readonly long[] SlotsBets = { 100, 500, 1000 };
+
+        /// <summary>
+        /// The slot machines' info feature, and the Uber login page the link button opens in its
+        /// web view.
         /// </summary>
         partial void AddLobbyLevers(List<string> enables, JsonObject featureLevers)
         {
+            enables.Add("SlotsMachineInfo");
             featureLevers["UnifiedClient"]["UberLoginUrl"] = GameState.instance.baseUrl + "/uber/login";
         }
 
@@ -142,7 +149,19 @@ namespace GameServer.Web
             On("Ftue_MarkSeenFtueKey", call => MarkFtue(call));
             On("Ftue_MarkFtueComplete", call => MarkFtue(call));
 
-            On("Casino_Slots_GetMachineInfo", call => new JsonObject { ["machine"] = new JsonObject { ["name"] = call.GetString("themeName", "classic") } });
+            // SlotsMachineInfoFeature: the machine's theme, type, bets and pay lines (a pay line
+            // is the row of each reel; the casino zone's spins pay on line 0).
+            On("Casino_Slots_GetMachineInfo", call => new JsonObject
+            {
+                ["machine"] = new JsonObject
+                {
+                    ["themeName"] = call.GetString("machineName", Sfx.SfxServer.SlotsTheme),
+                    ["machineType"] = "NORMAL",
+                    ["machineMappings"] = new JsonObject { ["NORMAL"] = "NORMAL" },
+                    ["betIncrements"] = new JsonArray(System.Array.ConvertAll(SlotsBets, bet => (JsonNode)bet)),
+                    ["payLines"] = new JsonArray { new JsonArray(1, 1, 1), new JsonArray(0, 0, 0), new JsonArray(2, 2, 2) }
+                }
+            });
         }
     }
 }

@@ -80,6 +80,9 @@ namespace Wellezo.Poker.Slots.Common.UI
 
         private void OnReadyToSpin()
         {
+            // The spin mode's config (its sounds), which the spin states read, is picked for the
+            // machine now ready.
+            UpdateSpinMode();
             RequestState(new SlotsUIStoppedState(this));
         }
 
