@@ -10,7 +10,7 @@ namespace GameServer.Web
         /// <summary>
         /// The lobby cards, by prefab name, in the order shown.
         /// </summary>
-        public static readonly string[] LobbyCards = { "HoldemCard", "JumpCard", "SitngoCard", "ShootoutCard", "MttCard", "CasinoSlotsCard" };
+        public static readonly string[] LobbyCards = { "HoldemCard", "UberModeCard", "JumpCard", "SitngoCard", "ShootoutCard", "MttCard", "CasinoSlotsCard" };
 
         /// <summary>
         /// On, the table selector opens as HoldemTableSelectorPopup (off: the older popup, which
@@ -42,6 +42,21 @@ namespace GameServer.Web
         /// lobby card.
         /// </summary>
         public static readonly string[] FtueKeys = { "appEntryGrantPopup", "holdemCard" };
+
+        /// <summary>
+        /// The bets a slot machine offers, smallest first.
+        /// </summary>
+        public static readonly long[] SlotsBets = { 100, 500, 1000 };
+
+        /// <summary>
+        /// The slot machines' info feature, and the Uber login page the link button opens in its
+        /// web view.
+        /// </summary>
+        partial void AddLobbyLevers(List<string> enables, JsonObject featureLevers)
+        {
+            enables.Add("SlotsMachineInfo");
+            featureLevers["UnifiedClient"]["UberLoginUrl"] = GameState.instance.baseUrl + "/uber/login";
+        }
 
         private static JsonObject MarkFtue(AjaxCall call)
         {
@@ -108,8 +123,14 @@ namespace GameServer.Web
             // TableGiftFeature: categories by id; this server sells none.
             On("TableGifts_Get", call => new JsonObject { ["tableGifts"] = new JsonObject() });
 
-            On("Uber_GetStatus", call => new JsonObject { ["u"] = false, ["a"] = false });
-            On("Uber_Deauth", call => new JsonObject { ["u"] = false, ["a"] = false });
+            // Uber: u, Uber mode offered (to every player); a, the player's Uber account linked.
+            // Unlinking clears the link; linking happens on Uber's side (the player's state).
+            On("Uber_GetStatus", call => new JsonObject { ["u"] = true, ["a"] = call.RequirePlayer().uberLinked });
+            On("Uber_Deauth", call =>
+            {
+                call.RequirePlayer().uberLinked = false;
+                return new JsonObject { ["u"] = true, ["a"] = false };
+            });
 
 
             // FtueFeature: ftue is {key: seen} over the introductions of a new player; a key
@@ -128,7 +149,19 @@ namespace GameServer.Web
             On("Ftue_MarkSeenFtueKey", call => MarkFtue(call));
             On("Ftue_MarkFtueComplete", call => MarkFtue(call));
 
-            On("Casino_Slots_GetMachineInfo", call => new JsonObject { ["machine"] = new JsonObject { ["name"] = call.GetString("themeName", "classic") } });
+            // SlotsMachineInfoFeature: the machine's theme, type, bets and pay lines (a pay line
+            // is the row of each reel; the casino zone's spins pay on line 0).
+            On("Casino_Slots_GetMachineInfo", call => new JsonObject
+            {
+                ["machine"] = new JsonObject
+                {
+                    ["themeName"] = call.GetString("machineName", Sfx.SfxServer.SlotsTheme),
+                    ["machineType"] = "NORMAL",
+                    ["machineMappings"] = new JsonObject { ["NORMAL"] = "NORMAL" },
+                    ["betIncrements"] = new JsonArray(System.Array.ConvertAll(SlotsBets, bet => (JsonNode)bet)),
+                    ["payLines"] = new JsonArray { new JsonArray(1, 1, 1), new JsonArray(0, 0, 0), new JsonArray(2, 2, 2) }
+                }
+            });
         }
     }
 }
