@@ -228,9 +228,21 @@ namespace Tests.Infra
         }
 
         /// <summary>
-        /// A guest logs in by the login screen's button, as a new user does; returns at the lobby.
+        /// A guest logs in by the login screen's button, as a new user does, and closes the welcome
+        /// grant that a new player's lobby offers first; returns at the lobby.
         /// </summary>
         protected static void TapGuestLogin()
+        {
+            TapGuestLoginToWelcome();
+            Tap("LobbyFtuePopup(Clone)/Content/CloseButton");
+            Assert.True(EngineHost.RunUntil(() => Find("LobbyFtuePopup(Clone)") == null, 10f), "the welcome popup stayed");
+        }
+
+        /// <summary>
+        /// A guest logs in by the login screen's button; returns at the lobby, which offers the
+        /// welcome grant.
+        /// </summary>
+        protected static void TapGuestLoginToWelcome()
         {
             Tap("GuestLoginButton");
             WaitForScreen(LobbyScreen.Name);

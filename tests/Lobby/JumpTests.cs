@@ -15,7 +15,7 @@ namespace Tests.Lobby
         [Fact]
         public void SelectorJoinsAJumpTableOfTheChosenStakes()
         {
-            EnterLobby();
+            TapGuestLogin();
             WaitForText("$100/$200");
             Tap("JumpCard/Edit");
             WaitForText("Chips: $20,000");

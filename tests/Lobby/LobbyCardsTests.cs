@@ -10,7 +10,7 @@ namespace Tests.Lobby
         [Fact]
         public void LobbyShowsTheCardsWithTheirStakes()
         {
-            EnterLobby();
+            TapGuestLogin();
             WaitForText("Texas Hold'em");
             WaitForText("$50/$100");
             WaitForText("Uber Mode");

@@ -16,7 +16,7 @@ namespace Tests.Lobby
         [Fact]
         public void WelcomeGrantIsClaimedOnceAndTheArrowsShowTheCards()
         {
-            TapGuestLogin();
+            TapGuestLoginToWelcome();
             WaitForText("Claim $10,000");
             Tap(FtuePopup + "/Content/ClaimButton");
             WaitForText("$30,000");

@@ -12,16 +12,6 @@ namespace Tests.Lobby
     {
         protected const string FtuePopup = "LobbyFtuePopup(Clone)";
 
-        /// <summary>
-        /// A new guest at the lobby, the welcome popup closed unclaimed.
-        /// </summary>
-        protected static void EnterLobby()
-        {
-            TapGuestLogin();
-            Tap(FtuePopup + "/Content/CloseButton");
-            WaitGone(FtuePopup);
-        }
-
         /// <summary>Runs frames until no active object has the name.</summary>
         protected static void WaitGone(string name, float seconds = 10f)
         {

@@ -16,7 +16,7 @@ namespace Tests.Lobby
         [Fact]
         public void DroppedConnectionShowsTheBannerUntilANewSessionIsIn()
         {
-            EnterLobby();
+            TapGuestLogin();
             Assert.True(server.sfxServer.DropConnection(guest.zid));
             RunRealTimeUntil(() => Labels().Contains("Reconnecting..."), 10f, "no reconnect banner");
             RunRealTimeUntil(() => Find(Banner) == null && guest.roomId == StandIn.GameState.LobbyRoomId, 20f, "the session did not log in again");
@@ -25,7 +25,7 @@ namespace Tests.Lobby
         [Fact]
         public void RefusedLoginShowsInTheBannerAndTheNextAttemptRejoinsTheSeat()
         {
-            EnterLobby();
+            TapGuestLogin();
             WaitForText("$50/$100");
             Tap("HoldemCard/Play");
             StandIn.Room room = WaitForTable();

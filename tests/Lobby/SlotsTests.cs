@@ -13,7 +13,7 @@ namespace Tests.Lobby
         [Fact]
         public void SpinTakesTheBetAndPaysTheWin()
         {
-            EnterLobby();
+            TapGuestLogin();
             WaitForText("Spin the reels");
             Tap("CasinoSlotsCard/Play");
             WaitForScreen("SlotMachineSelectorScreen");

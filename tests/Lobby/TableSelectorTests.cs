@@ -15,7 +15,7 @@ namespace Tests.Lobby
         [Fact]
         public void ChoicesReachFindRoomAndStakesAboveTheChipsAreRefused()
         {
-            EnterLobby();
+            TapGuestLogin();
             WaitForText("$50/$100");
 
             Tap("HoldemCard/Edit");

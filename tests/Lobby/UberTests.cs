@@ -12,7 +12,7 @@ namespace Tests.Lobby
         [Fact]
         public void LinkShowsUnlinkWhichUnlinksAndPlayTakesATable()
         {
-            EnterLobby();
+            TapGuestLogin();
             WaitForText("Link Uber account");
             Tap("UberModeCard/Card/UberLink");
             WaitFor("UberWebViewPopup(Clone)/WebView");

@@ -52,6 +52,8 @@ namespace Tests.Settings
             WaitForServer(() => Account(StandIn.Player.SnidFacebook) != null && Account(StandIn.Player.SnidFacebook).roomId == StandIn.GameState.LobbyRoomId,
                 "the Facebook player did not reach the lobby", 20f);
             WaitForScreen(LobbyScreen.Name);
+            // The new Facebook player's lobby offers the welcome grant first.
+            Tap("LobbyFtuePopup(Clone)/Content/CloseButton");
 
             Tap("SettingsButton");
             Tap("AccountButton");

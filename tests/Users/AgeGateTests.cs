@@ -15,7 +15,7 @@ namespace Tests.Users
         public void TheLobbyAsksForTheAgeAndAnAgeAtTheMinimumIsAccepted()
         {
             StandIn.GameState.instance.newPlayersAgeUnconfirmed = true;
-            TapGuestLogin();
+            TapGuestLoginToWelcome();
             GoogleAgeVerifyPopup popup = WaitForPopup<GoogleAgeVerifyPopup>();
             WaitForText("How old are you?");
             Assert.True(UnityEngine.EngineHost.RunUntil(() => popup.fsm.ActiveStateName == "ChooseAge", 10f), "the age could not be chosen");

@@ -16,7 +16,7 @@ namespace Tests.Users
         {
             StandIn.GameState.instance.newPlayersWarned = true;
             StandIn.GameState.instance.termsVersion = 2;
-            TapGuestLogin();
+            TapGuestLoginToWelcome();
             StandIn.Player player = CurrentPlayer();
             WaitForText("We noticed chips being passed between accounts");
             Tap("ChipFraudWarningPopup(Clone)/ConfirmButton");
