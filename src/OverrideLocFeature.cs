@@ -49,7 +49,7 @@ public class OverrideLocFeature : InstantFeature
         /// <summary>
         /// Outcomes: no dictionary, override off or an empty path clear the cache and reload the
         /// baked loc. Unusable storage changes nothing. A new path clears the cache and downloads,
-        /// and a matching path keeps the cache.
+        /// and a matching path applies the cache.
         /// </summary>
         public void SetLocOverride(CheckableDictionary locOverrideDictionary)
         {
@@ -108,8 +108,9 @@ public class OverrideLocFeature : InstantFeature
                 return;
             }
 
-            // Same URL: the cache is kept and nothing is loaded here.
+            // Same URL: the cached file of an earlier start is laid over the baked texts again.
             Log.instance.Channel(FeatureChannelName, "CachedFilePath is the same as pre auth OverridePath={0} in SetLocOverride.", overrideFilePath);
+            Wellezo.Casino.Localization.Manager.instance.OverrideLocalizationTableFromBytes(GetCachedLocDataForCurrentVersionAndLanguage());
         }
 
         public void OverrideLocCallback(string assetPath, object response)

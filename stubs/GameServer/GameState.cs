@@ -182,11 +182,13 @@ namespace GameServer
 
         /// <summary>
         /// Where the asset bundles and their manifest are served, and the versions of the bundles
-        /// to load by name (the manifest's under its file name); none unless set.
+        /// to load by name (the manifest's under its file name); none unless set, at the start by
+        /// the environment variables ASSET_BUNDLE_URL, ASSET_BUNDLE_MANIFEST_URL and
+        /// ASSET_BUNDLE_VERSIONS ("name=version,name=version").
         /// </summary>
-        public string assetBundleUrl = string.Empty;
-        public string assetBundleManifestUrl = string.Empty;
-        public readonly Dictionary<string, string> assetBundleVersions = new Dictionary<string, string>();
+        public string assetBundleUrl = Environment.GetEnvironmentVariable("ASSET_BUNDLE_URL") ?? string.Empty;
+        public string assetBundleManifestUrl = Environment.GetEnvironmentVariable("ASSET_BUNDLE_MANIFEST_URL") ?? string.Empty;
+        public readonly Dictionary<string, string> assetBundleVersions = VersionsFrom(Environment.GetEnvironmentVariable("ASSET_BUNDLE_VERSIONS"));
 
         private GameState()
         {

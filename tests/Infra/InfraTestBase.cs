@@ -1,32 +1,67 @@
-using Wellezo.Casino;
-using Wellezo.Casino.Unity.Config;
-using LocalizationManager = Wellezo.Casino.Localization.Manager;
+using System.Collections.Generic;
+using System.Text.Json;
+using System.Web;
 
 namespace Tests.Infra
 {
     /// <summary>
-    /// The infrastructure jobs against the game server stand-in, with a file host on 127.0.0.1
-    /// (a CDN, FileHost) that serves the files the server's answers point at. The localization table is
-    /// the baked one again after each test.
+    /// A start as the player makes it, with what the game sent to the tracking and log endpoints
+    /// read back from the web host between the game and the server.
     /// </summary>
-    public abstract class InfraTestBase : Tests.GameServer.GameServerTestBase
+    public abstract class InfraTestBase : ProgramStartTestBase
     {
-        protected readonly FileHost cdn = new FileHost();
-        private readonly Wellezo.Casino.Auth.ZLiveId previousAnonymousId = Wellezo.Casino.Auth.UserData.anonymousId;
-
-        protected InfraTestBase()
+        /// <summary>
+        /// The count stats posted to ztrack.php so far, each as its level names and values.
+        /// </summary>
+        protected List<Dictionary<string, string>> SentStats()
         {
-            Singleton<LocalizationManager>.Release();
-            CasinoApp.instance.levers.Set(PreAuthAppConfig.Name, true);
+            List<Dictionary<string, string>> stats = new List<Dictionary<string, string>>();
+            foreach (string body in web.BodiesTo("/ztrack.php"))
+            {
+                using (JsonDocument document = JsonDocument.Parse(HttpUtility.ParseQueryString(body)["stats"]))
+                {
+                    foreach (JsonElement stat in document.RootElement.EnumerateArray())
+                    {
+                        Dictionary<string, string> fields = new Dictionary<string, string>();
+                        foreach (JsonProperty field in stat.EnumerateObject())
+                        {
+                            fields[field.Name] = field.Value.ToString();
+                        }
+                        if (fields.ContainsKey("counter"))
+                        {
+                            stats.Add(fields);
+                        }
+                    }
+                }
+            }
+            return stats;
         }
 
-        public override void Dispose()
+        /// <summary>
+        /// True once a stat with these levels (name, value pairs) was posted.
+        /// </summary>
+        protected bool StatSent(params string[] levels)
         {
-            global::GameServer.Web.AjaxService.locOverrideFilePath = null;
-            base.Dispose();
-            cdn.Dispose();
-            Wellezo.Casino.Auth.UserData.anonymousId = previousAnonymousId;
-            Singleton<LocalizationManager>.Release();
+            return SentStats().Exists(stat =>
+            {
+                for (int i = 0; i + 1 < levels.Length; i += 2)
+                {
+                    string value;
+                    if (!stat.TryGetValue(levels[i], out value) || value != levels[i + 1])
+                    {
+                        return false;
+                    }
+                }
+                return true;
+            });
+        }
+
+        /// <summary>
+        /// All that was posted to Log_PublishLogs so far, decoded.
+        /// </summary>
+        protected string PublishedLogs()
+        {
+            return string.Join("\n", web.BodiesTo("/ajax/Log_PublishLogs.php").ConvertAll(HttpUtility.UrlDecode));
         }
     }
 }

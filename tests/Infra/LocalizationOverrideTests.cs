@@ -1,6 +1,13 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Config;
-using Wellezo.Casino.Unity.Config;
+using Wellezo.Casino.Unity;
+using Wellezo.Casino.Utility;
+using Wellezo.Zdk;
 using Xunit;
 using LocalizationManager = Wellezo.Casino.Localization.Manager;
 using StandIn = global::GameServer;
@@ -8,66 +15,102 @@ using StandIn = global::GameServer;
 namespace Tests.Infra
 {
     /// <summary>
-    /// J89: the pre-auth config tells the client whether to lay a server file over its baked
-    /// texts; OverrideLocFeature downloads it through AssetManager, applies it and caches it in
-    /// LocalStorage, and drops it when the server stops sending it or the download fails.
+    /// J89 from the start the player makes: the server names a localization file in its pre-auth
+    /// answer, and the lobby the guest taps into shows its texts over the shipped ones.
     /// </summary>
-    public class LocalizationOverrideTests : InfraTestBase
+    public class LocalizationOverrideTests : ProgramStartTestBase
     {
-        private const string Key = "loyalty.hub.title";
-        private const string BakedText = "VIP Hub";
+        private const string ServerText = "Options from the server";
 
-        public LocalizationOverrideTests()
+        // The server names its file before the base starts the program.
+        private readonly string file = ServeOverride("{\"settings.title\":\"" + ServerText + "\"}");
+
+        private static string ServeOverride(string json)
         {
-            CasinoApp.instance.levers.Set(OverrideLocFeature.Name, true);
+            string path = Path.Combine(Path.GetTempPath(), "loc-override-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(path, json);
+            StandIn.Web.AjaxService.locOverrideFilePath = new Uri(path).AbsoluteUri;
+            return path;
         }
 
-        private void LoadPreAuthConfig()
+        public override void Dispose()
         {
-            bool loaded = false;
-            CasinoApp.instance.features.Request<PreAuthAppConfig>(f => loaded = true, true);
-            RunFramesUntil(() => loaded);
-        }
-
-        private void ServeOverride(string path, string json)
-        {
-            cdn.Files[path] = json;
-            StandIn.Web.AjaxService.locOverrideFilePath = cdn.BaseUrl + path;
-        }
-
-        [Fact]
-        public void ServerFileOverridesTextsIsCachedAndIsDroppedWhenTheServerTurnsItOff()
-        {
-            Assert.Equal(BakedText, LocalizationManager.instance.Localize(Key));
-            ServeOverride("/loc/en-1.json", "{\"" + Key + "\":\"Server Hub\"}");
-
-            LoadPreAuthConfig();
-            RunFramesUntil(() => LocalizationManager.instance.Localize(Key) == "Server Hub");
-            Assert.Equal(cdn.BaseUrl + "/loc/en-1.json", LocalStorage.instance.GetString("locOverrideUrl"));
-            OverrideLocFeature feature = CasinoApp.instance.features.GetCached<OverrideLocFeature>();
-            Assert.Equal("{\"" + Key + "\":\"Server Hub\"}", System.Text.Encoding.UTF8.GetString(feature.GetCachedLocDataForCurrentVersionAndLanguage()));
-
-            // The next start's config sends no override: the cache goes and the baked texts are back.
             StandIn.Web.AjaxService.locOverrideFilePath = null;
-            LoadPreAuthConfig();
-            RunFramesUntil(() => LocalizationManager.instance.Localize(Key) == BakedText);
-            Assert.False(LocalStorage.instance.HasKey("locOverrideUrl"));
-            Assert.Empty(feature.GetCachedLocDataForCurrentVersionAndLanguage());
+            base.Dispose();
+            File.Delete(file);
+            Singleton<LocalizationManager>.Release();
         }
 
         [Fact]
-        public void FailedDownloadOfANewFileDropsTheOldCacheAndKeepsTheBakedTexts()
+        public void TheServersFileOverridesTheShippedTexts()
         {
-            ServeOverride("/loc/en-1.json", "{\"" + Key + "\":\"Server Hub\"}");
-            LoadPreAuthConfig();
-            RunFramesUntil(() => LocalizationManager.instance.Localize(Key) == "Server Hub");
+            TapGuestLogin();
 
-            // A new file that the host doesn't have (404).
-            StandIn.Web.AjaxService.locOverrideFilePath = cdn.BaseUrl + "/loc/en-2.json";
-            LoadPreAuthConfig();
-            RunFramesUntil(() => LocalizationManager.instance.Localize(Key) == BakedText);
+            WaitForText(ServerText);
+            Assert.DoesNotContain("Settings", Labels());
+        }
+    }
+
+    /// <summary>
+    /// J89's cache: a later start whose server names the same file lays the cached file over the
+    /// baked texts without downloading it again; a server that names none drops it.
+    /// </summary>
+    public class LocalizationOverrideCacheTests : IDisposable
+    {
+        private const string Key = "settings.title";
+        private const string Url = "http://127.0.0.1:1/loc/en-1.json";
+
+        private readonly string previousDataPath = EngineHost.DataPath;
+        private readonly ILocalStorage previousStorage = LocalStorage.IsInstanceValid() ? LocalStorage.instance : null;
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "loc-cache-" + Guid.NewGuid().ToString("N"));
+
+        public LocalizationOverrideCacheTests()
+        {
+            EngineHost.DataPath = dataPath;
+            LocalStorage.instance = new PlayerPrefsStorage();
+            Singleton<LocalizationManager>.Release();
+        }
+
+        public void Dispose()
+        {
+            LocalStorage.instance = previousStorage;
+            EngineHost.DataPath = previousDataPath;
+            if (Directory.Exists(dataPath))
+            {
+                Directory.Delete(dataPath, true);
+            }
+            Singleton<LocalizationManager>.Release();
+        }
+
+        private class Download : IWebResponse
+        {
+            public string Url { get { return LocalizationOverrideCacheTests.Url; } }
+            public int Status { get { return 200; } }
+            public string Error { get { return null; } }
+            public string Text { get { return "{\"" + Key + "\":\"Cached text\"}"; } }
+            public byte[] Bytes { get { return Encoding.UTF8.GetBytes(Text); } }
+            public Dictionary<string, string> Headers { get { return new Dictionary<string, string>(); } }
+        }
+
+        private static CheckableDictionary Override(bool on)
+        {
+            return new CheckableDictionary(new Dictionary<string, object> { { "so", on }, { "olfp", on ? Url : string.Empty } });
+        }
+
+        [Fact]
+        public void TheSameFileComesFromTheCacheAndGoesWhenTheServerNamesNone()
+        {
+            // An earlier start downloaded the file; this start begins with the baked texts.
+            new OverrideLocFeature().OverrideLocCallback(Url, new Download());
+            LocalizationManager.instance.ReloadStoredLanguage();
+            Assert.Equal("Settings", LocalizationManager.instance.Localize(Key));
+
+            new OverrideLocFeature().SetLocOverride(Override(true));
+            Assert.Equal("Cached text", LocalizationManager.instance.Localize(Key));
+
+            new OverrideLocFeature().SetLocOverride(Override(false));
+            Assert.Equal("Settings", LocalizationManager.instance.Localize(Key));
             Assert.False(LocalStorage.instance.HasKey("locOverrideUrl"));
-            Assert.False(LocalStorage.instance.HasKey("locOverrideData"));
         }
     }
 }

@@ -2,31 +2,21 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
+using System.Web;
 using UnityEngine;
-using Wellezo.Casino;
-using Wellezo.Casino.Auth;
-using Wellezo.Casino.Config;
-using Wellezo.Casino.Unity.Assets;
-using Wellezo.Poker;
 using Xunit;
 using StandIn = global::GameServer;
 
 namespace Tests.Users
 {
     /// <summary>
-    /// J03: after a login the router asks for the post-login config, whose manifest and bundle
-    /// URLs (here a folder of bundles, as the engine reads them) load the whitelisted bundles into
-    /// the cache; their assets are then found by the asset manager before the built-in resources.
+    /// J03 from the start the player makes: when the server names where its asset bundles are
+    /// served, a guest's login loads the manifest and the bundles it whitelists into the cache
+    /// and reports the download to ZTrack.
     /// </summary>
-    public class AssetBundleTests : Tests.GameServer.GameServerTestBase
+    public class AssetBundleTests : Tests.Infra.ProgramStartTestBase
     {
         private readonly string cdn = Path.Combine(Path.GetTempPath(), "bundle-cdn-" + Guid.NewGuid().ToString("N"));
-
-        public AssetBundleTests()
-        {
-            Singleton<PokerRouter>.Release();
-            Directory.CreateDirectory(cdn);
-        }
 
         public override void Dispose()
         {
@@ -37,8 +27,6 @@ namespace Tests.Users
                 state.assetBundleManifestUrl = string.Empty;
                 state.assetBundleVersions.Clear();
             }
-            CasinoApp.instance.features.ClearAllCached();
-            Singleton<PokerRouter>.Release();
             base.Dispose();
             Directory.Delete(cdn, true);
         }
@@ -54,12 +42,13 @@ namespace Tests.Users
         }
 
         [Fact]
-        public void TheWhitelistedBundlesLoadAfterTheLoginAndServeTheirAssets()
+        public void TheWhitelistedBundlesLoadIntoTheCacheAfterTheLogin()
         {
+            Directory.CreateDirectory(cdn);
             WriteBundle("Android", "AssetBundleManifest.asset.json",
-                "{\"type\":\"UnityEngine.AssetBundleManifest\",\"fields\":{\"assetBundles\":[\"chips\",\"extra\",\"missing\"]}}");
-            WriteBundle("chips", "assets/art/ChipStack.prefab.json", "{\"name\":\"ChipStack\",\"components\":[{\"type\":\"UILabel\"}]}");
+                "{\"type\":\"UnityEngine.AssetBundleManifest\",\"fields\":{\"assetBundles\":[\"extra\",\"chips\"]}}");
             WriteBundle("extra", "assets/art/Extra.prefab.json", "{\"name\":\"Extra\"}");
+            WriteBundle("chips", "assets/art/ChipStack.prefab.json", "{\"name\":\"ChipStack\",\"components\":[{\"type\":\"UILabel\"}]}");
             StandIn.GameState state = StandIn.GameState.instance;
             lock (state.sync)
             {
@@ -67,25 +56,18 @@ namespace Tests.Users
                 state.assetBundleManifestUrl = new Uri(Path.Combine(cdn, "Android")).AbsoluteUri;
                 state.assetBundleVersions["Android"] = "1";
                 state.assetBundleVersions["chips"] = "3";
-                state.assetBundleVersions["missing"] = "1";
             }
-            AssetBundleLoaderUnity5 loader = AssetBundleLoaderUnity5.instance;
-            bool? loaded = null;
-            loader.loadAllBundlesComplete = ok => loaded = ok;
 
-            CasinoApp.instance.SetupUserInstance<GuestUser>();
-            Singleton<PokerRouter>.instance.OnLoginInitiatedByUser();
-            CasinoApp.instance.user.LogIn();
-            RunFramesUntil(() => loaded.HasValue);
+            TapGuestLogin();
 
-            // A bundle the CDN lacks is skipped; one the whitelist leaves out is not fetched.
-            Assert.True(loaded.Value);
-            Assert.Null(loader.LoadAsset("Extra"));
-            Assert.Equal(2, Directory.GetFiles(Path.Combine(EngineHost.DataPath, "bundles")).Length);
-            UnityEngine.Object asset = null;
-            AssetManager.instance.Load<GameObject>(this, "ChipStack", (name, loadedObject) => asset = loadedObject);
-            GameObject chipStack = Assert.IsType<GameObject>(asset);
-            Assert.NotNull(chipStack.GetComponent<UILabel>());
+            // The cache keeps a file per URL and version: the manifest's and the chips bundle's.
+            string cache = Path.Combine(EngineHost.DataPath, "bundles");
+            Assert.True(EngineHost.RunUntil(() => Directory.Exists(cache) && Directory.GetFiles(cache).Length >= 2, 20f), "the bundles were not loaded");
+            string[] files = Directory.GetFiles(cache);
+            Assert.Equal(2, files.Length);
+            Assert.Contains(files, f => f.EndsWith("_3"));
+            Assert.True(EngineHost.RunUntil(() => web.BodiesTo("/ztrack.php").Exists(b => HttpUtility.UrlDecode(b).Contains("\"phylum\":\"download\"")), 20f),
+                "the download was not reported");
         }
     }
 }

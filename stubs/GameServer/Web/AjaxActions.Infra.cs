@@ -9,8 +9,9 @@ namespace GameServer.Web
     {
         /// <summary>
         /// URL of the localization file clients are told to use; null or empty sends no override.
+        /// The environment variable LOC_OVERRIDE_URL sets it at the start.
         /// </summary>
-        public static string locOverrideFilePath;
+        public static string locOverrideFilePath = System.Environment.GetEnvironmentVariable("LOC_OVERRIDE_URL");
 
         private static JsonObject LocOverrideData()
         {

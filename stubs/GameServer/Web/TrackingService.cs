@@ -20,8 +20,29 @@ namespace GameServer.Web
             {
                 statsReceived += count;
             }
-            ServerLog.Line("ztrack", "{0} stats accepted (total {1})", count, statsReceived);
+            ServerLog.Line("ztrack", "{0} stats accepted (total {1}): {2}", count, statsReceived, Describe(stats));
             return new JsonObject { ["accepted"] = count };
+        }
+
+        /// <summary>
+        /// The stats for the log, one counter/kingdom/phylum/class (or type) each.
+        /// </summary>
+        private static string Describe(JsonArray stats)
+        {
+            System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+            foreach (JsonNode stat in stats ?? new JsonArray())
+            {
+                string name = (string)stat["counter"] ?? (string)stat["type"];
+                foreach (string level in new[] { "kingdom", "phylum", "class" })
+                {
+                    if (stat[level] != null)
+                    {
+                        name += "/" + (string)stat[level];
+                    }
+                }
+                names.Add(name);
+            }
+            return string.Join(", ", names);
         }
 
         /// <summary>

@@ -1,0 +1,91 @@
+using System.Reflection;
+using UnityEngine;
+using Wellezo.Casino.Auth;
+using Wellezo.Metrics.UserAcquisition;
+using Xunit;
+using StandIn = global::GameServer;
+
+namespace Tests.Infra
+{
+    /// <summary>
+    /// J78-J82 from the start the player makes, by taps: what the tracking parts of the start
+    /// scene send once a guest has logged in and tapped the lobby.
+    /// </summary>
+    public class TrackingTests : InfraTestBase
+    {
+        private void WaitForStat(params string[] levels)
+        {
+            Assert.True(EngineHost.RunUntil(() => StatSent(levels), 20f), "no stat " + string.Join(" ", levels) + " was sent");
+        }
+
+        /// <summary>
+        /// J78: the start's, the login's and a tapped button's counters reach ZTrack.
+        /// </summary>
+        [Fact]
+        public void TheStartTheLoginAndATapSendTheirCounters()
+        {
+            TapGuestLogin();
+            Tap("SettingsButton");
+
+            WaitForStat("counter", "player", "kingdom", "settings", "phylum", "lobby", "genus", "click");
+            Assert.True(StatSent("counter", "app_entry"));
+            Assert.True(StatSent("counter", "flow", "kingdom", "login_page", "family", "guest", "genus", "click"));
+            Assert.True(StatSent("counter", "player", "kingdom", "session", "phylum", "start"));
+        }
+
+        /// <summary>
+        /// J79: the log reporter that the start's crash reporter sets going ships the game's log
+        /// lines, from the start and after the login, to Log_PublishLogs (beyond the few it holds
+        /// in memory, through its disk cache).
+        /// </summary>
+        [Fact]
+        public void TheGamesLogLinesAreShipped()
+        {
+            TapGuestLogin();
+
+            Assert.True(EngineHost.RunUntil(() => PublishedLogs().Contains("Command=GUEST_LOGIN, Request succeeded"), 20f),
+                "the login's log lines were not published");
+            Assert.Contains("OnPreAuthConfigLoadedContinue called", PublishedLogs());
+        }
+
+        /// <summary>
+        /// J80: the load times of the screens and of the login reach ZTrack.
+        /// </summary>
+        [Fact]
+        public void ScreenAndLoginLoadTimesAreSent()
+        {
+            TapGuestLogin();
+
+            WaitForStat("counter", "performance", "kingdom", "screen_loading", "family", "LobbyScreen");
+            Assert.True(StatSent("counter", "performance", "kingdom", "screen_loading", "family", "LoginScreen"));
+            Assert.True(StatSent("counter", "performance", "kingdom", "login_loading"));
+        }
+
+        /// <summary>
+        /// J81: the start scene's tracker starts attribution with the anonymous id and the game id
+        /// that the server's answers gave.
+        /// </summary>
+        [Fact]
+        public void AttributionStartsWithTheServersIds()
+        {
+            TapGuestLogin();
+
+            AdjustTracker tracker = (AdjustTracker)typeof(Tracker).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.True(tracker.IsStarted);
+            Assert.StartsWith("start user=" + UserData.anonymousId.rawValue + " game=" + StandIn.Web.AjaxService.GameId, tracker.Events[0]);
+        }
+
+        /// <summary>
+        /// J82: once the guest's login completes, the device signals and their emulator score
+        /// reach ZTrack.
+        /// </summary>
+        [Fact]
+        public void LoginSendsTheDeviceSignals()
+        {
+            TapGuestLogin();
+
+            WaitForStat("counter", "DeviceSignals", "kingdom", "score", "phylum", "0");
+            Assert.True(StatSent("counter", "DeviceSignals", "kingdom", "MODEL"));
+        }
+    }
+}
