@@ -89,6 +89,7 @@ namespace Wellezo.Poker.Unity
             CasinoNotificationManager.instance.CancelAllScheduledLocalNotifications();
 
             CrashDetector.instance.Init();
+            StatTracking.CrashFlow.SetupCrashFlow();
             EmulatorTracking.instance.Initialize();
             FeatureRefreshListener.instance.Init();
 
