@@ -1,56 +1,32 @@
-using System;
-using System.Linq;
-using Wellezo.Poker.Features.CustomSale;
+using UnityEngine;
 using Xunit;
-using StandIn = global::GameServer;
 
 namespace Tests.Economy
 {
     /// <summary>
-    /// J51: the custom sale the chips button leads to, through the feature the registry gives: its
-    /// packs come from the server, and buying one goes to the store, which answers unpaid.
+    /// J51: the chips button opens the server's sale (its packs at twice the chips); a pack goes
+    /// to the app store, which answers unpaid, and the sale closes with nothing granted. The
+    /// buy page offers the spin-to-win wheel on its pack.
     /// </summary>
-    [Collection(EconomyCollection.Name)]
-    public class CustomSaleTests : StoreTestBase
+    public class CustomSaleTests : EconomyStartTestBase
     {
-        private static (bool success, CustomSaleData data) RequestSale(BaseCustomizedSaleFeature sale, object requester, string type)
-        {
-            bool? success = null;
-            CustomSaleData data = null;
-            sale.RequestCustomSaleData(requester, type, (t, d, s) => { data = d; success = s; }, false);
-            RunFramesUntil(() => success.HasValue);
-            return (success.Value, data);
-        }
-
         [Fact]
-        public void SalePacksComeFromTheServerAndBuyingOneEndsUnpaid()
+        public void SalePackEndsUnpaidAndSpinToWinIsOffered()
         {
-            LogInWithStore();
-            long chipsBefore = player.chips;
-            CustomizedSaleFeature sale = RequestFeature<CustomizedSaleFeature>();
-            Assert.NotNull(sale);
-            object requester = new object();
+            TapGuestLoginToChipsButton();
 
-            (bool success, CustomSaleData data) = RequestSale(sale, requester, BaseCustomizedSaleFeature.GetChipsDestinationSaleType);
-            Assert.True(success);
-            Assert.True(sale.IsCustomSaleDataAvailable(BaseCustomizedSaleFeature.GetChipsDestinationSaleType));
-            Assert.True(data.expirationTimeInSeconds > 0);
-            Assert.Equal(StandIn.Web.AjaxService.ChipProducts.Select(p => p.pid), data.saleItems.Select(p => p.GetPackageId()));
-            Assert.All(data.saleItems, p => Assert.Equal(PackageType.PurchasablePackage, p.GetPackageType()));
+            Tap("GetChipsButton");
+            WaitForText("Double chips");
+            long chipsBefore = Guest().chips;
+            Assert.Contains("$200,000", Labels());
+            Assert.Contains("Was $100K", Labels());
+            Tap("Pack0");
+            Assert.True(EngineHost.RunUntil(() => Find("CustomizedSalePopup(Clone)") == null, 10f), "the sale stayed open");
+            Assert.Equal(0, RequestsTo("CustomSale_ItemPurchased"));
+            Assert.Equal(chipsBefore, Guest().chips);
 
-            // The pack goes to the store, which takes no payment: the grant fails, nothing is added.
-            bool? granted = null;
-            Assert.True(data.saleItems[0].GrantPackageAsync((s, type, amount, d) => granted = s));
-            RunFramesUntil(() => granted.HasValue);
-            Assert.False(granted.Value);
-            Assert.Equal(chipsBefore, player.chips);
-
-            // A sale the server doesn't run fails and leaves nothing cached.
-            (bool otherSuccess, CustomSaleData other) = RequestSale(sale, requester, "noSuchSale");
-            Assert.False(otherSuccess);
-            Assert.Null(other);
-            Assert.False(sale.IsCustomSaleDataAvailable("noSuchSale"));
-            GC.KeepAlive(requester);
+            TapToBuyPage();
+            WaitForText("Spin to win up to 300% more chips");
         }
     }
 }

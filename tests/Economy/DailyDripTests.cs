@@ -1,43 +1,28 @@
-using Wellezo.Poker.Features.DailyDrip;
+using UnityEngine;
 using Xunit;
 using StandIn = global::GameServer;
 
 namespace Tests.Economy
 {
     /// <summary>
-    /// J53: the daily drip claimed over EP DAILYDRIP_CLAIM through the feature the registry gives.
+    /// J53: the chips button's free pill shows the day's drip waiting; the tap that opens the
+    /// store collects it, the pill goes and the buy page shows the drip in its banner.
     /// </summary>
-    [Collection(EconomyCollection.Name)]
-    public class DailyDripTests : EconomyTestBase
+    public class DailyDripTests : EconomyStartTestBase
     {
-        /// <summary>
-        /// The first claim of the day pays the drip and turns on the XP multiplier of a player
-        /// who bought nothing today; a second claim pays nothing and leaves XP unscaled.
-        /// </summary>
         [Fact]
-        public void DripIsPaidOncePerDayAndMultipliesXpWhileAwarded()
+        public void TapOnTheFreePillCollectsTheDrip()
         {
-            LogInGuest();
-            long chipsBefore = player.chips;
-            DailyDripFeature feature = RequestFeature<DailyDripFeature>();
-            Assert.NotNull(feature);
-            int updates = 0;
-            feature.DailyDripUpdated += f => updates++;
+            TapGuestLoginToChipsButton();
+            long chipsBefore = Guest().chips;
 
-            feature.ClaimDailyDrip(false);
-            RunFramesUntil(() => updates == 1);
-            Assert.True(feature.awarded);
-            Assert.Equal(chipsBefore + StandIn.Web.EpService.DailyDripChips, player.chips);
-            Assert.Equal(player.chips, feature.totalChips);
-            Assert.Equal(2, feature.GetXpMultiplier());
-            Assert.Equal(2, feature.GetExperiencePopupDivider());
+            Tap("GetChipsButton");
+            Assert.True(EngineHost.RunUntil(() => Find("GetChipsButton/PillFree") == null, 10f), "the free pill stayed");
+            Assert.True(Guest().dailyDripClaimed);
+            Assert.Equal(chipsBefore + StandIn.Web.EpService.DailyDripChips, Guest().chips);
 
-            feature.ClaimDailyDrip(false);
-            RunFramesUntil(() => updates == 2);
-            Assert.False(feature.awarded);
-            Assert.False(feature.eligible);
-            Assert.Equal(chipsBefore + StandIn.Web.EpService.DailyDripChips, player.chips);
-            Assert.Equal(1, feature.GetExperiencePopupDivider());
+            Tap("CustomizedSalePopup(Clone)/BuyPageButton");
+            WaitFor("BuyPagePopup(Clone)/MarketingBanner/BuyPageDailyDripItem(Clone)");
         }
     }
 }

@@ -1,27 +1,50 @@
-using Wellezo.Poker.Sweepstakes;
+using System.Collections.Generic;
+using UnityEngine;
 using Xunit;
-using StandIn = global::GameServer;
 
 namespace Tests.Economy
 {
     /// <summary>
-    /// J55: the daily sweepstakes as the popup gets it, through the feature registry.
+    /// J55: the lobby's sweepstakes popup counts its prize up and the draw's time down; its rules
+    /// button opens the rules page and its entry leads to the buy page.
     /// </summary>
-    [Collection(EconomyCollection.Name)]
-    public class SweepstakesTests : EconomyTestBase
+    public class SweepstakesTests : EconomyStartTestBase
     {
-        /// <summary>
-        /// The running draw arrives active, with its prize and the countdown to its end.
-        /// </summary>
-        [Fact]
-        public void RunningDrawShowsItsPrizeAndCountdown()
+        private readonly List<string> logged = new List<string>();
+
+        private void OnLog(string condition, string stackTrace, LogType type)
         {
-            LogInGuest();
-            SweepstakesFeature sweepstakes = RequestFeature<SweepstakesFeature>();
-            Assert.NotNull(sweepstakes);
-            Assert.True(sweepstakes.isActive);
-            Assert.Equal(StandIn.Web.AjaxService.SweepstakesPrize, sweepstakes.prizeAmount);
-            Assert.InRange(sweepstakes.countDownTime, 1, 24 * 3600);
+            lock (logged)
+            {
+                logged.Add(condition);
+            }
+        }
+
+        [Fact]
+        public void DrawShowsItsPrizeAndRulesAndEntryLeadsToTheBuyPage()
+        {
+            TapGuestLogin();
+            Tap("SweepstakesButton");
+            WaitForText("$1,000,000,000");
+            Assert.Matches(@"^\d\d:\d\d:\d\d$", Find("Sweepstakes(Clone)/CountDown").GetComponent<UILabel>().text);
+
+            Application.logMessageReceivedThreaded += OnLog;
+            try
+            {
+                Tap("OfficialRulesButton");
+            }
+            finally
+            {
+                Application.logMessageReceivedThreaded -= OnLog;
+            }
+            lock (logged)
+            {
+                Assert.Contains("Application.OpenURL http://forums.example/showthread.php?1737587", logged);
+            }
+
+            Tap("EnterNowButton");
+            WaitFor("BuyPagePopup(Clone)");
+            Assert.Null(Find("Sweepstakes(Clone)"));
         }
     }
 }

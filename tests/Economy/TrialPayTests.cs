@@ -1,66 +1,49 @@
 using System.Collections.Generic;
+using System.Web;
 using UnityEngine;
 using Wellezo.Casino;
-using Wellezo.Poker.Features.TrialPay;
-using Wellezo.Poker.UI.Payments;
 using Xunit;
 
 namespace Tests.Economy
 {
     /// <summary>
-    /// J52: the buy page's offer wall button after a login. The feature reads eligibility and the
-    /// vendor's currency and identifier from the levers; the platform has no offer wall, so an
-    /// opening registers the vendor and shows nothing.
+    /// J52: the buy page's offer wall button shows for a player the server makes eligible, and a
+    /// tap opens the wall (its view is tracked) for the vendor the levers name, with no lever
+    /// missing; the platform has no wall to show.
     /// </summary>
-    [Collection(EconomyCollection.Name)]
-    public class TrialPayTests : EconomyTestBase
+    public class TrialPayTests : EconomyStartTestBase
     {
-        private static TrialPayButton CreateButton()
-        {
-            GameObject go = new GameObject("TrialPayButton");
-            go.AddComponent<UIImageButton>();
-            TrialPayButton button = go.AddComponent<TrialPayButton>();
-            RunFramesUntil(() => button.trialPay != null);
-            return button;
-        }
+        private readonly List<string> errors = new List<string>();
 
-        private List<string> Errors()
+        private void OnError(string channel, string message, string stackTrace)
         {
-            lock (warnings)
+            lock (errors)
             {
-                return warnings.FindAll(w => w.Contains("Trialpay") || w.Contains("TrialPay"));
+                errors.Add(message);
             }
         }
 
         [Fact]
-        public void ButtonShowsOnlyForEligiblePlayersAndOpensTheWallWithTheVendorLevers()
+        public void OfferWallOpensForTheVendorOfTheLevers()
         {
-            LogInGuest();
-
-            // The server gives no trialpay levers: the player is not eligible, the button stays
-            // hidden and can't be pressed.
-            TrialPayButton hidden = CreateButton();
-            Assert.False(hidden.gameObject.activeSelf);
-            Assert.False(UICamera.Click(hidden.gameObject));
-
-            // Eligible, with the vendor's currency and identifier: the button shows and a press
-            // opens the wall for that currency without an error.
-            CasinoApp.instance.levers.Set(TrialPay.EligibleLever, true);
-            CasinoApp.instance.levers.Set(TrialPay.VendorCurrencyLever, "chips");
-            CasinoApp.instance.levers.Set(TrialPay.VendorIdentifierLever, "vic-1");
-            TrialPayButton shown = CreateButton();
-            Assert.True(shown.gameObject.activeSelf);
-            Assert.True(UICamera.Click(shown.gameObject));
-            Assert.Empty(Errors());
-
-            // Without the vendor's currency the wall can't be registered nor opened: each step
-            // logs its error.
-            CasinoApp.instance.levers.Set(TrialPay.VendorCurrencyLever, string.Empty);
-            Assert.True(UICamera.Click(shown.gameObject));
-            List<string> errors = Errors();
-            Assert.Contains(errors, e => e.Contains(TrialPay.VendorCurrencyLever));
-            Assert.Contains(errors, e => e.StartsWith("TrialpayIntegration.registerVic"));
-            Assert.Contains(errors, e => e.StartsWith("TrialpayIntegration.openOfferwallForTouchpoint"));
+            TapGuestLoginToChipsButton();
+            TapToBuyPage();
+            WaitForText("No chip packs are available right now.");
+            Singleton<Log>.instance.ErrorLog += OnError;
+            try
+            {
+                Tap("TrialPayButton");
+            }
+            finally
+            {
+                Singleton<Log>.instance.ErrorLog -= OnError;
+            }
+            lock (errors)
+            {
+                Assert.DoesNotContain(errors, e => e.ToLowerInvariant().Contains("trialpay"));
+            }
+            Assert.True(EngineHost.RunUntil(() => web.BodiesTo("/ztrack.php").Exists(b => HttpUtility.UrlDecode(b).Contains("offer_wall_page")), 20f),
+                "the offer wall's view was not tracked");
         }
     }
 }

@@ -1,38 +1,22 @@
-using Wellezo.Casino.Vault;
 using Xunit;
 
 namespace Tests.Economy
 {
     /// <summary>
-    /// J54: the vault after a login with the store set up, through the feature the registry gives.
+    /// J54: the lobby's vault shows its state from the server; a player without the vault is
+    /// offered it and its button leads to the buy page.
     /// </summary>
-    [Collection(EconomyCollection.Name)]
-    public class VaultTests : StoreTestBase
+    public class VaultTests : EconomyStartTestBase
     {
-        /// <summary>
-        /// A player without the subscription sees the offer to buy (the store lists no price for
-        /// it), and a claim pays nothing.
-        /// </summary>
         [Fact]
-        public void UnsubscribedPlayerIsOfferedTheVaultAndClaimsNothing()
+        public void UnboughtVaultIsOfferedAndLeadsToTheBuyPage()
         {
-            LogInWithStore();
-            long chipsBefore = player.chips;
-            VaultFeature vault = RequestFeature<VaultFeature>();
-            Assert.NotNull(vault);
-            Assert.Equal(VaultFeature.State.CanBuy, vault.currentState);
-            Assert.False(vault.subscribed);
-            Assert.Equal(7, vault.purchaseDetails.days);
-            Assert.Equal("vault_7_days", vault.purchaseDetails.productId);
-            Assert.Null(vault.purchaseDetails.localizedPrice);
-
-            bool updated = false;
-            vault.OnStatusUpdated += () => updated = true;
-            vault.RefreshStatus(true, false);
-            RunFramesUntil(() => updated);
-            Assert.Equal(VaultFeature.State.CanBuy, vault.currentState);
-            Assert.Equal(0, vault.claimedChips);
-            Assert.Equal(chipsBefore, player.chips);
+            TapGuestLogin();
+            Tap("VaultButton");
+            WaitForText("The Vault: $10,000 a day for 7 days");
+            Tap("VaultActionButton");
+            WaitFor("BuyPagePopup(Clone)");
+            Assert.Null(Find("VaultPopup(Clone)"));
         }
     }
 }

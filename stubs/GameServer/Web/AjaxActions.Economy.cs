@@ -1,7 +1,10 @@
 // Stands in for the AJAX actions of chips and bonuses: generic popups and their chip grants,
 // replacement and first-time grants, the buy page's products and receipt verification (refused: no
 // store can confirm a payment), the custom sale, the lucky bonus pay table, the vault, spin-to-win,
-// sweepstakes and the ad network (whose videos never play here, so no grant is validated).
+// sweepstakes and the ad network (whose videos never play here, so no grant is validated), and the
+// offer wall's vendor levers.
+using System;
+using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
 namespace GameServer.Web
@@ -27,8 +30,38 @@ namespace GameServer.Web
             "feature.UnifiedClient.ZadeAdManager"
         };
 
+        /// <summary>
+        /// The offer wall vendor's identifier and currency, which the client reads as the levers
+        /// trialpay.vic and trialpay.vicCur.
+        /// </summary>
+        public const string TrialPayVendorIdentifier = "poker-vic";
+        public const string TrialPayVendorCurrency = "chips";
+
+        /// <summary>
+        /// Spin-to-win on, the chips button leading to the sale this server runs, and every player
+        /// eligible for the offer wall.
+        /// </summary>
+        partial void AddEconomyLevers(List<string> enables, JsonObject featureLevers)
+        {
+            enables.Add("feature.UnifiedClient.SpinToWinFeature");
+            enables.Add("feature.UnifiedClient.ChipsButtonDestination");
+            enables.Add("trialpay.eligible");
+        }
+
         private void RegisterEconomyActions()
         {
+            // The offer wall's vendor levers are the app's, not the player's: they come with the
+            // pre-auth levers (flat names), added to the start's answer.
+            Func<AjaxCall, JsonObject> preAuth = actions["Config_PreAuth"];
+            On("Config_PreAuth", call =>
+            {
+                JsonObject answer = preAuth(call);
+                JsonObject levers = (JsonObject)answer["preAuthLevers"];
+                levers["trialpay.vic"] = TrialPayVendorIdentifier;
+                levers["trialpay.vicCur"] = TrialPayVendorCurrency;
+                return answer;
+            });
+
             On("GenericPopup_GetConfiguration", call => new JsonObject { ["GenericPopupConfiguration"] = new JsonObject() });
             On("GenericPopup_PopupViewed", call => new JsonObject { ["viewed"] = true });
             On("GenericPopup_ChipGrant", call => new JsonObject { ["didGrantChips"] = false, ["chipsAdded"] = 0 });
@@ -131,7 +164,9 @@ namespace GameServer.Web
             On("CustomSale_PopupViewed", call => new JsonObject { ["isSaleStillValid"] = SweepstakesSecondsLeft() > 0 });
             On("CustomSale_ItemPurchased", call => new JsonObject { ["isSaleStillValid"] = SweepstakesSecondsLeft() > 0 });
 
-            On("SpinToWin_Get", call => new JsonObject { ["hudOn"] = false, ["multipliers"] = new JsonArray() });
+            // SpinToWinFeature: the lobby's spin-to-win HUD off ("ho") and the wheel's multipliers of
+            // the pack ("mv", as text).
+            On("SpinToWin_Get", call => new JsonObject { ["ho"] = false, ["mv"] = Json.Strings("1", "2", "3") });
             // SweepstakesFeature: the daily draw, with the seconds left until it ends at midnight UTC.
             On("Sweepstakes_GetInfo", call => new JsonObject
             {
@@ -154,6 +189,7 @@ namespace GameServer.Web
                     ["zade_interstitialAd"] = true,
                     ["zade_prestitialAd"] = true,
                     ["zade_w2e_enabled"] = true,
+                    ["zade_w2e_lb"] = true,
                     ["moreGamesListAdSlot"] = MoreGamesAdSlot,
                     ["interstitialAdSlot"] = InterstitialAdSlot,
                     ["prestitialAdSlot"] = PrestitialAdSlot,
@@ -204,6 +240,11 @@ namespace GameServer.Web
             ("chips_pack_3", 2000000)
         };
 
+        /// <summary>
+        /// The pack whose purchase the spin-to-win wheel may multiply.
+        /// </summary>
+        public const string SpinToWinPid = "chips_pack_3";
+
         public static readonly (string pid, long amount)[] GoldProducts =
         {
             ("gold_pack_1", 50),
@@ -215,7 +256,12 @@ namespace GameServer.Web
             JsonArray list = new JsonArray();
             foreach ((string pid, long amount) in products)
             {
-                list.Add(new JsonObject { ["pid"] = pid, ["name"] = pid, [amountKey] = amount });
+                JsonObject product = new JsonObject { ["pid"] = pid, ["name"] = pid, [amountKey] = amount };
+                if (pid == SpinToWinPid)
+                {
+                    product["STW_wheel"] = true;
+                }
+                list.Add(product);
             }
             return new JsonObject { ["res"] = new JsonObject { ["products"] = list } };
         }

@@ -280,10 +280,6 @@ namespace GameServer.Web
             };
         }
 
-        /// <summary>
-        /// DailyDripFeature reads err, first_view, total_chips and variant {key: {eligible,
-        /// awarded, preMult, postMult, nextClaimTime}}.
-        /// </summary>
         private JsonNode DailyDripClaim(WebRequest request)
         {
             Player player = RequirePlayer(request);
@@ -293,23 +289,7 @@ namespace GameServer.Web
                 player.dailyDripClaimed = true;
                 player.chips += DailyDripChips;
             }
-            return new JsonObject
-            {
-                ["err"] = 0,
-                ["first_view"] = awarded,
-                ["total_chips"] = player.chips,
-                ["variant"] = new JsonObject
-                {
-                    ["default"] = new JsonObject
-                    {
-                        ["eligible"] = !player.dailyDripClaimed,
-                        ["awarded"] = awarded,
-                        ["preMult"] = 2,
-                        ["postMult"] = 4,
-                        ["nextClaimTime"] = AjaxService.Now() + 24 * 3600
-                    }
-                }
-            };
+            return DailyDripData(player, awarded);
         }
 
         #endregion

@@ -127,6 +127,7 @@ namespace GameServer.Web
                 ["sfx_snid"] = player.snid,
                 ["chips"] = player.chips,
                 ["gold"] = player.gold,
+                ["daily_drip"] = DailyDripData(player, false),
                 ["signed_request"] = player.signedRequest
             };
             player.isNew = false;

@@ -156,6 +156,11 @@ namespace Wellezo.Poker.UI.Screens
 				return;
 			}
 			Singleton<BuyPageStatTrackManager>.instance.StartTimer();
+			// The free pill's daily chips are collected by the tap that opens the store.
+			if (this.currentBadgeState == GetChipsButton.BadgeState.Free)
+			{
+				this.dailyDripFeature.ClaimDailyDrip(false);
+			}
 			this.GenerateChipStorePopup();
 		}
 
