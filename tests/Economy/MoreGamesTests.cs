@@ -1,23 +1,26 @@
 using UnityEngine;
+using Wellezo.ZAP.Unity;
 using Xunit;
+using StandIn = global::GameServer;
 
 namespace Tests.Economy
 {
     /// <summary>
-    /// J57: the lobby's More Games button shows with the server's badge; a tap asks the ad service
-    /// for the games list, which has none, so the list is not shown and its badge stays.
+    /// J57: the lobby's More Games button shows with the server's badge; a tap shows the games
+    /// list (an ad the test gives the slot), its badge impression goes to the server, which takes
+    /// the badge away.
     /// </summary>
     public class MoreGamesTests : EconomyStartTestBase
     {
         [Fact]
-        public void ListWithoutAdIsNotShownAndKeepsItsBadge()
+        public void ShownListClearsItsBadge()
         {
             TapGuestLogin();
             WaitForText("New");
+            AdsRunner.SetTestAd(StandIn.Web.AjaxService.MoreGamesAdSlot, null);
             Tap("MoreGamesButton/Button");
-            EngineHost.RunUntil(() => false, 1f);
-            Assert.Equal(0, RequestsTo("Zade_MglPressed"));
-            Assert.Contains("New", Labels());
+            Assert.True(EngineHost.RunUntil(() => Find("MoreGamesButton/Button/Badge") == null, 10f), "the badge stayed");
+            Assert.Equal(1, RequestsTo("Zade_MglPressed"));
         }
     }
 }
