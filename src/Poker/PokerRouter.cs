@@ -587,7 +587,7 @@ namespace Wellezo.Poker
                     {
                         tableFeature.TearDownTable();
                     }
-                    RequestLobbyScreen();
+                    ScreenManager.instance.RequestScreenAsync(LobbyScreenName);
                     return true;
             }
             return false;
@@ -614,22 +614,8 @@ namespace Wellezo.Poker
             }
             if (ScreenManager.instance.GetCurrentScreen() != LobbyScreenName)
             {
-                RequestLobbyScreen();
-            }
-        }
-
-        /// <summary>
-        /// The lobby's parts ask at their start for features the user's levers switch on, so the
-        /// lobby loads once the levers that OnLoginCompleted requested are in.
-        /// </summary>
-        private void RequestLobbyScreen()
-        {
-            if (CasinoApp.instance.features.GetCached<Wellezo.Casino.Config.GetLevers>() != null)
-            {
                 ScreenManager.instance.RequestScreenAsync(LobbyScreenName);
-                return;
             }
-            CasinoApp.instance.features.Request<Wellezo.Casino.Config.GetLevers>(levers => ScreenManager.instance.RequestScreenAsync(LobbyScreenName), false);
         }
 
         private static int GetMaxPlayers(object eventData)
