@@ -280,6 +280,9 @@ namespace UnityEngine
         internal static void Reset()
         {
             DestroyRoots(true);
+            // OnDestroy handlers may create objects (a singleton asked for again): those go too.
+            for (int i = 0; i < 10 && AllGameObjects().Length > 0; i++)
+                DestroyRoots(true);
             sceneObjects.Clear();
             behaviours.Clear();
             pendingStart.Clear();

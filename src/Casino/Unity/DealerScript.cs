@@ -3,7 +3,8 @@ using UnityEngine;
 namespace Wellezo.Casino.Unity
 {
     /// <summary>
-    /// Marks the dealer's spot on the table scene; chips given to the dealer (tips) fly there.
+    /// Marks the dealer's spot on the table scene; chips given to the dealer (tips) fly there. A
+    /// tap on the dealer tips the dealer.
     /// </summary>
     public class DealerScript : Behavior
     {
@@ -19,6 +20,15 @@ namespace Wellezo.Casino.Unity
                 return Vector3.zero;
             }
             return dealer.transform.position;
+        }
+
+        private void OnPress(bool isDown)
+        {
+            Wellezo.Poker.Table.PokerTableFeature tableFeature = CasinoApp.instance.features.GetCached<Wellezo.Poker.Table.PokerTableFeature>();
+            if (this.PressInsideSelf(isDown) && tableFeature != null)
+            {
+                tableFeature.TipTheDealer();
+            }
         }
     }
 }

@@ -1,10 +1,10 @@
 // Stands in for a table of the SmartFox game server: seats players (sitJoined, stoodUp), tells
 // joiners the table (tableState), and deals plain Texas hold'em hands so that the client's table
 // packets come in the order it handles them: dealHoles, callOption to the player to act,
-// call/bet/allin/fold, flop, street, river, defaultWinner or winners, clear. A lone player gets a
-// house player to play against, who checks and calls. Tournament blinds rise (bC); a test can stack
-// the next deck and buy table gifts (boughtGift2). Not a poker server: no side pots (an
-// all-in player plays for the whole pot), no tournaments beyond the buy-in.
+// call/bet/allin/fold, flop, street, river, defaultWinner or winners, xpEarned, clear. A lone
+// player gets a house player to play against, who checks and calls. Tournament blinds rise
+// (bC); a test can stack the next deck and buy table gifts (boughtGift2). Not a poker server: no
+// side pots (an all-in player plays for the whole pot), no tournaments beyond the buy-in.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,6 +39,11 @@ namespace GameServer.Sfx
         /// At a tournament table the blinds double every this many hands (bC to the room).
         /// </summary>
         public const int HandsPerBlindLevel = 5;
+
+        /// <summary>
+        /// The experience every player dealt into a hand earns when it ends (xpEarned).
+        /// </summary>
+        public const int XpPerHand = 10;
 
         private readonly Room room;
         private readonly Dictionary<int, Card[]> holeCards = new Dictionary<int, Card[]>();
@@ -104,8 +109,12 @@ namespace GameServer.Sfx
                 return;
             }
             Seat seat = SeatOf(client.player.zid);
-            if (seat != null && !isHandInProgress)
+            if (seat != null)
             {
+                if (inHand.Contains(seat.number))
+                {
+                    Fold(seat.number);
+                }
                 StandUp(seat);
             }
         }
@@ -660,7 +669,8 @@ namespace GameServer.Sfx
 
         /// <summary>
         /// Bets go to the pot and the next cards come: flop, street (turn), river; after the river
-        /// the showdown. With one player or fewer able to bet the rest of the board is dealt.
+        /// the showdown. The first seat after the dealer acts at once; with one player or fewer
+        /// able to bet the rest of the board is dealt, a card at a time.
         /// </summary>
         private void EndRound()
         {
@@ -694,20 +704,19 @@ namespace GameServer.Sfx
                 return;
             }
 
+            List<int> active = ActiveSeats();
+            if (active.Count >= 2)
+            {
+                GiveTurn(NextOf(active, dealerSeat));
+                return;
+            }
             int token = turnToken;
             server.After(StreetMilliseconds, () =>
             {
-                if (token != turnToken || !isHandInProgress)
-                {
-                    return;
-                }
-                List<int> active = ActiveSeats();
-                if (active.Count < 2)
+                if (token == turnToken && isHandInProgress)
                 {
                     EndRound();
-                    return;
                 }
-                GiveTurn(NextOf(active, dealerSeat));
             });
         }
 
@@ -764,6 +773,21 @@ namespace GameServer.Sfx
 
         private void FinishHand()
         {
+            foreach (int seat in holeCards.Keys)
+            {
+                Player player = GameState.instance.FindPlayer(room.seats[seat].zid);
+                SfxClient client = player == null ? null : server.FindClient(player);
+                if (client != null)
+                {
+                    player.xp += XpPerHand;
+                    client.Send(SfxMessages.XtString("xpEarned", room.id, new SfxData()
+                        .Add("level", player.level)
+                        .Add("reason", "hand")
+                        .Add("xpDelta", XpPerHand)
+                        .Add("xp", player.xp)
+                        .Add("xpLevelEnd", SfxServer.XpForLevel(player.level + 1))));
+                }
+            }
             pot = 0;
             currentBet = 0;
             seatToAct = -1;

@@ -29,8 +29,8 @@ namespace GameServer.Web
             "TableGiftFeature"
         };
 
-        public const int DrinksCategory = 1;
-        public const int TrophiesCategory = 2;
+        public const int DrinksCategory = 4;
+        public const int TrophiesCategory = 11;
 
         public static readonly TableGift[] TableGifts =
         {

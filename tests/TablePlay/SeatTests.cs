@@ -1,0 +1,46 @@
+using Xunit;
+
+namespace Tests.TablePlay
+{
+    /// <summary>
+    /// J26 and J28 by taps at the table: the back menu stands the player up, an empty seat's sit
+    /// button buys in through the buy-in popup, and the menu's lobby entry leaves the table.
+    /// </summary>
+    public class SeatTests : TableStartTestBase
+    {
+        [Fact]
+        public void SitButtonBuysInThroughTheBuyInPopup()
+        {
+            PlayNow();
+            Tap("TableBackButton");
+            Tap("01_StandUpMenuButton");
+            RunUntil(() => GuestSeat == null, 10f, "standing up");
+            long bankroll = Guest.chips;
+
+            Tap("Seat3/SitButton");
+            WaitForLabel("Your chips: $" + bankroll.ToString("N0"));
+            Tap("BuyIn");
+            RunUntil(() => GuestSeat != null, 10f, "a seat");
+            long buyIn = System.Math.Min(bankroll, Table.maxBuyIn);
+            Assert.Equal(3, GuestSeat.number);
+            Assert.Equal(buyIn, GuestSeat.stack);
+            Assert.Equal(bankroll - buyIn, Guest.chips);
+            WaitForLabel("You will be dealt in at the next hand");
+        }
+
+        [Fact]
+        public void BackMenuTakesThePlayerBackToTheLobby()
+        {
+            PlayNow();
+            global::GameServer.Room table = Table;
+            Tap("TableBackButton");
+            Tap("00_RTLMenuButton");
+            RunUntil(() => Guest.roomId == global::GameServer.GameState.LobbyRoomId, 10f, "the lobby room");
+            WaitForScreenLoaded("LobbyScreen");
+            Assert.Null(Find("HoldemScreen"));
+            // The seat is given up and its chips, less a blind the hand may have taken, come back.
+            Assert.DoesNotContain(table.seats, s => s.zid == Guest.zid);
+            Assert.InRange(Guest.chips, global::GameServer.GameState.StartingChips - table.bigBlind, global::GameServer.GameState.StartingChips);
+        }
+    }
+}
