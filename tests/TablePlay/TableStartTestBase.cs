@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net.Sockets;
+using System.Text;
 using UnityEngine;
 using Tests.Infra;
 using Xunit;
@@ -17,16 +19,31 @@ namespace Tests.TablePlay
         /// <summary>Runs frames of the real time passed, 30 a second, until the condition holds.</summary>
         protected static void RunUntil(Func<bool> done, float seconds = 20f, string what = "condition")
         {
+            Assert.True(RunRealTime(done, seconds), what + " not met within " + seconds + "s; labels: " + string.Join(" | ", Labels().Where(l => l.Length > 0)));
+        }
+
+        /// <summary>Runs real-time frames for the seconds.</summary>
+        protected static void RunFor(float seconds)
+        {
+            RunRealTime(() => false, seconds);
+        }
+
+        private static bool RunRealTime(Func<bool> done, float seconds)
+        {
             System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
             double last = 0;
             while (!done())
             {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, what + " not met within " + seconds + "s; labels: " + string.Join(" | ", Labels().Where(l => l.Length > 0)));
+                if (clock.Elapsed.TotalSeconds >= seconds)
+                {
+                    return false;
+                }
                 System.Threading.Thread.Sleep(30);
                 double now = clock.Elapsed.TotalSeconds;
                 EngineHost.RunFrame((float)(now - last));
                 last = now;
             }
+            return true;
         }
 
         /// <summary>Runs real-time frames until an active label shows the text.</summary>
@@ -96,9 +113,79 @@ namespace Tests.TablePlay
             Tap(button);
         }
 
+        /// <summary>Taps the button whose label (or a label under it) shows the text, as a user taps what they read.</summary>
+        protected static void TapText(string text)
+        {
+            WaitForLabel(text);
+            UILabel label = UnityEngine.Object.FindObjectsOfType<UILabel>().First(l => l.gameObject.activeInHierarchy && l.text != null && l.text.Contains(text));
+            Transform t = label.transform;
+            while (t.GetComponent<Collider>() == null)
+            {
+                t = t.parent;
+            }
+            Assert.True(UICamera.Click(t.gameObject), "the button of \"" + text + "\" can't be tapped");
+            EngineHost.RunFrame(1f / 30f);
+        }
+
         private static bool ScreenManagerShows(string screen)
         {
             return Wellezo.Casino.Unity.UI.ScreenManager.instance.GetCurrentScreen() == screen && !Wellezo.Casino.Unity.UI.ScreenManager.instance.isScreenLoading;
+        }
+    }
+
+    /// <summary>
+    /// A second player at the guest's table, as another device's client: it logs in on the
+    /// stand-in's SmartFox socket, joins and sits at the table and says lines in its chat.
+    /// </summary>
+    public sealed class OtherPlayer : IDisposable
+    {
+        private readonly TcpClient tcp;
+        private readonly NetworkStream stream;
+        public readonly StandIn.Player player;
+
+        public OtherPlayer(StandIn.GameServerHost server, string name, int roomId)
+        {
+            player = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, name);
+            tcp = new TcpClient("127.0.0.1", server.sfxPort);
+            stream = tcp.GetStream();
+            new System.Threading.Thread(() =>
+            {
+                byte[] buffer = new byte[4096];
+                try
+                {
+                    while (stream.Read(buffer, 0, buffer.Length) > 0)
+                    {
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+            Send("<msg t='sys'><body action='login' r='0'><login z='TexasHoldemUp'><nick><![CDATA[" + player.zid + "]]></nick><pword><![CDATA[" + player.sfxHash + "]]></pword></login></body></msg>");
+            Send(Xt(1, "texasLogin", "superJoin", "<var n='roomId' t='n'>" + roomId + "</var>"));
+            Send(Xt(roomId, "gameRoom", "sit", "<var n='sit' t='n'>-1</var><var n='buyIn' t='n'>5000</var>"));
+        }
+
+        public void Say(string text, int roomId)
+        {
+            Send("<msg t='sys'><body action='pubMsg' r='" + roomId + "'><txt><![CDATA[" + text + "]]></txt></body></msg>");
+        }
+
+        private static string Xt(int room, string extension, string command, string parameters)
+        {
+            return "<msg t='xt'><body action='xtReq' r='" + room + "'><![CDATA[<dataObj><var n='name' t='s'>" + extension + "</var><var n='cmd' t='s'>" + command
+                + "</var><obj t='o' o='param'>" + parameters + "</obj></dataObj>]]></body></msg>";
+        }
+
+        private void Send(string message)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(message + "\0");
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
+        public void Dispose()
+        {
+            tcp.Close();
         }
     }
 }

@@ -1,10 +1,10 @@
 // Stands in for a table of the SmartFox game server: seats players (sitJoined, stoodUp), tells
 // joiners the table (tableState), and deals plain Texas hold'em hands so that the client's table
 // packets come in the order it handles them: dealHoles, callOption to the player to act,
-// call/bet/allin/fold, flop, street, river, defaultWinner or winners, xpEarned, clear. A lone
-// player gets a house player to play against, who checks and calls. Tournament blinds rise
-// (bC); a test can stack the next deck and buy table gifts (boughtGift2). Not a poker server: no
-// side pots (an all-in player plays for the whole pot), no tournaments beyond the buy-in.
+// call/bet/allin/fold, flop, street, river, defaultWinner or winners, clear. A lone player gets a
+// house player to play against, who checks and calls. Tournament blinds rise (bC); a test can stack
+// the next deck and buy table gifts (boughtGift2). Not a poker server: no side pots (an
+// all-in player plays for the whole pot), no tournaments beyond the buy-in.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -41,7 +41,8 @@ namespace GameServer.Sfx
         public const int HandsPerBlindLevel = 5;
 
         /// <summary>
-        /// The experience every player dealt into a hand earns when it ends (xpEarned).
+        /// The experience every player dealt into a hand earns when it ends (xpEarned to the
+        /// player, before the table clears).
         /// </summary>
         public const int XpPerHand = 10;
 
@@ -288,9 +289,10 @@ namespace GameServer.Sfx
         }
 
         /// <summary>
-        /// A table gift bought by the player at one seat for the one at another (or itself): the
-        /// price comes off the buyer's chips, the receiver owns the gift, and the room gets
-        /// boughtGift2. The game's gift shop sends no purchase request, so a test calls this.
+        /// A table gift bought by the player at one seat (a player or the house) for the one at
+        /// another (or itself): the price comes off a player's chips, the receiver owns the gift,
+        /// and the room gets boughtGift2. The game's gift shop sends no purchase request, so a
+        /// test calls this.
         /// </summary>
         public bool BuyGift(int fromSeat, int toSeat, int giftId)
         {
@@ -298,11 +300,14 @@ namespace GameServer.Sfx
             {
                 Web.TableGift gift = Web.AjaxService.TableGifts.FirstOrDefault(g => g.id == giftId);
                 Player buyer = GameState.instance.FindPlayer(room.seats[fromSeat].zid);
-                if (gift == null || buyer == null || room.seats[toSeat].isEmpty || buyer.chips < gift.price)
+                if (gift == null || buyer == null && !room.seats[fromSeat].isHouse || room.seats[toSeat].isEmpty || buyer != null && buyer.chips < gift.price)
                 {
                     return false;
                 }
-                buyer.chips -= gift.price;
+                if (buyer != null)
+                {
+                    buyer.chips -= gift.price;
+                }
                 Player receiver = GameState.instance.FindPlayer(room.seats[toSeat].zid);
                 if (receiver != null && !receiver.ownedGifts.Contains(giftId))
                 {
@@ -310,10 +315,13 @@ namespace GameServer.Sfx
                 }
                 Broadcast(SfxMessages.XtString("boughtGift2", room.id, new SfxData()
                     .Add("giftId", giftId)
-                    .Add("fromChips", buyer.chips)
+                    .Add("fromChips", buyer == null ? 0 : buyer.chips)
                     .Add("toSit", toSeat)
                     .Add("fromSit", fromSeat)));
-                server.SendPoints(buyer);
+                if (buyer != null)
+                {
+                    server.SendPoints(buyer);
+                }
                 return true;
             }
         }

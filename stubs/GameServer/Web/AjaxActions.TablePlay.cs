@@ -60,7 +60,7 @@ namespace GameServer.Web
 
         private void RegisterTablePlayActions()
         {
-            // TableGiftFeature: tableGifts {"<category>": {category_name, rank, gifts {"<id>": {gift_id, gift_name, price, unlock_level}}}}
+            // TableGiftFeature: tableGifts {"<category>": {category_name, rank, gifts {"<id>": {gift_id, gift_name, pic_url, price, unlock_level}}}}
             // for the categories asked for.
             On("TableGifts_Get", call =>
             {
@@ -79,6 +79,7 @@ namespace GameServer.Web
                         {
                             ["gift_id"] = gift.id.ToString(),
                             ["gift_name"] = gift.name,
+                            ["pic_url"] = GameState.instance.imageUrl + "/gifts/" + gift.id + ".png",
                             ["price"] = gift.price.ToString(),
                             ["unlock_level"] = gift.unlockLevel.ToString()
                         };
