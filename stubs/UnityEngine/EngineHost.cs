@@ -7,6 +7,7 @@
 //   RunFrame(dt)   one frame: Start of new components, FixedUpdate steps, Update, coroutines,
 //                  LateUpdate, WaitForEndOfFrame coroutines, then destroys
 //   RunUntil       frames until a condition holds (web requests finish on other threads)
+//   Keyboard       the on-screen keyboard the game opened last (the host types into it)
 //   QuitRequested  Application.Quit was called
 //   Reset()        destroys every scene object (DontDestroyOnLoad ones too), stops coroutines
 using System;
@@ -46,6 +47,9 @@ namespace UnityEngine
         public static List<Touch> Touches { get; } = new List<Touch>();
         public static HashSet<KeyCode> KeysDown { get; } = new HashSet<KeyCode>();
         public static Vector3 Acceleration { get; set; }
+
+        /// <summary>The on-screen keyboard the game opened last: the host types into its text and sets done.</summary>
+        public static TouchScreenKeyboard Keyboard { get; internal set; }
 
         /// <summary>Loads a scene by name (SceneManager.LoadScene): after the scene's objects not kept by
         /// DontDestroyOnLoad are destroyed, the host creates the new scene's objects here.</summary>
@@ -90,6 +94,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Touches.Clear();
             KeysDown.Clear();
+            Keyboard = null;
         }
     }
 }

@@ -36,7 +36,8 @@ namespace UnityEngine
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
         {
-            return new TouchScreenKeyboard(text);
+            EngineHost.Keyboard = new TouchScreenKeyboard(text);
+            return EngineHost.Keyboard;
         }
     }
 }

@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Chat;
-using Wellezo.Poker.UI.Chat;
 using Xunit;
 
 namespace Tests.TablePlay
@@ -31,9 +30,7 @@ namespace Tests.TablePlay
 
             OpenChat();
             Tap("KeyboardButton");
-            TouchScreenKeyboard keyboard = Find("ChatWindowPopup(Clone)").GetComponent<ChatKeyboardController>().activeKeyboard;
-            keyboard.text = "See you <at> the river";
-            keyboard.done = true;
+            TypeOnKeyboard("See you <at> the river");
             RunUntil(() => Find("ChatWindowPopup(Clone)") == null, 5f, "the window closing");
 
             // The table sends both lines back; the window shows them under the player's name.

@@ -79,6 +79,15 @@ namespace Tests.TablePlay
             RunUntil(() => ScreenManagerShows("HoldemScreen") && Guest.roomId != StandIn.GameState.LobbyRoomId && GuestSeat != null, 20f, "a seat at the table");
         }
 
+        /// <summary>A player on the stand-in who is the guest's friend (buddies both ways).</summary>
+        protected static StandIn.Player MakeFriend(string name)
+        {
+            StandIn.Player friend = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, name);
+            Guest.buddies.Add(friend.zid);
+            friend.buddies.Add(Guest.zid);
+            return friend;
+        }
+
         /// <summary>Runs real-time frames until the screen manager has loaded the screen and removed the one before.</summary>
         protected static void WaitForScreenLoaded(string screen)
         {
@@ -113,6 +122,13 @@ namespace Tests.TablePlay
             Tap(button);
         }
 
+        /// <summary>Taps the active object once it is there, waiting at the player's pace.</summary>
+        protected static new void Tap(string name)
+        {
+            RunUntil(() => Find(name) != null, 20f, "an object " + name);
+            ProgramStartTestBase.Tap(name);
+        }
+
         /// <summary>Taps the button whose label (or a label under it) shows the text, as a user taps what they read.</summary>
         protected static void TapText(string text)
         {
@@ -125,6 +141,14 @@ namespace Tests.TablePlay
             }
             Assert.True(UICamera.Click(t.gameObject), "the button of \"" + text + "\" can't be tapped");
             EngineHost.RunFrame(1f / 30f);
+        }
+
+        /// <summary>Types the text on the on-screen keyboard the game opened and taps its done key.</summary>
+        protected static void TypeOnKeyboard(string text)
+        {
+            Assert.True(EngineHost.Keyboard != null && EngineHost.Keyboard.active, "no keyboard is open");
+            EngineHost.Keyboard.text = text;
+            EngineHost.Keyboard.done = true;
         }
 
         private static bool ScreenManagerShows(string screen)
