@@ -23,9 +23,11 @@ namespace Tests.TablePlay
         {
             PlayNow();
             long stack = GuestSeat.stack;
+            WaitFor("Seat0/MainPlayerChiclet/Tip");
             Tap("Dealer");
+            // The tip shows on the player's seat as it flies to the dealer.
+            RunUntil(() => Find("Seat0/MainPlayerChiclet/Tip/Amount") != null && Find("Seat0/MainPlayerChiclet/Tip/Amount").GetComponent<UILabel>().text == "50", 5f, "the tip on the seat");
             RunUntil(() => GuestSeat.stack == stack - Table.smallBlind, 5f, "the tip");
-            WaitForLabel("50");
         }
     }
 }
