@@ -8,6 +8,7 @@
 //                  LateUpdate, OnGUI, WaitForEndOfFrame coroutines, then destroys
 //   PressGuiButton the GUI.Button drawn with this text answers true once
 //   RunUntil       frames until a condition holds (web requests finish on other threads)
+//   Keyboard       the on-screen keyboard the game opened last (the host types into it)
 //   QuitRequested  Application.Quit was called
 //   Reset()        destroys every scene object (DontDestroyOnLoad ones too), stops coroutines,
 //                  forgets the device's scheduled reminders
@@ -48,6 +49,9 @@ namespace UnityEngine
         public static List<Touch> Touches { get; } = new List<Touch>();
         public static HashSet<KeyCode> KeysDown { get; } = new HashSet<KeyCode>();
         public static Vector3 Acceleration { get; set; }
+
+        /// <summary>The on-screen keyboard the game opened last: the host types into its text and sets done.</summary>
+        public static TouchScreenKeyboard Keyboard { get; internal set; }
 
         /// <summary>Loads a scene by name (SceneManager.LoadScene): after the scene's objects not kept by
         /// DontDestroyOnLoad are destroyed, the host creates the new scene's objects here.</summary>
@@ -99,6 +103,7 @@ namespace UnityEngine
             Touches.Clear();
             KeysDown.Clear();
             AndroidNotificationsPlugin.Reset();
+            Keyboard = null;
         }
     }
 }

@@ -40,6 +40,12 @@ namespace GameServer.Sfx
         /// </summary>
         public const int HandsPerBlindLevel = 5;
 
+        /// <summary>
+        /// The experience every player dealt into a hand earns when it ends (xpEarned to the
+        /// player, before the table clears).
+        /// </summary>
+        public const int XpPerHand = 10;
+
         private readonly Room room;
         private readonly Dictionary<int, Card[]> holeCards = new Dictionary<int, Card[]>();
         private readonly Dictionary<int, long> roundBets = new Dictionary<int, long>();
@@ -104,8 +110,12 @@ namespace GameServer.Sfx
                 return;
             }
             Seat seat = SeatOf(client.player.zid);
-            if (seat != null && !isHandInProgress)
+            if (seat != null)
             {
+                if (inHand.Contains(seat.number))
+                {
+                    Fold(seat.number);
+                }
                 StandUp(seat);
             }
         }
@@ -279,9 +289,10 @@ namespace GameServer.Sfx
         }
 
         /// <summary>
-        /// A table gift bought by the player at one seat for the one at another (or itself): the
-        /// price comes off the buyer's chips, the receiver owns the gift, and the room gets
-        /// boughtGift2. The game's gift shop sends no purchase request, so a test calls this.
+        /// A table gift bought by the player at one seat (a player or the house) for the one at
+        /// another (or itself): the price comes off a player's chips, the receiver owns the gift,
+        /// and the room gets boughtGift2. The game's gift shop sends no purchase request, so a
+        /// test calls this.
         /// </summary>
         public bool BuyGift(int fromSeat, int toSeat, int giftId)
         {
@@ -289,11 +300,14 @@ namespace GameServer.Sfx
             {
                 Web.TableGift gift = Web.AjaxService.TableGifts.FirstOrDefault(g => g.id == giftId);
                 Player buyer = GameState.instance.FindPlayer(room.seats[fromSeat].zid);
-                if (gift == null || buyer == null || room.seats[toSeat].isEmpty || buyer.chips < gift.price)
+                if (gift == null || buyer == null && !room.seats[fromSeat].isHouse || room.seats[toSeat].isEmpty || buyer != null && buyer.chips < gift.price)
                 {
                     return false;
                 }
-                buyer.chips -= gift.price;
+                if (buyer != null)
+                {
+                    buyer.chips -= gift.price;
+                }
                 Player receiver = GameState.instance.FindPlayer(room.seats[toSeat].zid);
                 if (receiver != null && !receiver.ownedGifts.Contains(giftId))
                 {
@@ -301,10 +315,13 @@ namespace GameServer.Sfx
                 }
                 Broadcast(SfxMessages.XtString("boughtGift2", room.id, new SfxData()
                     .Add("giftId", giftId)
-                    .Add("fromChips", buyer.chips)
+                    .Add("fromChips", buyer == null ? 0 : buyer.chips)
                     .Add("toSit", toSeat)
                     .Add("fromSit", fromSeat)));
-                server.SendPoints(buyer);
+                if (buyer != null)
+                {
+                    server.SendPoints(buyer);
+                }
                 return true;
             }
         }
@@ -660,7 +677,8 @@ namespace GameServer.Sfx
 
         /// <summary>
         /// Bets go to the pot and the next cards come: flop, street (turn), river; after the river
-        /// the showdown. With one player or fewer able to bet the rest of the board is dealt.
+        /// the showdown. The first seat after the dealer acts at once; with one player or fewer
+        /// able to bet the rest of the board is dealt, a card at a time.
         /// </summary>
         private void EndRound()
         {
@@ -694,20 +712,19 @@ namespace GameServer.Sfx
                 return;
             }
 
+            List<int> active = ActiveSeats();
+            if (active.Count >= 2)
+            {
+                GiveTurn(NextOf(active, dealerSeat));
+                return;
+            }
             int token = turnToken;
             server.After(StreetMilliseconds, () =>
             {
-                if (token != turnToken || !isHandInProgress)
-                {
-                    return;
-                }
-                List<int> active = ActiveSeats();
-                if (active.Count < 2)
+                if (token == turnToken && isHandInProgress)
                 {
                     EndRound();
-                    return;
                 }
-                GiveTurn(NextOf(active, dealerSeat));
             });
         }
 
@@ -764,6 +781,21 @@ namespace GameServer.Sfx
 
         private void FinishHand()
         {
+            foreach (int seat in holeCards.Keys)
+            {
+                Player player = GameState.instance.FindPlayer(room.seats[seat].zid);
+                SfxClient client = player == null ? null : server.FindClient(player);
+                if (client != null)
+                {
+                    player.xp += XpPerHand;
+                    client.Send(SfxMessages.XtString("xpEarned", room.id, new SfxData()
+                        .Add("level", player.level)
+                        .Add("reason", "hand")
+                        .Add("xpDelta", XpPerHand)
+                        .Add("xp", player.xp)
+                        .Add("xpLevelEnd", SfxServer.XpForLevel(player.level + 1))));
+                }
+            }
             pot = 0;
             currentBet = 0;
             seatToAct = -1;
