@@ -279,7 +279,10 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            DestroyRoots(true);
+            // Objects that an OnDestroy makes while the others go (a singleton asked for once its
+            // own object is gone) go too, so that none outlives the reset unseen by the engine.
+            for (int pass = 0; pass < 3 && AllGameObjects().Length > 0; pass++)
+                DestroyRoots(true);
             sceneObjects.Clear();
             behaviours.Clear();
             pendingStart.Clear();

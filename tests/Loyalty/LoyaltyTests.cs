@@ -1,0 +1,61 @@
+using Wellezo.Casino.Utility.DeviceInformation;
+using Wellezo.Poker.Unity.Loyalty.VipHub;
+using Xunit;
+using StandIn = global::GameServer;
+
+namespace Tests.Loyalty
+{
+    /// <summary>
+    /// J58 from the start, by taps: the lobby's loyalty button and the VIP hub it opens, and the
+    /// "+N points" the lobby shows for points earned since the player last saw them.
+    /// </summary>
+    public class LoyaltyTests : Tests.Infra.ProgramStartTestBase
+    {
+        /// <summary>
+        /// A new guest's hub: the tier and the points to the next one, what each tier gives and
+        /// the FAQ; its close button dismisses it.
+        /// </summary>
+        [Fact]
+        public void LoyaltyButtonOpensTheHubWithTierStatusBenefitsAndFaq()
+        {
+            TapGuestLogin();
+            WaitFor("LoyaltyLobby/LoyaltySymbol");
+            Tap("LoyaltyLobby");
+
+            WaitForText("How do I reach the next tier?");
+            Assert.Contains("Tier 1: BRONZE", Labels());
+            Assert.Contains("1,000 points", Labels());
+            Assert.Contains("Chip purchase bonus", Labels());
+            Assert.Contains("+15%", Labels());
+            Assert.Equal("lobby_button", Find("LoyaltyHub(Clone)").GetComponent<LoyaltyHubPopup>().source);
+
+            Tap("LoyaltyHub(Clone)/CloseButton");
+            Assert.True(UnityEngine.EngineHost.RunUntil(() => Find("LoyaltyHub(Clone)") == null, 10f), "the hub stayed open");
+        }
+
+        /// <summary>
+        /// A guest coming back with 1,500 points never shown sees them float up in the lobby, the
+        /// server records them seen, and the hub names the tier they reached.
+        /// </summary>
+        [Fact]
+        public void ReturningGuestSeesTheirNewPointsAndTier()
+        {
+            StandIn.Player guest;
+            lock (StandIn.GameState.instance.sync)
+            {
+                guest = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, null);
+                guest.ipid = DeviceInfo.currentDevice.uniqueDeviceId;
+                guest.loyaltyPoints = 1500;
+            }
+
+            TapGuestLogin();
+            WaitForText("+1500 points");
+            Assert.True(UnityEngine.EngineHost.RunUntil(() => StandIn.Web.AjaxService.EventsOf(guest).loyaltyPointsSeen == 1500, 10f),
+                "the points shown were not marked seen");
+
+            Tap("LoyaltyLobby");
+            WaitForText("Tier 2: SILVER");
+            Assert.Contains("5,000 points", Labels());
+        }
+    }
+}
