@@ -1,4 +1,3 @@
-using Wellezo.Casino.Utility.DeviceInformation;
 using Wellezo.Poker.Unity.Loyalty.VipHub;
 using Xunit;
 using StandIn = global::GameServer;
@@ -9,7 +8,7 @@ namespace Tests.Loyalty
     /// J58 from the start, by taps: the lobby's loyalty button and the VIP hub it opens, and the
     /// "+N points" the lobby shows for points earned since the player last saw them.
     /// </summary>
-    public class LoyaltyTests : Tests.Infra.ProgramStartTestBase
+    public class LoyaltyTests : LoyaltyTestBase
     {
         /// <summary>
         /// A new guest's hub: the tier and the points to the next one, what each tier gives and
@@ -30,7 +29,7 @@ namespace Tests.Loyalty
             Assert.Equal("lobby_button", Find("LoyaltyHub(Clone)").GetComponent<LoyaltyHubPopup>().source);
 
             Tap("LoyaltyHub(Clone)/CloseButton");
-            Assert.True(UnityEngine.EngineHost.RunUntil(() => Find("LoyaltyHub(Clone)") == null, 10f), "the hub stayed open");
+            Eventually(() => Find("LoyaltyHub(Clone)") == null, "the hub stayed open");
         }
 
         /// <summary>
@@ -40,18 +39,11 @@ namespace Tests.Loyalty
         [Fact]
         public void ReturningGuestSeesTheirNewPointsAndTier()
         {
-            StandIn.Player guest;
-            lock (StandIn.GameState.instance.sync)
-            {
-                guest = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, null);
-                guest.ipid = DeviceInfo.currentDevice.uniqueDeviceId;
-                guest.loyaltyPoints = 1500;
-            }
+            StandIn.Player guest = ReturningGuest(p => p.loyaltyPoints = 1500);
 
             TapGuestLogin();
             WaitForText("+1500 points");
-            Assert.True(UnityEngine.EngineHost.RunUntil(() => StandIn.Web.AjaxService.EventsOf(guest).loyaltyPointsSeen == 1500, 10f),
-                "the points shown were not marked seen");
+            Eventually(() => StandIn.Web.AjaxService.EventsOf(guest).loyaltyPointsSeen == 1500, "the points shown were not marked seen");
 
             Tap("LoyaltyLobby");
             WaitForText("Tier 2: SILVER");

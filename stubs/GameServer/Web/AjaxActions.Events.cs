@@ -158,6 +158,7 @@ namespace GameServer.Web
                         ["goal"] = ChallengeGoals[i],
                         ["currentProgress"] = Math.Min(ChallengeGoals[i], ChallengeProgress(events, i)),
                         ["rewardAmount"] = ChallengeTickets[i],
+                        ["requirements"] = new JsonObject { ["minBigBlind"] = ChallengeMinBigBlinds[i], ["minBuyIn"] = 0 },
                         ["deltaExpirationTime"] = ChallengeDaily[i] ? 24 * 3600 : 7 * 24 * 3600
                     });
                 }
@@ -437,7 +438,7 @@ namespace GameServer.Web
                 EventsPlayer events = EventsOf(players[i]);
                 board.Add(new JsonObject
                 {
-                    ["r"] = i + 1,
+                    ["r"] = i,
                     ["s"] = events.leagueScore,
                     ["f"] = players[i].firstName,
                     ["p"] = string.Empty,
@@ -454,13 +455,14 @@ namespace GameServer.Web
         public const int LeagueTierCount = 5;
 
         /// <summary>
-        /// The challenges the stand-in gives every player: daily or weekly, the goal and the
-        /// tickets they earn.
+        /// The challenges the stand-in gives every player: daily or weekly, the goal, the
+        /// tickets they earn and the big blind a table needs for them to count (0: any table).
         /// </summary>
         public static readonly string[] ChallengeIds = { "winHands", "playHands", "playTournament" };
         private static readonly bool[] ChallengeDaily = { true, true, false };
         private static readonly long[] ChallengeGoals = { 3, 10, 1 };
         public static readonly int[] ChallengeTickets = { 2, 3, 5 };
+        private static readonly long[] ChallengeMinBigBlinds = { 100, 0, 0 };
         private static readonly string[] ChallengeFtueKeys = { "lobbyAppEntry", "lobbyMenuTapChallenge", "lobbyMenuStakesSlider", "tableProgress", "tableMenuProgress", "lobbyTicket", "tableTicket", "lobbyPrize", "lobbyMenuPrize", "lobbyMenuPendingTickets" };
 
         private static long ChallengeProgress(EventsPlayer events, int index)

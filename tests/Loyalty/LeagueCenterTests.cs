@@ -1,0 +1,69 @@
+using Xunit;
+using StandIn = global::GameServer;
+
+namespace Tests.Loyalty
+{
+    /// <summary>
+    /// J60 and J63 from the start, by taps: the League Center's lobby button, its introduction,
+    /// its tabs, and tickets redeemed on its rewards tab.
+    /// </summary>
+    public class LeagueCenterTests : LoyaltyTestBase
+    {
+        private const string Popup = "LeagueCenterPopup(Clone)";
+
+        /// <summary>
+        /// A new guest's button invites them in; the introduction shows over the League Center
+        /// once and the server records it seen; the button then shows the guest's rank, tier and
+        /// zone, and the main tab explains the week.
+        /// </summary>
+        [Fact]
+        public void LobbyButtonOpensTheLeagueCenterWithItsIntroductionOnce()
+        {
+            TapGuestLogin();
+            WaitForText("New: Leagues!");
+            Tap("LeaguesV2LobbyButton(Clone)");
+            WaitForText("Welcome to the League Center");
+
+            Tap("LeagueCenterFTUE(Clone)/NextButton");
+            Eventually(() => !StandIn.Web.AjaxService.EventsOf(Guest()).leagueCenterFtue, "the introduction was not recorded seen");
+            WaitForText("Rank 1");
+            Assert.Contains("Bronze", Labels());
+            Assert.Contains("In the promotion zone to Silver", Labels());
+
+            Glance();
+            Tap(Popup + "/Tabs/MainButton");
+            WaitForText("Finish in the promotion zone to move up a tier.");
+            Tap(Popup + "/CloseButton");
+            Eventually(() => Find(Popup) == null, "the League Center stayed open");
+        }
+
+        /// <summary>
+        /// A guest with 20 tickets redeems the silver reward (15 tickets) on the rewards tab: the
+        /// reward shows, the server takes the tickets and adds the chips and gold, and the panel
+        /// then offers the next claim with the 5 tickets left, with the silver one out of reach.
+        /// </summary>
+        [Fact]
+        public void RewardsTabRedeemsTicketsForAReward()
+        {
+            StandIn.Player guest = ReturningGuest(p => { p.tickets = 20; StandIn.Web.AjaxService.EventsOf(p).leagueCenterFtue = false; });
+            TapGuestLogin();
+            WaitForText("Rank 1");
+            Tap("LeaguesV2LobbyButton(Clone)");
+            WaitFor("LeagueCenterTabLeaderboard/OptIn");
+            Glance();
+            Tap(Popup + "/Tabs/RewardsButton");
+            WaitForText("Silver reward");
+
+            Tap("LeagueCenterTabRewards/Redeem/Silver/Button");
+            WaitForText("Reward claimed!");
+            Assert.Equal(5, guest.tickets);
+            Assert.Equal(StandIn.GameState.StartingChips + 5000, guest.chips);
+            Assert.Equal(StandIn.GameState.StartingGold + 1, guest.gold);
+
+            Tap("LeagueCenterTabRewards/Claimed/ClaimMoreButton");
+            WaitForText("Trade your tickets for a reward.");
+            Assert.Equal("5", Find("LeagueCenterTabRewards/Wallet").GetComponent<UILabel>().text);
+            Assert.False(Find("LeagueCenterTabRewards/Redeem/Silver/Button").GetComponent<UIButton>().isEnabled);
+        }
+    }
+}
