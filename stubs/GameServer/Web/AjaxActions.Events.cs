@@ -259,26 +259,6 @@ namespace GameServer.Web
                 return new JsonObject { ["ec"] = 0, ["lb"] = board };
             });
 
-            // LeaguesFeature (v1): a player who opted out is told so (error and flag -8); one
-            // below LeaguesMinimumLevel is told the level is too low (error -7). The stand-in
-            // runs no v1 season, so no one is placed in a tier (flag -2, calculating the tier).
-            On("Leagues_GetConfig", call =>
-            {
-                Player player = call.RequirePlayer();
-                int error = EventsOf(player).leaguesV1OptedOut ? -8 : player.level < LeaguesMinimumLevel ? -7 : 0;
-                return new JsonObject { ["error"] = error, ["flag"] = error == -8 ? -8 : -2, ["b_i_f_l"] = false };
-            });
-            On("Leagues_OptInOut", call =>
-            {
-                string action = call.GetString("action", string.Empty);
-                if (action != "in" && action != "out")
-                {
-                    throw new AjaxError(-2, "Unknown action");
-                }
-                EventsOf(call.RequirePlayer()).leaguesV1OptedOut = action == "out";
-                return new JsonObject { ["action"] = action };
-            });
-
             // LeaguesV2Feature: the tiers, the player's options and, unless the player opted
             // out, this week's bucket (the players of the player's tier by score) and the friends
             // board (the player and the buddies by score).

@@ -1,6 +1,9 @@
-// Stands in for the AJAX actions of the League Center (LeagueCenterFeature's Leagues_V2_GetInfo,
-// the introduction's Leagues_V2_SetLeaguesCenterFTUE) and for the levers of loyalty, leagues,
-// challenges and tickets; what each player has of them is kept in EventsPlayer.
+// Stands in for the AJAX actions of the weekly leagues (LeaguesFeature: Leagues_GetConfig,
+// Leagues_GetBucket, Leagues_V2_GetFriendsLB, Leagues_OptInOut), of the League Center
+// (LeagueCenterFeature's Leagues_V2_GetInfo, the introduction's Leagues_V2_SetLeaguesCenterFTUE)
+// and for the levers of loyalty, leagues, challenges and tickets; what each player has of them is
+// kept in EventsPlayer and Player (GameState.Loyalty.cs).
+using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
@@ -13,8 +16,140 @@ namespace GameServer.Web
             enables.Add("feature.UnifiedClient.LeagueCenter");
         }
 
+        /// <summary>
+        /// The weekly leagues: four-week seasons of weekly intervals (numbered from 0 in the
+        /// season); the tiers, lowest first, with the places promoted and demoted and what a
+        /// week's finish gives.
+        /// </summary>
+        public const int LeaguesWeeksPerSeason = 4;
+        public static readonly string[] LeaguesTierNames = { "Bronze", "Silver", "Gold" };
+        private static readonly long[] LeaguesTierChips = { 1000, 5000, 20000 };
+        private const int LeaguesBucketSize = 30;
+        private const int LeaguesPromoted = 5;
+        private const int LeaguesDemoted = 5;
+        private const long WeekSeconds = 7 * 24 * 3600;
+
         private void RegisterLoyaltyActions()
         {
+            // LeaguesFeature: a player who opted out is told so (error and flag -8), one below
+            // LeaguesMinimumLevel that the level is too low (error -7); the others are placed in
+            // their tier (flag 1) and get the tiers, the week, the season (with no season-end
+            // prizes) and the rate limits.
+            On("Leagues_GetConfig", call =>
+            {
+                Player player = call.RequirePlayer();
+                int error = LeaguesError(player);
+                JsonObject config = new JsonObject { ["error"] = error, ["flag"] = error == -8 ? -8 : error < 0 ? -2 : 1, ["b_i_f_l"] = false };
+                if (error < 0)
+                {
+                    return config;
+                }
+                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                long week = now / WeekSeconds;
+                JsonArray chips = new JsonArray();
+                JsonArray xp = new JsonArray();
+                JsonArray points = new JsonArray();
+                for (int i = 0; i < LeaguesTierNames.Length; i++)
+                {
+                    chips.Add(LeaguesTierChips[i]);
+                    xp.Add(10 * (i + 1));
+                    points.Add(new JsonObject { ["1"] = 100 * (i + 1), ["6"] = 50 * (i + 1) });
+                }
+                long seasonStart = (week - week % LeaguesWeeksPerSeason) * WeekSeconds;
+                config["t"] = LeaguesTiers();
+                config["s_i_r"] = new JsonObject { ["Chips"] = chips, ["XP"] = xp, ["LeaguePoints"] = points };
+                config["iid"] = week % LeaguesWeeksPerSeason;
+                config["tr"] = (week + 1) * WeekSeconds - now;
+                config["interval_start"] = week * WeekSeconds;
+                config["interval_end"] = (week + 1) * WeekSeconds;
+                config["s_d"] = new JsonObject
+                {
+                    ["s"] = week / LeaguesWeeksPerSeason,
+                    ["c_i"] = week % LeaguesWeeksPerSeason,
+                    ["i_c"] = LeaguesWeeksPerSeason,
+                    ["s_c_s"] = seasonStart,
+                    ["s_b_i"] = seasonStart + LeaguesWeeksPerSeason * WeekSeconds
+                };
+                foreach (string rewards in new[] { "c_r", "d_r", "g_r", "g_r_m" })
+                {
+                    config[rewards] = new JsonObject();
+                }
+                config["s_r"] = new JsonObject { ["s_g_p"] = new JsonObject(), ["s_p"] = new JsonArray() };
+                config["a_r_l"] = new JsonObject
+                {
+                    ["m_w_t"] = 5, ["x_w_t"] = 60, ["b_w_t"] = 5, ["h_w_t"] = 300,
+                    ["m_p_d"] = 5, ["h_w_d"] = 5, ["u_u_t"] = 60, ["u_c_t"] = 30
+                };
+                config["n_u_e"] = 1;
+                config["l_t"] = new JsonObject();
+                config["l_n"] = new JsonObject();
+                return config;
+            });
+
+            // The week's board of the player's tier (the placed players by score, "r" counted
+            // from 0), the player's week and league points (no rewards), and the results of the
+            // season the player finished last, if any.
+            On("Leagues_GetBucket", call =>
+            {
+                Player player = call.RequirePlayer();
+                int error = LeaguesError(player);
+                JsonObject bucket = new JsonObject { ["error"] = error, ["flag"] = error == -8 ? -8 : error < 0 ? -2 : 1 };
+                if (error < 0)
+                {
+                    return bucket;
+                }
+                List<Player> board = LeaguesPlayers(p => p.leaguesTier == player.leaguesTier);
+                long week = DateTimeOffset.UtcNow.ToUnixTimeSeconds() / WeekSeconds;
+                int rank = board.IndexOf(player);
+                bucket["bs"] = LeaguesBucketSize;
+                bucket["lp"] = player.leaguesScore;
+                bucket["bucket"] = LeaguesBoard(board, player);
+                bucket["user_season_progress"] = new JsonObject { [(week % LeaguesWeeksPerSeason).ToString()] = LeaguesWeek(player.leaguesTier, player.leaguesScore, rank) };
+                bucket["season_interval_rewards"] = new JsonObject();
+                bucket["season_end_rewards"] = new JsonObject
+                {
+                    ["Chips"] = new JsonObject { ["v"] = new JsonObject() },
+                    ["Item"] = new JsonObject { ["season_end_rewards"] = new JsonObject() },
+                    ["sweepstakes"] = new JsonObject { ["v"] = new JsonObject() },
+                    ["discount"] = new JsonObject { ["v"] = new JsonObject() },
+                    ["LeaguePoints"] = new JsonObject { ["v"] = new JsonObject() },
+                    ["XP"] = new JsonObject { ["v"] = new JsonObject() }
+                };
+                bucket["sep"] = new JsonObject();
+                if (player.leaguesFinishedSeason >= 0)
+                {
+                    bucket["sef"] = player.leaguesFinishedSeason;
+                    bucket["sep"] = new JsonObject { [(LeaguesWeeksPerSeason - 1).ToString()] = LeaguesWeek(player.leaguesTier, player.leaguesFinishedSeasonPoints, 0) };
+                    bucket["pstc"] = LeaguesTiers();
+                }
+                return bucket;
+            });
+
+            // The player and the buddies in the leagues, by score.
+            On("Leagues_V2_GetFriendsLB", call =>
+            {
+                Player player = call.RequirePlayer();
+                int error = LeaguesError(player);
+                List<Player> friends = error < 0 ? new List<Player>() : LeaguesPlayers(p => p == player || player.buddies.Contains(p.zid));
+                JsonArray board = LeaguesBoard(friends, player);
+                for (int i = 0; i < friends.Count; i++)
+                {
+                    board[i]["z"] = friends[i].zid;
+                }
+                return new JsonObject { ["error"] = error, ["friends"] = board };
+            });
+
+            On("Leagues_OptInOut", call =>
+            {
+                string action = call.GetString("action", string.Empty);
+                if (action != "in" && action != "out")
+                {
+                    throw new AjaxError(-2, "Unknown action");
+                }
+                EventsOf(call.RequirePlayer()).leaguesV1OptedOut = action == "out";
+                return new JsonObject { ["action"] = action };
+            });
+
             // LeagueCenterFeature: the player's tier, the main tab's title and its icons (how the
             // week runs), and the questions of its FAQ.
             On("Leagues_V2_GetInfo", call => new JsonObject
@@ -40,6 +175,71 @@ namespace GameServer.Web
                 events.leagueCenterFtue = call.GetBool("action", events.leagueCenterFtue);
                 return new JsonObject { ["lcf"] = events.leagueCenterFtue };
             });
+        }
+
+        /// <summary>
+        /// The tiers as the client reads them, lowest first: name, places promoted and demoted,
+        /// shown name and suffix, colour.
+        /// </summary>
+        private static JsonArray LeaguesTiers()
+        {
+            JsonArray tiers = new JsonArray();
+            for (int i = 0; i < LeaguesTierNames.Length; i++)
+            {
+                tiers.Add(new JsonArray(LeaguesTierNames[i].ToLowerInvariant(), LeaguesPromoted, LeaguesDemoted, LeaguesTierNames[i], "I", "A05A78"));
+            }
+            return tiers;
+        }
+
+        private static int LeaguesError(Player player)
+        {
+            return EventsOf(player).leaguesV1OptedOut ? -8 : player.level < LeaguesMinimumLevel ? -7 : 0;
+        }
+
+        /// <summary>
+        /// The players in the weekly leagues that match, highest score first.
+        /// </summary>
+        private static List<Player> LeaguesPlayers(Func<Player, bool> match)
+        {
+            List<Player> players = new List<Player>();
+            lock (GameState.instance.sync)
+            {
+                foreach (Player other in GameState.instance.playersByZid.Values)
+                {
+                    if (LeaguesError(other) == 0 && match(other))
+                    {
+                        players.Add(other);
+                    }
+                }
+            }
+            players.Sort((a, b) => b.leaguesScore.CompareTo(a.leaguesScore));
+            return players;
+        }
+
+        /// <summary>
+        /// A board as LeaguesPlayer reads it: rank (from 0), score, hands, league points, first
+        /// name and whether it is the asking player.
+        /// </summary>
+        private static JsonArray LeaguesBoard(List<Player> players, Player asking)
+        {
+            JsonArray board = new JsonArray();
+            for (int i = 0; i < players.Count; i++)
+            {
+                board.Add(new JsonObject
+                {
+                    ["r"] = i, ["s"] = players[i].leaguesScore, ["hp"] = 0, ["hw"] = 0,
+                    ["lp"] = players[i].leaguesScore, ["f"] = players[i].firstName, ["isMe"] = players[i] == asking
+                });
+            }
+            return board;
+        }
+
+        /// <summary>
+        /// One week of a player's season: the tier, score, league points and rank.
+        /// </summary>
+        private static JsonObject LeaguesWeek(int tier, long points, int rank)
+        {
+            return new JsonObject { ["n"] = 0, ["t"] = tier, ["s"] = points, ["lp"] = points, ["r"] = Math.Max(0, rank) };
         }
 
         /// <summary>

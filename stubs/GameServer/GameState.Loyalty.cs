@@ -1,0 +1,19 @@
+// Stands in for the game's storage of a player's weekly leagues (v1): the tier and this week's
+// score, and a finished season whose results the player is still to see.
+namespace GameServer
+{
+    public partial class Player
+    {
+        /// <summary>
+        /// The league tier (0 the lowest) and this week's score in it.
+        /// </summary>
+        public int leaguesTier;
+        public long leaguesScore;
+
+        /// <summary>
+        /// The season the player last finished (-1 none) and the league points earned in it.
+        /// </summary>
+        public int leaguesFinishedSeason = -1;
+        public long leaguesFinishedSeasonPoints;
+    }
+}

@@ -1,0 +1,98 @@
+using Xunit;
+using StandIn = global::GameServer;
+
+namespace Tests.Loyalty
+{
+    /// <summary>
+    /// J59 from the start, by taps: the lobby's leagues button opens the week's board of the
+    /// player's tier, the friends board, the way back in for a player who left, and the results
+    /// of a finished season.
+    /// </summary>
+    public class LeaguesTests : LoyaltyTestBase
+    {
+        private const string Board = "LeagueboardContainer(Clone)";
+
+        private static StandIn.Player LeaguePlayer(string name, long score)
+        {
+            StandIn.Player player = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, name);
+            player.level = StandIn.Web.AjaxService.LeaguesMinimumLevel;
+            player.leaguesScore = score;
+            return player;
+        }
+
+        /// <summary>
+        /// A guest at the leagues' level is placed in the bronze tier's board below a rival with
+        /// more points; the friends board holds only the guest, who has no buddies.
+        /// </summary>
+        [Fact]
+        public void LeaguesButtonShowsTheWeeksBoardOfThePlayersTier()
+        {
+            LeaguePlayer("Rival", 800);
+            ReturningGuest(p => { p.level = StandIn.Web.AjaxService.LeaguesMinimumLevel; p.leaguesScore = 300; });
+            TapGuestLogin();
+            Glance();
+            Tap("LeaguesButton");
+
+            WaitForText("Rival");
+            Eventually(() => Labels().Contains("2"), "the guest's place is not on the board");
+            Assert.Contains("Bronze I", Labels());
+            Assert.Contains("800", Labels());
+            Assert.Contains(Labels(), l => l.StartsWith("Week ") && l.EndsWith(" of 4"));
+
+            Tap(Board + "/View/LeaguesRankingView/FriendButton");
+            Assert.True(UnityEngine.EngineHost.RunUntil(() => !Labels().Contains("Rival"), 10f), "the friends board still shows the rival");
+            Assert.Contains("300", Labels());
+        }
+
+        /// <summary>
+        /// A guest who left the leagues gets the way back in; opting in is recorded by the server
+        /// and the board shows the guest's tier when opened again.
+        /// </summary>
+        [Fact]
+        public void OptedOutPlayerOptsBackInFromTheBoard()
+        {
+            StandIn.Player guest = ReturningGuest(p =>
+            {
+                p.level = StandIn.Web.AjaxService.LeaguesMinimumLevel;
+                StandIn.Web.AjaxService.EventsOf(p).leaguesV1OptedOut = true;
+            });
+            TapGuestLogin();
+            Glance();
+            Tap("LeaguesButton");
+
+            Tap("LeaguesOptedOutView/OptInButton");
+            Eventually(() => !StandIn.Web.AjaxService.EventsOf(guest).leaguesV1OptedOut, "the opt-in was not recorded");
+            Glance();
+            Tap(Board + "/CloseButton");
+            Eventually(() => Find(Board) == null, "the board stayed open");
+            Tap("LeaguesButton");
+            WaitForText("Bronze I");
+        }
+
+        /// <summary>
+        /// A guest who finished a season sees its results (the league points earned, week by
+        /// week) before the board; once done, the button opens the board.
+        /// </summary>
+        [Fact]
+        public void FinishedSeasonShowsItsResultsBeforeTheBoard()
+        {
+            ReturningGuest(p =>
+            {
+                p.level = StandIn.Web.AjaxService.LeaguesMinimumLevel;
+                p.leaguesFinishedSeason = 7;
+                p.leaguesFinishedSeasonPoints = 450;
+            });
+            TapGuestLogin();
+            Glance();
+            Tap("LeaguesButton");
+
+            WaitForText("Week 4");
+            Assert.Contains("$450", Labels());
+            Tap("LeaguesEOSContainer(Clone)/DoneButton");
+            Eventually(() => Find("LeaguesEOSContainer(Clone)") == null, "the season's results stayed open");
+
+            Tap("LeaguesButton");
+            WaitForText("Bronze I");
+        }
+    }
+}
