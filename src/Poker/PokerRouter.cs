@@ -242,8 +242,7 @@ namespace Wellezo.Poker
         }
 
         /// <summary>
-        /// The web login is done: the user's levers load, then the SmartFox session starts (the
-        /// lobby it leads to asks for features that the levers switch on).
+        /// The web login is done: the user's levers load and the SmartFox session starts.
         /// </summary>
         private void OnLoginCompleted(User user)
         {
@@ -257,10 +256,7 @@ namespace Wellezo.Poker
             }
 
             CasinoApp.instance.features.Request<Wellezo.Casino.Config.GetLevers>(OnLeversLoaded, OnLeversFailed, true);
-        }
 
-        private void CreateSessionAfterLogin()
-        {
             SessionSource source = hasCreatedSession ? SessionSource.Source_LogoutLogin : SessionSource.Source_ColdStart;
             CreateSmartfoxSession(source, 0.0);
         }
@@ -276,7 +272,6 @@ namespace Wellezo.Poker
             {
                 leversLoaded();
             }
-            CreateSessionAfterLogin();
         }
 
         private void OnLeversFailed()
@@ -286,7 +281,6 @@ namespace Wellezo.Poker
             {
                 leversLoaded();
             }
-            CreateSessionAfterLogin();
         }
 
         private void OnLoginFailed(User user, int errorCode, CheckableDictionary result)
