@@ -11,11 +11,13 @@ namespace Wellezo.Poker.UI.LeaguesV2
   public class UserProfileLeaguesButton : LeaguesCareerButton, IDictionaryDataBindingUpdater
   {
     /// <summary>
-    /// Missing keys fall back to an empty snid/uid and tier 0.
+    /// The profile carries snid as a number (as LikeButton reads it). Missing keys fall back to
+    /// an empty snid/uid and tier 0.
     /// </summary>
     public void UpdateFromDictionary(CheckableDictionary dictionary)
     {
-      SetSnUid(dictionary.GetString("snid", string.Empty), dictionary.GetString("uid", string.Empty));
+      int snid = dictionary.GetInt("snid", -1);
+      SetSnUid(snid < 0 ? string.Empty : snid.ToString(), dictionary.GetString("uid", string.Empty));
       currentTier = dictionary.GetInt("leaguesV2Tier", 0);
       SetupZTrackClass(dictionary);
     }
