@@ -38,6 +38,28 @@ namespace Tests.Loyalty
         }
 
         /// <summary>
+        /// Switching the leagues off on the leaderboard tab asks first (once the League Center is
+        /// closed); confirmed, the server records it and the button offers to rejoin.
+        /// </summary>
+        [Fact]
+        public void OptingOutIsConfirmedAndTheButtonOffersToRejoin()
+        {
+            StandIn.Player guest = ReturningGuest(p => StandIn.Web.AjaxService.EventsOf(p).leagueCenterFtue = false);
+            TapGuestLogin();
+            WaitForText("Rank 1");
+            Tap("LeaguesV2LobbyButton(Clone)");
+            WaitFor("LeagueCenterTabLeaderboard/OptIn");
+            Glance();
+
+            Tap("LeagueCenterTabLeaderboard/OptIn");
+            Tap(Popup + "/CloseButton");
+            WaitForText("Leave the leagues?");
+            Tap("TwoButtonPopup(Clone)/LeftButton");
+            Eventually(() => !StandIn.Web.AjaxService.EventsOf(guest).leagueOptedIn, "the opt-out was not recorded");
+            WaitForText("Rejoin the leagues");
+        }
+
+        /// <summary>
         /// A guest with 20 tickets redeems the silver reward (15 tickets) on the rewards tab: the
         /// reward shows, the server takes the tickets and adds the chips and gold, and the panel
         /// then offers the next claim with the 5 tickets left, with the silver one out of reach.

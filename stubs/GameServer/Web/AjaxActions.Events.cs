@@ -259,9 +259,9 @@ namespace GameServer.Web
                 return new JsonObject { ["ec"] = 0, ["lb"] = board };
             });
 
-            // LeaguesV2Feature: the tiers, the player's options and, unless the player opted
-            // out, this week's bucket (the players of the player's tier by score) and the friends
-            // board (the player and the buddies by score).
+            // LeaguesV2Feature: the tiers, the player's options, this week's bucket (the opted-in
+            // players of the player's tier by score) and the friends board (the player and the
+            // buddies by score); an opted-out player is on neither board.
             On("Leagues_V2_GetUserLeaderboards", call =>
             {
                 Player player = call.RequirePlayer();
@@ -326,7 +326,7 @@ namespace GameServer.Web
                     ["bucket"] = LeagueBoard(bucket)
                 };
                 leagues["friendLB"] = new JsonObject { ["omitted"] = false, ["friends"] = LeagueBoard(friends) };
-                return new JsonObject { ["newState"] = false, ["error"] = !events.leagueOptedIn, ["leagues"] = leagues };
+                return new JsonObject { ["newState"] = false, ["error"] = false, ["leagues"] = leagues };
             });
             On("Leagues_V2_OptInOut", call =>
             {
