@@ -158,6 +158,7 @@ namespace GameServer.Web
                         ["goal"] = ChallengeGoals[i],
                         ["currentProgress"] = Math.Min(ChallengeGoals[i], ChallengeProgress(events, i)),
                         ["rewardAmount"] = ChallengeTickets[i],
+                        ["requirements"] = new JsonObject { ["minBigBlind"] = ChallengeMinBigBlinds[i], ["minBuyIn"] = 0 },
                         ["deltaExpirationTime"] = ChallengeDaily[i] ? 24 * 3600 : 7 * 24 * 3600
                     });
                 }
@@ -258,29 +259,9 @@ namespace GameServer.Web
                 return new JsonObject { ["ec"] = 0, ["lb"] = board };
             });
 
-            // LeaguesFeature (v1): a player who opted out is told so (error and flag -8); one
-            // below LeaguesMinimumLevel is told the level is too low (error -7). The stand-in
-            // runs no v1 season, so no one is placed in a tier (flag -2, calculating the tier).
-            On("Leagues_GetConfig", call =>
-            {
-                Player player = call.RequirePlayer();
-                int error = EventsOf(player).leaguesV1OptedOut ? -8 : player.level < LeaguesMinimumLevel ? -7 : 0;
-                return new JsonObject { ["error"] = error, ["flag"] = error == -8 ? -8 : -2, ["b_i_f_l"] = false };
-            });
-            On("Leagues_OptInOut", call =>
-            {
-                string action = call.GetString("action", string.Empty);
-                if (action != "in" && action != "out")
-                {
-                    throw new AjaxError(-2, "Unknown action");
-                }
-                EventsOf(call.RequirePlayer()).leaguesV1OptedOut = action == "out";
-                return new JsonObject { ["action"] = action };
-            });
-
-            // LeaguesV2Feature: the tiers, the player's options and, unless the player opted
-            // out, this week's bucket (the players of the player's tier by score) and the friends
-            // board (the player and the buddies by score).
+            // LeaguesV2Feature: the tiers, the player's options, this week's bucket (the opted-in
+            // players of the player's tier by score) and the friends board (the player and the
+            // buddies by score); an opted-out player is on neither board.
             On("Leagues_V2_GetUserLeaderboards", call =>
             {
                 Player player = call.RequirePlayer();
@@ -345,7 +326,7 @@ namespace GameServer.Web
                     ["bucket"] = LeagueBoard(bucket)
                 };
                 leagues["friendLB"] = new JsonObject { ["omitted"] = false, ["friends"] = LeagueBoard(friends) };
-                return new JsonObject { ["newState"] = false, ["error"] = !events.leagueOptedIn, ["leagues"] = leagues };
+                return new JsonObject { ["newState"] = false, ["error"] = false, ["leagues"] = leagues };
             });
             On("Leagues_V2_OptInOut", call =>
             {
@@ -437,7 +418,7 @@ namespace GameServer.Web
                 EventsPlayer events = EventsOf(players[i]);
                 board.Add(new JsonObject
                 {
-                    ["r"] = i + 1,
+                    ["r"] = i,
                     ["s"] = events.leagueScore,
                     ["f"] = players[i].firstName,
                     ["p"] = string.Empty,
@@ -454,13 +435,14 @@ namespace GameServer.Web
         public const int LeagueTierCount = 5;
 
         /// <summary>
-        /// The challenges the stand-in gives every player: daily or weekly, the goal and the
-        /// tickets they earn.
+        /// The challenges the stand-in gives every player: daily or weekly, the goal, the
+        /// tickets they earn and the big blind a table needs for them to count (0: any table).
         /// </summary>
         public static readonly string[] ChallengeIds = { "winHands", "playHands", "playTournament" };
         private static readonly bool[] ChallengeDaily = { true, true, false };
         private static readonly long[] ChallengeGoals = { 3, 10, 1 };
         public static readonly int[] ChallengeTickets = { 2, 3, 5 };
+        private static readonly long[] ChallengeMinBigBlinds = { 100, 0, 0 };
         private static readonly string[] ChallengeFtueKeys = { "lobbyAppEntry", "lobbyMenuTapChallenge", "lobbyMenuStakesSlider", "tableProgress", "tableMenuProgress", "lobbyTicket", "tableTicket", "lobbyPrize", "lobbyMenuPrize", "lobbyMenuPendingTickets" };
 
         private static long ChallengeProgress(EventsPlayer events, int index)
