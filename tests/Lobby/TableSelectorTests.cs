@@ -26,6 +26,9 @@ namespace Tests.Lobby
             WaitGone(Selector);
             Assert.Equal(StandIn.GameState.LobbyRoomId, guest.roomId);
             Assert.Single(StandIn.GameState.instance.rooms);
+            // The refusal leads to the buy page.
+            Tap("BuyPagePopup(Clone)/CloseButton");
+            WaitGone("BuyPagePopup(Clone)");
 
             Tap("HoldemCard/Edit");
             WaitForText("Chips: $20,000");
