@@ -1,54 +1,44 @@
-using Wellezo.Casino;
-using Wellezo.Poker.Smartfox;
-using Wellezo.Poker;
-using Wellezo.Poker.Features.SitNGo;
-using Wellezo.Poker.Smartfox.States;
-using Wellezo.Poker.Table;
+using UnityEngine;
 using Xunit;
+using StandIn = global::GameServer;
 
 namespace Tests.Events
 {
     /// <summary>
-    /// J64: the sit and go destination moves the session to the sit and go server, finds a
-    /// tournament table at the feature's stakes and sits the player there; a buy-in the player
-    /// can't pay is refused and goes to the sit and go failure destination.
+    /// J64 and J68 by taps: the Sit &amp; Go card's selector seats the guest at a sit and go of the
+    /// chosen buy-in; the Sit &amp; Go ends when one seat holds all the chips, the table shows the
+    /// placement outro, and its Play again seats the guest at the next one.
     /// </summary>
-    public class SitNGoTests : EventsTestBase
+    public class SitNGoTests : TournamentsTestBase
     {
         [Fact]
-        public void FindSitNGoJoinsATournamentTableOnTheSitNGoServer()
+        public void SelectorSeatsTheGuestAtASitNGoOfTheChosenBuyIn()
         {
-            LogInToLobby();
-            EnableFeatures(SitNGoFeature.Name, PokerTableFeature.Name);
-            SitNGoFeature sitNGo = RequestFeature<SitNGoFeature>();
-            Assert.NotNull(sitNGo);
-            Assert.True(sitNGo.usingDefaultValues);
+            TapGuestLogin();
+            WaitForText("$1K + $100 fee");
+            Tap("SitngoCard/Edit");
+            WaitForText("Chips: $20,000");
+            Tap("SitNGoTableSelectorPopup(Clone)/Play");
 
-            Singleton<PokerRouter>.instance.RequestDestination(SitNGoFeature.FindSitNGoDestinationName);
-            PokerTableFeature table = null;
-            RunFramesUntil(() => (table = CasinoApp.instance.features.GetCached<PokerTableFeature>()) != null
-                && table.tableStateMachine != null);
-
-            Assert.Equal(ServerInformation.ServerType.SitNGo, session.currentServer.serverType);
-            Assert.Equal(TableConfiguration.GameType.Tournament, table.table.config.gameType);
-            Assert.Equal(sitNGo.minimumBuyIn, table.table.config.minimumBuyIn);
+            WaitForScreen("HoldemScreen");
+            Assert.True(EngineHost.RunUntil(() => IsSeatedAt("sitngo"), 10f), "the guest was not seated at a sit and go");
+            Assert.Equal(StandIn.GameState.StartingChips - 1000, Guest.chips);
         }
 
         [Fact]
-        public void BuyInAboveThePlayersChipsFailsToTheSitNGoFailureDestination()
+        public void SitNGoEndsWithThePlacementOutroAndPlayAgainSeatsTheGuestAgain()
         {
-            LogInToLobby();
-            player.chips = 10;
-            EnableFeatures(SitNGoFeature.Name);
-            Assert.NotNull(RequestFeature<SitNGoFeature>());
-            string failure = null;
-            Singleton<PokerRouter>.instance.AddDestination(SitNGoFeature.FindFailureDestinationName, (destination, data) => failure = (string)data);
+            // One blind's worth each: the first hand is all-in for both seats.
+            StandIn.GameState.instance.tournamentStack = 10;
+            TapGuestLogin();
+            WaitForText("fee");
+            Tap("SitngoCard/Play");
 
-            Singleton<PokerRouter>.instance.RequestDestination(SitNGoFeature.FindSitNGoDestinationName);
-            RunFramesUntil(() => failure != null);
-
-            Assert.Equal("findtable.failed.insufficientChips", failure);
-            Assert.IsType<LobbyState>(session.stateMachine.currentState);
+            WaitInRealTime(() => Labels().Contains("Tournament over"), 40f, "no tournament outro");
+            Assert.Contains(Labels(), l => l == "You won the tournament and 2K!" || l == "You finished 2nd.");
+            Assert.False(IsSeatedAt("sitngo"));
+            Tap("PlayAgain");
+            WaitInRealTime(() => IsSeatedAt("sitngo"), 10f, "play again did not seat the guest at a sit and go");
         }
     }
 }

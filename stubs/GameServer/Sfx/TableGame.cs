@@ -3,8 +3,9 @@
 // packets come in the order it handles them: dealHoles, callOption to the player to act,
 // call/bet/allin/fold, flop, street, river, defaultWinner or winners, clear. A lone player gets a
 // house player to play against, who checks and calls. Tournament blinds rise (bC); a test can stack
-// the next deck and buy table gifts (boughtGift2). Not a poker server: no side pots (an
-// all-in player plays for the whole pot), no tournaments beyond the buy-in.
+// the next deck and buy table gifts (boughtGift2). A tournament ends when one seat holds all the
+// chips (tournamentOver to each player as they go out and to the winner). Not a poker server: no
+// side pots (an all-in player plays for the whole pot).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -31,9 +32,12 @@ namespace GameServer.Sfx
         public const string HousePrefix = "house:";
 
         /// <summary>
-        /// The chips every player of a tournament table starts with.
+        /// The chips every player of a tournament table starts with (GameState.tournamentStack).
         /// </summary>
-        public const long TournamentStack = 1500;
+        public static long TournamentStack
+        {
+            get { return GameState.instance.tournamentStack; }
+        }
 
         /// <summary>
         /// At a tournament table the blinds double every this many hands (bC to the room).
@@ -56,6 +60,7 @@ namespace GameServer.Sfx
         private int turnToken;
         private bool handStartScheduled;
         private List<Card> stackedCards;
+        private int tournamentEntrants;
 
         public TableGame(Room room)
         {
@@ -194,6 +199,7 @@ namespace GameServer.Sfx
             seat.name = player.fullName;
             seat.stack = room.entryFee > 0 ? TournamentStack : buyIn;
             seat.isHouse = false;
+            tournamentEntrants++;
             Broadcast(SitJoinedMessage(seat, client.userId, player));
             server.SendPoints(player);
 
@@ -215,6 +221,7 @@ namespace GameServer.Sfx
             free.name = "House " + (free.number + 1).ToString(CultureInfo.InvariantCulture);
             free.stack = room.entryFee > 0 ? TournamentStack : Math.Max(room.minBuyIn, room.maxBuyIn / 2);
             free.isHouse = true;
+            tournamentEntrants++;
             Broadcast(SitJoinedMessage(free, 0, null));
         }
 
@@ -468,7 +475,7 @@ namespace GameServer.Sfx
                 member.Send(SfxMessages.XtString("dealHoles", room.id, pieces.ToArray()));
             }
 
-            GiveTurn(NextOf(seats, bigBlindSeat));
+            Continue(bigBlindSeat);
         }
 
         private void PostBlind(int seat, long amount)
@@ -777,12 +784,61 @@ namespace GameServer.Sfx
                     return;
                 }
                 Broadcast(SfxMessages.XtString("clear", room.id));
+                if (room.entryFee > 0 && SettleTournament())
+                {
+                    return;
+                }
                 foreach (Seat seat in room.seats.Where(s => !s.isEmpty && !s.isHouse && s.stack <= 0).ToList())
                 {
                     StandUp(seat);
                 }
                 ScheduleHand();
             });
+        }
+
+        /// <summary>
+        /// At a tournament table each player who lost the last chips is out, in the place after
+        /// the seats still holding chips (tournamentOver, nothing won). Once one seat holds all
+        /// the chips the tournament is over: a player there wins it (place 1, the entry fees paid
+        /// at the table) and everyone stands up. True when it is over.
+        /// </summary>
+        private bool SettleTournament()
+        {
+            List<Seat> holding = room.seats.Where(s => !s.isEmpty && s.stack > 0).ToList();
+            foreach (Seat busted in room.seats.Where(s => !s.isEmpty && !s.isHouse && s.stack <= 0))
+            {
+                SendTournamentOver(busted, holding.Count + 1, 0);
+            }
+            if (holding.Count != 1)
+            {
+                return false;
+            }
+            if (!holding[0].isHouse)
+            {
+                SendTournamentOver(holding[0], 1, room.entryFee * tournamentEntrants);
+            }
+            tournamentEntrants = 0;
+            foreach (Seat seat in room.seats.Where(s => !s.isEmpty && !s.isHouse).ToList())
+            {
+                seat.stack = 0;
+                StandUp(seat);
+            }
+            return true;
+        }
+
+        private void SendTournamentOver(Seat seat, int place, long prize)
+        {
+            Player player = GameState.instance.FindPlayer(seat.zid);
+            if (player == null)
+            {
+                return;
+            }
+            player.chips += prize;
+            SfxClient client = server.FindClient(player);
+            if (client != null && client.roomId == room.id)
+            {
+                client.Send(SfxMessages.XtString("tournamentOver", room.id, place, prize, 0));
+            }
         }
 
         #endregion

@@ -401,6 +401,15 @@ namespace GameServer.Web
         }
 
         /// <summary>
+        /// The tournament levers: the shares of a sit and go's prize pool by finishing place,
+        /// first place first.
+        /// </summary>
+        partial void AddEventsLevers(List<string> enables, JsonObject featureLevers)
+        {
+            featureLevers["UnifiedClient"]["SitNGoPrizeDistribution"] = new JsonArray(0.5, 0.3, 0.2);
+        }
+
+        /// <summary>
         /// An outro as TournamentOutroTreatmentModel reads it: rank, prefab, colour, title, button
         /// text and the images to preload (none).
         /// </summary>

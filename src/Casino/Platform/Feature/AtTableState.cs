@@ -12,8 +12,8 @@ namespace Wellezo.Casino.Platform.Feature
 	/// State of the poker session's state machine while the player is at a table. A request to
 	/// return to the lobby joins the lobby room and hands over to LobbyState, whose join reply
 	/// raises "ReturnedToLobby". A table join the server makes on its own (a tournament moving
-	/// the player) goes to FindingTableState. Table requests are not taken here: a player changes
-	/// tables through the lobby.
+	/// the player) goes to FindingTableState, as does a request for a tournament's next table (play
+	/// again from its outro), which is sent from the table.
 	/// </summary>
 	public class AtTableState : State, IStateEventHandler
 	{
@@ -35,6 +35,8 @@ namespace Wellezo.Casino.Platform.Feature
 		public override void OnEnter()
 		{
 			AddEventHandler(PokerStateMachine.RequestLobby, this);
+			AddEventHandler(PokerStateMachine.FindSitNGo, this);
+			AddEventHandler(PokerStateMachine.FindShootout, this);
 			PokerSession s = session;
 			if (s != null)
 			{
@@ -45,6 +47,8 @@ namespace Wellezo.Casino.Platform.Feature
 		public override void OnExit()
 		{
 			RemoveEventHandler(PokerStateMachine.RequestLobby, this);
+			RemoveEventHandler(PokerStateMachine.FindSitNGo, this);
+			RemoveEventHandler(PokerStateMachine.FindShootout, this);
 			PokerSession s = session;
 			if (s != null)
 			{
@@ -58,6 +62,12 @@ namespace Wellezo.Casino.Platform.Feature
 			if (s == null)
 			{
 				Log.instance.Error("AtTableState: Got eventKey={0}, but there is no active poker session!", eventKey);
+				return;
+			}
+
+			if (eventKey != PokerStateMachine.RequestLobby)
+			{
+				s.stateMachine.RequestState(new FindingTableState(null, eventKey, eventData));
 				return;
 			}
 

@@ -68,6 +68,13 @@ namespace Wellezo.Casino.Unity.UI
 
         public void LoadFeatures()
         {
+            // A view that no editor build compiled names its features only by its FeatureDependency
+            // components.
+            if(allFeaturesPending.Count == 0)
+            {
+                RegisterFeatureDependencies();
+            }
+
             // With no dependencies, the loaded event fires at once, inside this call.
             if(allFeaturesPending.Count == 0)
             {
