@@ -106,7 +106,7 @@ namespace GameServer.Sfx
         private void FindRoom(SfxClient client, SfxData p)
         {
             string type = p.GetString("type", "holdem");
-            long buyIn = p.GetLong("buyIn");
+            long buyIn = type == "shootout" ? Web.AjaxService.ShootoutBuyIn((int)p.GetLong("shootoutId")) : p.GetLong("buyIn");
             if ((type == "sitngo" || type == "shootout") && buyIn > client.player.chips)
             {
                 client.Send(SfxMessages.XtXml("findRoomFailure", client.roomId, new SfxData().Add("error", "findtable.failed.insufficientChips")));

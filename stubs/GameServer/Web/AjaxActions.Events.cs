@@ -496,6 +496,14 @@ namespace GameServer.Web
         public static readonly int[] ShootoutSkipGold = { 10, 25 };
 
         /// <summary>
+        /// The buy-in of the shootout of that id (the first shootout's for an unknown id).
+        /// </summary>
+        public static long ShootoutBuyIn(int shootoutId)
+        {
+            return ShootoutBuyIns[Math.Max(0, Array.IndexOf(ShootoutIds, shootoutId))];
+        }
+
+        /// <summary>
         /// The multi-table tournament group the stand-in runs, and how often it starts.
         /// </summary>
         public const int MttGroupId = 7;
