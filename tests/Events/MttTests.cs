@@ -1,50 +1,33 @@
-using Wellezo.Casino;
-using Wellezo.Casino.Model.Mtt;
-using Wellezo.Poker;
-using Wellezo.Poker.Features.Mtt;
-using Wellezo.Poker.Smartfox;
-using Wellezo.Poker.Table;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.Events
 {
     /// <summary>
-    /// J66: the MTT feature loads the next tournament, the join seats the player at a table of
-    /// that tournament on the MTT server, and the server's state updates move the tournament on.
+    /// J66 by taps: the tournament card counts down to the next multi-table tournament and its
+    /// info popup shows the event and its rules; Join seats the guest at a table of the
+    /// tournament, whose panel shows the blinds, the guest's rank and the stacks.
     /// </summary>
-    public class MttTests : EventsTestBase
+    public class MttTests : TournamentsTestBase
     {
         [Fact]
-        public void TournamentLoadsJoinsAndFollowsTheServersStateUpdates()
+        public void CardsInfoShowsTheEventAndJoinSeatsTheGuestAtTheTournament()
         {
-            LogInToLobby();
-            EnableFeatures(MttFeature.Name, PokerTableFeature.Name);
+            TapGuestLogin();
+            WaitForText("Starts in");
+            Tap("MttCard/Info");
+            WaitForText("Half-Hourly Freeroll");
+            Tap("MttInfoPopup(Clone)/Event/Legal");
+            WaitForText("Blinds rise every 5 hands");
+            Tap("MttInfoPopup(Clone)/Close");
+            Assert.True(EngineHost.RunUntil(() => Find("MttInfoPopup(Clone)") == null, 5f), "the info popup stayed");
 
-            MttFeature mtt = RequestFeature<MttFeature>();
-
-            Assert.NotNull(mtt);
-            Assert.Equal(global::GameServer.Web.AjaxService.MttGroupId.ToString(), mtt.tournamentId);
-            Assert.Equal(MttState.CheckingIn, mtt.currentGameState);
-            Assert.True(mtt.IsJoinable());
-            Assert.InRange(mtt.countdownTimeInSeconds, 0, global::GameServer.Web.AjaxService.MttIntervalMinutes * 60);
-            Assert.Equal("Hourly Freeroll", mtt.infoDictionary.GetString("title", null));
-
-            mtt.FindMultiTableTournament();
-            PokerTableFeature table = null;
-            RunFramesUntil(() => (table = CasinoApp.instance.features.GetCached<PokerTableFeature>()) != null
-                && table.tableStateMachine != null);
-            Assert.Equal(ServerInformation.ServerType.Mtt, session.currentServer.serverType);
-            Assert.Equal(TableConfiguration.GameType.Mtt, table.table.config.gameType);
-
-            MttState refreshedTo = MttState.Unknown;
-            mtt.SubscribeToStateRefresh((oldState, newState) => refreshedTo = newState);
-            Push("%xt%mttStateUpdate%" + session.roomId + "%{\"mtt\":{\"s\":\"inProgress\",\"p\":40,\"r\":3,\"a\":5000,\"l\":12000}}%");
-            RunFramesUntil(() => refreshedTo != MttState.Unknown);
-
-            Assert.Equal(MttState.InProgress, refreshedTo);
-            Assert.True(mtt.isInProgress);
-            Assert.Equal(3, mtt.mttModel.currentUserRank);
-            Assert.Equal(40, mtt.mttModel.playersRemaining);
+            Tap("MttCard/Play");
+            WaitForScreen("HoldemScreen");
+            Assert.True(EngineHost.RunUntil(() => IsSeatedAt("mtt"), 10f), "the guest was not seated at the tournament");
+            WaitForText("1/2");
+            Assert.Contains("$100/$200", Labels());
+            Assert.Equal("$1,500", Find("MttPanel/MttChips/Leader").GetComponent<UILabel>().text);
         }
     }
 }

@@ -2,7 +2,10 @@
 // player stands in each shootout (getUserShootoutState -> userShootoutState,
 // getUserShootoutStates -> userShootoutStates) and a skip of rounds paid with gold
 // (buyRoundSkipping), from the shootouts of the AJAX stand-in
-// (AjaxService.ShootoutIds) and the player's rounds (EventsPlayer).
+// (AjaxService.ShootoutIds) and the player's rounds (EventsPlayer); a multi-table tournament's
+// seating and state for a player it seats (seatingArrangementsUpdated, mttStateUpdate).
+using System;
+using System.Linq;
 using System.Text.Json.Nodes;
 using GameServer.Web;
 
@@ -55,6 +58,36 @@ namespace GameServer.Sfx
             AjaxService.EventsOf(player).shootoutRounds[shootoutId] = round;
             client.Send(SfxMessages.XtString("userShootoutState", client.roomId, ShootoutState(player, shootoutId)));
         }
+
+        /// <summary>
+        /// The seats of the multi-table tournament's table (the one the stand-in runs) are
+        /// balanced, shown for MttBalancedMilliseconds, and the tournament is in progress: the
+        /// players left, the player's rank by stack, the average and leading stacks and the next
+        /// big blind with the seconds until it.
+        /// </summary>
+        public void SendMttState(SfxClient client, Room room)
+        {
+            Seat[] seated = room.seats.Where(s => !s.isEmpty).ToArray();
+            Seat own = seated.FirstOrDefault(s => s.zid == client.player.zid);
+            long total = seated.Sum(s => s.stack);
+            client.Send(SfxMessages.XtString("seatingArrangementsUpdated", room.id, MttBalancedMilliseconds));
+            client.Send(SfxMessages.XtString("mttStateUpdate", room.id, new JsonObject
+            {
+                ["mtt"] = new JsonObject
+                {
+                    ["s"] = "inProgress",
+                    ["st"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+                    ["p"] = seated.Length,
+                    ["r"] = own == null ? -1 : 1 + seated.Count(s => s.stack > own.stack),
+                    ["a"] = seated.Length == 0 ? 0 : total / seated.Length,
+                    ["l"] = seated.Length == 0 ? 0 : seated.Max(s => s.stack)
+                },
+                ["tournament"] = new JsonObject { ["n"] = room.bigBlind * 2, ["t"] = MttBlindSeconds }
+            }));
+        }
+
+        public const int MttBalancedMilliseconds = 2500;
+        public const int MttBlindSeconds = 300;
 
         /// <summary>
         /// A state as ShootoutUserState reads it: shootout_id, round (from 1) and playing (seated

@@ -100,6 +100,12 @@ namespace GameServer.Sfx
         public void Joined(SfxClient client)
         {
             client.Send(SfxMessages.XtString("tableState", room.id, TableStateData(client)));
+            if (room.tableType == "mtt" && client.player != null && SeatOf(client.player.zid) == null)
+            {
+                // A multi-table tournament seats its players itself.
+                Sit(client, -1, 0);
+                server.SendMttState(client, room);
+            }
         }
 
         public void Left(SfxClient client)

@@ -395,7 +395,13 @@ namespace GameServer.Web
                     ["startTimestamp"] = start,
                     ["joinableTimestamp"] = start - interval,
                     ["tournamentState"] = "checkingIn",
-                    ["infoPage"] = new JsonObject { ["title"] = "Hourly Freeroll", ["buyIn"] = 0, ["prizePool"] = 100000 }
+                    ["infoPage"] = new JsonObject
+                    {
+                        ["titleTxt"] = "Half-Hourly Freeroll",
+                        ["bodyTxt"] = "Buy in for 2,000 chips. The last players with chips share 100,000 chips.",
+                        ["rulesTxt"] = "Blinds rise every 5 hands. Players are moved to keep the tables full.",
+                        ["prizes"] = new JsonArray(new JsonObject { ["chips"] = 50000 }, new JsonObject { ["chips"] = 30000 }, new JsonObject { ["chips"] = 20000 })
+                    }
                 };
             });
         }
