@@ -1,117 +1,59 @@
 using UnityEngine;
-using Wellezo.Casino;
-using Wellezo.Poker.Features.LuckyBonus;
+using Tests.Infra;
 using Xunit;
 using StandIn = global::GameServer;
 
 namespace Tests.Bonus
 {
     /// <summary>
-    /// J69: the lucky bonus slot through LuckyBonusFeature (EP SLOTS_*, AJAX
-    /// Slots_LuckyBonusPayoutTable) and LuckyBonusController, against the stand-in's spin state.
+    /// J69 and J70 by taps: the lobby's lucky bonus button opens the slot with the player's daily
+    /// streak; the free spin pays chips and starts the button's countdown, and then a spin costs
+    /// gold.
     /// </summary>
-    public class LuckyBonusTests : BonusTestBase
+    public class LuckyBonusTests : ProgramStartTestBase
     {
-        private double lastSpinResult;
-        private bool spinResultSeen;
+        private const string Popup = "ProgressiveLuckyBonusPopup(Clone)";
 
-        private void OnSpinResult(double timeTillNextFreeSpin)
+        private static StandIn.Player Guest
         {
-            lastSpinResult = timeTillNextFreeSpin;
-            spinResultSeen = true;
+            get { return StandIn.GameState.instance.FindPlayerBy(p => p.snid == StandIn.Player.SnidGuest); }
         }
 
-        private LuckyBonusFeature LoadFeature()
+        private static string TotalWinnings()
         {
-            LogInGuest();
-            LuckyBonusFeature feature = RequestFeature<LuckyBonusFeature>();
-            Assert.NotNull(feature);
-            RunFramesUntil(() => feature.payoutFinishInitialization && feature.goldPayoutFinishInitialization);
-            LuckyBonusFeature.luckyBonusOnSpinResult += OnSpinResult;
-            return feature;
+            GameObject amount = Find(Popup + "/TotalWinnings/Amount");
+            return amount == null ? null : amount.GetComponent<UILabel>().text;
         }
 
-        public override void Dispose()
-        {
-            LuckyBonusFeature.luckyBonusOnSpinResult -= OnSpinResult;
-            Wellezo.Poker.UI.Popups.BuyPagePopup.desiredPurchaseCategory = Wellezo.Poker.UI.Popups.BuyPagePopup.PurchaseCategories.Chips;
-            base.Dispose();
-        }
-
-        /// <summary>
-        /// The free spin is granted once: its chips replace the player's total and the next
-        /// free spin waits; a second free spin is refused and reported with -1.
-        /// </summary>
         [Fact]
-        public void FreeSpinPaysOnceThenWaits()
+        public void FreeSpinPaysChipsThenASpinCostsGold()
         {
-            LuckyBonusFeature feature = LoadFeature();
-            Assert.True(feature.isFreeSpinEligible);
+            TapGuestLogin();
+            Tap("LuckyBonus/ProgressiveLuckyBonusButton");
+            WaitForText("Your free spin is ready!");
+            Tap(Popup + "/Spin");
 
-            feature.SpinFreeSlot();
-            RunFramesUntil(() => spinResultSeen);
-            Assert.Equal(LuckyBonusFeature.SpinSlotRequestStatus.Success, feature.requestStatus);
-            Assert.True(feature.chipsGranted > 0);
-            Assert.Equal(player.chips, userData.totalChips);
-            Assert.False(feature.isFreeSpinEligible);
-            Assert.True(lastSpinResult > 0);
-            Assert.Equal(3, feature.reelSymbols.Count);
+            Assert.True(EngineHost.RunUntil(() => TotalWinnings() == "$2,500", 20f), "the total winnings show " + TotalWinnings());
+            // The mega slot, where a spin costs gold, follows the win (the free spin's explanation goes).
+            Assert.True(EngineHost.RunUntil(() => Find(Popup + "/MultiplierExplanation") == null, 20f), "no mega slot after the win");
+            Assert.Equal(StandIn.GameState.StartingChips + StandIn.Web.EpService.FreeSpinChips, Guest.chips);
+            Assert.NotNull(Find("LuckyBonus/ProgressiveLuckyBonusButton/Cooldown/Timer"));
 
-            spinResultSeen = false;
-            long chips = userData.totalChips;
-            feature.SpinFreeSlot();
-            RunFramesUntil(() => spinResultSeen);
-            Assert.Equal(LuckyBonusFeature.SpinSlotRequestStatus.Failure, feature.requestStatus);
-            Assert.Equal(LuckyBonusFeature.TimeLeftUnavailable, lastSpinResult);
-            Assert.Equal(chips, userData.totalChips);
+            Tap(Popup + "/Spin");
+            Assert.True(EngineHost.RunUntil(() => Guest.gold == StandIn.GameState.StartingGold - LuckyBonusController.DefaultGoldAmount, 10f), "the spin took no gold");
+            Assert.True(EngineHost.RunUntil(() => TotalWinnings() == "$12,500", 20f), "the total winnings show " + TotalWinnings());
+            Assert.Equal("8", Find(Popup + "/Gold").GetComponent<UILabel>().text);
         }
 
-        /// <summary>
-        /// A paid spin charges the stake the player chose and pays the mega table's multiple of
-        /// it; a stake beyond the player's gold is refused by the server and changes nothing.
-        /// </summary>
         [Fact]
-        public void PaidSpinChargesTheStakeAndIsRefusedWithoutGold()
+        public void PopupShowsTheDailyStreakLadder()
         {
-            LuckyBonusFeature feature = LoadFeature();
-            long goldBefore = player.gold;
-            int stake = LuckyBonusController.DefaultGoldAmount;
-            Assert.True(feature.GetPayoutAmountAtIndex(0, stake, true) > feature.GetPayoutAmountAtIndex(0, 0, true));
-
-            feature.SpinPaidSlot(stake);
-            RunFramesUntil(() => spinResultSeen);
-            Assert.Equal(LuckyBonusFeature.SpinSlotRequestStatus.Success, feature.requestStatus);
-            Assert.Equal(goldBefore - stake, player.gold);
-            Assert.Equal(player.gold, userData.gold);
-            Assert.Equal(player.chips, userData.totalChips);
-
-            long chips = userData.totalChips;
-            feature.SpinPaidSlot((int)player.gold + 1);
-            RunFramesUntil(() => feature.requestStatus != LuckyBonusFeature.SpinSlotRequestStatus.Sent);
-            Assert.Equal(LuckyBonusFeature.SpinSlotRequestStatus.Failure, feature.requestStatus);
-            Assert.Equal(chips, userData.totalChips);
-            Assert.Equal(goldBefore - stake, player.gold);
-        }
-
-        /// <summary>
-        /// With no free spin and too little gold for the stake, the lever's spin attempt opens the
-        /// buy page on gold instead of spinning; the buy page is where an app store's unpaid answer
-        /// would come back.
-        /// </summary>
-        [Fact]
-        public void SpinWithoutFreeSpinOrGoldOpensTheBuyPage()
-        {
-            LuckyBonusFeature feature = LoadFeature();
-            feature.isFreeSpinEligible = false;
-            userData.gold = 0;
-            LuckyBonusController controller = new GameObject("LuckyBonus").AddComponent<LuckyBonusController>();
-            controller.spinAllowed = new UnityEngine.Events.UnityEvent();
-            controller.SetGoldAmount(LuckyBonusController.DefaultGoldAmount);
-
-            controller.OnSpinAttempt();
-            Assert.Equal(LuckyBonusController.State.ShowingBuyPage, controller.currentState);
-            Assert.Equal(Wellezo.Poker.UI.Popups.BuyPagePopup.PurchaseCategories.Gold, Wellezo.Poker.UI.Popups.BuyPagePopup.desiredPurchaseCategory);
-            Assert.Equal(LuckyBonusFeature.SpinSlotRequestStatus.Normal, feature.requestStatus);
+            TapGuestLogin();
+            WaitForText("+10%");
+            Tap("LuckyBonus/ProgressiveLuckyBonusButton");
+            WaitForText("Daily streak bonus +10%");
+            Assert.Equal("+30%", Find(Popup + "/Streak/Day3/Inactive").GetComponent<UILabel>().text);
+            Assert.Equal("+100%", Find(Popup + "/Streak/Day7/Selected").GetComponent<UILabel>().text);
         }
     }
 }

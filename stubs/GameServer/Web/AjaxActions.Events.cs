@@ -408,11 +408,12 @@ namespace GameServer.Web
 
         /// <summary>
         /// The tournament levers: the shares of a sit and go's prize pool by finishing place,
-        /// first place first.
+        /// first place first; and the lobby's lucky bonus button.
         /// </summary>
         partial void AddEventsLevers(List<string> enables, JsonObject featureLevers)
         {
             featureLevers["UnifiedClient"]["SitNGoPrizeDistribution"] = new JsonArray(0.5, 0.3, 0.2);
+            enables.Add("feature.UnifiedClient.ShowLuckyBonusButtonLever");
         }
 
         /// <summary>

@@ -231,7 +231,8 @@ namespace GameServer.Web
         }
 
         /// <summary>
-        /// A free spin (every few hours) or a paid one (gold): three reel symbols and the chips.
+        /// A free spin (every few hours) or a paid one (gold): three reel symbols (by name, "0" to "5")
+        /// and the chips.
         /// </summary>
         private JsonNode Spin(WebRequest request, bool paid)
         {
@@ -261,7 +262,7 @@ namespace GameServer.Web
             JsonArray combos = new JsonArray();
             for (int i = 0; i < 3; i++)
             {
-                combos.Add(random.Next(0, 6));
+                combos.Add(random.Next(0, 6).ToString(CultureInfo.InvariantCulture));
             }
             Sfx.SfxServer server = Sfx.SfxServer.instance;
             if (server != null)
