@@ -15,6 +15,7 @@ namespace Tests.Events
     public abstract class TournamentsTestBase : ProgramStartTestBase
     {
         private readonly long tournamentStack = StandIn.GameState.instance.tournamentStack;
+        private readonly string[] messagingPopups = StandIn.GameState.instance.messagingPopups.ToArray();
 
         /// <summary>The guest the test logged in, as the stand-in server keeps it.</summary>
         protected static StandIn.Player Guest
@@ -52,6 +53,8 @@ namespace Tests.Events
         public override void Dispose()
         {
             StandIn.GameState.instance.tournamentStack = tournamentStack;
+            StandIn.GameState.instance.messagingPopups.Clear();
+            StandIn.GameState.instance.messagingPopups.AddRange(messagingPopups);
             base.Dispose();
         }
     }

@@ -3,8 +3,10 @@
 // getUserShootoutStates -> userShootoutStates) and a skip of rounds paid with gold
 // (buyRoundSkipping), from the shootouts of the AJAX stand-in
 // (AjaxService.ShootoutIds) and the player's rounds (EventsPlayer); a multi-table tournament's
-// seating and state for a player it seats (seatingArrangementsUpdated, mttStateUpdate).
+// seating and state for a player it seats (seatingArrangementsUpdated, mttStateUpdate); the
+// popups pushed after a login (umtPopup).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using GameServer.Web;
@@ -86,6 +88,53 @@ namespace GameServer.Sfx
             }));
         }
 
+        /// <summary>
+        /// The popups of GameState.messagingPopups the player has not had yet, pushed as umtPopup
+        /// after the login, one every MessagingPopupDelayMilliseconds (the lobby is up by then): the
+        /// generic popups name their feature (whose configuration the AJAX stand-in answers), the
+        /// messaging popup carries its texts and a button to the Sit &amp; Go selector. Each waits
+        /// behind the popup showing.
+        /// </summary>
+        public void SendMessagingPopups(SfxClient client)
+        {
+            Player player = client.player;
+            List<string> popups = GameState.instance.messagingPopups.Where(p => player.messagingPopupsPushed.Add(p)).ToList();
+            for (int i = 0; i < popups.Count; i++)
+            {
+                string prefab = popups[i];
+                After(MessagingPopupDelayMilliseconds * (i + 1), () =>
+                {
+                    JsonObject popup = new JsonObject
+                    {
+                        ["id"] = MessagingPopupIds + GameState.instance.messagingPopups.IndexOf(prefab),
+                        ["triggerId"] = 1,
+                        ["prefabName"] = prefab,
+                        ["hasXOut"] = true,
+                        ["wait"] = "Wait",
+                        ["storePreference"] = "Store"
+                    };
+                    if (prefab == "MessagingPopup")
+                    {
+                        popup["values"] = new JsonObject
+                        {
+                            ["titleTxt"] = "Sit & Go week",
+                            ["bodyTxt"] = "Six players, one table, and the winner takes the pot.",
+                            ["okTxt"] = "Choose a Sit & Go",
+                            ["okAct"] = "goToDestination",
+                            ["okDest"] = "SitNGoTableSelector"
+                        };
+                    }
+                    else
+                    {
+                        popup["payload"] = new JsonObject { ["feature"] = prefab == "PlayerLoveWeekPopup" ? AjaxService.PlayerLoveWeekFeature : AjaxService.WelcomeChipsFeature };
+                    }
+                    client.Send(SfxMessages.XtJson("umtPopup", client.roomId, new JsonObject { ["popup"] = popup }));
+                });
+            }
+        }
+
+        public const int MessagingPopupDelayMilliseconds = 2000;
+        public const int MessagingPopupIds = 40;
         public const int MttBalancedMilliseconds = 2500;
         public const int MttBlindSeconds = 300;
 

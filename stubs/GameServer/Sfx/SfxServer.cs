@@ -306,6 +306,7 @@ namespace GameServer.Sfx
             }
             client.Send(SfxMessages.XtXml("logOK", -1, answer));
             Join(client, GameState.instance.GetRoom(GameState.LobbyRoomId));
+            SendMessagingPopups(client);
         }
 
         private void PublicMessage(SfxClient client, SfxRequest request)

@@ -29,6 +29,8 @@ namespace GameServer.Web
 
         private void RegisterEventActions()
         {
+            RegisterPopupActions();
+
             // LoyaltyFeature: the player's points, the points not yet shown in the lobby and the
             // current tier on every answer; the tiers, benefits, FAQ and ways of earning points
             // when the client asks for all the data (its first fetch).
@@ -408,12 +410,16 @@ namespace GameServer.Web
 
         /// <summary>
         /// The tournament levers: the shares of a sit and go's prize pool by finishing place,
-        /// first place first; and the lobby's lucky bonus button.
+        /// first place first; the lobby's lucky bonus button; the generic popups and the popups
+        /// the game server pushes.
         /// </summary>
         partial void AddEventsLevers(List<string> enables, JsonObject featureLevers)
         {
             featureLevers["UnifiedClient"]["SitNGoPrizeDistribution"] = new JsonArray(0.5, 0.3, 0.2);
             enables.Add("feature.UnifiedClient.ShowLuckyBonusButtonLever");
+            enables.Add("feature.UnifiedClient.GenericPopupInstantFeature");
+            enables.Add("feature.UnifiedClient.PlayerLoveWeekInstantFeature");
+            enables.Add("SmartfoxMessaging");
         }
 
         /// <summary>

@@ -148,8 +148,11 @@ namespace Wellezo.Casino.Platform.SmartFox
 				case FieldType.String:
 					builder.AppendFormat("{0}{1}{0}", urlEncode ? "%22" : "\"", EscapeJsonString(fieldValue));
 				break;
+				case FieldType.Boolean:
+					builder.Append((bool)fieldValue ? "true" : "false");
+				break;
 				default:
-					// Every non-String scalar is appended through its ToString, without quotes.
+					// Every other scalar is appended through its ToString, without quotes.
 					builder.Append(fieldValue);
 					break;
 			}

@@ -1,0 +1,35 @@
+using Xunit;
+using StandIn = global::GameServer;
+
+namespace Tests.Events
+{
+    /// <summary>
+    /// J71 by taps: the popups the game server pushes after a login show one after the other in
+    /// the lobby: the generic popup's Collect grants its chips, Player Love Week's grants the
+    /// day's chips and closes, and the messaging popup's button opens the Sit &amp; Go selector.
+    /// </summary>
+    public class ServerPopupTests : TournamentsTestBase
+    {
+        [Fact]
+        public void PushedPopupsGrantTheirChipsAndLeadToTheirDestination()
+        {
+            StandIn.GameState.instance.messagingPopups.AddRange(new[] { "GenericPopup", "PlayerLoveWeekPopup", "MessagingPopup" });
+            TapGuestLogin();
+
+            WaitInRealTime(() => Labels().Contains("Welcome to the tables!"), 20f, "no generic popup");
+            Tap("GenericPopup(Clone)/Buttons/Button1");
+            WaitInRealTime(() => Guest.chips == StandIn.GameState.StartingChips + StandIn.Web.AjaxService.WelcomeChipsGrant, 10f, "the generic popup granted no chips");
+            Tap("GenericPopup(Clone)/Close");
+
+            WaitInRealTime(() => Labels().Contains("Player Love Week"), 20f, "no Player Love Week popup");
+            Assert.Contains("Day 1: welcome gift", Labels());
+            Tap("PlayerLoveWeekPopup(Clone)/Buttons/Button1");
+            WaitInRealTime(() => Find("PlayerLoveWeekPopup(Clone)") == null, 10f, "Player Love Week stayed");
+            Assert.Equal(StandIn.GameState.StartingChips + StandIn.Web.AjaxService.WelcomeChipsGrant + StandIn.Web.AjaxService.PlayerLoveWeekGrant, Guest.chips);
+
+            WaitInRealTime(() => Labels().Contains("Sit & Go week"), 20f, "no messaging popup");
+            Tap("MessagingPopup(Clone)/Ok");
+            WaitInRealTime(() => Labels().Exists(l => l.StartsWith("Chips: $")), 10f, "the Sit & Go selector did not open");
+        }
+    }
+}
