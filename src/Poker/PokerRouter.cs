@@ -566,7 +566,7 @@ namespace Wellezo.Poker
                     {
                         tableFeature.TearDownTable();
                     }
-                    RequestLobbyAfterLevers();
+                    ScreenManager.instance.RequestScreenAsync(LobbyScreenName);
                     return true;
             }
             return false;
@@ -591,19 +591,6 @@ namespace Wellezo.Poker
                     tableFeature.TearDownTable();
                 }
             }
-            RequestLobbyAfterLevers();
-        }
-
-        /// <summary>
-        /// The lobby reads the user's levers: it comes up once they have loaded (or failed).
-        /// </summary>
-        private void RequestLobbyAfterLevers()
-        {
-            CasinoApp.instance.features.Request<Wellezo.Casino.Config.GetLevers>(levers => RequestLobby(), RequestLobby);
-        }
-
-        private void RequestLobby()
-        {
             if (ScreenManager.instance.GetCurrentScreen() != LobbyScreenName)
             {
                 ScreenManager.instance.RequestScreenAsync(LobbyScreenName);
