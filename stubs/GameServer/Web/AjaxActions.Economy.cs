@@ -1,5 +1,5 @@
-// Stands in for the AJAX actions of chips and bonuses: replacement and first-time grants,
-// the buy page's products and receipt verification (refused: no
+// Stands in for the AJAX actions of chips and bonuses: generic popups and their chip grants,
+// replacement and first-time grants, the buy page's products and receipt verification (refused: no
 // store can confirm a payment), the custom sale, the lucky bonus pay table, the vault, spin-to-win,
 // sweepstakes and the ad network (whose videos never play here, so no grant is validated).
 using System.Text.Json.Nodes;
@@ -29,6 +29,10 @@ namespace GameServer.Web
 
         private void RegisterEconomyActions()
         {
+            On("GenericPopup_GetConfiguration", call => new JsonObject { ["GenericPopupConfiguration"] = new JsonObject() });
+            On("GenericPopup_PopupViewed", call => new JsonObject { ["viewed"] = true });
+            On("GenericPopup_ChipGrant", call => new JsonObject { ["didGrantChips"] = false, ["chipsAdded"] = 0 });
+
             // LuckyBonusReplacementGrant and LobbyFtueGetGrantAmount: grantSuccessful, grantAmount;
             // the welcome grant is given once.
             On("Slots_ClaimReplacementLuckyBonusGrant", call => WelcomeGrantAnswer(call.RequirePlayer()));

@@ -18,6 +18,10 @@ namespace GameServer.Web
         public const long WelcomeChipsGrant = 5000;
         public const long PlayerLoveWeekGrant = 2500;
 
+        /// <summary>
+        /// Registered with the events' actions, after the economy's: these answers replace its
+        /// placeholders for the same actions.
+        /// </summary>
         private void RegisterPopupActions()
         {
             On("GenericPopup_GetConfiguration", call =>

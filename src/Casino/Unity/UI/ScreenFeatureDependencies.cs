@@ -68,8 +68,8 @@ namespace Wellezo.Casino.Unity.UI
 
         public void LoadFeatures()
         {
-            // A view that no editor build compiled names its features only by its FeatureDependency
-            // components.
+            // A view that names its features only by FeatureDependency components (not compiled
+            // by the screen compiler) has them registered here.
             if(allFeaturesPending.Count == 0)
             {
                 RegisterFeatureDependencies();
@@ -181,7 +181,8 @@ namespace Wellezo.Casino.Unity.UI
             {
                 Log.instance.Channel(Channel, "Finished loading feature={0} with success={1} for screen object={2}", request.name, false, screenFeatureDependencies.gameObject.name);
 
-                // An optional failure is only removed; no event is raised for it.
+                // An optional failure is removed, and counts as the last one the screen waited for
+                // when nothing required is pending.
                 screenFeatureDependencies.allFeaturesPending.Remove(request);
 
                 if(screenFeatureDependencies.requiredFeaturesPending.Contains(request))
@@ -192,6 +193,10 @@ namespace Wellezo.Casino.Unity.UI
                     screenFeatureDependencies.allFeaturesPending.Clear();
                     screenFeatureDependencies.requiredFeaturesPending.Clear();
                     screenFeatureDependencies.FeaturesFailedToLoad();
+                }
+                else if(screenFeatureDependencies.IsFinishedLoading())
+                {
+                    screenFeatureDependencies.FeaturesLoaded();
                 }
             }
         }
