@@ -29,6 +29,8 @@ namespace GameServer.Web
 
         private void RegisterEventActions()
         {
+            RegisterPopupActions();
+
             // LoyaltyFeature: the player's points, the points not yet shown in the lobby and the
             // current tier on every answer; the tiers, benefits, FAQ and ways of earning points
             // when the client asks for all the data (its first fetch).
@@ -376,9 +378,29 @@ namespace GameServer.Web
                     ["startTimestamp"] = start,
                     ["joinableTimestamp"] = start - interval,
                     ["tournamentState"] = "checkingIn",
-                    ["infoPage"] = new JsonObject { ["title"] = "Hourly Freeroll", ["buyIn"] = 0, ["prizePool"] = 100000 }
+                    ["infoPage"] = new JsonObject
+                    {
+                        ["titleTxt"] = "Half-Hourly Freeroll",
+                        ["bodyTxt"] = "Buy in for 2,000 chips. The last players with chips share 100,000 chips.",
+                        ["rulesTxt"] = "Blinds rise every 5 hands. Players are moved to keep the tables full.",
+                        ["prizes"] = new JsonArray(new JsonObject { ["chips"] = 50000 }, new JsonObject { ["chips"] = 30000 }, new JsonObject { ["chips"] = 20000 })
+                    }
                 };
             });
+        }
+
+        /// <summary>
+        /// The tournament levers: the shares of a sit and go's prize pool by finishing place,
+        /// first place first; the lobby's lucky bonus button; the generic popups and the popups
+        /// the game server pushes.
+        /// </summary>
+        partial void AddEventsLevers(List<string> enables, JsonObject featureLevers)
+        {
+            featureLevers["UnifiedClient"]["SitNGoPrizeDistribution"] = new JsonArray(0.5, 0.3, 0.2);
+            enables.Add("feature.UnifiedClient.ShowLuckyBonusButtonLever");
+            enables.Add("feature.UnifiedClient.GenericPopupInstantFeature");
+            enables.Add("feature.UnifiedClient.PlayerLoveWeekInstantFeature");
+            enables.Add("SmartfoxMessaging");
         }
 
         /// <summary>
@@ -467,6 +489,14 @@ namespace GameServer.Web
         public static readonly int[] ShootoutIds = { 11, 12 };
         public static readonly long[] ShootoutBuyIns = { 1000, 10000 };
         public static readonly int[] ShootoutSkipGold = { 10, 25 };
+
+        /// <summary>
+        /// The buy-in of the shootout of that id (the first shootout's for an unknown id).
+        /// </summary>
+        public static long ShootoutBuyIn(int shootoutId)
+        {
+            return ShootoutBuyIns[Math.Max(0, Array.IndexOf(ShootoutIds, shootoutId))];
+        }
 
         /// <summary>
         /// The multi-table tournament group the stand-in runs, and how often it starts.
