@@ -62,10 +62,6 @@ namespace GameServer.Web
                 return answer;
             });
 
-            On("GenericPopup_GetConfiguration", call => new JsonObject { ["GenericPopupConfiguration"] = new JsonObject() });
-            On("GenericPopup_PopupViewed", call => new JsonObject { ["viewed"] = true });
-            On("GenericPopup_ChipGrant", call => new JsonObject { ["didGrantChips"] = false, ["chipsAdded"] = 0 });
-
             // LuckyBonusReplacementGrant: grantSuccessful, grantAmount; the welcome grant is given
             // once.
             On("Slots_ClaimReplacementLuckyBonusGrant", call => WelcomeGrantAnswer(call.RequirePlayer()));
