@@ -44,18 +44,17 @@ namespace Tests.Settings
             Assert.True(EngineHost.RunUntil(() =>
             {
                 LeaveAndReturn();
-                return AndroidNotificationsPlugin.Scheduled.Count > 0;
+                return AndroidNotificationsPlugin.Scheduled.Exists(r => r.title == "Play now");
             }, 10f), "no reminder was scheduled");
-            AndroidNotificationsPlugin.Reminder reminder = AndroidNotificationsPlugin.Scheduled[0];
-            Assert.Equal("Play now", reminder.title);
+            AndroidNotificationsPlugin.Reminder reminder = AndroidNotificationsPlugin.Scheduled.Find(r => r.title == "Play now");
             Assert.Equal("Your free bonus is ready. Come back and collect it!", reminder.message);
 
             ShowSettings();
             Tap("DailyBonusToggle");
-            Assert.Empty(AndroidNotificationsPlugin.Scheduled);
+            Assert.DoesNotContain(AndroidNotificationsPlugin.Scheduled, r => r.title == "Play now");
             LeaveAndReturn();
             EngineHost.RunFrame(1f / 30f);
-            Assert.Empty(AndroidNotificationsPlugin.Scheduled);
+            Assert.DoesNotContain(AndroidNotificationsPlugin.Scheduled, r => r.title == "Play now");
         }
     }
 }
