@@ -102,6 +102,13 @@ namespace Wellezo.Poker
         private PokerSession session;
         private SessionSource nextSessionSource = SessionSource.Source_ColdStart;
         private bool hasCreatedSession;
+
+        /// <summary>
+        /// The lobby's objects ask for the features the user's levers switch on as they start, so
+        /// the lobby waits for the levers of the login.
+        /// </summary>
+        private bool leversLoadedAfterLogin;
+        private bool lobbyAwaitsLevers;
         private bool isPermissionRefreshFlow;
         private bool isWaitingForPurchase;
         private Popup reconnectBanner;
@@ -255,6 +262,7 @@ namespace Wellezo.Poker
                 }
             }
 
+            leversLoadedAfterLogin = false;
             CasinoApp.instance.features.Request<Wellezo.Casino.Config.GetLevers>(OnLeversLoaded, OnLeversFailed, true);
 
             SessionSource source = hasCreatedSession ? SessionSource.Source_LogoutLogin : SessionSource.Source_ColdStart;
@@ -268,18 +276,26 @@ namespace Wellezo.Poker
             // The asset bundles the post-login config (switched on by the levers) names load into the cache.
             CasinoApp.instance.features.Request<Wellezo.Casino.Unity.Config.PostAuthAppConfig>(config =>
                 Wellezo.Casino.Unity.Assets.AssetBundleLoaderUnity5.instance.LoadAssetBundles(config.assetPath, config.bundleManifestPath, config.bundleVersionNumber));
-            if (leversLoaded != null)
-            {
-                leversLoaded();
-            }
+            OnLeversDone();
         }
 
         private void OnLeversFailed()
         {
             Singleton<Log>.instance.Warning("PokerRouter: levers failed to load after login, keeping the levers already set");
+            OnLeversDone();
+        }
+
+        private void OnLeversDone()
+        {
+            leversLoadedAfterLogin = true;
             if (leversLoaded != null)
             {
                 leversLoaded();
+            }
+            if (lobbyAwaitsLevers)
+            {
+                lobbyAwaitsLevers = false;
+                ScreenManager.instance.RequestScreenAsync(LobbyScreenName);
             }
         }
 
@@ -566,7 +582,7 @@ namespace Wellezo.Poker
                     {
                         tableFeature.TearDownTable();
                     }
-                    ScreenManager.instance.RequestScreenAsync(LobbyScreenName);
+                    GoToLobbyAfterLevers();
                     return true;
             }
             return false;
@@ -592,6 +608,15 @@ namespace Wellezo.Poker
                 }
             }
             if (ScreenManager.instance.GetCurrentScreen() != LobbyScreenName)
+            {
+                GoToLobbyAfterLevers();
+            }
+        }
+
+        private void GoToLobbyAfterLevers()
+        {
+            lobbyAwaitsLevers = !leversLoadedAfterLogin;
+            if (!lobbyAwaitsLevers)
             {
                 ScreenManager.instance.RequestScreenAsync(LobbyScreenName);
             }

@@ -21,6 +21,7 @@ namespace GameServer
         public int sfxPort { get { return sfx == null ? 0 : sfx.port; } }
         public int zoomPort { get { return zoom == null ? 0 : zoom.port; } }
         public Sfx.SfxServer sfxServer { get { return sfx; } }
+        public Zoom.ZoomServer zoomServer { get { return zoom; } }
 
         /// <summary>
         /// The serverList entry the client's AppConfig needs: every URL on this host's HTTP port.

@@ -279,7 +279,10 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            DestroyRoots(true);
+            // Objects made by OnDestroy messages during the teardown (a singleton asked for again)
+            // go as well.
+            for (int pass = 0; pass < 3; pass++)
+                DestroyRoots(true);
             sceneObjects.Clear();
             behaviours.Clear();
             pendingStart.Clear();

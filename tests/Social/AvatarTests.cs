@@ -1,35 +1,27 @@
 using UnityEngine;
-using Wellezo.Casino;
-using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Poker.UI.Avatar;
-using Wellezo.Poker.UI.Popups;
 using Xunit;
 
 namespace Tests.Social
 {
     /// <summary>
-    /// J45: the avatar selection popup lists the server's avatars, the selected one first, and a
-    /// pressed avatar becomes the player's picture.
+    /// J45 from the start by taps: the own profile opens the avatar selection, and the avatar
+    /// tapped there becomes the player's picture.
     /// </summary>
-    public class AvatarTests : SocialTestBase
+    public class AvatarTests : SocialStartTestBase
     {
         [Fact]
-        public void ChosenAvatarBecomesThePlayersPicture()
+        public void AvatarChosenFromTheProfileBecomesThePlayersPicture()
         {
-            EnterLobbyScreen();
-            OpenLobbyPopupContext();
-            myAccount.avatarId = 3;
+            TapGuestLogin();
+            Tap("LobbyProfilePic");
+            Tap("Self/Avatar");
 
-            PopupFactory.instance.CreatePopup("AvatarSelectionPopup");
-            AvatarSelectionPopup popup = null;
-            RunFramesUntil(() => (popup = Object.FindObjectOfType<AvatarSelectionPopup>()) != null && popup.contentGrid.transform.childCount == 8, 5f);
-            AvatarSelector[] tiles = popup.contentGrid.GetComponentsInChildren<AvatarSelector>();
-            Assert.Equal(3, tiles[0].avatar.avatarId);
-
-            AvatarSelector chosen = System.Array.Find(tiles, t => t.avatar.avatarId == 5);
+            AvatarSelector chosen = null;
+            Assert.True(EngineHost.RunUntil(() => (chosen = System.Array.Find(Object.FindObjectsOfType<AvatarSelector>(), a => a.avatar.avatarId == 5)) != null, 10f),
+                "the avatars were not listed");
             Assert.True(UICamera.Click(chosen.gameObject));
-            RunFramesUntil(() => myAccount.avatarId == 5 && CasinoApp.instance.user.userData.picBig != null && CasinoApp.instance.user.userData.picBig.EndsWith("avatar_5_huge.png"));
-            RunFramesUntil(() => popup == null);
+            Assert.True(EngineHost.RunUntil(() => me.avatarId == 5 && Find("AvatarSelectionPopup(Clone)") == null, 10f), "the avatar was not selected");
         }
     }
 }

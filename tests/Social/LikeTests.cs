@@ -1,35 +1,31 @@
-using System.Collections.Generic;
 using UnityEngine;
-using Wellezo.Casino.Utility;
-using Wellezo.Poker.Unity.Profile;
 using Xunit;
-using StandIn = global::GameServer;
 
 namespace Tests.Social
 {
     /// <summary>
-    /// J42: the like button of another player's profile.
+    /// J42 from the start by taps: a buddy's profile likes them, then offers to unlike instead of
+    /// liking twice, and unlikes them.
     /// </summary>
-    public class LikeTests : SocialTestBase
+    public class LikeTests : SocialStartTestBase
     {
-        /// <summary>
-        /// The button, filled from the profile's snid and uid, likes the player at the server and
-        /// unlikes it again.
-        /// </summary>
         [Fact]
-        public void LikeButtonLikesAndUnlikesThePlayer()
+        public void LikeGivesWayToUnlikeOnTheProfile()
         {
-            EnterLobby();
-            StandIn.Player bob = NewAccount("Bob");
-            LikeButton button = new GameObject("LikeButton").AddComponent<LikeButton>();
-            button.UpdateFromDictionary(new CheckableDictionary(new Dictionary<string, object> { { "snid", bob.snid }, { "uid", bob.uidText } }));
-            string liked = bob.snid + ":" + bob.uidText;
+            TapGuestLogin();
+            OtherPlayer bob = LogInOtherGuest("bob");
+            BecomeBuddies(bob);
+            OpenSocialHub();
+            OpenFriendProfile(bob.name);
+            string liked = bob.account.snid + ":" + bob.uid;
 
-            button.SendLikeRequest();
-            RunFramesUntil(() => myAccount.liked.Contains(liked));
+            Tap("Other/Like");
+            Assert.True(EngineHost.RunUntil(() => me.liked.Contains(liked), 10f), "the like was not sent");
+            Assert.Null(Find("Other/Like"));
 
-            button.SendUnlikeRequest();
-            RunFramesUntil(() => !myAccount.liked.Contains(liked));
+            Tap("Other/Unlike");
+            Assert.True(EngineHost.RunUntil(() => !me.liked.Contains(liked), 10f), "the unlike was not sent");
+            Assert.NotNull(Find("Other/Like"));
         }
     }
 }

@@ -1,14 +1,14 @@
+using UnityEngine;
 using Wellezo.Casino;
-using Wellezo.Casino.Smartfox;
 using Xunit;
-using StandIn = global::GameServer;
 
 namespace Tests.Social
 {
     /// <summary>
-    /// J38: private chat with another player online.
+    /// J38: private chat with another player online, after a start by taps (the chat window's
+    /// views are not part of the social jobs, so the feature is called as before).
     /// </summary>
-    public class PrivateChatTests : SocialTestBase
+    public class PrivateChatTests : SocialStartTestBase
     {
         /// <summary>
         /// A sent line is confirmed with the server's message id, and the receiver is told of its
@@ -17,24 +17,22 @@ namespace Tests.Social
         [Fact]
         public void SentMessageIsConfirmedAndCountedUnreadForTheReceiver()
         {
-            EnterLobby();
-            StandIn.Player bob = NewAccount("Bob");
-            Heard bobHeard = new Heard();
-            SmartfoxSession bobSession = Online(bob, bobHeard);
+            TapGuestLogin();
+            OtherPlayer bob = LogInOtherGuest("bob");
             Wellezo.Casino.PrivateChat.PrivateChat chat = null;
             bool failed = false;
             CasinoApp.instance.features.Request<Wellezo.Casino.PrivateChat.PrivateChat>(f => chat = f, () => failed = true);
-            RunFramesUntil(() => chat != null || failed);
+            Assert.True(EngineHost.RunUntil(() => chat != null || failed, 10f));
             Assert.NotNull(chat);
 
             int sentId = -1;
             int serverId = -1;
-            int clientId = chat.SendPrivateChat(bob.uid, "hello Bob", (c, m) => { sentId = c; serverId = m; }, c => failed = true);
-            RunFramesUntil(() => sentId != -1 || failed);
+            int clientId = chat.SendPrivateChat(bob.account.uid, "hello Bob", (c, m) => { sentId = c; serverId = m; }, c => failed = true);
+            Assert.True(EngineHost.RunUntil(() => sentId != -1 || failed, 10f));
             Assert.False(failed);
             Assert.Equal(clientId, sentId);
             Assert.True(serverId > 0);
-            RunFramesUntil(() => bobHeard.Has("unreadMessagesCount"));
+            Assert.True(EngineHost.RunUntil(() => bob.heard.Contains("unreadMessagesCount"), 10f), "the receiver was not told");
         }
     }
 }

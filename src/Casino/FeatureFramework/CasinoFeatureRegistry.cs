@@ -613,6 +613,7 @@ namespace Wellezo.Casino.FeatureFramework
                 {
                     return failureCallback();
                 }
+                return default(TResult);
             }
 
             return callback(feature);

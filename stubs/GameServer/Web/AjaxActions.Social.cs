@@ -1,5 +1,6 @@
 // Stands in for the AJAX actions of friends and profiles: the friend list (poker buddies), buddy
 // requests, likes, referrals and avatars.
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -34,6 +35,15 @@ namespace GameServer.Web
             "feature.UnifiedClient.Referrals",
             "feature.UnifiedClient.IncentivizedInvites"
         };
+
+        /// <summary>
+        /// The social hub's buddy requests pane and the friend pictures that open a profile.
+        /// </summary>
+        partial void AddSocialLevers(List<string> enables, JsonObject featureLevers)
+        {
+            enables.Add("feature.UnifiedClient.ShowBuddyRequestsPane");
+            enables.Add("feature.UnifiedClient.useRedesignedHalfscreenPopup");
+        }
 
         private void RegisterSocialActions()
         {
@@ -169,7 +179,7 @@ namespace GameServer.Web
                     ["profile_pic"] = profile.pictureUrl,
                     ["likes"] = LikesOf(likedKey).ToString(CultureInfo.InvariantCulture),
                     ["liked"] = player.liked.Contains(likedKey),
-                    ["buddy"] = player.buddies.Contains(profile.zid)
+                    ["profileTypeBuddy"] = player.buddies.Contains(profile.zid)
                 };
             });
             On("UserProfile_GetDynamic", call =>
@@ -194,9 +204,9 @@ namespace GameServer.Web
             On("GetAbuseCategory", call => new JsonObject
             {
                 ["categories"] = new JsonArray(
-                    new JsonObject { ["code"] = 1, ["name"] = "reportAbuse.category.chat" },
-                    new JsonObject { ["code"] = 2, ["name"] = "reportAbuse.category.name" },
-                    new JsonObject { ["code"] = 3, ["name"] = "reportAbuse.category.cheating" })
+                    new JsonObject { ["code"] = 1, ["name"] = "Offensive chat" },
+                    new JsonObject { ["code"] = 2, ["name"] = "Offensive name" },
+                    new JsonObject { ["code"] = 3, ["name"] = "Cheating" })
             });
             On("ReportAbuse", call =>
             {
@@ -245,7 +255,7 @@ namespace GameServer.Web
                 Player owner = code.StartsWith("R") ? GameState.instance.FindPlayerBy(p => "R" + p.uidText == code) : null;
                 if (owner == null || owner == player)
                 {
-                    return new JsonObject { ["s"] = false, ["ra"] = 0, ["m"] = "referrals.invalidCode", ["st"] = "invalid" };
+                    return new JsonObject { ["s"] = false, ["ra"] = 0, ["m"] = "That code can't be redeemed.", ["st"] = "invalid" };
                 }
                 const long reward = 10000;
                 player.chips += reward;

@@ -118,7 +118,7 @@ namespace GameServer.Web
             {
                 server.SendPoints(player);
             }
-            return new JsonObject { ["chips"] = gift.amount, ["event_id"] = Text(gift.id), ["message"] = "chipGifts.defaultChipGiftMessage" };
+            return new JsonObject { ["chips"] = gift.amount, ["event_id"] = Text(gift.id), ["message"] = "Gift collected" };
         }
 
         private JsonNode ChipGiftAccept(WebRequest request)

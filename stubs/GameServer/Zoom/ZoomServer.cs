@@ -2,7 +2,8 @@
 // text messages "<protocolVersion> <command> key:value ...". It takes connect (the player, its
 // hash from Zoom_GetConnectionInfo and its friend list), update (the player's server, room and
 // stakes) and ping, and pushes "1 update <snuid> <serverId> <roomId> <stakes>" to every connected
-// player who lists the changed player as a friend (serverId -1 when offline).
+// player who lists the changed player as a friend (serverId -1 when offline); a player with no
+// presence client of its own is reported from the game server's moves to its friends and buddies.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -40,6 +41,17 @@ namespace GameServer.Zoom
         private bool disposed;
 
         public int port { get; private set; }
+
+        /// <summary>
+        /// Whether the player's presence client has connected (sent its connect).
+        /// </summary>
+        public bool IsConnected(string zid)
+        {
+            lock (GameState.instance.sync)
+            {
+                return clients.Any(c => c.player != null && c.player.zid == zid);
+            }
+        }
 
         /// <summary>
         /// The hash the presence server expects of the player (Zoom_GetConnectionInfo hands it out).
@@ -210,6 +222,28 @@ namespace GameServer.Zoom
         }
 
         /// <summary>
+        /// A player with no presence client of its own was moved by the game server: the presence
+        /// clients of its friends and game-server buddies hear where it is now, with the table's
+        /// blinds as stakes.
+        /// </summary>
+        private void GameServerMoved(Player moved)
+        {
+            if (clients.Any(c => c.player == moved))
+            {
+                return;
+            }
+            Room room = moved.roomId >= 0 ? GameState.instance.GetRoom(moved.roomId) : null;
+            string stakes = room == null || room.isLobby ? "-" : room.smallBlind.ToString(CultureInfo.InvariantCulture) + "/" + room.bigBlind.ToString(CultureInfo.InvariantCulture);
+            foreach (ZoomClient other in clients)
+            {
+                if (other.player != null && (other.player.buddies.Contains(moved.zid) || other.friends.Contains(moved.zid) || other.friends.Contains(moved.uidText)))
+                {
+                    Send(other, UpdateLine(moved.zid, room == null ? Offline : moved.serverId, room == null ? Offline : moved.roomId, stakes));
+                }
+            }
+        }
+
+        /// <summary>
         /// The changed client's presence goes to everyone listing it as a friend.
         /// </summary>
         private void Broadcast(ZoomClient changed)
@@ -248,7 +282,8 @@ namespace GameServer.Zoom
 
         /// <summary>
         /// The game server moved the player (joined a room, went offline): its presence subscribers
-        /// hear of it. Zoom clients hear it from the client's own update.
+        /// hear of it, and so do the Zoom clients of its friends when it has no Zoom client of its own
+        /// (one that has hears it from its own update).
         /// </summary>
         public static void PresenceChanged(Player player)
         {
@@ -256,6 +291,10 @@ namespace GameServer.Zoom
             if (sfx != null)
             {
                 sfx.PresenceChangedForSubscribers(player);
+            }
+            if (running != null)
+            {
+                running.GameServerMoved(player);
             }
         }
 

@@ -51,18 +51,20 @@ namespace Wellezo.Poker.Features.FriendPresence
         private ICancelable zoomRequest = EmptyCancelable.Instance;
 
         /// <summary>
-        /// Ready once the friend list has loaded; Zoom is listened to as soon as it connects.
+        /// Ready once the friend list has loaded; Zoom, whose connection names the friends, is
+        /// requested then and listened to as soon as it connects.
         /// </summary>
         protected override void Init()
         {
             CheckableDictionary config = CasinoApp.instance.levers.Get<CheckableDictionary>(ConfigLever, null);
             presenceData = config == null ? new FriendPresenceData() : new FriendPresenceData(config);
 
-            zoomRequest = CasinoApp.instance.features.Request<PokerZoomFeature>(OnZoomFeatureLoaded,
-                () => Log.instance.Warning("FriendPresenceFeature: Zoom is not available, friends will show offline"));
-            friendListRequest = CasinoApp.instance.features.Request<FriendListFeature>(
-                friendList => FinishInitialization(true),
-                () => FinishInitialization(false));
+            friendListRequest = CasinoApp.instance.features.Request<FriendListFeature>(friendList =>
+            {
+                zoomRequest = CasinoApp.instance.features.Request<PokerZoomFeature>(OnZoomFeatureLoaded,
+                    () => Log.instance.Warning("FriendPresenceFeature: Zoom is not available, friends will show offline"));
+                FinishInitialization(true);
+            }, () => FinishInitialization(false));
         }
 
         protected override void Dispose(bool disposing)

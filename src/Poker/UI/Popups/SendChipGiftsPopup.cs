@@ -100,8 +100,8 @@ namespace Wellezo.Poker.UI.Popups
                 }
             }
 
-            dataSource.Init(users);
             dataSource.AddPreSelection(zids);
+            dataSource.Init(users);
         }
 
         private void OnUsersSelected(HashSet<string> zids)

@@ -31,6 +31,14 @@ namespace Wellezo.Poker.UI.Profile
 
         private ReportAbuseAjaxRequest pendingRequest;
 
+        /// <summary>
+        /// The abuse category this button reports under.
+        /// </summary>
+        public int category
+        {
+            get { return categoryCode; }
+        }
+
         private void OnDestroy()
         {
             if (pendingRequest != null)

@@ -176,6 +176,8 @@ namespace Wellezo.Poker.Unity.FriendPresence
 		private void OnFriendListFeatureLoaded(FriendListFeature friendList)
 		{
 			friendList.FriendListUpdated += OnFriendListUpdated;
+			// A list that loaded (or was refreshed) before this subscription is shown as well.
+			NotifyShouldRefresh(true);
 		}
 
 		private void OnMutedUsersLoaded(MutedUsers mutedUsers)
