@@ -1,8 +1,10 @@
 // Stand-in for the Facebook SDK for Unity (static FB API with FB.AppEvents). A plain sign-in
 // service: Init succeeds; Login signs in the user named by the environment variables
 // FB_TEST_USER_ID and FB_TEST_ACCESS_TOKEN (or by a test's call to SetTestUser) and otherwise
-// answers as a user who cancelled; API, AppRequest and Feed answer with an error result unless a
-// test set the answer with SetTestAnswer. Nothing is sent anywhere.
+// answers as a user who cancelled. For the signed-in user, /me/invitable_friends lists the friends
+// FB_TEST_INVITABLE_FRIENDS names ("id:First name,..."; none when unset) and AppRequest answers as
+// the request sent to the recipients it names; otherwise API, AppRequest and Feed answer with an
+// error result unless a test set the answer with SetTestAnswer. Nothing is sent anywhere.
 using System;
 using System.Collections.Generic;
 using Facebook;
@@ -14,6 +16,7 @@ public static class FB
     private static string testUserId = Environment.GetEnvironmentVariable("FB_TEST_USER_ID");
     private static string testAccessToken = Environment.GetEnvironmentVariable("FB_TEST_ACCESS_TOKEN");
     private static string testAnswer;
+    private static string invitableFriends = Environment.GetEnvironmentVariable("FB_TEST_INVITABLE_FRIENDS");
 
     public static bool IsInitialized { get; private set; }
 
@@ -93,12 +96,28 @@ public static class FB
 
     public static void API(string query, HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData)
     {
+        if (query == "/me/invitable_friends" && IsLoggedIn && testAnswer == null && callback != null)
+        {
+            List<string> friends = new List<string>();
+            foreach (string friend in (invitableFriends ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] idAndName = friend.Split(new[] { ':' }, 2);
+                friends.Add("{\"id\":\"" + idAndName[0].Trim() + "\",\"first_name\":\"" + (idAndName.Length > 1 ? idAndName[1].Trim() : string.Empty) + "\"}");
+            }
+            callback(new FBResult("{\"data\":[" + string.Join(",", friends) + "]}"));
+            return;
+        }
         Answer(callback);
     }
 
     public static void AppRequest(string message, string[] to, List<object> filters, string[] excludeIds, int? maxRecipients,
         string data, string title, FacebookDelegate callback)
     {
+        if (IsLoggedIn && testAnswer == null && to != null && to.Length > 0 && callback != null)
+        {
+            callback(new FBResult("{\"request\":\"1\",\"to\":[\"" + string.Join("\",\"", to) + "\"]}"));
+            return;
+        }
         Answer(callback);
     }
 

@@ -1,5 +1,5 @@
 // Stands in for the AJAX actions of friends and profiles: the friend list (poker buddies), buddy
-// requests, likes, referrals and avatars.
+// requests, likes, recent players, abuse reports, referrals, incentivized invites and avatars.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -157,6 +157,40 @@ namespace GameServer.Web
                 return new JsonObject { ["liked"] = false, ["snid"] = call.GetString("sn"), ["uid"] = call.GetString("uid") };
             });
 
+            // RecentPlayerListFeature: the players the player liked, and those who sat at the last
+            // table the player joined, each {sn, uid, first_name, last_name, profile_pic}.
+            On("UserProfile_GetRecentlyLiked", call =>
+            {
+                Player player = call.RequirePlayer();
+                JsonArray liked = new JsonArray();
+                foreach (string key in player.liked)
+                {
+                    int colon = key.IndexOf(':');
+                    Player other = colon < 0 ? null : FindBySnUid(key.Substring(0, colon), key.Substring(colon + 1));
+                    if (other != null)
+                    {
+                        liked.Add(RecentPlayer(other));
+                    }
+                }
+                return new JsonObject { ["players"] = liked };
+            });
+            On("UserProfile_GetRecentlyPlayed", call =>
+            {
+                Player player = call.RequirePlayer();
+                JsonArray played = new JsonArray();
+                lock (GameState.instance.sync)
+                {
+                    foreach (Player other in GameState.instance.playersByZid.Values)
+                    {
+                        if (other != player && player.lastTableRoomId >= 0 && other.lastTableRoomId == player.lastTableRoomId)
+                        {
+                            played.Add(RecentPlayer(other));
+                        }
+                    }
+                }
+                return new JsonObject { ["players"] = played };
+            });
+
             // UserProfile: the lasting part of a profile (who, picture, likes) and its changing
             // part (level, xp, chips, online), merged into the profile popup's data binding, whose
             // labels read the figures as text.
@@ -262,6 +296,40 @@ namespace GameServer.Web
                 return new JsonObject { ["s"] = true, ["ra"] = reward, ["m"] = string.Empty, ["st"] = "claimed" };
             });
 
+            // IncentivizedInvites: the bounty paid for each invited Facebook friend who joins, whether
+            // the invite list starts all selected, and the rewards waiting {id, firstName,
+            // pictureUrl}: invited friends who have since logged in with Facebook (the stand-in
+            // knows a Facebook user by the access token the login brings).
+            On("IncentivizedInvites_Get", call =>
+            {
+                JsonArray rewards = new JsonArray();
+                foreach (Player joined in InviteesJoined(call.RequirePlayer()))
+                {
+                    rewards.Add(new JsonObject { ["id"] = joined.accessToken, ["firstName"] = joined.firstName, ["pictureUrl"] = joined.pictureUrl });
+                }
+                return new JsonObject { ["bounty"] = InviteBounty, ["selectAll"] = true, ["rewards"] = rewards };
+            });
+            On("IncentivizedInvites_SendInvites", call =>
+            {
+                Player player = call.RequirePlayer();
+                List<string> ids = Ids(call);
+                player.invitedFacebookIds.UnionWith(ids);
+                return new JsonObject { ["sent"] = ids.Count };
+            });
+            On("IncentivizedInvites_ClaimRewards", call =>
+            {
+                Player player = call.RequirePlayer();
+                List<string> ids = Ids(call);
+                foreach (Player joined in InviteesJoined(player))
+                {
+                    if (ids.Contains(joined.accessToken) && player.claimedInviteRewards.Add(joined.accessToken))
+                    {
+                        player.chips += InviteBounty;
+                    }
+                }
+                return new JsonObject { ["totalChips"] = player.chips };
+            });
+
             // AvatarsListFeature: allavatars [{avatarid (text), name, displayorder, highlight,
             // img_huge, img_big, img_small, selected}]; a guest has no Facebook picture.
             On("Profile_GetAvatarList", call =>
@@ -299,6 +367,35 @@ namespace GameServer.Web
         }
 
         private const int AvatarCount = 8;
+        private const long InviteBounty = 5000;
+
+        private static List<string> Ids(AjaxCall call)
+        {
+            JsonArray ids = call.requestData["ids"] as JsonArray;
+            return ids == null ? new List<string>() : ids.Where(id => id != null).Select(id => id.ToString()).ToList();
+        }
+
+        private static List<Player> InviteesJoined(Player player)
+        {
+            lock (GameState.instance.sync)
+            {
+                return GameState.instance.playersByZid.Values
+                    .Where(p => p.snid == Player.SnidFacebook && p.accessToken != null && player.invitedFacebookIds.Contains(p.accessToken) && !player.claimedInviteRewards.Contains(p.accessToken))
+                    .ToList();
+            }
+        }
+
+        private static JsonObject RecentPlayer(Player other)
+        {
+            return new JsonObject
+            {
+                ["sn"] = other.snid,
+                ["uid"] = other.uidText,
+                ["first_name"] = other.firstName,
+                ["last_name"] = other.lastName,
+                ["profile_pic"] = other.pictureUrl
+            };
+        }
 
         private static int LikesOf(string likedKey)
         {
