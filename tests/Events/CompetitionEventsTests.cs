@@ -1,47 +1,97 @@
-using Wellezo.Poker.Features.CompetitionEvents;
-using Wellezo.Poker.Features.CompetitionEvents.DataSources;
+using System.Reflection;
+using UnityEngine;
+using Wellezo.Casino;
+using Wellezo.Casino.Auth;
+using Wellezo.Casino.Config;
+using Wellezo.Casino.Smartfox;
+using Wellezo.Casino.Tracking;
+using Wellezo.Casino.Tracking.ZTrack;
+using Wellezo.Casino.Unity;
+using Wellezo.Casino.Unity.UI;
+using Wellezo.Casino.Unity.UI.Popups;
+using Wellezo.Metrics.UserAcquisition;
+using Wellezo.Poker;
 using Xunit;
 using StandIn = global::GameServer;
 
 namespace Tests.Events
 {
     /// <summary>
-    /// J67: the event popup's leaderboard request ranks the event's players by mastery points,
-    /// marks the player's own row and pads the board to nine rows.
+    /// J67 by taps: once the guest has played a hand at a Hold'em table, the next start's lobby
+    /// shows the competition event's card; its popup shows the guest's mastery and the top
+    /// players, the leaderboard ranks the event's players, the rules come from the server, and
+    /// Play seats the guest at the event's heads-up Sit &amp; Go.
     /// </summary>
-    public class CompetitionEventsTests : EventsTestBase
+    public class CompetitionEventsTests : TournamentsTestBase
     {
-        private const int EventId = 42;
+        private const string Popup = "CompetitionEventsMainPopup(Clone)/";
 
         [Fact]
-        public void LeaderboardRanksTheEventsPlayersAndFindsThePlayer()
+        public void AfterAHandAtHoldemTheEventShowsMasteryLeaderboardRulesAndSeatsTheGuestAtItsDuel()
         {
-            LogInToLobby();
-            StandIn.Player alice, bob;
+            TapGuestLogin();
+            WaitForText("$50/$100");
+            Assert.DoesNotContain("Duel Masters", Labels());
+            Tap("HoldemCard/Play");
+            WaitInRealTime(() => Labels().Contains("Call $50 or raise") || Labels().Contains("Check or bet"), 20f, "no turn at the Hold'em table");
+            Tap("FoldButton");
+            WaitInRealTime(() => Guest.ftueSeen.ContainsKey("holdemCard"), 10f, "the hand did not end");
+            Tap("TableBackButton");
+            Tap("00_RTLMenuButton");
+            WaitForScreen("LobbyScreen");
+
+            // This week's mastery points, as the server keeps them: Alice's and the guest's.
             lock (StandIn.GameState.instance.sync)
             {
-                alice = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, "Alice");
-                bob = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, "Bob");
+                StandIn.Web.AjaxService.EventsOf(StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, "Alice")).competitionPoints[StandIn.Web.AjaxService.CompetitionEventId] = 450;
+                StandIn.Web.AjaxService.EventsOf(Guest).competitionPoints[StandIn.Web.AjaxService.CompetitionEventId] = 230;
             }
-            StandIn.Web.AjaxService.EventsOf(alice).competitionPoints[EventId] = 450;
-            StandIn.Web.AjaxService.EventsOf(bob).competitionPoints[EventId + 1] = 900;
-            StandIn.Web.AjaxService.EventsOf(player).competitionPoints[EventId] = 120;
+            Restart();
+            Tap("LobbyFtuePopup(Clone)/Content/CloseButton");
+            Tap("CompetitionEventsCard/Content/Play");
+            WaitForText("30 of 100 points to level 3");
+            Assert.Equal("Alice", Find(Popup + "Event/Leaders/First/Name").GetComponent<UILabel>().text);
 
-            CompetitionEventsLeaderboardDataSource board = null;
-            bool failed = false;
-            new CompetitionEventsLeaderboardAjaxHandler(EventId).SendRequest(b => board = b, () => failed = true);
-            RunFramesUntil(() => board != null || failed);
+            Tap(Popup + "Event/LeaderboardButton");
+            WaitFor("CompetitionEventsLeaderboardPopup(Clone)/Close");
+            Assert.Equal("#2", Find("CompetitionEventsLeaderboardPopup(Clone)/Me/Rank").GetComponent<UILabel>().text);
+            Assert.Equal("Level 4", Find("CompetitionEventsLeaderboardPopup(Clone)/Leaders/First/Level").GetComponent<UILabel>().text);
+            Tap("CompetitionEventsLeaderboardPopup(Clone)/Close");
 
-            Assert.False(failed);
-            Assert.Equal(2, board.leaderboardDataCount);
-            Assert.Equal(2, board.myRank);
-            Assert.Equal(3, board.topLeaders.Count);
-            Assert.Equal("Alice", board.topLeaders[0].GetString("n", null));
-            Assert.Equal(5, board.topLeaders[0].GetInt("lvl", 0));
-            Assert.Equal(2, board.topLeaders[1].GetInt("lvl", 0));
-            Assert.False(board.topLeaders[2].Contains("n"));
-            Assert.Equal(6, board.leaders.Count);
-            Assert.Equal(9, board.leaders[5].GetInt("r", 0));
+            Tap(Popup + "Event/RulesButton");
+            WaitForText("Each duel is a Sit & Go of 2 players");
+            Tap(Popup + "Rules/Back");
+            Tap("001_CompetitionEventsMainTableCell/Play");
+
+            WaitForScreen("HoldemScreen");
+            Assert.True(EngineHost.RunUntil(() => IsSeatedAt("sitngo"), 10f), "the guest was not seated at the event's Sit & Go");
+            Assert.Equal(StandIn.Web.AjaxService.CompetitionEventPlayers, StandIn.GameState.instance.GetRoom(Guest.roomId).maxPlayers);
+        }
+
+        /// <summary>
+        /// The player quits the app and starts it again on the same device (its data stays): the
+        /// guest is logged in again, up to the lobby.
+        /// </summary>
+        private void Restart()
+        {
+            Application.Quit();
+            EngineHost.RunFrame(1f / 30f);
+            PlayerPrefs.Save();
+            Tracker.TearDown();
+            SmartfoxConnectionManager.instance.activeSession = null;
+            CasinoApp.instance.features.ClearAllCached();
+            EngineHost.Reset();
+            typeof(CasinoApp).GetField("internalInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            UserData.anonymousId = null;
+            Singleton<PokerRouter>.Release();
+            Singleton<EmulatorTracking>.Release();
+            Singleton<ZTrackPhpWrapper>.Release();
+            Singleton<PopupFactory>.Release();
+            Singleton<PopupManager>.Release();
+            ServerConfig.activeServer = AppConfig.instance.serverList.servers[0];
+            global::Player.Program.Start(web.Port);
+            Assert.True(EngineHost.RunUntil(() => BehaviorSingleton<ScreenManager>.IsInstanceValid() && ScreenManager.instance.GetCurrentScreen() == "LobbyScreen"
+                && !ScreenManager.instance.isScreenLoading, 20f), "the guest was not taken back to the lobby");
         }
     }
 }

@@ -798,6 +798,7 @@ namespace GameServer.Sfx
             {
                 Player player = GameState.instance.FindPlayer(room.seats[seat].zid);
                 SfxClient client = player == null ? null : server.FindClient(player);
+                Web.AjaxService.HandPlayed(player, room);
                 if (client != null)
                 {
                     player.xp += XpPerHand;

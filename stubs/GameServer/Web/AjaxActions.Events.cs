@@ -223,44 +223,6 @@ namespace GameServer.Web
                 return new JsonObject { ["h"] = history };
             });
 
-            // Competition event leaderboard (eid): the players with points in the event, most
-            // first, each with name, picture, mastery level (one per CompetitionPointsPerLevel
-            // points), progress to the next level and whether it is the caller (im); ec 0.
-            On("CompetitionEvents_V2_Get_Leaderboard", call =>
-            {
-                Player caller = call.RequirePlayer();
-                int eventId = (int)call.GetLong("eid", -1);
-                List<KeyValuePair<Player, long>> ranked = new List<KeyValuePair<Player, long>>();
-                lock (GameState.instance.sync)
-                {
-                    foreach (Player other in GameState.instance.playersByZid.Values)
-                    {
-                        long points;
-                        if (EventsOf(other).competitionPoints.TryGetValue(eventId, out points))
-                        {
-                            ranked.Add(new KeyValuePair<Player, long>(other, points));
-                        }
-                    }
-                }
-                ranked.Sort((a, b) => b.Value.CompareTo(a.Value));
-                JsonArray board = new JsonArray();
-                foreach (KeyValuePair<Player, long> entry in ranked)
-                {
-                    long progress = entry.Value % CompetitionPointsPerLevel;
-                    board.Add(new JsonObject
-                    {
-                        ["n"] = entry.Key.firstName,
-                        ["u"] = string.Empty,
-                        ["lvl"] = entry.Value / CompetitionPointsPerLevel + 1,
-                        ["pr"] = progress,
-                        ["prm"] = CompetitionPointsPerLevel,
-                        ["tnl"] = progress + "/" + CompetitionPointsPerLevel,
-                        ["im"] = entry.Key == caller
-                    });
-                }
-                return new JsonObject { ["ec"] = 0, ["lb"] = board };
-            });
-
             // LeaguesV2Feature: the tiers, the player's options, this week's bucket (the opted-in
             // players of the player's tier by score) and the friends board (the player and the
             // buddies by score); an opted-out player is on neither board.
@@ -392,7 +354,7 @@ namespace GameServer.Web
         /// <summary>
         /// The tournament levers: the shares of a sit and go's prize pool by finishing place,
         /// first place first; the lobby's lucky bonus button; the generic popups and the popups
-        /// the game server pushes.
+        /// the game server pushes; the competition events' progress data.
         /// </summary>
         partial void AddEventsLevers(List<string> enables, JsonObject featureLevers)
         {
@@ -401,6 +363,7 @@ namespace GameServer.Web
             enables.Add("feature.UnifiedClient.GenericPopupInstantFeature");
             enables.Add("feature.UnifiedClient.PlayerLoveWeekInstantFeature");
             enables.Add("SmartfoxMessaging");
+            enables.Add("CompetitionEvents_Helpers_ProgressData");
         }
 
         /// <summary>

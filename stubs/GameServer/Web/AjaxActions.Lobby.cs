@@ -10,7 +10,7 @@ namespace GameServer.Web
         /// <summary>
         /// The lobby cards, by prefab name, in the order shown.
         /// </summary>
-        public static readonly string[] LobbyCards = { "HoldemCard", "UberModeCard", "JumpCard", "SitngoCard", "ShootoutCard", "MttCard", "CasinoSlotsCard" };
+        public static readonly string[] LobbyCards = { "HoldemCard", "UberModeCard", "JumpCard", "SitngoCard", "ShootoutCard", "MttCard", "CasinoSlotsCard", "CompetitionEventsCard" };
 
         /// <summary>
         /// On, the table selector opens as HoldemTableSelectorPopup (off: the older popup, which

@@ -78,6 +78,7 @@ namespace GameServer.Web
             RegisterSocialActions();
             RegisterEconomyActions();
             RegisterEventActions();
+            RegisterCompetitionEventActions();
             RegisterLoyaltyActions();
             RegisterBonusActions();
             RegisterTablePlayActions();

@@ -74,6 +74,7 @@ namespace GameServer.Web
                 sitngo.Add(new JsonObject { ["size"] = 6, ["buyIn"] = buyIn, ["fee"] = buyIn / 10, ["smBlind"] = 10, ["bgBlind"] = 20 });
                 shootout.Add(new JsonObject { ["size"] = 6, ["buyIn"] = buyIn, ["fee"] = buyIn / 10, ["smBlind"] = 10, ["bgBlind"] = 20 });
             }
+            sitngo.Add(new JsonObject { ["size"] = AjaxService.CompetitionEventPlayers, ["buyIn"] = AjaxService.CompetitionEventBuyIn, ["fee"] = 0, ["smBlind"] = AjaxService.CompetitionEventSmallBlind, ["bgBlind"] = AjaxService.CompetitionEventBigBlind });
             return new JsonObject { ["holdem"] = holdem, ["normal"] = holdem.DeepClone(), ["jump"] = jump, ["unifiedJump"] = jump.DeepClone(), ["sitngo"] = sitngo, ["shootout"] = shootout };
         }
 

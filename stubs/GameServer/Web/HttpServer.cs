@@ -1,7 +1,7 @@
 // Stands in for the game's web servers: one HTTP listener on 127.0.0.1 serving the AJAX actions
 // (<ajaxPath>/<Action>.php), the EP commands (<baseUrl>/ep.php?cmd=...), the tracking endpoint
 // (<baseUrl>/ztrack.php), the API service (<apiUrl>, answering GETs with a REQUEST-ID header) and
-// the image folder (<imagePath>, with nothing in it).
+// the image folder (<imagePath>, with the pictures of AjaxService.Images).
 using System;
 using System.Collections.Specialized;
 using System.IO;
@@ -143,6 +143,10 @@ namespace GameServer.Web
                     response.AddHeader("REQUEST-ID", GameState.RandomToken(8));
                     WriteJson(response, request.method == "GET" ? new JsonObject { ["status"] = "ok" } : tracking.AnswerApi(request));
                 }
+                else if (path.StartsWith(ImageFolder, StringComparison.Ordinal) && AjaxService.Images.ContainsKey(path.Substring(ImageFolder.Length)))
+                {
+                    WriteBytes(response, "image/png", AjaxService.Images[path.Substring(ImageFolder.Length)]);
+                }
                 else
                 {
                     if (!path.StartsWith(ImageFolder, StringComparison.Ordinal))
@@ -190,6 +194,14 @@ namespace GameServer.Web
         {
             response.ContentType = "application/json";
             WriteText(response, json == null ? "null" : json.ToJsonString());
+        }
+
+        private static void WriteBytes(HttpListenerResponse response, string contentType, byte[] bytes)
+        {
+            response.ContentType = contentType;
+            response.ContentLength64 = bytes.Length;
+            response.OutputStream.Write(bytes, 0, bytes.Length);
+            response.OutputStream.Close();
         }
 
         private static void WriteText(HttpListenerResponse response, string text)

@@ -491,6 +491,7 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 			sitNGoFeature.playerCount = playerCount;
 			sitNGoFeature.gameSpeed = gameSpeed;
 			sitNGoFeature.minimumBuyIn = buyIn;
+			sitNGoFeature.tournamentFee = CompetitionEventsFeature.DefaultSnGTournamentFee;
 			sitNGoFeature.firstPlacePrize = firstPlacePrize;
 			// The event ID travels as a string in the sub-game config.
 			sitNGoFeature.subGameConfig = new SubGameConfig(SubGameMode.CompetitionEvents, eventId.ToString());

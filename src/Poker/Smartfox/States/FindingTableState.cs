@@ -550,10 +550,7 @@ namespace Wellezo.Poker.Smartfox.States
                     return TableConfiguration.GameType.Mtt;
                 case PokerStateMachine.FindSitNGo:
                 case PokerStateMachine.FindShootout:
-                    SubGameConfig subGame = requestData == null ? null : requestData.GetObject(PokerStateMachine.SubGameConfigKey) as SubGameConfig;
-                    return subGame != null && subGame.subGameMode == SubGameMode.CompetitionEvents
-                        ? TableConfiguration.GameType.CompetitionEventsTournament
-                        : TableConfiguration.GameType.Tournament;
+                    return TableConfiguration.GameType.Tournament;
                 case PokerStateMachine.PlayNow:
                 case PokerStateMachine.FindRoom:
                 case PokerStateMachine.FindAndBuy:

@@ -1,0 +1,214 @@
+// Stands in for the AJAX actions of the competition events (CompetitionEvents_V2_Get_*): the event
+// the stand-in runs (a heads-up Sit & Go duel of this week, its lobby card and the table it is
+// played at), a player's mastery level in it and the event's leaderboard, both from the mastery
+// points the players hold (EventsPlayer.competitionPoints), and its rules; the lobby card's picture
+// in the image folder. The Hold'em card's introduction (FTUE key holdemCard), after which the lobby
+// shows the event, counts as seen once the player has played a hand at a Hold'em table.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace GameServer.Web
+{
+    public partial class AjaxService
+    {
+        /// <summary>
+        /// The event: its id, the duel's seats, buy-in (a sit and go stake with no fee in the
+        /// table list) and blinds, and the lobby card's picture (in the image folder).
+        /// </summary>
+        public const int CompetitionEventId = 1;
+        public const int CompetitionEventPlayers = 2;
+        public const long CompetitionEventBuyIn = 1000;
+        public const long CompetitionEventSmallBlind = 10;
+        public const long CompetitionEventBigBlind = 20;
+        public const string CompetitionEventCardImage = "events/competition_card.png";
+        public const string HoldemCardFtueKey = "holdemCard";
+
+        /// <summary>
+        /// The pictures the image folder serves, by path below it (a blank 1x1 PNG).
+        /// </summary>
+        public static readonly Dictionary<string, byte[]> Images = new Dictionary<string, byte[]>
+        {
+            [CompetitionEventCardImage] = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=")
+        };
+
+        /// <summary>
+        /// A hand dealt to the player at a Hold'em table has ended: the Hold'em card's introduction
+        /// is done.
+        /// </summary>
+        public static void HandPlayed(Player player, Room room)
+        {
+            if (player != null && room.tableType == "holdem")
+            {
+                player.ftueSeen[HoldemCardFtueKey] = true;
+            }
+        }
+
+        private void RegisterCompetitionEventActions()
+        {
+            // The event's config (ec 0, cd): type, id, stat name, card prefab and destination
+            // popup, card picture, this week as its time, the card's and popup's texts, and the
+            // table with the texts of the popup's table row.
+            On("CompetitionEvents_V2_Get_Config", call =>
+            {
+                call.RequirePlayer();
+                long week = 7 * 24 * 3600;
+                long start = DateTimeOffset.UtcNow.ToUnixTimeSeconds() / week * week;
+                string buyIn = "$" + CompetitionEventBuyIn / 1000 + "K";
+                string prize = "$" + CompetitionEventBuyIn * CompetitionEventPlayers / 1000 + "K";
+                return new JsonObject
+                {
+                    ["ec"] = 0,
+                    ["cd"] = new JsonObject
+                    {
+                        ["et"] = "SitNGo",
+                        ["eid"] = CompetitionEventId,
+                        ["si"] = "sng_duel",
+                        ["lcp"] = "CompetitionEventsCard",
+                        ["lcd"] = "CompetitionEventsMainPopup",
+                        ["wtiu"] = GameState.instance.imageUrl + "/" + CompetitionEventCardImage,
+                        ["en"] = "Duel Masters",
+                        ["ed"] = "Win heads-up duels to earn mastery points and climb the levels.",
+                        ["t"] = new JsonObject { ["st"] = start, ["et"] = start + week },
+                        ["loc"] = new JsonObject
+                        {
+                            ["mt"] = "Duel Masters",
+                            ["lc"] = new JsonObject
+                            {
+                                ["lct"] = "Duel Masters",
+                                ["lcb"] = "Heads-up Sit & Go",
+                                ["lcbt"] = "Buy-in " + buyIn,
+                                ["lca"] = "Winner takes " + prize,
+                                ["lce"] = "Event over",
+                                ["lcs"] = "Blinds $" + CompetitionEventSmallBlind + "/$" + CompetitionEventBigBlind
+                            }
+                        },
+                        ["ti"] = new JsonObject
+                        {
+                            ["b"] = CompetitionEventBuyIn,
+                            ["p"] = CompetitionEventPlayers,
+                            ["s"] = "fast",
+                            ["et"] = "SitNGo",
+                            ["pc"] = CompetitionEventPlayers + " players",
+                            ["bil"] = "Buy-in",
+                            ["bia"] = buyIn,
+                            ["pl1"] = "Winner",
+                            ["pa1"] = prize,
+                            ["bb"] = "Play",
+                            ["bcbl"] = "Buy chips"
+                        }
+                    }
+                };
+            });
+
+            // The caller's mastery in the event (eid): level (one more per CompetitionPointsPerLevel
+            // points, from 0), progress to the next, raw score, the level's texts, the gift of the level
+            // and the top three players.
+            On("CompetitionEvents_V2_Get_ProgressData", call =>
+            {
+                Player caller = call.RequirePlayer();
+                int eventId = (int)call.GetLong("eid", -1);
+                List<KeyValuePair<Player, long>> ranked = CompetitionRanking(eventId);
+                long points;
+                EventsOf(caller).competitionPoints.TryGetValue(eventId, out points);
+                int rank = ranked.FindIndex(entry => entry.Key == caller);
+                JsonArray top = new JsonArray();
+                for (int i = 0; i < Math.Min(3, ranked.Count); i++)
+                {
+                    top.Add(CompetitionLeader(ranked[i], i, caller));
+                }
+                long level = points / CompetitionPointsPerLevel;
+                return new JsonObject
+                {
+                    ["ec"] = 0,
+                    ["pd"] = new JsonObject
+                    {
+                        ["lvl"] = level,
+                        ["pr"] = points % CompetitionPointsPerLevel,
+                        ["rs"] = points,
+                        ["prm"] = CompetitionPointsPerLevel,
+                        ["lt"] = "Level " + level,
+                        ["lb"] = points % CompetitionPointsPerLevel + " of " + CompetitionPointsPerLevel + " points to level " + (level + 1),
+                        ["rt"] = rank < 0 ? "Unranked" : "#" + (rank + 1),
+                        ["gi"] = level,
+                        ["tiu"] = string.Empty,
+                        ["ttp"] = top
+                    }
+                };
+            });
+
+            // The event's leaderboard (eid): the players with points in it, most first, each with
+            // name, picture, mastery level, progress to the next level and whether it is the
+            // caller (im); ec 0.
+            On("CompetitionEvents_V2_Get_Leaderboard", call =>
+            {
+                Player caller = call.RequirePlayer();
+                List<KeyValuePair<Player, long>> ranked = CompetitionRanking((int)call.GetLong("eid", -1));
+                JsonArray board = new JsonArray();
+                for (int i = 0; i < ranked.Count; i++)
+                {
+                    board.Add(CompetitionLeader(ranked[i], i, caller));
+                }
+                return new JsonObject { ["ec"] = 0, ["lb"] = board };
+            });
+
+            // The event's rules and prizes (ai: title, body).
+            On("CompetitionEvents_V2_Get_AdditionalInfo", call =>
+            {
+                call.RequirePlayer();
+                return new JsonObject
+                {
+                    ["ec"] = 0,
+                    ["ai"] = new JsonObject
+                    {
+                        ["ait"] = "Rules & prizes",
+                        ["aib"] = "Each duel is a Sit & Go of " + CompetitionEventPlayers + " players with a $" + CompetitionEventBuyIn + " buy-in. Every "
+                            + CompetitionPointsPerLevel + " mastery points take you up a level; the winner of a duel takes the pot."
+                    }
+                };
+            });
+        }
+
+        /// <summary>
+        /// The players with points in the event, most first.
+        /// </summary>
+        private static List<KeyValuePair<Player, long>> CompetitionRanking(int eventId)
+        {
+            List<KeyValuePair<Player, long>> ranked = new List<KeyValuePair<Player, long>>();
+            lock (GameState.instance.sync)
+            {
+                foreach (Player other in GameState.instance.playersByZid.Values)
+                {
+                    long points;
+                    if (EventsOf(other).competitionPoints.TryGetValue(eventId, out points))
+                    {
+                        ranked.Add(new KeyValuePair<Player, long>(other, points));
+                    }
+                }
+            }
+            ranked.Sort((a, b) => b.Value.CompareTo(a.Value));
+            return ranked;
+        }
+
+        /// <summary>
+        /// A player of the leaderboard at that index, with the rank and level as texts.
+        /// </summary>
+        private static JsonObject CompetitionLeader(KeyValuePair<Player, long> entry, int index, Player caller)
+        {
+            long progress = entry.Value % CompetitionPointsPerLevel;
+            long level = entry.Value / CompetitionPointsPerLevel;
+            return new JsonObject
+            {
+                ["n"] = entry.Key.firstName,
+                ["u"] = string.Empty,
+                ["lvl"] = level,
+                ["pr"] = progress,
+                ["prm"] = CompetitionPointsPerLevel,
+                ["tnl"] = progress + "/" + CompetitionPointsPerLevel,
+                ["rt"] = "#" + (index + 1),
+                ["lt"] = "Level " + level,
+                ["im"] = entry.Key == caller
+            };
+        }
+    }
+}
