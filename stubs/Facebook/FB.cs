@@ -16,7 +16,6 @@ public static class FB
     private static string testUserId = Environment.GetEnvironmentVariable("FB_TEST_USER_ID");
     private static string testAccessToken = Environment.GetEnvironmentVariable("FB_TEST_ACCESS_TOKEN");
     private static string testAnswer;
-    private static string invitableFriends = Environment.GetEnvironmentVariable("FB_TEST_INVITABLE_FRIENDS");
 
     public static bool IsInitialized { get; private set; }
 
@@ -99,7 +98,7 @@ public static class FB
         if (query == "/me/invitable_friends" && IsLoggedIn && testAnswer == null && callback != null)
         {
             List<string> friends = new List<string>();
-            foreach (string friend in (invitableFriends ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string friend in (Environment.GetEnvironmentVariable("FB_TEST_INVITABLE_FRIENDS") ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] idAndName = friend.Split(new[] { ':' }, 2);
                 friends.Add("{\"id\":\"" + idAndName[0].Trim() + "\",\"first_name\":\"" + (idAndName.Length > 1 ? idAndName[1].Trim() : string.Empty) + "\"}");
