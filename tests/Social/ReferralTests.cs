@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -5,12 +6,14 @@ namespace Tests.Social
 {
     /// <summary>
     /// J47 from the start by taps: the referrals popup shows the user's code, and another player's
-    /// code redeemed on its redeem tab brings chips.
+    /// code redeemed on its redeem tab brings chips; once that player has redeemed the user's code
+    /// too, the button of the next start shows who joined, whose chips the user claims before the
+    /// referrals popup opens.
     /// </summary>
     public class ReferralTests : SocialStartTestBase
     {
         [Fact]
-        public void FriendsCodeRedeemedBringsChips()
+        public void FriendsCodeRedeemedBringsChipsAndTheirRedeemOfMineIsClaimed()
         {
             TapGuestLogin();
             OtherPlayer bob = LogInOtherGuest("bob");
@@ -23,6 +26,14 @@ namespace Tests.Social
             Tap("RedeemTab/RedeemButton");
             Assert.True(EngineHost.RunUntil(() => me.chips == chipsBefore + 10000, 10f), "the code was not redeemed");
             WaitForText("$10,000");
+
+            Ajax("Referrals_ClaimCode", new JsonObject { ["code"] = "R" + me.uidText }, bob);
+            Restart();
+            TapUntil("ReferralsButton", "ReferralsClaimersPopup(Clone)");
+            WaitForText(bob.account.fullName);
+            Assert.Equal(chipsBefore + 20000, me.chips);
+            Tap("ReferralsClaimersPopup(Clone)/ClaimButton");
+            WaitFor("FriendReferralPopup(Clone)");
         }
     }
 }

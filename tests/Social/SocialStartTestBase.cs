@@ -1,9 +1,17 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Net.Http;
 using System.Text.Json.Nodes;
 using Tests.Infra;
 using UnityEngine;
 using Wellezo.Casino;
+using Wellezo.Casino.Auth;
+using Wellezo.Casino.Config;
+using Wellezo.Casino.Tracking;
+using Wellezo.Casino.Tracking.ZTrack;
+using Wellezo.Casino.Unity.UI.Popups;
+using Wellezo.Metrics.UserAcquisition;
 using Wellezo.Casino.Platform.SmartFox.Packets.Model;
 using Wellezo.Casino.Platform.SmartFox;
 using Wellezo.Casino.Smartfox;
@@ -20,10 +28,11 @@ namespace Tests.Social
     /// The social jobs from the program's start: the user logs in as a guest by the login screen's
     /// button; another player is a guest who logs in on the stand-in from a client of their own
     /// (the stand-in's EP guest login, then a SmartFox session of their own into the lobby) and
-    /// does their part there.
+    /// does their part there. A test can also have the user start the app again (Restart).
     /// </summary>
     public abstract class SocialStartTestBase : ProgramStartTestBase
     {
+        private static readonly FieldInfo AppField = typeof(CasinoApp).GetField("internalInstance", BindingFlags.NonPublic | BindingFlags.Static);
         private readonly List<SmartfoxSession> otherSessions = new List<SmartfoxSession>();
 
         /// <summary>The stand-in's account of the user.</summary>
@@ -89,6 +98,44 @@ namespace Tests.Social
                 JsonNode answer = JsonNode.Parse(http.GetStringAsync(url).Result);
                 return answer[command]["res"] as JsonObject;
             }
+        }
+
+        /// <summary>An AJAX action of the other player's client; answers its responseData.</summary>
+        protected JsonObject Ajax(string action, JsonObject requestData, OtherPlayer from)
+        {
+            string request = new JsonObject { ["action"] = action, ["requestData"] = requestData }.ToJsonString();
+            string url = server.baseUrl + "/ajax/" + action + ".php?zpAjaxRequest=" + Uri.EscapeDataString(request) + "&signed_request=" + from.signedRequest;
+            using (HttpClient http = new HttpClient())
+            {
+                return JsonNode.Parse(http.GetStringAsync(url).Result)["responseData"] as JsonObject;
+            }
+        }
+
+        /// <summary>
+        /// The user quits and starts the app again on the same device, which logs in again; returns
+        /// at the lobby once the user has closed its welcome popup.
+        /// </summary>
+        protected void Restart()
+        {
+            Application.Quit();
+            EngineHost.RunFrame(1f / 30f);
+            PlayerPrefs.Save();
+            Tracker.TearDown();
+            SmartfoxConnectionManager.instance.activeSession = null;
+            CasinoApp.instance.features.ClearAllCached();
+            EngineHost.Reset();
+            AppField.SetValue(null, null);
+            UserData.anonymousId = null;
+            Singleton<PokerRouter>.Release();
+            Singleton<EmulatorTracking>.Release();
+            Singleton<ZTrackPhpWrapper>.Release();
+            Singleton<PopupFactory>.Release();
+            Singleton<PopupManager>.Release();
+            ServerConfig.activeServer = AppConfig.instance.serverList.servers[0];
+            global::Player.Program.Start(web.Port);
+            WaitForScreen(Wellezo.Poker.UI.Screens.LobbyScreen.Name);
+            Tap("LobbyFtuePopup(Clone)/Content/CloseButton");
+            Assert.True(EngineHost.RunUntil(() => Find("LobbyFtuePopup(Clone)") == null, 10f), "the welcome popup stayed");
         }
 
         /// <summary>

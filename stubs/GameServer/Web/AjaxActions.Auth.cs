@@ -56,13 +56,16 @@ namespace GameServer.Web
 
         private void RegisterAuthActions()
         {
-            // AjaxMessagingManager: the popups of a trigger ({id, triggerId, prefabName, values...});
-            // no screen loads are asked about (screenLoad empty).
+            // AjaxMessagingManager: the popups of a trigger ({id, triggerId, prefabName, values...}):
+            // the account checks at app entry, the referral claimers on their event; no screen
+            // loads are asked about (screenLoad empty).
             On("UnifiedMessaging_GetPopups", call =>
             {
                 JsonArray popups = new JsonArray();
                 JsonObject trigger = call.requestData["triggerInfo"] as JsonObject;
-                JsonObject popup = call.player != null && trigger != null && trigger["triggerType"]?.ToString() == "AppEntry" ? AccountPopup(call.player) : null;
+                JsonObject popup = call.player == null || trigger == null ? null
+                    : trigger["triggerType"]?.ToString() == "AppEntry" ? AccountPopup(call.player)
+                    : trigger["triggerType"]?.ToString() == "RealTimeEvent" ? ReferralClaimersPopup(call.player, trigger) : null;
                 if (popup != null)
                 {
                     popups.Add(popup);

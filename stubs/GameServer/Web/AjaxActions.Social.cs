@@ -277,7 +277,7 @@ namespace GameServer.Web
                     ["cl"] = link,
                     ["u"] = true,
                     ["lm"] = "Redeeming codes unlocks at a later level.",
-                    ["pg"] = false,
+                    ["pg"] = player.referralClaimers.Count > 0,
                     ["ns"] = false
                 };
             });
@@ -291,9 +291,9 @@ namespace GameServer.Web
                 {
                     return new JsonObject { ["s"] = false, ["ra"] = 0, ["m"] = "That code can't be redeemed.", ["st"] = "invalid" };
                 }
-                const long reward = 10000;
-                player.chips += reward;
-                return new JsonObject { ["s"] = true, ["ra"] = reward, ["m"] = string.Empty, ["st"] = "claimed" };
+                player.chips += ReferralReward;
+                owner.referralClaimers.Add(player.zid);
+                return new JsonObject { ["s"] = true, ["ra"] = ReferralReward, ["m"] = string.Empty, ["st"] = "claimed" };
             });
 
             // IncentivizedInvites: the bounty paid for each invited Facebook friend who joins, whether
@@ -367,7 +367,38 @@ namespace GameServer.Web
         }
 
         private const int AvatarCount = 8;
+        private const long ReferralReward = 10000;
+        public const int ReferralClaimersPopupId = 14;
+        private const string ReferralsPendingGrantsEvent = "ReferralsPendingGrants";
         private const long InviteBounty = 5000;
+
+        /// <summary>
+        /// The messaging answer to the referrals button's pending grants event: the claimers popup
+        /// (payload c: the players who redeemed the player's code {name}, t: the chips earned), whose
+        /// chips are granted as it is handed out; null for another event or no pending grant.
+        /// </summary>
+        private static JsonObject ReferralClaimersPopup(Player player, JsonObject trigger)
+        {
+            if (trigger["realTimeEventName"]?.ToString() != ReferralsPendingGrantsEvent || player.referralClaimers.Count == 0)
+            {
+                return null;
+            }
+            JsonArray claimers = new JsonArray();
+            foreach (string zid in player.referralClaimers)
+            {
+                claimers.Add(new JsonObject { ["name"] = GameState.instance.FindPlayer(zid)?.fullName });
+            }
+            long total = ReferralReward * player.referralClaimers.Count;
+            player.chips += total;
+            player.referralClaimers.Clear();
+            return new JsonObject
+            {
+                ["id"] = ReferralClaimersPopupId,
+                ["triggerId"] = ReferralClaimersPopupId,
+                ["prefabName"] = "ReferralsClaimersPopup",
+                ["payload"] = new JsonObject { ["c"] = claimers, ["t"] = total }
+            };
+        }
 
         private static List<string> Ids(AjaxCall call)
         {
