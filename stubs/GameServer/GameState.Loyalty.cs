@@ -1,5 +1,6 @@
 // Stands in for the game's storage of a player's weekly leagues (v1): the tier and this week's
-// score, and a finished season whose results the player is still to see.
+// score, and a finished season whose results the player is still to see; the loyalty tier the
+// player was last told of; the loyalty points new accounts start with.
 namespace GameServer
 {
     public partial class Player
@@ -15,5 +16,18 @@ namespace GameServer
         /// </summary>
         public int leaguesFinishedSeason = -1;
         public long leaguesFinishedSeasonPoints;
+
+        /// <summary>
+        /// The loyalty tier (0 the lowest) of the player's last tier-up popup.
+        /// </summary>
+        public int loyaltyTierShown;
+    }
+
+    public partial class GameState
+    {
+        /// <summary>
+        /// STANDIN_LOYALTY_POINTS: the loyalty points new accounts start with (default 0).
+        /// </summary>
+        public long newPlayersLoyaltyPoints = long.Parse(Setting("STANDIN_LOYALTY_POINTS") ?? "0");
     }
 }

@@ -34,7 +34,7 @@ namespace GameServer
         public string ipid;
         public string accessToken;
         public bool isNew = true;
-        public long loyaltyPoints;
+        public long loyaltyPoints = GameState.instance.newPlayersLoyaltyPoints;
         public int avatarId;
         public readonly HashSet<string> buddies = new HashSet<string>();
         public readonly HashSet<string> pendingBuddyRequests = new HashSet<string>();

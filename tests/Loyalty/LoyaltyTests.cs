@@ -34,10 +34,12 @@ namespace Tests.Loyalty
 
         /// <summary>
         /// A guest coming back with 1,500 points never shown sees them float up in the lobby, the
-        /// server records them seen, and the hub names the tier they reached.
+        /// server records them seen, and the server announces the tier they reached: the first
+        /// announcement opens with the program's introduction, and its button opens the hub on
+        /// that tier.
         /// </summary>
         [Fact]
-        public void ReturningGuestSeesTheirNewPointsAndTier()
+        public void ReturningGuestSeesTheirNewPointsAndTierUp()
         {
             StandIn.Player guest = ReturningGuest(p => p.loyaltyPoints = 1500);
 
@@ -45,9 +47,13 @@ namespace Tests.Loyalty
             WaitForText("+1500 points");
             Eventually(() => StandIn.Web.AjaxService.EventsOf(guest).loyaltyPointsSeen == 1500, "the points shown were not marked seen");
 
-            Tap("LoyaltyLobby");
+            WaitForText("VIP rewards");
+            Tap("LoyaltyTierUpPopup(Clone)/Ftue/Button");
+            WaitForText("Welcome to Silver");
+            Tap("LoyaltyTierUpPopup(Clone)/Main/Button");
             WaitForText("Tier 2: SILVER");
             Assert.Contains("5,000 points", Labels());
+            Assert.Equal(1, guest.loyaltyTierShown);
         }
     }
 }

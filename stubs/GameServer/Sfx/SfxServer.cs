@@ -312,6 +312,7 @@ namespace GameServer.Sfx
             client.Send(SfxMessages.XtXml("logOK", -1, answer));
             Join(client, GameState.instance.GetRoom(GameState.LobbyRoomId));
             SendMessagingPopups(client);
+            SendLoyaltyTierUp(client);
         }
 
         private void PublicMessage(SfxClient client, SfxRequest request)
