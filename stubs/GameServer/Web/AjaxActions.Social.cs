@@ -368,7 +368,7 @@ namespace GameServer.Web
 
         private const int AvatarCount = 8;
         private const long ReferralReward = 10000;
-        public const int ReferralClaimersPopupId = 14;
+        private const int ReferralClaimersPopupId = 14;
         private const string ReferralsPendingGrantsEvent = "ReferralsPendingGrants";
         private const long InviteBounty = 5000;
 
