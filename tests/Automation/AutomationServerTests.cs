@@ -111,9 +111,10 @@ namespace Tests.Automation
         [Fact]
         public void RefreshDescribesTheLobbyOnScreenAndWaitForObjectAnswersAtTheTable()
         {
+            // A driver connects within the server's window from the start (30 s of game time).
+            Connect();
             TapGuestLogin();
             WaitFor("HoldemCard/Play");
-            Connect();
             string reply = Ask("REFRESH");
             Assert.StartsWith("REFRESH:", reply);
             var roots = (List<object>)Json.Deserialize(reply.Substring("REFRESH:".Length));

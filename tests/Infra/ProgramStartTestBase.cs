@@ -66,6 +66,8 @@ namespace Tests.Infra
             Singleton<ZTrackPhpWrapper>.Release();
             Singleton<PopupFactory>.Release();
             Singleton<PopupManager>.Release();
+            // Table machines of earlier starts listen to the manager's sessions: a new process has none.
+            Singleton<SmartfoxConnectionManager>.Release();
             Tracker.TearDown();
             // As in a new process, the active server is AppConfig's first, which the start points
             // at the stand-in.
@@ -120,6 +122,7 @@ namespace Tests.Infra
             Singleton<ZTrackPhpWrapper>.Release();
             Singleton<PopupFactory>.Release();
             Singleton<PopupManager>.Release();
+            Singleton<SmartfoxConnectionManager>.Release();
             if (previousServer != null)
             {
                 ServerConfig.activeServer = previousServer;

@@ -25,7 +25,10 @@ namespace Tests.Lobby
             Assert.Equal(guest.chips, ((PokerUserData)CasinoApp.instance.user.userData).totalChips);
 
             Tap(FtuePopup + "/Content/CloseButton");
-            WaitFor("FtueArrows/Arrow1");
+            // An arrow shows over each enabled card of the first three from the left; the
+            // competition events card, disabled, may be one of them once its events are in.
+            Assert.True(EngineHost.RunUntil(() => Find("FtueArrows/Arrow1") != null || Find("FtueArrows/Arrow2") != null || Find("FtueArrows/Arrow3") != null, 20f),
+                "no arrow showed over the cards");
         }
     }
 }

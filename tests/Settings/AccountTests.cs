@@ -19,6 +19,7 @@ namespace Tests.Settings
         public override void Dispose()
         {
             FB.SetTestUser(null, null);
+            FB.Logout();
             Environment.SetEnvironmentVariable(GooglePlayUser.UserIdSetting, null);
             Singleton<GooglePlayUser>.Release();
             base.Dispose();

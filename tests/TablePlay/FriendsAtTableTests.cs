@@ -12,8 +12,7 @@ namespace Tests.TablePlay
         [Fact]
         public void InviteButtonInvitesTheSelectedFriendsToTheTable()
         {
-            PlayNow();
-            StandIn.Player friend = MakeFriend("Alice");
+            StandIn.Player friend = PlayNowWithFriend("Alice");
             Tap("Seat2/InviteButton");
             WaitForLabel(friend.firstName);
             Tap("InviteFriendsButton");
@@ -29,8 +28,7 @@ namespace Tests.TablePlay
         [Fact]
         public void FriendsListOpensAPrivateChat()
         {
-            PlayNow();
-            StandIn.Player friend = MakeFriend("Alice");
+            StandIn.Player friend = PlayNowWithFriend("Alice");
             Tap("Seat2/InviteButton");
             WaitForLabel(friend.firstName);
             // The chat window waits in the popup queue until the friends list is closed.

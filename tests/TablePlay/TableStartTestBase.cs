@@ -74,18 +74,31 @@ namespace Tests.TablePlay
         protected void PlayNow()
         {
             TapGuestLogin();
-            WaitForText("$50/$100");
-            Tap("HoldemCard/Play");
-            RunUntil(() => ScreenManagerShows("HoldemScreen") && Guest.roomId != StandIn.GameState.LobbyRoomId && GuestSeat != null, 20f, "a seat at the table");
+            SitDown();
         }
 
-        /// <summary>A player on the stand-in who is the guest's friend (buddies both ways).</summary>
-        protected static StandIn.Player MakeFriend(string name)
+        /// <summary>
+        /// As PlayNow, for a guest who has a friend (buddies both ways) from the account's start:
+        /// the friend list loads with the lobby, so the friend is made before it; returns the friend.
+        /// </summary>
+        protected StandIn.Player PlayNowWithFriend(string name)
         {
+            Tap("GuestLoginButton");
+            RunUntil(() => Guest != null, 20f, "the guest's account");
             StandIn.Player friend = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, name);
             Guest.buddies.Add(friend.zid);
             friend.buddies.Add(Guest.zid);
+            WaitForScreen(Wellezo.Poker.UI.Screens.LobbyScreen.Name);
+            Tap("LobbyFtuePopup(Clone)/Content/CloseButton");
+            SitDown();
             return friend;
+        }
+
+        private void SitDown()
+        {
+            WaitForText("$50/$100");
+            Tap("HoldemCard/Play");
+            RunUntil(() => ScreenManagerShows("HoldemScreen") && Guest.roomId != StandIn.GameState.LobbyRoomId && GuestSeat != null, 20f, "a seat at the table");
         }
 
         /// <summary>Runs real-time frames until the screen manager has loaded the screen and removed the one before.</summary>

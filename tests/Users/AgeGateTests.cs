@@ -16,8 +16,8 @@ namespace Tests.Users
         {
             StandIn.GameState.instance.newPlayersAgeUnconfirmed = true;
             TapGuestLoginToWelcome();
+            WaitForTextPastWelcome("How old are you?");
             GoogleAgeVerifyPopup popup = WaitForPopup<GoogleAgeVerifyPopup>();
-            WaitForText("How old are you?");
             Assert.True(UnityEngine.EngineHost.RunUntil(() => popup.fsm.ActiveStateName == "ChooseAge", 10f), "the age could not be chosen");
 
             Type("AgeInput", "<13");

@@ -18,13 +18,13 @@ namespace Tests.Users
             StandIn.GameState.instance.termsVersion = 2;
             TapGuestLoginToWelcome();
             StandIn.Player player = CurrentPlayer();
-            WaitForText("We noticed chips being passed between accounts");
+            WaitForTextPastWelcome("We noticed chips being passed between accounts");
             Tap("ChipFraudWarningPopup(Clone)/ConfirmButton");
             Assert.True(UnityEngine.EngineHost.RunUntil(() => !player.chipFraudWarning, 10f), "the warning was not acknowledged");
 
             Restart();
             WaitForScreen(LobbyScreen.Name);
-            WaitForText("Please read and accept our updated Terms of Service");
+            WaitForTextPastWelcome("Please read and accept our updated Terms of Service");
             Tap("TOSUpdatePopup(Clone)/ConfirmButton");
             Assert.True(UnityEngine.EngineHost.RunUntil(() => player.termsVersionAccepted == 2 && Find("TOSUpdatePopup(Clone)") == null, 10f),
                 "the terms were not accepted");

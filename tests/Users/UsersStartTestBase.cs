@@ -80,6 +80,25 @@ namespace Tests.Users
             return player;
         }
 
+        /// <summary>
+        /// Runs frames until an active label shows the text. A new player's lobby shows the
+        /// welcome grant and the server's popups one at a time, in an order that timing decides:
+        /// the welcome grant, when it is the one showing, is closed as a user closes what is on top.
+        /// </summary>
+        protected static void WaitForTextPastWelcome(string text)
+        {
+            bool welcomeClosed = false;
+            Assert.True(EngineHost.RunUntil(() =>
+            {
+                GameObject close = welcomeClosed ? null : Find("LobbyFtuePopup(Clone)/Content/CloseButton");
+                if (close != null)
+                {
+                    welcomeClosed = UICamera.Click(close);
+                }
+                return Labels().Exists(l => l.Contains(text));
+            }, 20f), "no label shows \"" + text + "\"; labels: " + string.Join(" | ", Labels()));
+        }
+
         /// <summary>Runs frames until a popup of the type shows; returns it.</summary>
         protected static T WaitForPopup<T>() where T : Popup
         {

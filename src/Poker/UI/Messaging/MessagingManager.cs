@@ -302,8 +302,9 @@ namespace Wellezo.Poker.UI.Messaging
 
 			Log.instance.Channel(MessagingManager.Channel, "Successfully generating popup={0} with id={1}", prefabName, popupId);
 			// Creation is asynchronous. The trigger is carried through so tracking in
-			// OnPopupCreated uses the one that caused this call.
-			PopupFactory.instance.CreatePopup(prefabName, delegate(GameObject gameObject) { OnPopupCreated(gameObject, prefabName, trigger); });
+			// OnPopupCreated uses the one that caused this call. A popup that may wait is loaded
+			// even while another popup loads (the factory would drop it), and waits in the queue.
+			PopupFactory.instance.CreatePopup(prefabName, delegate(GameObject gameObject) { OnPopupCreated(gameObject, prefabName, trigger); }, descheduleable);
 		}
 
 		private bool IsCurrentStateValidForTrigger(MessagingTrigger trigger)
