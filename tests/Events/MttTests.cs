@@ -29,5 +29,18 @@ namespace Tests.Events
             Assert.Contains("$100/$200", Labels());
             Assert.Equal("$1,500", Find("MttPanel/MttChips/Leader").GetComponent<UILabel>().text);
         }
+
+        /// <summary>
+        /// J30 at a tournament table: the table tells of the blinds in play once the guest sits.
+        /// </summary>
+        [Fact]
+        public void TheTableTellsOfTheBlindsInPlay()
+        {
+            TapGuestLogin();
+            WaitForText("Starts in");
+            Tap("MttCard/Play");
+            WaitForScreen("HoldemScreen");
+            WaitInRealTime(() => Labels().Contains("Blinds are now $50/$100"), 20f, "the table did not tell of the blinds");
+        }
     }
 }
