@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
@@ -47,7 +46,8 @@ namespace Tests.Events
                 StandIn.Web.AjaxService.EventsOf(Guest).competitionPoints[StandIn.Web.AjaxService.CompetitionEventId] = 230;
             }
             Restart();
-            Tap("LobbyFtuePopup(Clone)/Content/CloseButton");
+            WaitForScreen("LobbyScreen");
+            CloseWelcome();
             Tap("CompetitionEventsCard/Content/Play");
             WaitForText("30 of 100 points to level 3");
             Assert.Equal("Alice", Find(Popup + "Event/Leaders/First/Name").GetComponent<UILabel>().text);
@@ -66,32 +66,6 @@ namespace Tests.Events
             WaitForScreen("HoldemScreen");
             Assert.True(EngineHost.RunUntil(() => IsSeatedAt("sitngo"), 10f), "the guest was not seated at the event's Sit & Go");
             Assert.Equal(StandIn.Web.AjaxService.CompetitionEventPlayers, StandIn.GameState.instance.GetRoom(Guest.roomId).maxPlayers);
-        }
-
-        /// <summary>
-        /// The player quits the app and starts it again on the same device (its data stays): the
-        /// guest is logged in again, up to the lobby.
-        /// </summary>
-        private void Restart()
-        {
-            Application.Quit();
-            EngineHost.RunFrame(1f / 30f);
-            PlayerPrefs.Save();
-            Tracker.TearDown();
-            SmartfoxConnectionManager.instance.activeSession = null;
-            CasinoApp.instance.features.ClearAllCached();
-            EngineHost.Reset();
-            typeof(CasinoApp).GetField("internalInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            UserData.anonymousId = null;
-            Singleton<PokerRouter>.Release();
-            Singleton<EmulatorTracking>.Release();
-            Singleton<ZTrackPhpWrapper>.Release();
-            Singleton<PopupFactory>.Release();
-            Singleton<PopupManager>.Release();
-            ServerConfig.activeServer = AppConfig.instance.serverList.servers[0];
-            global::Player.Program.Start(web.Port);
-            Assert.True(EngineHost.RunUntil(() => BehaviorSingleton<ScreenManager>.IsInstanceValid() && ScreenManager.instance.GetCurrentScreen() == "LobbyScreen"
-                && !ScreenManager.instance.isScreenLoading, 20f), "the guest was not taken back to the lobby");
         }
     }
 }

@@ -59,15 +59,7 @@ namespace Tests.Infra
             previousApp = AppField.GetValue(null);
             AppField.SetValue(null, null);
             UserData.anonymousId = null;
-            Singleton<PokerRouter>.Release();
-            Singleton<EmulatorTracking>.Release();
-            // A new process starts with no stats waiting: those that earlier tests left in the
-            // batch would be sent with this start's.
-            Singleton<ZTrackPhpWrapper>.Release();
-            Singleton<PopupFactory>.Release();
-            Singleton<PopupManager>.Release();
-            // Table machines of earlier starts listen to the manager's sessions: a new process has none.
-            Singleton<SmartfoxConnectionManager>.Release();
+            ReleaseProcessSingletons();
             Tracker.TearDown();
             // As in a new process, the active server is AppConfig's first, which the start points
             // at the stand-in.
@@ -117,12 +109,7 @@ namespace Tests.Infra
             }
             AppField.SetValue(null, previousApp);
             UserData.anonymousId = null;
-            Singleton<PokerRouter>.Release();
-            Singleton<EmulatorTracking>.Release();
-            Singleton<ZTrackPhpWrapper>.Release();
-            Singleton<PopupFactory>.Release();
-            Singleton<PopupManager>.Release();
-            Singleton<SmartfoxConnectionManager>.Release();
+            ReleaseProcessSingletons();
             if (previousServer != null)
             {
                 ServerConfig.activeServer = previousServer;
@@ -136,6 +123,43 @@ namespace Tests.Infra
             catch (IOException)
             {
             }
+        }
+
+        /// <summary>
+        /// The player quits and starts the app again: what it kept on the device stays.
+        /// </summary>
+        protected void Restart()
+        {
+            Application.Quit();
+            EngineHost.RunFrame(1f / 30f);
+            PlayerPrefs.Save();
+            Tracker.TearDown();
+            if (SmartfoxConnectionManager.IsInstanceValid())
+            {
+                SmartfoxConnectionManager.instance.activeSession = null;
+            }
+            CasinoApp.instance.features.ClearAllCached();
+            EngineHost.Reset();
+            AppField.SetValue(null, null);
+            UserData.anonymousId = null;
+            ReleaseProcessSingletons();
+            ServerConfig.activeServer = AppConfig.instance.serverList.servers[0];
+            global::Player.Program.Start(web.Port);
+        }
+
+        /// <summary>
+        /// The singletons a process holds that a new one starts without. A new process has no stats
+        /// waiting (those that earlier starts left in the batch would be sent with this start's),
+        /// and no connection manager (table machines of earlier starts listen to its sessions).
+        /// </summary>
+        private static void ReleaseProcessSingletons()
+        {
+            Singleton<PokerRouter>.Release();
+            Singleton<EmulatorTracking>.Release();
+            Singleton<ZTrackPhpWrapper>.Release();
+            Singleton<PopupFactory>.Release();
+            Singleton<PopupManager>.Release();
+            Singleton<SmartfoxConnectionManager>.Release();
         }
 
         /// <summary>
@@ -237,6 +261,12 @@ namespace Tests.Infra
         protected static void TapGuestLogin()
         {
             TapGuestLoginToWelcome();
+            CloseWelcome();
+        }
+
+        /// <summary>Closes the welcome grant the lobby offers, as a user does.</summary>
+        protected static void CloseWelcome()
+        {
             Tap("LobbyFtuePopup(Clone)/Content/CloseButton");
             Assert.True(EngineHost.RunUntil(() => Find("LobbyFtuePopup(Clone)") == null, 10f), "the welcome popup stayed");
         }

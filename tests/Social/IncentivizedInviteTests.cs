@@ -29,7 +29,7 @@ namespace Tests.Social
             // Bob joins with Facebook on his device; Ann opens the app again.
             Ep("OAUTH2", "access_token=fb-bob");
             long chipsBefore = me.chips;
-            Restart();
+            RestartToLobby();
             Tap("IncentivizedInviteButton/Button");
             WaitForText("A friend joined with your invite.");
             Tap("IncentivizedInviteRewardPopup(Clone)/ClaimButton");

@@ -28,7 +28,7 @@ namespace Tests.Social
             WaitForText("$10,000");
 
             Ajax("Referrals_ClaimCode", new JsonObject { ["code"] = "R" + me.uidText }, bob);
-            Restart();
+            RestartToLobby();
             TapUntil("ReferralsButton", "ReferralsClaimersPopup(Clone)");
             WaitForText(bob.account.fullName);
             Assert.Equal(chipsBefore + 20000, me.chips);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Net.Http;
 using System.Text.Json.Nodes;
 using Tests.Infra;
@@ -28,11 +27,10 @@ namespace Tests.Social
     /// The social jobs from the program's start: the user logs in as a guest by the login screen's
     /// button; another player is a guest who logs in on the stand-in from a client of their own
     /// (the stand-in's EP guest login, then a SmartFox session of their own into the lobby) and
-    /// does their part there. A test can also have the user start the app again (Restart).
+    /// does their part there. A test can also have the user start the app again (RestartToLobby).
     /// </summary>
     public abstract class SocialStartTestBase : ProgramStartTestBase
     {
-        private static readonly FieldInfo AppField = typeof(CasinoApp).GetField("internalInstance", BindingFlags.NonPublic | BindingFlags.Static);
         private readonly List<SmartfoxSession> otherSessions = new List<SmartfoxSession>();
 
         /// <summary>The stand-in's account of the user.</summary>
@@ -115,27 +113,11 @@ namespace Tests.Social
         /// The user quits and starts the app again on the same device, which logs in again; returns
         /// at the lobby once the user has closed its welcome popup.
         /// </summary>
-        protected void Restart()
+        protected void RestartToLobby()
         {
-            Application.Quit();
-            EngineHost.RunFrame(1f / 30f);
-            PlayerPrefs.Save();
-            Tracker.TearDown();
-            SmartfoxConnectionManager.instance.activeSession = null;
-            CasinoApp.instance.features.ClearAllCached();
-            EngineHost.Reset();
-            AppField.SetValue(null, null);
-            UserData.anonymousId = null;
-            Singleton<PokerRouter>.Release();
-            Singleton<EmulatorTracking>.Release();
-            Singleton<ZTrackPhpWrapper>.Release();
-            Singleton<PopupFactory>.Release();
-            Singleton<PopupManager>.Release();
-            ServerConfig.activeServer = AppConfig.instance.serverList.servers[0];
-            global::Player.Program.Start(web.Port);
+            Restart();
             WaitForScreen(Wellezo.Poker.UI.Screens.LobbyScreen.Name);
-            Tap("LobbyFtuePopup(Clone)/Content/CloseButton");
-            Assert.True(EngineHost.RunUntil(() => Find("LobbyFtuePopup(Clone)") == null, 10f), "the welcome popup stayed");
+            CloseWelcome();
         }
 
         /// <summary>

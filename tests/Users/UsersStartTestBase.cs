@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
@@ -22,8 +21,6 @@ namespace Tests.Users
     /// </summary>
     public abstract class UsersStartTestBase : Tests.Infra.ProgramStartTestBase
     {
-        private static readonly FieldInfo AppField = typeof(CasinoApp).GetField("internalInstance", BindingFlags.NonPublic | BindingFlags.Static);
-
         public const string XPromoSetting = "ANDROID_PREF_xpromoCreds";
 
         public override void Dispose()
@@ -38,32 +35,6 @@ namespace Tests.Users
             FB.SetTestUser(null, null);
             FB.Logout();
             base.Dispose();
-        }
-
-        /// <summary>
-        /// The player quits and starts the app again: what it kept on the device stays.
-        /// </summary>
-        protected void Restart()
-        {
-            Application.Quit();
-            EngineHost.RunFrame(1f / 30f);
-            PlayerPrefs.Save();
-            Tracker.TearDown();
-            if (SmartfoxConnectionManager.IsInstanceValid())
-            {
-                SmartfoxConnectionManager.instance.activeSession = null;
-            }
-            CasinoApp.instance.features.ClearAllCached();
-            EngineHost.Reset();
-            AppField.SetValue(null, null);
-            UserData.anonymousId = null;
-            Singleton<PokerRouter>.Release();
-            Singleton<EmulatorTracking>.Release();
-            Singleton<ZTrackPhpWrapper>.Release();
-            Singleton<PopupFactory>.Release();
-            Singleton<PopupManager>.Release();
-            ServerConfig.activeServer = AppConfig.instance.serverList.servers[0];
-            global::Player.Program.Start(web.Port);
         }
 
         /// <summary>The account the stand-in keeps for the logged-in user.</summary>
