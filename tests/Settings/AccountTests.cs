@@ -54,7 +54,7 @@ namespace Tests.Settings
                 "the Facebook player did not reach the lobby", 20f);
             WaitForScreen(LobbyScreen.Name);
             // The new Facebook player's lobby offers the welcome grant first.
-            Tap("LobbyFtuePopup(Clone)/Content/CloseButton");
+            CloseWelcome();
 
             Tap("SettingsButton");
             Tap("AccountButton");

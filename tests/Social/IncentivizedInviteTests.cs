@@ -20,7 +20,7 @@ namespace Tests.Social
             FB.SetTestUser("fb-ann", "token-ann");
             Tap("FacebookLoginButton");
             Tap("FacebookLoginPopup(Clone)/LoginButton");
-            Tap("LobbyFtuePopup(Clone)/Content/CloseButton");
+            CloseWelcome();
             Tap("IncentivizedInviteButton/Button");
             WaitFor("UserListCell/Selected");
             Tap("IncentivizedInvitePopup(Clone)/InviteButton");

@@ -89,7 +89,7 @@ namespace Tests.TablePlay
             Guest.buddies.Add(friend.zid);
             friend.buddies.Add(Guest.zid);
             WaitForScreen(Wellezo.Poker.UI.Screens.LobbyScreen.Name);
-            Tap("LobbyFtuePopup(Clone)/Content/CloseButton");
+            CloseWelcome();
             SitDown();
             return friend;
         }
