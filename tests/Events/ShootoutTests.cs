@@ -6,13 +6,17 @@ namespace Tests.Events
 {
     /// <summary>
     /// J65 by taps: the Shootout card's popup shows the event and its rules, and Play seats the
-    /// guest at a round 1 table of the shootout for its buy-in.
+    /// guest at a round 1 table of the shootout for its buy-in; back in the lobby, the week's
+    /// competition event (this shootout) offers to skip to round 2 for gold, which seats the guest
+    /// there.
     /// </summary>
     public class ShootoutTests : TournamentsTestBase
     {
         [Fact]
-        public void ShootoutPopupsPlaySeatsTheGuestAtTheFirstRoundForItsBuyIn()
+        public void ShootoutPopupsPlaySeatsTheGuestAtTheFirstRoundForItsBuyInAndTheEventSkipsToRoundTwoForGold()
         {
+            StandIn.GameState.instance.competitionEvent = "Shootout";
+            StandIn.GameState.instance.newPlayersFtueSeen.Add("holdemCard");
             TapGuestLogin();
             Tap("ShootoutCard/Edit");
             WaitFor("ShootoutPlayNowPopup(Clone)/Main/PlayNow");
@@ -27,6 +31,20 @@ namespace Tests.Events
             Assert.Equal(1, StandIn.GameState.instance.GetRoom(Guest.roomId).round);
             Assert.Equal(StandIn.GameState.StartingChips - StandIn.Web.AjaxService.ShootoutBuyIns[0], Guest.chips);
             Assert.Null(Find("ShootoutPlayNowPopup(Clone)"));
+
+            Tap("TableBackButton");
+            Tap("00_RTLMenuButton");
+            Tap("TwoButtonPopup(Clone)/LeftButton");
+            WaitForScreen("LobbyScreen");
+            CloseWelcome();
+            Tap("CompetitionEventsCard/Content/Play");
+            WaitFor("002_CompetitionEventsMainTableCell/Skip");
+            Assert.Equal("Skip for 10 gold", Find("002_CompetitionEventsMainTableCell/Skip").GetComponent<UILabel>().text);
+            Tap("002_CompetitionEventsMainTableCell/Skip");
+
+            Assert.True(EngineHost.RunUntil(() => IsSeatedAt("shootout") && StandIn.GameState.instance.GetRoom(Guest.roomId).round == 2, 10f),
+                "the guest was not seated at round 2");
+            Assert.Equal(StandIn.GameState.StartingGold - StandIn.Web.AjaxService.ShootoutSkipGold[0], Guest.gold);
         }
     }
 }
