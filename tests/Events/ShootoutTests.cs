@@ -5,7 +5,7 @@ using StandIn = global::GameServer;
 namespace Tests.Events
 {
     /// <summary>
-    /// J65 by taps: the Shootout card's popup shows the event and its rules, and Play seats the
+    /// J65 by taps: the Shootout card tells a guest where its buy-in shows; its popup shows the event and its rules, and Play seats the
     /// guest at a round 1 table of the shootout for its buy-in; back in the lobby, the week's
     /// competition event (this shootout) offers to skip to round 2 for gold, which seats the guest
     /// there.
@@ -18,6 +18,8 @@ namespace Tests.Events
             StandIn.GameState.instance.competitionEvent = "Shootout";
             StandIn.GameState.instance.newPlayersFtueSeen.Add("holdemCard");
             TapGuestLogin();
+            Assert.Equal("Buy-in", Find("ShootoutCard/AmountTitle").GetComponent<UILabel>().text);
+            Assert.Equal("Shown to Facebook players", Find("ShootoutCard/Amount").GetComponent<UILabel>().text);
             Tap("ShootoutCard/Edit");
             WaitFor("ShootoutPlayNowPopup(Clone)/Main/PlayNow");
             Assert.Contains(Labels(), l => l.StartsWith("Beat the table in three rounds"));
