@@ -18,8 +18,8 @@ namespace Tests.Events
     /// <summary>
     /// J67 by taps: once the guest has played a hand at a Hold'em table, the next start's lobby
     /// shows the competition event's card; its popup shows the guest's mastery and the top
-    /// players, the leaderboard ranks the event's players, the rules come from the server, and
-    /// Play seats the guest at the event's heads-up Sit &amp; Go.
+    /// players, the leaderboard ranks the event's players (and tells of no empty board or error),
+    /// the rules come from the server, and Play seats the guest at the event's heads-up Sit &amp; Go.
     /// </summary>
     public class CompetitionEventsTests : TournamentsTestBase
     {
@@ -56,6 +56,8 @@ namespace Tests.Events
             WaitFor("CompetitionEventsLeaderboardPopup(Clone)/Close");
             Assert.Equal("#2", Find("CompetitionEventsLeaderboardPopup(Clone)/Me/Rank").GetComponent<UILabel>().text);
             Assert.Equal("Level 4", Find("CompetitionEventsLeaderboardPopup(Clone)/Leaders/First/Level").GetComponent<UILabel>().text);
+            Assert.DoesNotContain("No one has scored yet. Play to top the board!", Labels());
+            Assert.DoesNotContain("The leaderboard can't be shown right now.", Labels());
             Tap("CompetitionEventsLeaderboardPopup(Clone)/Close");
 
             Tap(Popup + "Event/RulesButton");
