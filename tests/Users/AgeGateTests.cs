@@ -6,13 +6,16 @@ namespace Tests.Users
 {
     /// <summary>
     /// J16 by taps: a player whose age is not confirmed gets the age gate when the lobby loads; an
-    /// age below the minimum asks whether it is right, and an age at the minimum is accepted: the
-    /// gate closes and the server keeps the age as confirmed.
+    /// age below the minimum asks whether it is right; an age at the minimum is then accepted (the
+    /// gate closes and the server keeps the age as confirmed), while "Yes" to the age below it
+    /// locks the gate: no age can be entered or confirmed any more.
     /// </summary>
     public class AgeGateTests : UsersStartTestBase
     {
-        [Fact]
-        public void TheLobbyAsksForTheAgeAndAnAgeAtTheMinimumIsAccepted()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheLobbyAsksForTheAgeAndAnAgeAtTheMinimumIsAcceptedUnlessAnAgeBelowItWasConfirmed(bool confirmBelow)
         {
             StandIn.GameState.instance.newPlayersAgeUnconfirmed = true;
             TapGuestLoginToWelcome();
@@ -23,11 +26,21 @@ namespace Tests.Users
             Type("AgeInput", "<13");
             Tap("ConfirmButton");
             WaitForText("Please confirm that you're <13 years old.");
+            StandIn.Player player = CurrentPlayer();
+            if (confirmBelow)
+            {
+                Tap("AreYouSure/YesButton");
+                Assert.True(UnityEngine.EngineHost.RunUntil(() => popup.fsm.ActiveStateName == "Locked", 10f), "the gate did not lock");
+                Assert.Null(Find("GoogleAgeVerifyPopup(Clone)/ConfirmButton"));
+                Assert.Null(Find("GoogleAgeVerifyPopup(Clone)/AgeInput"));
+                Assert.NotNull(Find("GoogleAgeVerifyPopup(Clone)"));
+                Assert.False(player.ageConfirmed);
+                return;
+            }
 
             Type("AgeInput", "18");
             Tap("ConfirmButton");
 
-            StandIn.Player player = CurrentPlayer();
             Assert.True(UnityEngine.EngineHost.RunUntil(() => player.ageConfirmed && Find("GoogleAgeVerifyPopup(Clone)") == null, 10f),
                 "the age was not accepted");
         }
