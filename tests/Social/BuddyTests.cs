@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Wellezo.Casino;
 using Xunit;
@@ -6,7 +7,8 @@ namespace Tests.Social
 {
     /// <summary>
     /// J40 from the start by taps: another player's buddy request is accepted on its banner, and
-    /// the buddy is removed again from their profile, reached through the Social Hub.
+    /// the buddy is removed again from their profile, reached through the Social Hub; their next
+    /// request is accepted in the Social Hub's Requests tab.
     /// </summary>
     public class BuddyTests : SocialStartTestBase
     {
@@ -24,6 +26,14 @@ namespace Tests.Social
             OpenFriendProfile(bob.name);
             Tap("Other/RemoveBuddy");
             Assert.True(EngineHost.RunUntil(() => !me.buddies.Contains(bob.zid), 10f), "the buddy was not removed");
+
+            Ajax("FriendList_AddPokerBuddyRequest", new JsonObject { ["sn"] = me.snid, ["uid"] = me.uidText }, bob);
+            Tap("ProfilePopup(Clone)/CloseButton");
+            OpenSocialHub();
+            Tap("SocialHubPopup(Clone)/RequestsTab");
+            WaitForText(bob.name);
+            Tap("SocialHubRequestCell/AcceptButton");
+            Assert.True(EngineHost.RunUntil(() => me.buddies.Contains(bob.zid), 10f), "the request was not accepted");
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -5,7 +6,8 @@ namespace Tests.Social
 {
     /// <summary>
     /// J39 from the start by taps: the lobby's Social Hub button lists the user's buddies with
-    /// where they are, and follows a buddy who sits down at a table.
+    /// where they are, and follows a buddy who sits down at a table; its Requests tab lists a
+    /// request another player sent, which the user declines there.
     /// </summary>
     public class SocialHubTests : SocialStartTestBase
     {
@@ -21,6 +23,16 @@ namespace Tests.Social
             OtherSitsAtTable(bob);
             WaitForText("Playing $50/$100");
             Assert.NotNull(Find("SocialHubFriendCell/JoinButton"));
+
+            OtherPlayer carol = LogInOtherGuest("carol");
+            Ajax("FriendList_AddPokerBuddyRequest", new JsonObject { ["sn"] = me.snid, ["uid"] = me.uidText }, carol);
+            Tap("SocialHubPopup(Clone)/CloseButton");
+            OpenSocialHub();
+            Tap("SocialHubPopup(Clone)/RequestsTab");
+            WaitForText(carol.name);
+            Tap("SocialHubRequestCell/IgnoreButton");
+            Assert.True(EngineHost.RunUntil(() => me.pendingBuddyRequests.Count == 0, 10f), "the request was not declined");
+            Assert.DoesNotContain(carol.zid, me.buddies);
         }
     }
 }

@@ -44,14 +44,14 @@ namespace Wellezo.Poker.Features.Buddies
       buddyRequestFeature.PendingPokerBuddyRequestsChanged +=
         OnPendingBuddyRequestsChanged;
 
-      NotifyShouldRefresh();
+      NotifyShouldRefresh(true);
     }
 
     private void OnPendingBuddyRequestsChanged(
       ICollection<BuddyRequest> buddyRequests) {
       this.buddyRequests = ToCheckableDictionaries(buddyRequests);
 
-      NotifyShouldRefresh();
+      NotifyShouldRefresh(true);
     }
 
     private const string SenderUidObjectKey = "uidObject";

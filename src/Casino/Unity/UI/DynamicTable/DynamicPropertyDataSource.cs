@@ -75,7 +75,8 @@ namespace Wellezo.Casino.Unity.UI.DynamicTable {
 				return;
 			}
 
-			// A call made while a refresh is running only records that items were asked for.
+			// A call made while a refresh is running records that items were asked for; that
+			// refresh then runs once more to read them.
 			if (notifyingRefresh) {
 				if (refreshItems && !notifyingRefreshOnItems) {
 					notifyingRefreshOnItems = true;
@@ -118,9 +119,12 @@ namespace Wellezo.Casino.Unity.UI.DynamicTable {
 
 		IEnumerator WaitAndNotifyRefresh(bool refreshItems) {
 			notifyingRefresh = true;
-			notifyingRefreshOnItems = refreshItems;
-			yield return StartCoroutine(Refresh(notifyingRefreshOnItems));
+			notifyingRefreshOnItems = false;
+			yield return StartCoroutine(Refresh(refreshItems));
 			notifyingRefresh = false;
+			if (notifyingRefreshOnItems) {
+				NotifyShouldRefresh(true);
+			}
 		}
 
 		IEnumerator Refresh(bool refreshItems) {
