@@ -6,7 +6,7 @@ namespace Tests.Social
 {
     /// <summary>
     /// J41 from the start by taps: the Social Hub's join button takes the user to the table where
-    /// a buddy sits.
+    /// a buddy sits, and tells the user when its buy-in is more than the user's chips.
     /// </summary>
     public class LiveJoinTests : SocialStartTestBase
     {
@@ -18,11 +18,17 @@ namespace Tests.Social
             BecomeBuddies(bob);
             OpenSocialHub();
             WaitForFriendInHub(bob.name);
-            StandIn.Room room = OtherSitsAtTable(bob);
+            // The buddy, who has the chips for it, sits at a $1K/$2K table, whose buy-in ($40K) is
+            // more than the user's.
+            bob.account.chips = 100000;
+            StandIn.Room room = OtherSitsAtTable(bob, 1000, 2000);
+            WaitForText("Playing $1K/$2K");
 
             Tap("SocialHubFriendCell/JoinButton");
             WaitForScreen("HoldemScreen");
             Assert.True(EngineHost.RunUntil(() => me.roomId == room.id, 10f), "the user did not join the buddy's table");
+            Tap("SocialHubPopup(Clone)/CloseButton");
+            WaitFor("InsufficientChipsLiveJoinPopup(Clone)/Body");
         }
     }
 }

@@ -170,16 +170,18 @@ namespace Tests.Social
         }
 
         /// <summary>
-        /// The other player finds a $50/$100 table, joins it and sits down.
+        /// The other player finds a table ($50/$100 unless other blinds are given), joins it and
+        /// sits down.
         /// </summary>
-        protected static StandIn.Room OtherSitsAtTable(OtherPlayer other)
+        protected static StandIn.Room OtherSitsAtTable(OtherPlayer other, long smallBlind = 50, long bigBlind = 100)
         {
-            other.Send(new Request.FindRoom { maxPlayers = 9, smallBlind = 50, bigBlind = 100, speed = "normal", buyIn = 2000 });
-            Assert.True(EngineHost.RunUntil(() => other.heard.Contains("findRoom"), 10f), "the other player found no table");
+            int found = other.heard.FindAll(c => c == "findRoom").Count;
+            other.Send(new Request.FindRoom { maxPlayers = 9, smallBlind = smallBlind, bigBlind = bigBlind, speed = "normal", buyIn = bigBlind * 20 });
+            Assert.True(EngineHost.RunUntil(() => other.heard.FindAll(c => c == "findRoom").Count > found, 10f), "the other player found no table");
             StandIn.Room room = null;
             foreach (StandIn.Room candidate in StandIn.GameState.instance.rooms.Values)
             {
-                if (!candidate.isLobby && candidate.tableType == "holdem" && candidate.smallBlind == 50 && candidate.maxPlayers == 9)
+                if (!candidate.isLobby && candidate.tableType == "holdem" && candidate.smallBlind == smallBlind && candidate.maxPlayers == 9)
                 {
                     room = candidate;
                 }

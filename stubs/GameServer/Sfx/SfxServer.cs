@@ -382,6 +382,7 @@ namespace GameServer.Sfx
             else
             {
                 AppendVar(vars, "maxBuyin", room.maxBuyIn);
+                AppendVar(vars, "minBuyin", room.minBuyIn);
                 AppendVar(vars, "maxPlayers", room.maxPlayers);
                 AppendVar(vars, "gameType", room.gameType);
                 AppendVar(vars, "turnTimeout", room.turnTimeoutSeconds);

@@ -468,7 +468,7 @@ namespace Wellezo.Poker.Smartfox.States
             data.Add(TableConfiguration.BigBlindKey, bigBlind);
 
             long maximumBuyIn = joinOk.maxBuyIn > 0 ? joinOk.maxBuyIn : (foundRoom == null ? 0L : foundRoom.maximumBuyIn);
-            long minimumBuyIn = foundRoom != null && foundRoom.minimumBuyIn > 0 ? foundRoom.minimumBuyIn : (requestData == null ? 0L : requestData.GetLong(PokerStateMachine.BuyInKey, 0L));
+            long minimumBuyIn = joinOk.minBuyIn > 0 ? joinOk.minBuyIn : (foundRoom != null && foundRoom.minimumBuyIn > 0 ? foundRoom.minimumBuyIn : (requestData == null ? 0L : requestData.GetLong(PokerStateMachine.BuyInKey, 0L)));
             if (joinOk.entryFee != null && joinOk.entryFee.Value > 0)
             {
                 minimumBuyIn = joinOk.entryFee.Value;

@@ -105,6 +105,12 @@ namespace Wellezo.Casino.Platform.SmartFox.Packets.Response
 		public long maxBuyIn;
 		
 		/// <summary>
+		/// The minimum amount of money that can be used to purchase into the game. <br />xpath = "/msg/body/vars/var[@n='minBuyin']/text()"
+		/// </summary>
+		[XPath("/msg/body/vars/var[@n='minBuyin']/text()")]
+		public long minBuyIn;
+		
+		/// <summary>
 		/// The maximum amount of players that can be in this room. <br />xpath = "/msg/body/vars/var[@n='maxPlayers']/text()"
 		/// </summary>
 		[XPath("/msg/body/vars/var[@n='maxPlayers']/text()")]
