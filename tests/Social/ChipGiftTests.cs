@@ -7,7 +7,8 @@ namespace Tests.Social
 {
     /// <summary>
     /// J48 and J49 from the start by taps: a gift another player sent is collected in the inbox,
-    /// and gifts go out to the user's buddies from the lobby's send button.
+    /// the next ones all at once by Accept All, and gifts go out to the user's buddies from the
+    /// lobby's send button.
     /// </summary>
     public class ChipGiftTests : SocialStartTestBase
     {
@@ -24,6 +25,17 @@ namespace Tests.Social
             Assert.True(EngineHost.RunUntil(() => me.chips == chipsBefore + StandIn.Web.EpService.ChipGiftAmount && me.giftsReceived.Count == 0, 10f),
                 "the gift was not collected");
             WaitForText("Gift collected");
+
+            Ep("ZMC_SEND", "to_id_list=" + System.Uri.EscapeDataString("[\"" + me.zid + "\"]"), LogInOtherGuest("carol"));
+            Ep("ZMC_SEND", "to_id_list=" + System.Uri.EscapeDataString("[\"" + me.zid + "\"]"), LogInOtherGuest("dave"));
+            Tap("ChipGiftsReceived(Clone)/CloseButton");
+            Assert.True(EngineHost.RunUntil(() => Find("ChipGiftsReceived(Clone)") == null, 10f), "the inbox stayed");
+            chipsBefore = me.chips;
+            Tap("InboxButton");
+            WaitFor("ChipGiftsReceivedCell/AcceptButton");
+            Tap("ChipGiftsReceived(Clone)/AcceptAllButton");
+            Assert.True(EngineHost.RunUntil(() => me.chips == chipsBefore + 2 * StandIn.Web.EpService.ChipGiftAmount && me.giftsReceived.Count == 0, 10f),
+                "Accept All did not collect the gifts");
         }
 
         [Fact]

@@ -154,9 +154,9 @@ namespace Wellezo.Poker.Unity.ChipGifts
         }
 
         /// <summary>
-        /// Runs once the data source has parsed the gift list and logs a "view" counter whose size
-        /// is the number of gift rows. The check uses the field, not the parameter of the same
-        /// name.
+        /// Runs once the data source has parsed the gift list: enables Accept All when gifts are
+        /// listed and logs a "view" counter whose size is the number of gift rows. The check uses
+        /// the field, not the parameter of the same name.
         /// </summary>
         void DataSourceInitialized(DynamicViewDataSource dataSource)
         {
@@ -178,6 +178,7 @@ namespace Wellezo.Poker.Unity.ChipGifts
             {
                 // GetCellCount returns 0 and logs an error if the friend list has not arrived yet.
                 size = this.dataSource.GetCellCount().ToString();
+                chipGiftsReceivedPopupAcceptAllButton.isEnabled = this.dataSource.GetAllChipGifts().Length > numberOfAcceptedGifts;
             }
 
             // Make ZTrack call
