@@ -1,19 +1,34 @@
+using UnityEngine;
 using Xunit;
 using StandIn = global::GameServer;
 
 namespace Tests.Settings
 {
     /// <summary>
-    /// J75: the lobby's feedback button opens the rating popup; four hearts and submit record the
-    /// rating on the server, thank the player and hide the button; the settings menu's rate link
-    /// opens the store's page.
+    /// J75: the server's "enjoying the game?" popup leads on "yes" to the rate-the-app popup, which
+    /// opens the store's page; the lobby's feedback button opens the rating popup; four hearts and
+    /// submit record the rating on the server, thank the player and hide the button; the settings
+    /// menu's rate link opens the store's page.
     /// </summary>
     public class FeedbackTests : SettingsTestBase
     {
         [Fact]
         public void ARatingIsRecordedAndTheStoreOpens()
         {
-            TapGuestLogin();
+            StandIn.GameState.instance.messagingPopups.Add("EnjoyPokerPopup");
+            try
+            {
+                TapGuestLogin();
+                Tap("EnjoyPokerPopup(Clone)/YesButton");
+                Tap("RateAppReviewPopup(Clone)/RateButton");
+                Assert.Contains(openedUrls, u => u.StartsWith("market://details?id="));
+                Assert.True(EngineHost.RunUntil(() => Find("RateAppReviewPopup(Clone)") == null, 10f), "the rate-the-app popup stayed");
+            }
+            finally
+            {
+                StandIn.GameState.instance.messagingPopups.Remove("EnjoyPokerPopup");
+            }
+
             Tap("FeedbackButton");
             Tap("Heart4");
             WaitForText("I like it");
@@ -27,7 +42,7 @@ namespace Tests.Settings
             Tap("SettingsButton");
             Tap("CustomerSupportButton");
             Tap("RateAppButton");
-            Assert.Contains(openedUrls, u => u.StartsWith("market://details?id="));
+            Assert.Equal(2, openedUrls.FindAll(u => u.StartsWith("market://details?id=")).Count);
         }
     }
 }

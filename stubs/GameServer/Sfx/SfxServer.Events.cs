@@ -92,7 +92,8 @@ namespace GameServer.Sfx
         /// The popups of GameState.messagingPopups the player has not had yet, pushed as umtPopup
         /// after the login, one every MessagingPopupDelayMilliseconds (the lobby is up by then): the
         /// generic popups name their feature (whose configuration the AJAX stand-in answers), the
-        /// messaging popup carries its texts and a button to the Sit &amp; Go selector. Each waits
+        /// messaging popup carries its texts and a button to the Sit &amp; Go selector, the "enjoying
+        /// the game?" popup the id of the rate-the-app popup its "yes" opens. Each waits
         /// behind the popup showing.
         /// </summary>
         public void SendMessagingPopups(SfxClient client)
@@ -124,6 +125,10 @@ namespace GameServer.Sfx
                             ["okDest"] = "SitNGoTableSelector"
                         };
                     }
+                    else if (prefab == "EnjoyPokerPopup")
+                    {
+                        popup["payload"] = new JsonObject { ["rateAppPopupId"] = RateAppPopupId };
+                    }
                     else
                     {
                         popup["payload"] = new JsonObject { ["feature"] = prefab == "PlayerLoveWeekPopup" ? AjaxService.PlayerLoveWeekFeature : AjaxService.WelcomeChipsFeature };
@@ -135,6 +140,8 @@ namespace GameServer.Sfx
 
         public const int MessagingPopupDelayMilliseconds = 2000;
         public const int MessagingPopupIds = 40;
+        /// <summary>The id of the rate-the-app popup that EnjoyPokerPopup's "yes" opens.</summary>
+        public const int RateAppPopupId = 39;
         public const int MttBalancedMilliseconds = 2500;
         public const int MttBlindSeconds = 300;
 
