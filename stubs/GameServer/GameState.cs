@@ -25,7 +25,7 @@ namespace GameServer
         public string lastName = string.Empty;
         public long chips;
         public long gold;
-        public int level = 1;
+        public int level = GameState.instance.newPlayersLevel;
         public long xp;
         public string sfxHash;
         public string signedRequest;

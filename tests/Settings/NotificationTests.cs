@@ -6,8 +6,8 @@ namespace Tests.Settings
     /// <summary>
     /// J74, J76, J77: the notification opt-ins of the settings menu reach the server when the menu
     /// closes; a start registers the device for push (the token on the server); leaving the app
-    /// schedules the free bonus reminder, and after an opt-out it is cancelled and not scheduled
-    /// again.
+    /// schedules the free bonus reminder, the lobby the leagues' reminders of a player in the
+    /// leagues, and after an opt-out each is cancelled and not scheduled again.
     /// </summary>
     public class NotificationTests : SettingsTestBase
     {
@@ -40,7 +40,17 @@ namespace Tests.Settings
         [Fact]
         public void TheReminderIsScheduledUntilThePlayerOptsOut()
         {
+            lock (global::GameServer.GameState.instance.sync)
+            {
+                global::GameServer.Player guest = global::GameServer.GameState.instance.CreatePlayer(global::GameServer.Player.SnidGuest, null);
+                guest.ipid = Wellezo.Casino.Utility.DeviceInformation.DeviceInfo.currentDevice.uniqueDeviceId;
+                guest.level = global::GameServer.Web.AjaxService.LeaguesMinimumLevel;
+            }
             TapGuestLogin();
+            Assert.True(EngineHost.RunUntil(() => AndroidNotificationsPlugin.Scheduled.Exists(r => r.message == "Your league rivals are earning points. Come back and catch up!"), 10f), "no leagues reminder was scheduled");
+            Assert.Equal("Poker Leagues", AndroidNotificationsPlugin.Scheduled.Find(r => r.message.StartsWith("Your league rivals")).title);
+            Assert.Contains(AndroidNotificationsPlugin.Scheduled, r => r.message == "The league week is half over. Play a few hands to climb the board!");
+            Assert.Contains(AndroidNotificationsPlugin.Scheduled, r => r.message == "The league season is over. Come and see how you finished!");
             Assert.True(EngineHost.RunUntil(() =>
             {
                 LeaveAndReturn();
@@ -52,9 +62,11 @@ namespace Tests.Settings
             ShowSettings();
             Tap("DailyBonusToggle");
             Assert.DoesNotContain(AndroidNotificationsPlugin.Scheduled, r => r.title == "Play now");
+            Tap("LeaguesToggle");
+            Assert.DoesNotContain(AndroidNotificationsPlugin.Scheduled, r => r.title == "Poker Leagues");
             LeaveAndReturn();
             EngineHost.RunFrame(1f / 30f);
-            Assert.DoesNotContain(AndroidNotificationsPlugin.Scheduled, r => r.title == "Play now");
+            Assert.DoesNotContain(AndroidNotificationsPlugin.Scheduled, r => r.title == "Play now" || r.title == "Poker Leagues");
         }
     }
 }

@@ -28,13 +28,16 @@ namespace GameServer.Web
         private const int LeaguesPromoted = 5;
         private const int LeaguesDemoted = 5;
         private const long WeekSeconds = 7 * 24 * 3600;
+        private const int LeaguesEndOfWeekReminderHours = 24;
 
         private void RegisterLoyaltyActions()
         {
             // LeaguesFeature: a player who opted out is told so (error and flag -8), one below
             // LeaguesMinimumLevel that the level is too low (error -7); the others are placed in
             // their tier (flag 1) and get the tiers, the week, the season (with no season-end
-            // prizes) and the rate limits.
+            // prizes), the rate limits and the four reminders, all on: a day before the week
+            // ends, Wednesday at 18:00, three days after the last visit and a day after the
+            // season ends.
             On("Leagues_GetConfig", call =>
             {
                 Player player = call.RequirePlayer();
@@ -82,7 +85,13 @@ namespace GameServer.Web
                 };
                 config["n_u_e"] = 1;
                 config["l_t"] = new JsonObject();
-                config["l_n"] = new JsonObject();
+                config["l_n"] = new JsonObject
+                {
+                    ["ei"] = new JsonObject { ["e"] = true, ["hb"] = LeaguesEndOfWeekReminderHours, ["t"] = LeaguesEndOfWeekReminderHours * 3600 },
+                    ["es"] = new JsonObject { ["e"] = true, ["da"] = 1 },
+                    ["mw"] = new JsonObject { ["e"] = true, ["dw"] = "Wednesday", ["hd"] = 18 },
+                    ["cb"] = new JsonObject { ["e"] = true, ["d"] = 3 }
+                };
                 return config;
             });
 
