@@ -71,12 +71,13 @@ namespace Tests.Loyalty
 
         /// <summary>
         /// A guest who finished a season sees its results (the league points earned, week by
-        /// week) before the board; once done, the button opens the board.
+        /// week) and its sweepstakes (J55), entered with an e-mail that the server keeps, before
+        /// the board; once done, the button opens the board.
         /// </summary>
         [Fact]
         public void FinishedSeasonShowsItsResultsBeforeTheBoard()
         {
-            ReturningGuest(p =>
+            StandIn.Player guest = ReturningGuest(p =>
             {
                 p.level = StandIn.Web.AjaxService.LeaguesMinimumLevel;
                 p.leaguesFinishedSeason = 7;
@@ -88,6 +89,12 @@ namespace Tests.Loyalty
 
             WaitForText("Week 4");
             Assert.Contains("$450", Labels());
+            Assert.Contains("Season Sweepstakes", Labels());
+            Assert.Contains("You earned 4 entries into the season's draw!", Labels());
+            Assert.Contains(Labels(), l => l.StartsWith("No purchase necessary."));
+            Type("Sweepstakes/Email", "guest@example.com");
+            Tap("Sweepstakes/EnterButton");
+            Eventually(() => guest.leaguesSweepstakesEmails.TryGetValue(7, out string email) && email == "guest@example.com", "the entry was not kept");
             Tap("LeaguesEOSContainer(Clone)/DoneButton");
             Eventually(() => Find("LeaguesEOSContainer(Clone)") == null, "the season's results stayed open");
 

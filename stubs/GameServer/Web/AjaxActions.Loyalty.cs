@@ -1,5 +1,6 @@
 // Stands in for the AJAX actions of the weekly leagues (LeaguesFeature: Leagues_GetConfig,
-// Leagues_GetBucket, Leagues_V2_GetFriendsLB, Leagues_OptInOut), of the League Center
+// Leagues_GetBucket, Leagues_V2_GetFriendsLB, Leagues_OptInOut, and the end-of-season
+// sweepstakes' Leagues_SweepstakesOptInOut and Leagues_GetSweepstakesRules), of the League Center
 // (LeagueCenterFeature's Leagues_V2_GetInfo, the introduction's Leagues_V2_SetLeaguesCenterFTUE)
 // and for the levers of loyalty, leagues, challenges and tickets; what each player has of them is
 // kept in EventsPlayer and Player (GameState.Loyalty.cs).
@@ -29,6 +30,7 @@ namespace GameServer.Web
         private const int LeaguesDemoted = 5;
         private const long WeekSeconds = 7 * 24 * 3600;
         private const int LeaguesEndOfWeekReminderHours = 24;
+        private const long LeaguesPointsPerSweepstakesEntry = 100;
 
         private void RegisterLoyaltyActions()
         {
@@ -85,6 +87,10 @@ namespace GameServer.Web
                 };
                 config["n_u_e"] = 1;
                 config["l_t"] = new JsonObject();
+                if (player.leaguesFinishedSeason >= 0)
+                {
+                    config["l_t"][player.leaguesFinishedSeason.ToString()] = "No purchase necessary. Open to players 18 and over. See the official rules for details.";
+                }
                 config["l_n"] = new JsonObject
                 {
                     ["ei"] = new JsonObject { ["e"] = true, ["hb"] = LeaguesEndOfWeekReminderHours, ["t"] = LeaguesEndOfWeekReminderHours * 3600 },
@@ -130,6 +136,24 @@ namespace GameServer.Web
                     bucket["sef"] = player.leaguesFinishedSeason;
                     bucket["sep"] = new JsonObject { [(LeaguesWeeksPerSeason - 1).ToString()] = LeaguesWeek(player.leaguesTier, player.leaguesFinishedSeasonPoints, 0) };
                     bucket["pstc"] = LeaguesTiers();
+                    bucket["sept"] = new JsonObject
+                    {
+                        ["h"] = "Season Sweepstakes",
+                        ["s"] = "You earned {0} entries into the season's draw!",
+                        ["ep"] = "One entry for every " + LeaguesPointsPerSweepstakesEntry + " league points of the season.",
+                        ["eh"] = "Enter your e-mail to take part:",
+                        ["ech"] = "You're in!",
+                        ["ecm"] = "We will write to you if you win.",
+                        ["esb"] = "Enter",
+                        ["sb"] = "Submit",
+                        ["db"] = "Done"
+                    };
+                    bucket["running_sweepstakes_info"] = new JsonObject
+                    {
+                        ["season"] = player.leaguesFinishedSeason,
+                        ["entries"] = player.leaguesFinishedSeasonPoints / LeaguesPointsPerSweepstakesEntry,
+                        ["endTime"] = (week - week % LeaguesWeeksPerSeason + LeaguesWeeksPerSeason) * WeekSeconds
+                    };
                 }
                 return bucket;
             });
@@ -157,6 +181,67 @@ namespace GameServer.Web
                 }
                 EventsOf(call.RequirePlayer()).leaguesV1OptedOut = action == "out";
                 return new JsonObject { ["action"] = action };
+            });
+
+            // The season sweepstakes of the season the player finished: entering takes an e-mail
+            // address, kept for the season until the player opts out.
+            On("Leagues_SweepstakesOptInOut", call =>
+            {
+                Player player = call.RequirePlayer();
+                string action = call.GetString("action", string.Empty);
+                int season = (int)call.GetLong("season", -1);
+                if (season < 0 || season != player.leaguesFinishedSeason)
+                {
+                    throw new AjaxError(-2, "No sweepstakes for season " + season);
+                }
+                if (action == "in")
+                {
+                    string email = call.GetString("email", string.Empty).Trim();
+                    int at = email.IndexOf('@');
+                    if (at <= 0 || email.IndexOf('.', at) < 0)
+                    {
+                        throw new AjaxError(-3, "Invalid e-mail address");
+                    }
+                    player.leaguesSweepstakesEmails[season] = email;
+                }
+                else if (action == "out")
+                {
+                    player.leaguesSweepstakesEmails.Remove(season);
+                }
+                else
+                {
+                    throw new AjaxError(-2, "Unknown action");
+                }
+                return new JsonObject { ["action"] = action, ["season"] = season };
+            });
+
+            // The sweepstakes rules of the season asked for, or of the current season and the one
+            // the player finished, by season.
+            On("Leagues_GetSweepstakesRules", call =>
+            {
+                Player player = call.RequirePlayer();
+                List<long> seasons = new List<long>();
+                long asked = call.GetLong("season_id", -1);
+                if (asked >= 0)
+                {
+                    seasons.Add(asked);
+                }
+                else
+                {
+                    seasons.Add(DateTimeOffset.UtcNow.ToUnixTimeSeconds() / WeekSeconds / LeaguesWeeksPerSeason);
+                    if (player.leaguesFinishedSeason >= 0)
+                    {
+                        seasons.Add(player.leaguesFinishedSeason);
+                    }
+                }
+                JsonObject rules = new JsonObject();
+                foreach (long season in seasons)
+                {
+                    rules[season.ToString()] = "Season " + season + " sweepstakes: no purchase necessary. Players earn one entry for every "
+                        + LeaguesPointsPerSweepstakesEntry + " league points of the season and enter with an e-mail address once it ends. "
+                        + "The draw closes at the end of the following season; winners are told by e-mail.";
+                }
+                return new JsonObject { ["r"] = rules };
             });
 
             // LeagueCenterFeature: the player's tier, the main tab's title and its icons (how the
