@@ -2,7 +2,9 @@
 // (experiments, messaging, request throttles), the version gating of the pre-auth config, and
 // the messaging popups (UnifiedMessaging) of the account checks: at each app entry a player whose
 // age is unconfirmed gets the age gate, else a warned one the chip-fraud warning, else one behind
-// on the terms the terms update; each stops once the player accepts it.
+// on the terms the terms update; each stops once the player accepts it. Without one, an app entry
+// gets the prestitial ad and a later load of the lobby the interstitial (the ad slot,
+// ZadeInterstitial, which the ad service fills or not).
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
@@ -14,6 +16,8 @@ namespace GameServer.Web
         public const int ChipFraudWarningPopupId = 12;
         public const int TermsPopupId = 13;
         private const int AppEntryTriggerId = 1;
+        private const int AdPopupId = 14;
+        private const int LobbyLoadTriggerId = 2;
 
         partial void AddAuthLevers(List<string> enables, JsonObject featureLevers)
         {
@@ -57,20 +61,22 @@ namespace GameServer.Web
         private void RegisterAuthActions()
         {
             // AjaxMessagingManager: the popups of a trigger ({id, triggerId, prefabName, values...}):
-            // the account checks at app entry, the referral claimers on their event; no screen
-            // loads are asked about (screenLoad empty).
+            // the account checks at app entry, else the ad slot; the ad slot at a later lobby load
+            // (the one screen load asked about); the referral claimers on their event.
             On("UnifiedMessaging_GetPopups", call =>
             {
                 JsonArray popups = new JsonArray();
                 JsonObject trigger = call.requestData["triggerInfo"] as JsonObject;
+                string type = trigger?["triggerType"]?.ToString();
                 JsonObject popup = call.player == null || trigger == null ? null
-                    : trigger["triggerType"]?.ToString() == "AppEntry" ? AccountPopup(call.player)
-                    : trigger["triggerType"]?.ToString() == "RealTimeEvent" ? ReferralClaimersPopup(call.player, trigger) : null;
+                    : type == "AppEntry" ? AccountPopup(call.player) ?? AdPopup(AppEntryTriggerId)
+                    : type == "SceneTransition" && trigger["destinationScene"]?.ToString() == LobbyScreenName ? AdPopup(LobbyLoadTriggerId)
+                    : type == "RealTimeEvent" ? ReferralClaimersPopup(call.player, trigger) : null;
                 if (popup != null)
                 {
                     popups.Add(popup);
                 }
-                return new JsonObject { ["popups"] = popups, ["screenLoad"] = new JsonArray() };
+                return new JsonObject { ["popups"] = popups, ["screenLoad"] = new JsonArray(LobbyScreenName) };
             });
 
             // A popup accepted ends its check for the player.
@@ -126,6 +132,17 @@ namespace GameServer.Web
                 });
             }
             return null;
+        }
+
+        private const string LobbyScreenName = "LobbyScreen";
+
+        /// <summary>
+        /// The full-screen ad slot: the client asks the ad service for the prestitial at app entry
+        /// and for the interstitial at a screen load.
+        /// </summary>
+        private static JsonObject AdPopup(int triggerId)
+        {
+            return new JsonObject { ["id"] = AdPopupId, ["triggerId"] = triggerId, ["prefabName"] = "ZadeInterstitial" };
         }
 
         /// <summary>
