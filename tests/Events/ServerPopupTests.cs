@@ -6,14 +6,16 @@ namespace Tests.Events
     /// <summary>
     /// J71 by taps: the popups the game server pushes after a login show one after the other in
     /// the lobby: the generic popup's Collect grants its chips, Player Love Week's grants the
-    /// day's chips and closes, and the messaging popup's button opens the Sit &amp; Go selector.
+    /// day's chips and closes, the League Center's instant promotion and week's end (J60) tell
+    /// of the tiers the server moved the player up, and the messaging popup's button opens the
+    /// Sit &amp; Go selector.
     /// </summary>
     public class ServerPopupTests : TournamentsTestBase
     {
         [Fact]
         public void PushedPopupsGrantTheirChipsAndLeadToTheirDestination()
         {
-            StandIn.GameState.instance.messagingPopups.AddRange(new[] { "GenericPopup", "PlayerLoveWeekPopup", "MessagingPopup" });
+            StandIn.GameState.instance.messagingPopups.AddRange(new[] { "GenericPopup", "PlayerLoveWeekPopup", "InstantPromotionPopup", "EOWRolloverPopup", "MessagingPopup" });
             TapGuestLogin();
 
             WaitInRealTime(() => Labels().Contains("Welcome to the tables!"), 20f, "no generic popup");
@@ -26,6 +28,15 @@ namespace Tests.Events
             Tap("PlayerLoveWeekPopup(Clone)/Buttons/Button1");
             WaitInRealTime(() => Find("PlayerLoveWeekPopup(Clone)") == null, 10f, "Player Love Week stayed");
             Assert.Equal(StandIn.GameState.StartingChips + StandIn.Web.AjaxService.WelcomeChipsGrant + StandIn.Web.AjaxService.PlayerLoveWeekGrant, Guest.chips);
+
+            WaitInRealTime(() => Labels().Contains("Promoted to Silver!"), 20f, "no instant promotion popup");
+            Assert.Contains("You passed the $10,000 goal this week and move up to Silver at once.", Labels());
+            Tap("InstantPromotionPopup(Clone)/ConfirmButton");
+            WaitInRealTime(() => Labels().Contains("Promoted to Gold!"), 20f, "no week's end popup");
+            Assert.Contains("You finished the week in place 1 with 0 points and move up to Gold.", Labels());
+            Tap("EOWRolloverPopup(Clone)/ConfirmButton");
+            Assert.Equal(2, StandIn.Web.AjaxService.EventsOf(Guest).leagueTier);
+            Assert.Equal(20, Guest.tickets);
 
             WaitInRealTime(() => Labels().Contains("Sit & Go week"), 20f, "no messaging popup");
             Tap("MessagingPopup(Clone)/Ok");

@@ -92,8 +92,9 @@ namespace GameServer.Sfx
         /// The popups of GameState.messagingPopups the player has not had yet, pushed as umtPopup
         /// after the login, one every MessagingPopupDelayMilliseconds (the lobby is up by then): the
         /// generic popups name their feature (whose configuration the AJAX stand-in answers), the
-        /// messaging popup carries its texts and a button to the Sit &amp; Go selector. Each waits
-        /// behind the popup showing.
+        /// messaging popup carries its texts and a button to the Sit &amp; Go selector, the League
+        /// Center's instant promotion and week's end carry the tier change they make (none for a
+        /// player they don't apply to). Each waits behind the popup showing.
         /// </summary>
         public void SendMessagingPopups(SfxClient client)
         {
@@ -113,7 +114,21 @@ namespace GameServer.Sfx
                         ["wait"] = "Wait",
                         ["storePreference"] = "Store"
                     };
-                    if (prefab == "MessagingPopup")
+                    if (prefab == "InstantPromotionPopup" || prefab == "EOWRolloverPopup")
+                    {
+                        JsonObject payload;
+                        lock (GameState.instance.sync)
+                        {
+                            payload = prefab == "InstantPromotionPopup" ? AjaxService.LeagueInstantPromotion(player) : AjaxService.LeagueWeekRollover(player);
+                        }
+                        if (payload == null)
+                        {
+                            return;
+                        }
+                        popup["payload"] = payload;
+                        popup["values"] = new JsonObject { ["okTxt"] = "Continue" };
+                    }
+                    else if (prefab == "MessagingPopup")
                     {
                         popup["values"] = new JsonObject
                         {

@@ -237,13 +237,13 @@ namespace GameServer.Web
                     {
                         ["n"] = LeagueTierNames[i].ToLowerInvariant(),
                         ["loc"] = LeagueTierNames[i],
-                        ["p"] = i < LeagueTierCount - 1 ? 3 : 0,
-                        ["pt"] = 5 * (i + 1),
-                        ["d"] = i > 0 ? LeagueBucketSize - 3 : LeagueBucketSize,
-                        ["dt"] = i + 1,
-                        ["st"] = 2 * (i + 1),
-                        ["g"] = 10000L * (i + 1),
-                        ["ipt"] = 10 * (i + 1)
+                        ["p"] = LeaguePromotionCutoff(i),
+                        ["pt"] = LeaguePromotionTickets(i),
+                        ["d"] = LeagueDemotionCutoff(i),
+                        ["dt"] = LeagueDemotionTickets(i),
+                        ["st"] = LeagueSafeTickets(i),
+                        ["g"] = LeagueInstantPromotionGoal(i),
+                        ["ipt"] = LeagueInstantPromotionTickets(i)
                     });
                 }
                 long weekSeconds = 7 * 24 * 3600;
@@ -418,6 +418,104 @@ namespace GameServer.Web
         /// The league tiers of the career history.
         /// </summary>
         public const int LeagueTierCount = 5;
+
+        /// <summary>
+        /// Per League Center tier (0 the lowest): the places promoted at the week's end (none
+        /// from the top tier), the first place demoted (none from the lowest), the tickets a
+        /// week's promotion, demotion and stay earn, and the week's score that promotes at once
+        /// with its tickets.
+        /// </summary>
+        private static int LeaguePromotionCutoff(int tier) { return tier < LeagueTierCount - 1 ? 3 : 0; }
+        private static int LeagueDemotionCutoff(int tier) { return tier > 0 ? LeagueBucketSize - 3 : LeagueBucketSize; }
+        private static int LeaguePromotionTickets(int tier) { return 5 * (tier + 1); }
+        private static int LeagueDemotionTickets(int tier) { return tier + 1; }
+        private static int LeagueSafeTickets(int tier) { return 2 * (tier + 1); }
+        private static long LeagueInstantPromotionGoal(int tier) { return 10000L * (tier + 1); }
+        private static int LeagueInstantPromotionTickets(int tier) { return 10 * (tier + 1); }
+
+        /// <summary>
+        /// InstantPromotionPopup's payload, as on the player's week score passing the tier's
+        /// goal: the player moves up a tier at once and earns its tickets. Null at the top tier.
+        /// </summary>
+        public static JsonObject LeagueInstantPromotion(Player player)
+        {
+            EventsPlayer events = EventsOf(player);
+            int from = events.leagueTier;
+            if (from >= LeagueTierCount - 1)
+            {
+                return null;
+            }
+            events.leagueTier = from + 1;
+            player.tickets += LeagueInstantPromotionTickets(from);
+            return new JsonObject
+            {
+                ["tier"] = from + 1,
+                ["surpassedGoal"] = LeagueInstantPromotionGoal(from),
+                ["reward"] = LeagueInstantPromotionTickets(from),
+                ["topTier"] = from + 1 == LeagueTierCount - 1,
+                ["tiersInfo"] = LeagueTierSteps(from, from + 1)
+            };
+        }
+
+        /// <summary>
+        /// EOWRolloverPopup's payload, as the week ends: by the player's place in the tier's
+        /// board the player is promoted, stays or is demoted, earns that tickets, has the week
+        /// counted in the career and starts the next week at 0. Null for a player not in the
+        /// leagues.
+        /// </summary>
+        public static JsonObject LeagueWeekRollover(Player player)
+        {
+            EventsPlayer events = EventsOf(player);
+            if (!events.leagueOptedIn)
+            {
+                return null;
+            }
+            int prev = events.leagueTier;
+            List<Player> board = new List<Player>();
+            foreach (Player other in GameState.instance.playersByZid.Values)
+            {
+                if (EventsOf(other).leagueOptedIn && EventsOf(other).leagueTier == prev)
+                {
+                    board.Add(other);
+                }
+            }
+            board.Sort((a, b) => EventsOf(b).leagueScore.CompareTo(EventsOf(a).leagueScore));
+            int rank = board.IndexOf(player);
+            int tier = rank < LeaguePromotionCutoff(prev) ? prev + 1 : rank >= LeagueDemotionCutoff(prev) ? prev - 1 : prev;
+            int reward = tier > prev ? LeaguePromotionTickets(prev) : tier < prev ? LeagueDemotionTickets(prev) : LeagueSafeTickets(prev);
+            long score = events.leagueScore;
+            events.leagueTierWeeks[prev]++;
+            events.leagueTier = tier;
+            events.leagueScore = 0;
+            player.tickets += reward;
+            return new JsonObject
+            {
+                ["prevTier"] = prev,
+                ["tier"] = tier,
+                ["rank"] = (rank + 1).ToString(),
+                ["score"] = score,
+                ["reward"] = reward,
+                ["topTier"] = tier == LeagueTierCount - 1,
+                ["tiersInfo"] = LeagueTierSteps(prev, tier)
+            };
+        }
+
+        /// <summary>
+        /// The badges a tier change walks through, from one tier to the other: the tier's name
+        /// ("n", the badge's sprite) and shown name ("l").
+        /// </summary>
+        private static JsonArray LeagueTierSteps(int from, int to)
+        {
+            JsonArray steps = new JsonArray();
+            for (int i = from; ; i += Math.Sign(to - from))
+            {
+                steps.Add(new JsonObject { ["n"] = LeagueTierNames[i].ToLowerInvariant(), ["l"] = LeagueTierNames[i] });
+                if (i == to)
+                {
+                    return steps;
+                }
+            }
+        }
 
         /// <summary>
         /// The challenges the stand-in gives every player: daily or weekly, the goal, the
