@@ -16,6 +16,7 @@ using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Casino.Utility;
 using Wellezo.Poker.Smartfox;
 using Wellezo.Poker.Smartfox.States;
+using Wellezo.Poker.StatTracking;
 using Wellezo.Poker.Table;
 using Wellezo.Poker.UI.Payments;
 using Wellezo.Poker.UI.Screens;
@@ -109,6 +110,7 @@ namespace Wellezo.Poker
         private Popup reconnectBanner;
         private DateTime pausedAt;
         private bool subscribedToBootstrap;
+        private SmartfoxTracker smartfoxTracker;
 
         public PokerRouter()
         {
@@ -348,6 +350,12 @@ namespace Wellezo.Poker
         private void CreateSmartfoxSession(SessionSource source, double secondsSincePaused)
         {
             hasCreatedSession = true;
+            // The tracker times each session's stages from the events below.
+            if (smartfoxTracker == null)
+            {
+                smartfoxTracker = new SmartfoxTracker();
+                smartfoxTracker.RegisterEventListeners();
+            }
             if (SmartfoxSessionSourceChanged != null)
             {
                 SmartfoxSessionSourceChanged(source, secondsSincePaused);

@@ -19,18 +19,37 @@ namespace Tests.Infra
         }
 
         /// <summary>
-        /// J78: the start's, the login's and a tapped button's counters reach ZTrack.
+        /// J78: the start's, the login's, the SmartFox session's and a tapped button's counters
+        /// reach ZTrack, and the trackers of the buy page, the chip gifts and the table's chat
+        /// count their views.
         /// </summary>
         [Fact]
         public void TheStartTheLoginAndATapSendTheirCounters()
         {
             TapGuestLogin();
+            WaitForStat("counter", "sfx_session", "kingdom", "success", "phylum", "cold_start");
+            Tap("GetChipsButton");
+            Tap("CustomizedSalePopup(Clone)/BuyPageButton");
+            WaitForStat("counter", "purchases", "kingdom", "store", "phylum", "lobby", "class", "chips", "genus", "view");
+            Tap("BuyPagePopup(Clone)/CloseButton");
+            Tap("CustomizedSalePopup(Clone)/CancelButton");
+            Tap("SendChipGiftsButton");
+            Tap("SendChipGiftsPopup(Clone)/CloseButton");
+            WaitForStat("counter", "social", "kingdom", "gift_chips", "phylum", "mfs", "genus", "cancel");
             Tap("SettingsButton");
 
             WaitForStat("counter", "player", "kingdom", "settings", "phylum", "lobby", "genus", "click");
             Assert.True(StatSent("counter", "app_entry"));
             Assert.True(StatSent("counter", "flow", "kingdom", "login_page", "family", "guest", "genus", "click"));
             Assert.True(StatSent("counter", "player", "kingdom", "session", "phylum", "start"));
+            Assert.True(StatSent("counter", "purchases", "kingdom", "store", "class", "chips", "genus", "close"));
+
+            Tap("HoldemCard/Play");
+            WaitForScreen("HoldemScreen");
+            Tap("ChatWindowButton");
+            Tap("MacrosTab");
+            WaitForStat("counter", "social", "kingdom", "chat", "phylum", "holdem", "family", "chat_macro", "genus", "text_click");
+            Assert.True(StatSent("counter", "social", "kingdom", "chat", "family", "player", "genus", "chat_view"));
         }
 
         /// <summary>
