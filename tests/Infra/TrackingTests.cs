@@ -1,6 +1,7 @@
 using System.Reflection;
 using UnityEngine;
 using Wellezo.Casino.Auth;
+using Wellezo.Casino.Performance.Unity;
 using Wellezo.Metrics.UserAcquisition;
 using Xunit;
 using StandIn = global::GameServer;
@@ -68,7 +69,9 @@ namespace Tests.Infra
         }
 
         /// <summary>
-        /// J80: the load times of the screens and of the login reach ZTrack.
+        /// J80: the load times of the screens and of the login reach ZTrack, and the start
+        /// scene's frame-rate monitor cuts the particles while the device draws 10 frames a
+        /// second and lets them all run again at 30.
         /// </summary>
         [Fact]
         public void ScreenAndLoginLoadTimesAreSent()
@@ -78,6 +81,9 @@ namespace Tests.Infra
             WaitForStat("counter", "performance", "kingdom", "screen_loading", "family", "LobbyScreen");
             Assert.True(StatSent("counter", "performance", "kingdom", "screen_loading", "family", "LoginScreen"));
             Assert.True(StatSent("counter", "performance", "kingdom", "login_loading"));
+
+            Assert.True(EngineHost.RunUntil(() => ParticleTracker.currentThreshold == ParticleTracker.Threshold.Always, 20f, 0.1f), "slow frames left the particles on");
+            Assert.True(EngineHost.RunUntil(() => ParticleTracker.currentThreshold == ParticleTracker.Threshold.High, 20f), "the particles stayed cut at 30 frames a second");
         }
 
         /// <summary>
