@@ -88,16 +88,50 @@ namespace Tests.Infra
 
         /// <summary>
         /// J81: the start scene's tracker starts attribution with the anonymous id and the game id
-        /// that the server's answers gave.
+        /// that the server's answers gave, and hears when a signed-in player finishes the
+        /// introductions.
         /// </summary>
         [Fact]
         public void AttributionStartsWithTheServersIds()
         {
             TapGuestLogin();
 
-            AdjustTracker tracker = (AdjustTracker)typeof(Tracker).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            Assert.True(tracker.IsStarted);
-            Assert.StartsWith("start user=" + UserData.anonymousId.rawValue + " game=" + StandIn.Web.AjaxService.GameId, tracker.Events[0]);
+            Assert.True(StartedTracker().IsStarted);
+            Assert.StartsWith("start user=" + UserData.anonymousId.rawValue + " game=" + StandIn.Web.AjaxService.GameId, StartedTracker().Events[0]);
+
+            // The guest plays a hand (the Hold'em card's introduction), starts the app again and
+            // claims the welcome grant (the last introduction): the tracker is told.
+            StandIn.Player guest = StandIn.GameState.instance.FindPlayerBy(p => p.snid == StandIn.Player.SnidGuest);
+            WaitForText("$50/$100");
+            Tap("HoldemCard/Play");
+            WaitInRealTime(() => Find("FoldButton") != null);
+            Tap("FoldButton");
+            WaitInRealTime(() => guest.ftueSeen.ContainsKey("holdemCard"));
+            Tap("TableBackButton");
+            Tap("00_RTLMenuButton");
+            WaitForScreen("LobbyScreen");
+            Restart();
+            WaitForScreen("LobbyScreen");
+            Tap("LobbyFtuePopup(Clone)/Content/ClaimButton");
+            Assert.True(EngineHost.RunUntil(() => StartedTracker() != null && StartedTracker().Events.Contains("event " + Tracker.FTUECompletedEvent), 20f),
+                "the finished introductions did not reach the tracker");
+        }
+
+        /// <summary>Runs frames at the pace of real time (the table's clocks run against the server's).</summary>
+        private static void WaitInRealTime(System.Func<bool> done)
+        {
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < 30, "the table did not get there");
+                System.Threading.Thread.Sleep(30);
+                EngineHost.RunFrame(0.03f);
+            }
+        }
+
+        private static AdjustTracker StartedTracker()
+        {
+            return (AdjustTracker)typeof(Tracker).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
         /// <summary>
