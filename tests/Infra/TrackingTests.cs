@@ -1,6 +1,7 @@
 using System.Reflection;
 using UnityEngine;
 using Wellezo.Casino.Auth;
+using Wellezo.Casino.Performance.Unity;
 using Wellezo.Metrics.UserAcquisition;
 using Xunit;
 using StandIn = global::GameServer;
@@ -19,18 +20,37 @@ namespace Tests.Infra
         }
 
         /// <summary>
-        /// J78: the start's, the login's and a tapped button's counters reach ZTrack.
+        /// J78: the start's, the login's, the SmartFox session's and a tapped button's counters
+        /// reach ZTrack, and the trackers of the buy page, the chip gifts and the table's chat
+        /// count their views.
         /// </summary>
         [Fact]
         public void TheStartTheLoginAndATapSendTheirCounters()
         {
             TapGuestLogin();
+            WaitForStat("counter", "sfx_session", "kingdom", "success", "phylum", "cold_start");
+            Tap("GetChipsButton");
+            Tap("CustomizedSalePopup(Clone)/BuyPageButton");
+            WaitForStat("counter", "purchases", "kingdom", "store", "phylum", "lobby", "class", "chips", "genus", "view");
+            Tap("BuyPagePopup(Clone)/CloseButton");
+            Tap("CustomizedSalePopup(Clone)/CancelButton");
+            Tap("SendChipGiftsButton");
+            Tap("SendChipGiftsPopup(Clone)/CloseButton");
+            WaitForStat("counter", "social", "kingdom", "gift_chips", "phylum", "mfs", "genus", "cancel");
             Tap("SettingsButton");
 
             WaitForStat("counter", "player", "kingdom", "settings", "phylum", "lobby", "genus", "click");
             Assert.True(StatSent("counter", "app_entry"));
             Assert.True(StatSent("counter", "flow", "kingdom", "login_page", "family", "guest", "genus", "click"));
             Assert.True(StatSent("counter", "player", "kingdom", "session", "phylum", "start"));
+            Assert.True(StatSent("counter", "purchases", "kingdom", "store", "class", "chips", "genus", "close"));
+
+            Tap("HoldemCard/Play");
+            WaitForScreen("HoldemScreen");
+            Tap("ChatWindowButton");
+            Tap("MacrosTab");
+            WaitForStat("counter", "social", "kingdom", "chat", "phylum", "holdem", "family", "chat_macro", "genus", "text_click");
+            Assert.True(StatSent("counter", "social", "kingdom", "chat", "family", "player", "genus", "chat_view"));
         }
 
         /// <summary>
@@ -49,7 +69,9 @@ namespace Tests.Infra
         }
 
         /// <summary>
-        /// J80: the load times of the screens and of the login reach ZTrack.
+        /// J80: the load times of the screens and of the login reach ZTrack, and the start
+        /// scene's frame-rate monitor cuts the particles while the device draws 10 frames a
+        /// second and lets them all run again at 30.
         /// </summary>
         [Fact]
         public void ScreenAndLoginLoadTimesAreSent()
@@ -59,20 +81,57 @@ namespace Tests.Infra
             WaitForStat("counter", "performance", "kingdom", "screen_loading", "family", "LobbyScreen");
             Assert.True(StatSent("counter", "performance", "kingdom", "screen_loading", "family", "LoginScreen"));
             Assert.True(StatSent("counter", "performance", "kingdom", "login_loading"));
+
+            Assert.True(EngineHost.RunUntil(() => ParticleTracker.currentThreshold == ParticleTracker.Threshold.Always, 20f, 0.1f), "slow frames left the particles on");
+            Assert.True(EngineHost.RunUntil(() => ParticleTracker.currentThreshold == ParticleTracker.Threshold.High, 20f), "the particles stayed cut at 30 frames a second");
         }
 
         /// <summary>
         /// J81: the start scene's tracker starts attribution with the anonymous id and the game id
-        /// that the server's answers gave.
+        /// that the server's answers gave, and hears when a signed-in player finishes the
+        /// introductions.
         /// </summary>
         [Fact]
         public void AttributionStartsWithTheServersIds()
         {
             TapGuestLogin();
 
-            AdjustTracker tracker = (AdjustTracker)typeof(Tracker).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            Assert.True(tracker.IsStarted);
-            Assert.StartsWith("start user=" + UserData.anonymousId.rawValue + " game=" + StandIn.Web.AjaxService.GameId, tracker.Events[0]);
+            Assert.True(StartedTracker().IsStarted);
+            Assert.StartsWith("start user=" + UserData.anonymousId.rawValue + " game=" + StandIn.Web.AjaxService.GameId, StartedTracker().Events[0]);
+
+            // The guest plays a hand (the Hold'em card's introduction), starts the app again and
+            // claims the welcome grant (the last introduction): the tracker is told.
+            StandIn.Player guest = StandIn.GameState.instance.FindPlayerBy(p => p.snid == StandIn.Player.SnidGuest);
+            WaitForText("$50/$100");
+            Tap("HoldemCard/Play");
+            WaitInRealTime(() => Find("FoldButton") != null);
+            Tap("FoldButton");
+            WaitInRealTime(() => guest.ftueSeen.ContainsKey("holdemCard"));
+            Tap("TableBackButton");
+            Tap("00_RTLMenuButton");
+            WaitForScreen("LobbyScreen");
+            Restart();
+            WaitForScreen("LobbyScreen");
+            Tap("LobbyFtuePopup(Clone)/Content/ClaimButton");
+            Assert.True(EngineHost.RunUntil(() => StartedTracker() != null && StartedTracker().Events.Contains("event " + Tracker.FTUECompletedEvent), 20f),
+                "the finished introductions did not reach the tracker");
+        }
+
+        /// <summary>Runs frames at the pace of real time (the table's clocks run against the server's).</summary>
+        private static void WaitInRealTime(System.Func<bool> done)
+        {
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < 30, "the table did not get there");
+                System.Threading.Thread.Sleep(30);
+                EngineHost.RunFrame(0.03f);
+            }
+        }
+
+        private static AdjustTracker StartedTracker()
+        {
+            return (AdjustTracker)typeof(Tracker).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
         /// <summary>
