@@ -124,8 +124,8 @@ namespace Tests.TablePlay
         /// <summary>The card the table shows under the object, as its rank and suit sprites ("Ace CornerSpade").</summary>
         protected static string CardShown(string anchor)
         {
-            GameObject front = Find(anchor + "/PlayingCard(Clone)/Front");
-            return front == null ? null : front.transform.Find("Rank").GetComponent<UISprite>().spriteName + " " + front.transform.Find("Suit").GetComponent<UISprite>().spriteName;
+            GameObject front = Find(anchor + "/PlayingCard(Clone)/Card Front");
+            return front == null ? null : front.transform.Find("Front Rank").GetComponent<UISprite>().spriteName + " " + front.transform.Find("Front Suit").GetComponent<UISprite>().spriteName;
         }
 
         /// <summary>Waits for the user's turn as the table shows it (the call-out's prompt), then taps the button.</summary>
