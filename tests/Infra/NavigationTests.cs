@@ -11,8 +11,9 @@ namespace Tests.Infra
     /// <summary>
     /// J87 from the start the player makes, by taps: the screen manager takes a guest from the
     /// login screen to the lobby (the login screen's objects gone) and on to the table, the user's
-    /// levers load the lobby's cards with their amounts as money, and popups show on every screen,
-    /// one at a time.
+    /// levers load the lobby's cards with their amounts as money, Android's back in the lobby asks
+    /// whether to quit (also once the table selector has been closed), and popups show on every
+    /// screen, one at a time.
     /// </summary>
     public class NavigationTests : ProgramStartTestBase
     {
@@ -28,12 +29,30 @@ namespace Tests.Infra
             return null;
         }
 
+        /// <summary>Android's back button, which Unity reports as Escape, pressed for a frame; then asks to quit, and the user stays.</summary>
+        private static void BackAndStay()
+        {
+            EngineHost.KeysDown.Add(KeyCode.Escape);
+            EngineHost.RunFrame(1f / 30f);
+            WaitForText("Do you want to quit the game?");
+            Assert.Contains("Yes", Labels());
+            Tap("TwoButtonPopup(Clone)/RightButton");
+            Assert.True(EngineHost.RunUntil(() => Find("TwoButtonPopup(Clone)") == null, 10f), "the quit prompt stayed");
+            Assert.False(EngineHost.QuitRequested);
+        }
+
         [Fact]
         public void GuestReachesTheLobbyAndPlayNowSeatsThemAtTheTable()
         {
             TapGuestLogin();
             WaitForText("$50/$100");
             Assert.Null(Find("GuestLoginButton"));
+            BackAndStay();
+            Tap("HoldemCard/Edit");
+            WaitForText("Chips: $20,000");
+            Tap("HoldemTableSelectorPopup(Clone)/Close");
+            Assert.True(EngineHost.RunUntil(() => Find("HoldemTableSelectorPopup(Clone)") == null, 10f), "the table selector stayed");
+            BackAndStay();
 
             Tap("HoldemCard/Play");
             WaitForScreen("HoldemScreen");
