@@ -59,6 +59,8 @@ namespace GameServer
         public int roomId = -1;
         public int serverId = -1;
         public int lastTableRoomId = -1;
+        /// <summary>The ids of the heartbeat requests the player's client answered, in order.</summary>
+        public readonly List<string> heartbeatReplies = new List<string>();
 
         public string zid
         {

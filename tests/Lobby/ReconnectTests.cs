@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using Wellezo.Casino;
 using Xunit;
 using StandIn = global::GameServer;
 
@@ -7,11 +10,21 @@ namespace Tests.Lobby
     /// J12 and J13: a connection the network drops is seen at once; the reconnect banner shows
     /// while a new session logs in, a refused login (logKO) shows in the banner as a failed
     /// attempt that is tried again, and the session that gets in takes the player back to their
-    /// seat.
+    /// seat, where its heartbeat answers each of the table's requests once (the replaced session
+    /// sends none).
     /// </summary>
     public class ReconnectTests : LobbyTestBase
     {
         private const string Banner = "ReconnectBanner(Clone)";
+
+        /// <summary>The ids of the heartbeat requests the guest's client answered.</summary>
+        private static List<string> Replies()
+        {
+            lock (StandIn.GameState.instance.sync)
+            {
+                return new List<string>(guest.heartbeatReplies);
+            }
+        }
 
         [Fact]
         public void DroppedConnectionShowsTheBannerUntilANewSessionIsIn()
@@ -49,6 +62,23 @@ namespace Tests.Lobby
             Assert.Null(Find(Banner));
             Assert.Equal(room.id, guest.roomId);
             Assert.NotNull(room.game.SeatOf(guest.zid));
+
+            // The table asks for a heartbeat within 20 s; a second reply would follow within seconds.
+            var errors = new List<string>();
+            Log.LogHandler onError = (channel, message, stackTrace) => errors.Add(message);
+            Singleton<Log>.instance.ErrorLog += onError;
+            try
+            {
+                RunRealTimeUntil(() => Replies().Any(id => id.EndsWith(":" + room.id)), 30f, "no heartbeat answered at the table");
+                System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+                RunRealTimeUntil(() => clock.Elapsed.TotalSeconds > 3, 5f, "three seconds");
+            }
+            finally
+            {
+                Singleton<Log>.instance.ErrorLog -= onError;
+            }
+            Assert.Equal(Replies().Distinct(), Replies());
+            Assert.DoesNotContain(errors, e => e.Contains("heartBeat"));
         }
     }
 }

@@ -68,8 +68,8 @@ namespace Wellezo.Casino.Smartfox
 				Log.instance.Channel("Smartfox", "\"Received table turn heartbeat. Sending request for next heartbeat.\" commandKey={0}, id={1}, roomId={2}, delay={3}. ", heartbeatPacket.commandKey, heartbeatPacket.id, heartbeatPacket.roomId, heartbeatPacket.delay);
 
 				// Schedules the reply after the server-given delay. An earlier pending reply is
-				// not cancelled, so the room check in SendHeartbeatRequest filters out stale
-				// replies.
+				// cancelled, as it would send this request's id a second time.
+				CasinoUtility.CancelInvokeByRequester(this);
 				CasinoUtility.InvokeAfterDelay(this, heartbeatPacket.delay, SendHeartbeatRequest);
 			}
 			else if (packet is Wellezo.Casino.Platform.SmartFox.Packets.Response.HeartbeatRequest)

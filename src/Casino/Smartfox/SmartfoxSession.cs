@@ -689,6 +689,7 @@ namespace Wellezo.Casino.Smartfox
 			CasinoUtility.CancelInvokeByRequester(this);
 			if (heartbeatController != null)
 			{
+				CasinoUtility.CancelInvokeByRequester(heartbeatController);
 				heartbeatController.Dispose();
 				heartbeatController = null;
 			}

@@ -42,6 +42,7 @@ namespace GameServer.Sfx
                     FindRoom(client, new SfxData().Add("type", "mtt").Add("maxPlayers", 9L).Add("smallBlind", 50L).Add("bigBlind", 100L));
                     break;
                 case "heartBeat":
+                    client.player.heartbeatReplies.Add(p.GetString("id", string.Empty));
                     After((int)Math.Min(HeartbeatDelayMilliseconds, int.MaxValue), () =>
                     {
                         if (!client.closed)
