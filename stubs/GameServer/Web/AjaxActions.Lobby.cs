@@ -118,7 +118,24 @@ namespace GameServer.Web
 
             JsonArray macros = Json.Strings("Nice hand!", "Good game", "Thanks!", "Good luck", "Well played");
             On("UnifiedChat_GetChatInfo", call => new JsonObject { ["macros"] = macros.DeepClone() });
-            On("TableQuickChat_GetMacros", call => new JsonObject { ["macros"] = macros.DeepClone() });
+            // TableQuickChat: c {m, the macros offered after each way a hand ends; s, the popup at
+            // the side (else at the bottom); t, its timeout}.
+            On("TableQuickChat_GetMacros", call => new JsonObject
+            {
+                ["c"] = new JsonObject
+                {
+                    ["m"] = new JsonObject
+                    {
+                        ["foldHandEnds"] = Json.Strings("Nice hand!", "Good luck"),
+                        ["foldHandDoesNotEnd"] = Json.Strings("Good luck", "Nice hand!"),
+                        ["loseShowdown"] = Json.Strings("Nice hand!", "Well played"),
+                        ["winByFold"] = Json.Strings("Thanks!", "Good game"),
+                        ["winShowdown"] = Json.Strings("Thanks!", "Good game")
+                    },
+                    ["s"] = false,
+                    ["t"] = 0
+                }
+            });
 
             // TableGiftFeature: categories by id; this server sells none.
             On("TableGifts_Get", call => new JsonObject { ["tableGifts"] = new JsonObject() });
