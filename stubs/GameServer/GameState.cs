@@ -89,8 +89,8 @@ namespace GameServer
     }
 
     /// <summary>
-    /// A seat of a table room: the player sitting there (or a house player, whose zid starts with
-    /// "house:") and the chips in front of them.
+    /// A seat of a table room: the player sitting there (or a house player, isHouse, with an
+    /// account of its own but no client) and the chips in front of them.
     /// </summary>
     public class Seat
     {

@@ -29,7 +29,6 @@ namespace GameServer.Sfx
         public const int HouseThinkMilliseconds = 800;
         public const int NextHandMilliseconds = 3000;
         public const int StreetMilliseconds = 600;
-        public const string HousePrefix = "house:";
 
         /// <summary>
         /// The chips every player of a tournament table starts with (GameState.tournamentStack).
@@ -233,8 +232,10 @@ namespace GameServer.Sfx
             {
                 return;
             }
-            free.zid = HousePrefix + room.id.ToString(CultureInfo.InvariantCulture) + ":" + free.number.ToString(CultureInfo.InvariantCulture);
-            free.name = "House " + (free.number + 1).ToString(CultureInfo.InvariantCulture);
+            // An account of its own, so that its seat shows a profile as any player's does.
+            Player house = GameState.instance.CreatePlayer(Player.SnidGuest, "House " + (free.number + 1).ToString(CultureInfo.InvariantCulture));
+            free.zid = house.zid;
+            free.name = house.fullName;
             free.stack = room.entryFee > 0 ? TournamentStack : Math.Max(room.minBuyIn, room.maxBuyIn / 2);
             free.isHouse = true;
             tournamentEntrants++;
