@@ -71,7 +71,14 @@ namespace GameServer.Sfx
                     }));
                     break;
                 case "CasinoSlotsSpin":
-                    client.Send(SfxMessages.XtJson("CasinoSlotsSpin", roomId, Spin(client.player, p.GetString("gameId"), p.GetLong("bet"))));
+                    JsonObject spin = Spin(client.player, p.GetString("gameId"), p.GetLong("bet"));
+                    if ((string)spin["status"] == "error")
+                    {
+                        // The client took the bet off the chips it knew of; it is told the chips
+                        // the server has.
+                        SendPoints(client.player);
+                    }
+                    client.Send(SfxMessages.XtJson("CasinoSlotsSpin", roomId, spin));
                     break;
                 default:
                     ServerLog.Line("sfx", "{0}: casino command {1} is not answered", client.name, request.command);
@@ -92,7 +99,19 @@ namespace GameServer.Sfx
         {
             if (bet <= 0 || bet > player.chips)
             {
-                return new JsonObject { ["status"] = "error", ["errorCode"] = 1, ["message"] = "Not enough chips for this bet." };
+                // A refusal carries the spin's fields as a spin does (the client reads them
+                // whatever the status), with no reels turned and nothing paid.
+                return new JsonObject
+                {
+                    ["status"] = "error",
+                    ["errorCode"] = 1,
+                    ["message"] = "Not enough chips for this bet.",
+                    ["gameId"] = gameId,
+                    ["bet"] = bet,
+                    ["mode"] = "NORMAL",
+                    ["spinsLeft"] = -1,
+                    ["spin"] = new JsonObject { ["reels"] = new JsonArray(), ["spinPayout"] = 0, ["ruleResults"] = new JsonArray() }
+                };
             }
             int[] stops = new int[3];
             JsonArray reels = new JsonArray();

@@ -49,7 +49,8 @@ namespace Wellezo.Poker.Slots.Common.Smartfox
 			// A weak reference, so the machine does not keep a replaced session alive.
 			this.smartfox = new WeakReference(Singleton<SmartfoxConnectionManager>.instance.activeSession, false);
 			
-			// Every call registers OnResponse again and resets the machine to SlotsSelectorState.
+			// Every call registers OnResponse once and resets the machine to SlotsSelectorState.
+			Singleton<SmartfoxConnectionManager>.instance.activeSession.RemoveGlobalResponseHandler(OnResponse);
 			Singleton<SmartfoxConnectionManager>.instance.activeSession.AddGlobalResponseHandler(OnResponse);
 
 			RequestState(new SlotsSelectorState(this));
