@@ -41,7 +41,7 @@ namespace Tests.Settings
             Tap("FoldButton");
             AtTable(() => Find("WinnerBanner") != null, "the hand's end");
             EngineHost.RunUntil(() => false, 1f, 0.001f);
-            Assert.Null(Find("QuickChatModal(Clone)"));
+            Assert.Null(Find("SideQuickChatModal(Clone)"));
 
             Tap("TableBackButton");
             Tap("00_RTLMenuButton");

@@ -60,7 +60,7 @@ namespace Tests.TablePlay
             RunUntil(() => Find("ChatWindowPopup(Clone)") == null, 5f, "the window closing");
             RunUntil(() => Labels().Contains("Call $50 or raise") || Labels().Contains("Check or bet"), 20f, "the guest's turn");
             Tap("FoldButton");
-            RunUntil(() => Find("QuickChatModal(Clone)/Macros") != null, 10f, "the quick chat");
+            RunUntil(() => Find("SideQuickChatModal(Clone)/Macros") != null, 10f, "the quick chat");
             TapText("Good luck");
             RunUntil(() => Bubble("MainPlayerChiclet") == "Good luck", 5f, "the quick chat's line over the guest's seat");
         }

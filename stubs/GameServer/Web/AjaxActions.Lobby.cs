@@ -119,7 +119,8 @@ namespace GameServer.Web
             JsonArray macros = Json.Strings("Nice hand!", "Good game", "Thanks!", "Good luck", "Well played");
             On("UnifiedChat_GetChatInfo", call => new JsonObject { ["macros"] = macros.DeepClone() });
             // TableQuickChat: c {m, the macros offered after each way a hand ends; s, the popup at
-            // the side (else at the bottom); t, its timeout}.
+            // the side (else at the bottom); t, the milliseconds a side popup stays, so that it
+            // holds back no popup after the table's last hand}.
             On("TableQuickChat_GetMacros", call => new JsonObject
             {
                 ["c"] = new JsonObject
@@ -132,8 +133,8 @@ namespace GameServer.Web
                         ["winByFold"] = Json.Strings("Thanks!", "Good game"),
                         ["winShowdown"] = Json.Strings("Thanks!", "Good game")
                     },
-                    ["s"] = false,
-                    ["t"] = 0
+                    ["s"] = true,
+                    ["t"] = 5000
                 }
             });
 
