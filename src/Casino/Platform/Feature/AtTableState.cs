@@ -12,8 +12,9 @@ namespace Wellezo.Casino.Platform.Feature
 	/// State of the poker session's state machine while the player is at a table. A request to
 	/// return to the lobby joins the lobby room and hands over to LobbyState, whose join reply
 	/// raises "ReturnedToLobby". A table join the server makes on its own (a tournament moving
-	/// the player) goes to FindingTableState, as does a request for a tournament's next table (play
-	/// again from its outro), which is sent from the table.
+	/// the player) goes to FindingTableState, as do the requests for another table sent from the
+	/// table: a new table from the table selector, the next Jump table after a hand, and a
+	/// tournament's next table (play again from its outro).
 	/// </summary>
 	public class AtTableState : State, IStateEventHandler
 	{
@@ -35,6 +36,9 @@ namespace Wellezo.Casino.Platform.Feature
 		public override void OnEnter()
 		{
 			AddEventHandler(PokerStateMachine.RequestLobby, this);
+			AddEventHandler(PokerStateMachine.FindRoom, this);
+			AddEventHandler(PokerStateMachine.FindAndBuy, this);
+			AddEventHandler(PokerStateMachine.FindJump, this);
 			AddEventHandler(PokerStateMachine.FindSitNGo, this);
 			AddEventHandler(PokerStateMachine.FindShootout, this);
 			PokerSession s = session;
@@ -47,6 +51,9 @@ namespace Wellezo.Casino.Platform.Feature
 		public override void OnExit()
 		{
 			RemoveEventHandler(PokerStateMachine.RequestLobby, this);
+			RemoveEventHandler(PokerStateMachine.FindRoom, this);
+			RemoveEventHandler(PokerStateMachine.FindAndBuy, this);
+			RemoveEventHandler(PokerStateMachine.FindJump, this);
 			RemoveEventHandler(PokerStateMachine.FindSitNGo, this);
 			RemoveEventHandler(PokerStateMachine.FindShootout, this);
 			PokerSession s = session;
