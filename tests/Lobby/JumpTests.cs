@@ -6,7 +6,7 @@ namespace Tests.Lobby
     /// <summary>
     /// J22: the Jump card's selector plays the stakes chosen through the jumpNow destination
     /// (JumpPokerFeature, which the card loads): a Jump table of those stakes, shown on the table
-    /// screen.
+    /// screen, where the server seats the player and each hand's end jumps to the next table.
     /// </summary>
     public class JumpTests : LobbyTestBase
     {
@@ -27,6 +27,15 @@ namespace Tests.Lobby
             Assert.Equal("jump", room.tableType);
             Assert.Equal(100L, room.bigBlind);
             WaitForScreen("HoldemScreen");
+
+            // The server seats the player; after a fold the hand's end jumps to a table again,
+            // where the next hand deals the player in.
+            WaitForText("or raise");
+            Tap("FoldButton");
+            WaitForText("Check or bet");
+            room = WaitForTable();
+            Assert.Equal("jump", room.tableType);
+            Assert.Contains(room.seats, s => s.zid == guest.zid);
         }
     }
 }

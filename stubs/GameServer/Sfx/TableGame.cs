@@ -106,11 +106,14 @@ namespace GameServer.Sfx
         public void Joined(SfxClient client)
         {
             client.Send(SfxMessages.XtString("tableState", room.id, TableStateData(client)));
-            if (room.tableType == "mtt" && client.player != null && SeatOf(client.player.zid) == null)
+            if ((room.tableType == "mtt" || room.tableType == "jump") && client.player != null && SeatOf(client.player.zid) == null)
             {
-                // A multi-table tournament seats its players itself.
+                // A multi-table tournament and a Jump table seat their players themselves.
                 Sit(client, -1, 0);
-                server.SendMttState(client, room);
+                if (room.tableType == "mtt")
+                {
+                    server.SendMttState(client, room);
+                }
             }
         }
 
