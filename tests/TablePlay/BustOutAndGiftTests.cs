@@ -25,6 +25,8 @@ namespace Tests.TablePlay
             RunUntil(() => GuestSeat == null, 20f, "the bust-out");
             Assert.Equal(0, Guest.chips);
             WaitFor("Seat0/SitButton");
+            // With no chips left the table offers the buy page.
+            WaitFor("BuyPagePopup(Clone)");
         }
 
         [Fact]

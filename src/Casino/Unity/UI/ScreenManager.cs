@@ -292,6 +292,15 @@ namespace Wellezo.Casino.Unity.UI
             // Keeps the outgoing screen alive through the scene load so it can transition off;
             // FinishedTransitions destroys it.
             DontDestroyOnLoad(outgoingScreen);
+            // Only the screen itself is kept: the objects of its scene go with the load, before
+            // the incoming scene's objects start, as a scene's objects that are not kept do.
+            if (outgoingScreen != null)
+            {
+                foreach (Transform child in outgoingScreen.transform)
+                {
+                    Destroy(child.gameObject);
+                }
+            }
             ManualMarker newScreenLoadMarker = new ManualMarker(sceneName + "_SceneLoad", Marker.Lifetime.Global);
             newScreenLoadMarker.StartTimer();
             // Wait until scene is done loading
