@@ -280,9 +280,10 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A table of the kind asked for with a free seat; a new one when there is none.
+        /// A table of the kind asked for with a free seat, other than the one the player asks from
+        /// (a player at a table asks for another); a new one when there is none.
         /// </summary>
-        public Room FindOrCreateTable(string tableType, int maxPlayers, long smallBlind, long bigBlind, string speed, long buyIn, int? round)
+        public Room FindOrCreateTable(string tableType, int maxPlayers, long smallBlind, long bigBlind, string speed, long buyIn, int? round, int askedFromRoomId)
         {
             lock (sync)
             {
@@ -305,7 +306,7 @@ namespace GameServer
 
                 foreach (Room existing in rooms.Values)
                 {
-                    if (!existing.isLobby && existing.tableType == tableType && existing.maxPlayers == maxPlayers
+                    if (!existing.isLobby && existing.id != askedFromRoomId && existing.tableType == tableType && existing.maxPlayers == maxPlayers
                         && existing.smallBlind == smallBlind && existing.bigBlind == bigBlind && existing.speed == speed
                         && existing.round == round && CountHumans(existing) < existing.maxPlayers - 1)
                     {

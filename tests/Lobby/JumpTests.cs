@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 using StandIn = global::GameServer;
 
@@ -28,14 +29,15 @@ namespace Tests.Lobby
             Assert.Equal(100L, room.bigBlind);
             WaitForScreen("HoldemScreen");
 
-            // The server seats the player; after a fold the hand's end jumps to a table again,
+            // The server seats the player; after a fold the hand's end jumps to another table,
             // where the next hand deals the player in.
             WaitForText("or raise");
             Tap("FoldButton");
-            WaitForText("Check or bet");
-            room = WaitForTable();
-            Assert.Equal("jump", room.tableType);
-            Assert.Contains(room.seats, s => s.zid == guest.zid);
+            StandIn.Room next = null;
+            Assert.True(EngineHost.RunUntil(() => guest.roomId != room.id && (next = StandIn.GameState.instance.GetRoom(guest.roomId)) != null
+                && next.game.isHandInProgress && next.game.SeatOf(guest.zid) != null, 20f), "no hand at a next Jump table");
+            Assert.Equal("jump", next.tableType);
+            WaitFor("MainPlayerChiclet");
         }
     }
 }

@@ -4,7 +4,8 @@ namespace Tests.TablePlay
 {
     /// <summary>
     /// J26 and J28 by taps at the table: the back menu stands the player up, an empty seat's sit
-    /// button buys in through the buy-in popup, and the menu's lobby entry leaves the table.
+    /// button buys in through the buy-in popup, the menu's New Table moves to a table of the same
+    /// stakes and its lobby entry leaves the table.
     /// </summary>
     public class SeatTests : TableStartTestBase
     {
@@ -32,7 +33,16 @@ namespace Tests.TablePlay
         public void BackMenuTakesThePlayerBackToTheLobby()
         {
             PlayNow();
+            // The menu's New Table seats the player at another table of the same stakes.
+            global::GameServer.Room first = Table;
+            Tap("TableBackButton");
+            Tap("02_NewTableMenuButton");
+            RunUntil(() => Guest.roomId != first.id && GuestSeat != null, 10f, "a seat at a new table");
             global::GameServer.Room table = Table;
+            Assert.Equal(first.bigBlind, table.bigBlind);
+            Assert.Equal(first.maxPlayers, table.maxPlayers);
+            WaitFor("MainPlayerChiclet");
+
             Tap("TableBackButton");
             Tap("00_RTLMenuButton");
             RunUntil(() => Guest.roomId == global::GameServer.GameState.LobbyRoomId, 10f, "the lobby room");

@@ -118,7 +118,7 @@ namespace GameServer.Sfx
                 return;
             }
             int? round = p.Get("round") == null ? (int?)null : (int)p.GetLong("round");
-            Room room = GameState.instance.FindOrCreateTable(type, (int)p.GetLong("maxPlayers"), p.GetLong("smallBlind"), p.GetLong("bigBlind"), p.GetString("speed"), buyIn, round);
+            Room room = GameState.instance.FindOrCreateTable(type, (int)p.GetLong("maxPlayers"), p.GetLong("smallBlind"), p.GetLong("bigBlind"), p.GetString("speed"), buyIn, round, client.roomId);
             string[] fields = new string[]
             {
                 room.name.Replace(",", " "),
