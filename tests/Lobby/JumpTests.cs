@@ -28,6 +28,7 @@ namespace Tests.Lobby
             Assert.Equal("jump", room.tableType);
             Assert.Equal(100L, room.bigBlind);
             WaitForScreen("HoldemScreen");
+            WaitForText("Jumping to a new table");
 
             // The server seats the player; after a fold the hand's end jumps to another table,
             // where the next hand deals the player in.
