@@ -31,7 +31,8 @@ namespace Tests.Events
         }
 
         /// <summary>
-        /// J30 at a tournament table: the table tells of the blinds in play once the guest sits.
+        /// J30 at a tournament table: the table tells of the blinds in play once the guest sits, the
+        /// banner goes after its time, and the next one tells of the blinds as they rise.
         /// </summary>
         [Fact]
         public void TheTableTellsOfTheBlindsInPlay()
@@ -41,6 +42,18 @@ namespace Tests.Events
             Tap("MttCard/Play");
             WaitForScreen("HoldemScreen");
             WaitInRealTime(() => Labels().Contains("Blinds are now $50/$100"), 20f, "the table did not tell of the blinds");
+            WaitInRealTime(() => !Labels().Contains("Blinds are now $50/$100"), 10f, "the blinds banner stayed");
+
+            // The guest folds each hand until the blinds rise; the table tells of the new ones.
+            while (!Labels().Contains("Blinds are now $100/$200"))
+            {
+                WaitInRealTime(() => Labels().Exists(l => l.Contains("or raise") || l == "Check or bet" || l == "Blinds are now $100/$200"), 30f, "no turn or new blinds");
+                if (Find("FoldButton") != null && !Labels().Contains("Blinds are now $100/$200"))
+                {
+                    Tap("FoldButton");
+                    WaitInRealTime(() => !Labels().Exists(l => l.Contains("or raise") || l == "Check or bet"), 10f, "the turn stayed");
+                }
+            }
         }
     }
 }
