@@ -34,9 +34,10 @@ namespace Tests.Lobby
             // where the next hand deals the player in.
             WaitForText("or raise");
             Tap("FoldButton");
+            StandIn.Player me = guest;
             StandIn.Room next = null;
-            Assert.True(EngineHost.RunUntil(() => guest.roomId != room.id && (next = StandIn.GameState.instance.GetRoom(guest.roomId)) != null
-                && next.game.isHandInProgress && next.game.SeatOf(guest.zid) != null, 20f), "no hand at a next Jump table");
+            Assert.True(EngineHost.RunUntil(() => me.roomId != room.id && (next = StandIn.GameState.instance.GetRoom(me.roomId)) != null
+                && !next.isLobby && next.game.isHandInProgress && next.game.SeatOf(me.zid) != null, 20f), "no hand at a next Jump table");
             Assert.Equal("jump", next.tableType);
             WaitFor("MainPlayerChiclet");
         }
