@@ -107,6 +107,7 @@ namespace Tests.Infra
             WaitInRealTime(() => Find("FoldButton") != null);
             Tap("FoldButton");
             WaitInRealTime(() => guest.ftueSeen.ContainsKey("holdemCard"));
+            WaitFor("SideQuickChatModal(Clone)/Macros");
             Tap("TableBackButton");
             Tap("00_RTLMenuButton");
             WaitForScreen("LobbyScreen");
