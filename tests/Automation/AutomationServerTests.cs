@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net.Sockets;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using UnityEngine;
 using Wellezo.Casino;
@@ -24,8 +22,6 @@ namespace Tests.Automation
     public sealed class AutomationServerTests : Tests.Infra.ProgramStartTestBase
     {
         private const int Port = 9001;
-        /// <summary>A card's value: the rank and the corner suit sprites that CardSprite shows.</summary>
-        private const string CardValue = "^(Two|Three|Four|Five|Six|Seven|Eight|Nine|Ten|Jack|Queen|King|Ace),Corner(Club|Diamond|Heart|Spade)$";
 
         private TcpClient client;
         private StreamReader reader;
@@ -89,21 +85,6 @@ namespace Tests.Automation
             return null;
         }
 
-        /// <summary>The values of the cards (rank and suit sprites) among the nodes, by the path of node names.</summary>
-        private static void Cards(List<object> nodes, string path, Dictionary<string, string> cards)
-        {
-            foreach (object o in nodes)
-            {
-                var node = (Dictionary<string, object>)o;
-                string at = path + "/" + node["inDriverName"];
-                if (node.TryGetValue("Type", out object type) && (string)type == "CardSprite")
-                {
-                    cards[at] = (string)node["Value"];
-                }
-                Cards((List<object>)node["children"], at, cards);
-            }
-        }
-
         private static GameObject Widget<T>(string name, Transform parent, Vector3 position, int width, int height) where T : UIWidget
         {
             var go = new GameObject(name);
@@ -125,8 +106,7 @@ namespace Tests.Automation
 
         /// <summary>
         /// At the lobby REFRESH describes the shipped view within the 1280x720 screen, and
-        /// WAITFOROBJECT answers once the table's screen shows after Play Now, where REFRESH gives
-        /// the rank and suit of the player's dealt cards, under every filter.
+        /// WAITFOROBJECT answers once the table's screen shows after Play Now.
         /// </summary>
         [Fact]
         public void RefreshDescribesTheLobbyOnScreenAndWaitForObjectAnswersAtTheTable()
@@ -148,23 +128,11 @@ namespace Tests.Automation
             Tap("HoldemCard/Play");
             Assert.True(EngineHost.RunUntil(() => waited.IsCompleted, 20f), "WAITFOROBJECT did not answer");
             Assert.Equal("WAITFOROBJECT:HoldemScreen", waited.Result);
-
-            // The player's two hole cards, once dealt (the house player's stay face down).
-            var cards = new Dictionary<string, string>();
-            Func<string, List<string>> dealt = command =>
-            {
-                cards.Clear();
-                Cards((List<object>)Json.Deserialize(Ask(command).Substring("REFRESH:".Length)), "", cards);
-                return cards.Where(c => Regex.IsMatch(c.Value, CardValue)).Select(c => c.Key).ToList();
-            };
-            Assert.True(EngineHost.RunUntil(() => dealt("REFRESH").Count(path => path.Contains("/MainPlayerChiclet_")) == 2, 20f), "no dealt cards in REFRESH: " + string.Join(" ", cards));
-            string[] filters = Ask("GETFILTERS").Substring("GETFILTERS:".Length).Split(',');
-            Assert.True(dealt("REFRESH:" + filters[Array.IndexOf(filters, "UILABEL") + 1]).Count() >= 2, "no dealt cards in REFRESH by labels");
         }
 
         /// <summary>
         /// A small lobby: a camera that maps one world unit to one pixel of the 1280x720 screen, a
-        /// root with a label and a button sprite with a collider, a root without children
+        /// root with a label, a button sprite with a collider and a card, a root without children
         /// and an inactive root.
         /// </summary>
         [Fact]
@@ -180,6 +148,15 @@ namespace Tests.Automation
             title.GetComponent<UILabel>().text = "Poker Lobby";
             var play = Widget<UISprite>("Play", lobby, new Vector3(100f, -60f, 0f), 160, 80);
             play.AddComponent<BoxCollider>();
+            var card = new GameObject("Card");
+            card.transform.parent = lobby;
+            // Without its prefab's sprites and animation the card's Awake logs an error; the
+            // calculators need only the component and its "Card Front" sprites.
+            card.AddComponent<CardSprite>();
+            var front = new GameObject("Card Front").transform;
+            front.parent = card.transform;
+            Widget<UISprite>("Front Rank", front, Vector3.zero, 20, 20).GetComponent<UISprite>().spriteName = "rank_A";
+            Widget<UISprite>("Front Suit", front, Vector3.zero, 20, 20).GetComponent<UISprite>().spriteName = "suit_spade";
             new GameObject("Lonely");
             var hidden = new GameObject("Hidden");
             new GameObject("Inside").transform.parent = hidden.transform;
@@ -206,14 +183,18 @@ namespace Tests.Automation
             Assert.Equal("740", playNode["x"]);
             Assert.Equal("420", playNode["y"]);
             Assert.Equal("160", playNode["w"]);
+            var cardNode = Node(children, "Card_0");
+            Assert.Equal("CardSprite", cardNode["Type"]);
+            Assert.Equal("rank_A,suit_spade", cardNode["Value"]);
 
-            // GETFILTERS names each calculator's bit; REFRESH with the label bit keeps the labels,
-            // flattened to the top.
+            // GETFILTERS names each calculator's bit; REFRESH with the label bit keeps the labels
+            // (and cards, which every filter shows), flattened to the top.
             string[] filters = Ask("GETFILTERS").Substring("GETFILTERS:".Length).Split(',');
             Assert.Equal(new[] { "ALL", CoordinatesCalculator.SHOW_ALL.ToString() }, filters[^2..]);
             int labelBit = int.Parse(filters[Array.IndexOf(filters, "UILABEL") + 1]);
             roots = (List<object>)Json.Deserialize(Ask("REFRESH:" + labelBit).Substring("REFRESH:".Length));
             Assert.NotNull(Node(roots, "Title_0"));
+            Assert.NotNull(Node(roots, "Card_0"));
             Assert.Null(Node(roots, "Lobby_0"));
             Assert.Null(Node(roots, "Play_0"));
 

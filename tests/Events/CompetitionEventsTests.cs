@@ -35,6 +35,7 @@ namespace Tests.Events
             WaitInRealTime(() => Labels().Contains("Call $50 or raise") || Labels().Contains("Check or bet"), 20f, "no turn at the Hold'em table");
             Tap("FoldButton");
             WaitInRealTime(() => Guest.ftueSeen.ContainsKey("holdemCard"), 10f, "the hand did not end");
+            WaitFor("SideQuickChatModal(Clone)/Macros");
             Tap("TableBackButton");
             Tap("00_RTLMenuButton");
             WaitForScreen("LobbyScreen");

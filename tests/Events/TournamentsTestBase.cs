@@ -31,24 +31,6 @@ namespace Tests.Events
             return room != null && room.tableType == tableType && Array.Exists(room.seats, s => s.zid == player.zid);
         }
 
-        /// <summary>
-        /// Runs frames at the player's pace (about 30 a second of real time, as the driver does)
-        /// until the condition holds, so that the game's clocks (the SmartFox silence timeout)
-        /// keep pace with the server's while a table plays.
-        /// </summary>
-        protected static void WaitInRealTime(Func<bool> done, float seconds, string what)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            double last = 0;
-            while (!done())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, what + " within " + seconds + " s; labels: " + string.Join(" | ", Labels()));
-                Thread.Sleep(30);
-                double now = clock.Elapsed.TotalSeconds;
-                EngineHost.RunFrame((float)(now - last));
-                last = now;
-            }
-        }
 
         public override void Dispose()
         {

@@ -236,6 +236,25 @@ namespace Tests.Infra
                 "the screen " + screen + " was not loaded (now " + ScreenManager.instance.GetCurrentScreen() + ")");
         }
 
+        /// <summary>
+        /// Runs frames at the player's pace (about 30 a second of real time, as the driver does)
+        /// until the condition holds, so that the game's clocks (the SmartFox silence timeout)
+        /// keep pace with the server's while a table plays.
+        /// </summary>
+        protected static void WaitInRealTime(System.Func<bool> done, float seconds, string what)
+        {
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            double last = 0;
+            while (!done())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, what + " within " + seconds + " s; labels: " + string.Join(" | ", Labels()));
+                System.Threading.Thread.Sleep(30);
+                double now = clock.Elapsed.TotalSeconds;
+                EngineHost.RunFrame((float)(now - last));
+                last = now;
+            }
+        }
+
         /// <summary>Taps the active object as a user does (waiting for it first) and runs a frame.</summary>
         protected static void Tap(string name)
         {

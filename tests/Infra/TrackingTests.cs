@@ -104,9 +104,9 @@ namespace Tests.Infra
             StandIn.Player guest = StandIn.GameState.instance.FindPlayerBy(p => p.snid == StandIn.Player.SnidGuest);
             WaitForText("$50/$100");
             Tap("HoldemCard/Play");
-            WaitInRealTime(() => Find("FoldButton") != null);
+            WaitInRealTime(() => Find("FoldButton") != null, 30f, "the table did not get there");
             Tap("FoldButton");
-            WaitInRealTime(() => guest.ftueSeen.ContainsKey("holdemCard"));
+            WaitInRealTime(() => guest.ftueSeen.ContainsKey("holdemCard"), 30f, "the table did not get there");
             WaitFor("SideQuickChatModal(Clone)/Macros");
             Tap("TableBackButton");
             Tap("00_RTLMenuButton");
@@ -116,18 +116,6 @@ namespace Tests.Infra
             Tap("LobbyFtuePopup(Clone)/Content/ClaimButton");
             Assert.True(EngineHost.RunUntil(() => StartedTracker() != null && StartedTracker().Events.Contains("event " + Tracker.FTUECompletedEvent), 20f),
                 "the finished introductions did not reach the tracker");
-        }
-
-        /// <summary>Runs frames at the pace of real time (the table's clocks run against the server's).</summary>
-        private static void WaitInRealTime(System.Func<bool> done)
-        {
-            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!done())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 30, "the table did not get there");
-                System.Threading.Thread.Sleep(30);
-                EngineHost.RunFrame(0.03f);
-            }
         }
 
         private static AdjustTracker StartedTracker()

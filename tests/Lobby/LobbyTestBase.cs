@@ -38,24 +38,6 @@ namespace Tests.Lobby
         }
 
         /// <summary>
-        /// Frames at about the pace of real time, so that the session's and router's timers keep
-        /// pace with the sockets.
-        /// </summary>
-        protected static void RunRealTimeUntil(System.Func<bool> done, float seconds, string what)
-        {
-            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-            double last = 0;
-            while (!done())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, what);
-                System.Threading.Thread.Sleep(30);
-                double now = clock.Elapsed.TotalSeconds;
-                EngineHost.RunFrame((float)(now - last));
-                last = now;
-            }
-        }
-
-        /// <summary>
         /// Runs frames until the guest sits in a room of the server that is not the lobby; returns it.
         /// </summary>
         protected static StandIn.Room WaitForTable()

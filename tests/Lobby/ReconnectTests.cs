@@ -31,8 +31,8 @@ namespace Tests.Lobby
         {
             TapGuestLogin();
             Assert.True(server.sfxServer.DropConnection(guest.zid));
-            RunRealTimeUntil(() => Labels().Contains("Reconnecting..."), 10f, "no reconnect banner");
-            RunRealTimeUntil(() => Find(Banner) == null && guest.roomId == StandIn.GameState.LobbyRoomId, 20f, "the session did not log in again");
+            WaitInRealTime(() => Labels().Contains("Reconnecting..."), 10f, "no reconnect banner");
+            WaitInRealTime(() => Find(Banner) == null && guest.roomId == StandIn.GameState.LobbyRoomId, 20f, "the session did not log in again");
         }
 
         [Fact]
@@ -42,7 +42,7 @@ namespace Tests.Lobby
             WaitForText("$50/$100");
             Tap("HoldemCard/Play");
             StandIn.Room room = WaitForTable();
-            RunRealTimeUntil(() => room.game.SeatOf(guest.zid) != null, 20f, "the guest was not seated");
+            WaitInRealTime(() => room.game.SeatOf(guest.zid) != null, 20f, "the guest was not seated");
 
             string hash;
             lock (StandIn.GameState.instance.sync)
@@ -51,14 +51,14 @@ namespace Tests.Lobby
                 guest.sfxHash = "revoked";
             }
             Assert.True(server.sfxServer.DropConnection(guest.zid));
-            RunRealTimeUntil(() => Labels().Contains("Trying to reconnect..."), 20f, "the refused login did not reach the banner");
+            WaitInRealTime(() => Labels().Contains("Trying to reconnect..."), 20f, "the refused login did not reach the banner");
             Assert.Equal("HoldemScreen", Wellezo.Casino.Unity.UI.ScreenManager.instance.GetCurrentScreen());
 
             lock (StandIn.GameState.instance.sync)
             {
                 guest.sfxHash = hash;
             }
-            RunRealTimeUntil(() => Labels().Contains("You're back at your table and still in your seat."), 20f, "no banner told the guest they are back in their seat");
+            WaitInRealTime(() => Labels().Contains("You're back at your table and still in your seat."), 20f, "no banner told the guest they are back in their seat");
             Assert.Null(Find(Banner));
             Assert.Equal(room.id, guest.roomId);
             Assert.NotNull(room.game.SeatOf(guest.zid));
@@ -69,9 +69,9 @@ namespace Tests.Lobby
             Singleton<Log>.instance.ErrorLog += onError;
             try
             {
-                RunRealTimeUntil(() => Replies().Any(id => id.EndsWith(":" + room.id)), 30f, "no heartbeat answered at the table");
+                WaitInRealTime(() => Replies().Any(id => id.EndsWith(":" + room.id)), 30f, "no heartbeat answered at the table");
                 System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-                RunRealTimeUntil(() => clock.Elapsed.TotalSeconds > 3, 5f, "three seconds");
+                WaitInRealTime(() => clock.Elapsed.TotalSeconds > 3, 5f, "three seconds");
             }
             finally
             {

@@ -38,9 +38,9 @@ namespace Tests.Lobby
             WaitForText(string.Format("{0:c0}", StandIn.Web.AjaxService.SlotsBets[1]));
             // The machine takes the next spin once the last one has paid out.
             System.Diagnostics.Stopwatch paidOut = System.Diagnostics.Stopwatch.StartNew();
-            RunRealTimeUntil(() => paidOut.Elapsed.TotalSeconds > 3, 5f, "the last spin's payout");
+            WaitInRealTime(() => paidOut.Elapsed.TotalSeconds > 3, 5f, "the last spin's payout");
             Tap("Machine/Spin");
-            RunRealTimeUntil(() => Find("Slots_HailCaesar_OneButtonPopup(Clone)/Body") != null, 5f, "no refusal shown");
+            WaitInRealTime(() => Find("Slots_HailCaesar_OneButtonPopup(Clone)/Body") != null, 5f, "no refusal shown");
             WaitForText("Not enough chips for this bet.");
             Assert.Equal("Spin refused", Find("Slots_HailCaesar_OneButtonPopup(Clone)/Title").GetComponent<UILabel>().text);
             Tap("Slots_HailCaesar_OneButtonPopup(Clone)/Button");
