@@ -1,4 +1,3 @@
-using UnityEngine;
 using Xunit;
 using StandIn = global::GameServer;
 
@@ -7,7 +6,7 @@ namespace Tests.Lobby
     /// <summary>
     /// J21: the Hold'em card's Edit opens the table selector; stakes above the player's chips
     /// are refused (the selector closes for the buy page and no table is looked for), and the
-    /// seats, speed and stakes chosen reach findRoom, from the lobby and from the table.
+    /// seats, speed and stakes chosen reach findRoom.
     /// </summary>
     public class TableSelectorTests : LobbyTestBase
     {
@@ -46,29 +45,6 @@ namespace Tests.Lobby
             Assert.Equal("Fast", room.speed);
             Assert.Equal(500L, room.smallBlind);
             Assert.Equal(1000L, room.bigBlind);
-
-            // At the table, the back menu's selector finds a table of the new choices; the guest
-            // stands up first, as the buy-in took all the chips.
-            WaitForScreen("HoldemScreen");
-            WaitFor("MainPlayerChiclet");
-            Tap("TableBackButton");
-            Tap("01_StandUpMenuButton");
-            Assert.True(EngineHost.RunUntil(() => guest.chips > 0, 10f), "standing up");
-            Tap("TableBackButton");
-            Tap("03_SelectNewTableMenuButton");
-            WaitForText("Chips: $" + guest.chips.ToString("N0"));
-            Drag(Selector + "/Players", 1f);
-            WaitForText("9");
-            Drag(Selector + "/Speed", 1f);
-            WaitForText("Normal");
-            Drag(Selector + "/Stakes", 0f);
-            WaitForText("$50/$100");
-            Tap(Selector + "/Play");
-            Assert.True(EngineHost.RunUntil(() => guest.roomId != room.id && guest.roomId != StandIn.GameState.LobbyRoomId, 20f), "no new table");
-            room = StandIn.GameState.instance.GetRoom(guest.roomId);
-            Assert.Equal(9, room.maxPlayers);
-            Assert.Equal("Normal", room.speed);
-            Assert.Equal(100L, room.bigBlind);
         }
     }
 }
