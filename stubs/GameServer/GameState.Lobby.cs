@@ -1,5 +1,7 @@
-// Stands in for the game server's state of a player's lobby extras: the Uber account link.
+// Stands in for the game server's state of a player's lobby extras: the Uber account link and the
+// introductions a new account has already seen.
 using System;
+using System.Collections.Generic;
 
 namespace GameServer
 {
@@ -10,5 +12,15 @@ namespace GameServer
         /// starts linked when the environment variable UBER_LINKED is 1.
         /// </summary>
         public bool uberLinked = Environment.GetEnvironmentVariable("UBER_LINKED") == "1";
+    }
+
+    public partial class GameState
+    {
+        /// <summary>
+        /// The introductions (FTUE keys) a new account starts having seen: none, or the
+        /// environment's STANDIN_FTUE_SEEN, separated by commas (holdemCard: the lobby shows the
+        /// competition event from the first start).
+        /// </summary>
+        public readonly List<string> newPlayersFtueSeen = new List<string>((Environment.GetEnvironmentVariable("STANDIN_FTUE_SEEN") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries));
     }
 }

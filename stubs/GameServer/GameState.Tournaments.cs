@@ -20,6 +20,13 @@ namespace GameServer
         /// separated by commas).
         /// </summary>
         public readonly List<string> messagingPopups = new List<string>((Environment.GetEnvironmentVariable("UMT_POPUPS") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries));
+
+        /// <summary>
+        /// The competition event the stand-in runs this week: the heads-up Sit &amp; Go duel
+        /// ("SitNGo"), or the environment's COMPETITION_EVENT ("Shootout": the event of the first
+        /// shootout, whose later rounds the popup offers to skip to for gold).
+        /// </summary>
+        public string competitionEvent = Environment.GetEnvironmentVariable("COMPETITION_EVENT") ?? "SitNGo";
     }
 
     public partial class Player

@@ -265,6 +265,10 @@ namespace GameServer
                 player.firstName = string.IsNullOrEmpty(firstName) ? "Player " + player.uid.ToString(CultureInfo.InvariantCulture) : firstName;
                 player.chips = StartingChips;
                 player.gold = StartingGold;
+                foreach (string ftueKey in newPlayersFtueSeen)
+                {
+                    player.ftueSeen[ftueKey] = true;
+                }
                 player.sfxHash = RandomToken(16);
                 player.signedRequest = "sr." + RandomToken(24);
                 playersByZid[player.zid] = player;

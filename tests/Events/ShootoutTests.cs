@@ -5,14 +5,18 @@ using StandIn = global::GameServer;
 namespace Tests.Events
 {
     /// <summary>
-    /// J65 by taps: the Shootout card tells a guest its buy-in title; its popup shows the event and its rules, and Play seats the
-    /// guest at a round 1 table of the shootout for its buy-in.
+    /// J65 by taps: the Shootout card tells a guest where its buy-in shows; its popup shows the event and its rules, and Play seats the
+    /// guest at a round 1 table of the shootout for its buy-in; back in the lobby, the week's
+    /// competition event (this shootout) offers to skip to round 2 for gold, which seats the guest
+    /// there.
     /// </summary>
     public class ShootoutTests : TournamentsTestBase
     {
         [Fact]
-        public void ShootoutPopupsPlaySeatsTheGuestAtTheFirstRoundForItsBuyIn()
+        public void ShootoutPopupsPlaySeatsTheGuestAtTheFirstRoundForItsBuyInAndTheEventSkipsToRoundTwoForGold()
         {
+            StandIn.GameState.instance.competitionEvent = "Shootout";
+            StandIn.GameState.instance.newPlayersFtueSeen.Add("holdemCard");
             TapGuestLogin();
             Assert.Equal("Buy-in", Find("ShootoutCard/AmountTitle").GetComponent<UILabel>().text);
             Assert.Equal("Shown to Facebook players", Find("ShootoutCard/Amount").GetComponent<UILabel>().text);
@@ -29,6 +33,20 @@ namespace Tests.Events
             Assert.Equal(1, StandIn.GameState.instance.GetRoom(Guest.roomId).round);
             Assert.Equal(StandIn.GameState.StartingChips - StandIn.Web.AjaxService.ShootoutBuyIns[0], Guest.chips);
             Assert.Null(Find("ShootoutPlayNowPopup(Clone)"));
+
+            Tap("TableBackButton");
+            Tap("00_RTLMenuButton");
+            Tap("TwoButtonPopup(Clone)/LeftButton");
+            WaitForScreen("LobbyScreen");
+            CloseWelcome();
+            Tap("CompetitionEventsCard/Content/Play");
+            WaitFor("002_CompetitionEventsMainTableCell/Skip");
+            Assert.Equal("Skip for 10 gold", Find("002_CompetitionEventsMainTableCell/Skip").GetComponent<UILabel>().text);
+            Tap("002_CompetitionEventsMainTableCell/Skip");
+
+            Assert.True(EngineHost.RunUntil(() => IsSeatedAt("shootout") && StandIn.GameState.instance.GetRoom(Guest.roomId).round == 2, 10f),
+                "the guest was not seated at round 2");
+            Assert.Equal(StandIn.GameState.StartingGold - StandIn.Web.AjaxService.ShootoutSkipGold[0], Guest.gold);
         }
     }
 }

@@ -16,6 +16,8 @@ namespace Tests.Events
     {
         private readonly long tournamentStack = StandIn.GameState.instance.tournamentStack;
         private readonly string[] messagingPopups = StandIn.GameState.instance.messagingPopups.ToArray();
+        private readonly string competitionEvent = StandIn.GameState.instance.competitionEvent;
+        private readonly string[] newPlayersFtueSeen = StandIn.GameState.instance.newPlayersFtueSeen.ToArray();
 
         /// <summary>The guest the test logged in, as the stand-in server keeps it.</summary>
         protected static StandIn.Player Guest
@@ -37,6 +39,9 @@ namespace Tests.Events
             StandIn.GameState.instance.tournamentStack = tournamentStack;
             StandIn.GameState.instance.messagingPopups.Clear();
             StandIn.GameState.instance.messagingPopups.AddRange(messagingPopups);
+            StandIn.GameState.instance.competitionEvent = competitionEvent;
+            StandIn.GameState.instance.newPlayersFtueSeen.Clear();
+            StandIn.GameState.instance.newPlayersFtueSeen.AddRange(newPlayersFtueSeen);
             base.Dispose();
         }
     }

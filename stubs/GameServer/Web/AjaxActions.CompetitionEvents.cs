@@ -1,6 +1,6 @@
 // Stands in for the AJAX actions of the competition events (CompetitionEvents_V2_Get_*): the event
-// the stand-in runs (a heads-up Sit & Go duel of this week, its lobby card and the table it is
-// played at), a player's mastery level in it and the event's leaderboard, both from the mastery
+// the stand-in runs (a heads-up Sit & Go duel of this week, or a shootout whose later rounds the
+// player can skip to for gold; its lobby card and the tables it is played at), a player's mastery level in it and the event's leaderboard, both from the mastery
 // points the players hold (EventsPlayer.competitionPoints), and its rules; the lobby card's picture
 // in the image folder. The Hold'em card's introduction (FTUE key holdemCard), after which the lobby
 // shows the event, counts as seen once the player has played a hand at a Hold'em table.
@@ -48,12 +48,17 @@ namespace GameServer.Web
         {
             // The event's config (ec 0, cd): type, id, stat name, card prefab and destination
             // popup, card picture, this week as its time, the card's and popup's texts, and the
-            // table with the texts of the popup's table row.
+            // table with the texts of the popup's table row; or the shootout event
+            // (GameState.competitionEvent).
             On("CompetitionEvents_V2_Get_Config", call =>
             {
-                call.RequirePlayer();
+                Player player = call.RequirePlayer();
                 long week = 7 * 24 * 3600;
                 long start = DateTimeOffset.UtcNow.ToUnixTimeSeconds() / week * week;
+                if (GameState.instance.competitionEvent == "Shootout")
+                {
+                    return ShootoutEventConfig(player, start, start + week);
+                }
                 string buyIn = "$" + CompetitionEventBuyIn / 1000 + "K";
                 string prize = "$" + CompetitionEventBuyIn * CompetitionEventPlayers / 1000 + "K";
                 return new JsonObject
@@ -167,6 +172,87 @@ namespace GameServer.Web
                     }
                 };
             });
+        }
+
+        /// <summary>
+        /// The shootout event: the first shootout of the stand-in (the event's id is the
+        /// shootout's), played this week, with a row of the popup's table for each of its rounds
+        /// as the player stands in it: a round passed is complete, the current one is played for
+        /// the buy-in, and a later one can be skipped to for its gold (ShootoutSkipGold).
+        /// </summary>
+        private static JsonObject ShootoutEventConfig(Player player, long start, long end)
+        {
+            int shootoutId = ShootoutIds[0];
+            long buyIn = ShootoutBuyIns[0];
+            string buyInText = "$" + buyIn / 1000 + "K";
+            int current = EventsOf(player).ShootoutRound(shootoutId);
+            JsonArray rounds = new JsonArray();
+            for (int round = 1; round <= 3; round++)
+            {
+                JsonObject row = new JsonObject
+                {
+                    ["b"] = buyIn,
+                    ["et"] = "Shootout",
+                    ["rnd"] = "Round " + round,
+                    ["pc"] = "6 players",
+                    ["bil"] = "Buy-in",
+                    ["bia"] = buyInText,
+                    ["pl1"] = round < 3 ? "Goes on" : "Winner",
+                    ["pa1"] = round < 3 ? "Last one with chips" : "$" + buyIn * 100 / 1000 + "K"
+                };
+                if (round < current)
+                {
+                    row["irc"] = true;
+                    row["cmpl"] = "Round complete";
+                }
+                else if (round == current)
+                {
+                    row["icr"] = true;
+                    row["bb"] = "Play";
+                    row["bcbl"] = "Buy chips";
+                }
+                else
+                {
+                    int cost = ShootoutSkipGold[round - 2];
+                    row["rtst"] = round;
+                    row["sc"] = cost;
+                    row["skt"] = "Skip to round " + round;
+                    row["skbl"] = "Skip for " + cost + " gold";
+                    row["bgbl"] = "Buy gold";
+                }
+                rounds.Add(row);
+            }
+            return new JsonObject
+            {
+                ["ec"] = 0,
+                ["cd"] = new JsonObject
+                {
+                    ["et"] = "Shootout",
+                    ["eid"] = shootoutId,
+                    ["si"] = "shootout_event",
+                    ["lcp"] = "CompetitionEventsCard",
+                    ["lcd"] = "CompetitionEventsMainPopup",
+                    ["wtiu"] = GameState.instance.imageUrl + "/" + CompetitionEventCardImage,
+                    ["en"] = "Shootout Masters",
+                    ["ed"] = "Beat the table in three rounds to earn mastery points.",
+                    ["t"] = new JsonObject { ["st"] = start, ["et"] = end },
+                    ["loc"] = new JsonObject
+                    {
+                        ["mt"] = "Shootout Masters",
+                        ["lc"] = new JsonObject
+                        {
+                            ["lct"] = "Shootout Masters",
+                            ["lcb"] = "Three-round Shootout",
+                            ["lcbt"] = "Buy-in " + buyInText,
+                            ["lca"] = "Winner takes $" + buyIn * 100 / 1000 + "K",
+                            ["lce"] = "Event over",
+                            ["lcs"] = "Skip rounds with gold"
+                        }
+                    },
+                    ["ti"] = new JsonObject { ["b"] = buyIn, ["p"] = 6, ["s"] = "normal", ["et"] = "Shootout" },
+                    ["tc"] = rounds
+                }
+            };
         }
 
         /// <summary>

@@ -189,8 +189,8 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 		}
 
 		/// <summary>
-		/// Returns false when the event has no stored config or its type is neither SitNGo nor
-		/// HoldEm. In that case no popup is created.
+		/// Returns false when the event has no stored config or its type is none of SitNGo,
+		/// Shootout and HoldEm. In that case no popup is created.
 		/// </summary>
 		public bool CreateDestinationPopup(int eventId)
 		{
@@ -207,6 +207,7 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 			switch (competitionEventType)
 			{
 				case CompetitionEventsFeature.CompetitionEventTypeSitNGo:
+				case CompetitionEventsFeature.CompetitionEventTypeShootout:
 					this.CreateCompetitionEventsMainPopup(popupName, eventId);
 					break;
 				case CompetitionEventsFeature.CompetitionEventTypeHoldem:
@@ -344,6 +345,7 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 			{
 				case CompetitionEventsFeature.CompetitionEventTypeHoldem:
 				case CompetitionEventsFeature.CompetitionEventTypeSitNGo:
+				case CompetitionEventsFeature.CompetitionEventTypeShootout:
 					this.ReadyToInitializeConfigDataSource(request, eventType, configDataDict);
 					break;
 
@@ -479,9 +481,9 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 		}
 
 		/// <summary>
-		/// HoldEm needs only a buy-in ("b"). SitNGo needs buy-in, player count ("p") and speed
-		/// ("s"), plus a matching sit-and-go stake with fee 0 in the table list. Every other type
-		/// fails, Shootout included.
+		/// HoldEm and Shootout need only a buy-in ("b"). SitNGo needs buy-in, player count ("p")
+		/// and speed ("s"), plus a matching sit-and-go stake with fee 0 in the table list. Every
+		/// other type fails.
 		/// </summary>
 		private bool ValidateTableConfiguration(CheckableDictionary configData, string eventType)
 		{
@@ -496,6 +498,7 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 			switch (eventType)
 			{
 				case CompetitionEventsFeature.CompetitionEventTypeHoldem:
+				case CompetitionEventsFeature.CompetitionEventTypeShootout:
 					// The -1 int sentinel widens to long, so a buy-in of -1 is treated as missing.
 					long tableBuyIn = tableInformationDictionary.GetLong("b", CompetitionEventsFeature.BadDefaultInt);
 					if (tableBuyIn == CompetitionEventsFeature.BadDefaultInt)
@@ -636,6 +639,9 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 					}
 					break;
 				case CompetitionEventsFeature.CompetitionEventTypeShootout:
+					// A shootout event's id is the id of the shootout it is played at.
+					this.shootoutConfigId = eventId;
+					break;
 				case CompetitionEventsFeature.CompetitionEventTypeHoldem:
 					break;
 				default:
