@@ -175,10 +175,11 @@ namespace GameServer.Web
         }
 
         /// <summary>
-        /// The shootout event: the first shootout of the stand-in (the event's id is the
-        /// shootout's), played this week, with a row of the popup's table for each of its rounds
-        /// as the player stands in it: a round passed is complete, the current one is played for
-        /// the buy-in, and a later one can be skipped to for its gold (ShootoutSkipGold).
+        /// The shootout event (the week's event, CompetitionEventId): the first shootout of the
+        /// stand-in (the first of ShootoutIds, the client's default shootout), played this week,
+        /// with a row of the popup's table for each of its rounds as the player stands in it: a
+        /// round passed is complete, the current one is played for the buy-in, and a later one
+        /// can be skipped to for its gold (ShootoutSkipGold).
         /// </summary>
         private static JsonObject ShootoutEventConfig(Player player, long start, long end)
         {
@@ -228,7 +229,7 @@ namespace GameServer.Web
                 ["cd"] = new JsonObject
                 {
                     ["et"] = "Shootout",
-                    ["eid"] = shootoutId,
+                    ["eid"] = CompetitionEventId,
                     ["si"] = "shootout_event",
                     ["lcp"] = "CompetitionEventsCard",
                     ["lcd"] = "CompetitionEventsMainPopup",

@@ -639,8 +639,7 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 					}
 					break;
 				case CompetitionEventsFeature.CompetitionEventTypeShootout:
-					// A shootout event's id is the id of the shootout it is played at.
-					this.shootoutConfigId = eventId;
+					this.shootoutFeatureRequest = CasinoApp.instance.features.Request<ShootoutFeature>((shootoutFeature) => this.OnShootoutFeatureReady(eventId, config, shootoutFeature), () => this.OnShootoutFeatureFailed(eventId));
 					break;
 				case CompetitionEventsFeature.CompetitionEventTypeHoldem:
 					break;
@@ -700,6 +699,7 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 		/* Shootout / Event Type Holdem Methods. */
 		private void OnShootoutFeatureReady(int eventId, CheckableDictionary config, ShootoutFeature shootoutFeature)
 		{
+			this.shootoutConfigId = shootoutFeature.shootoutConfig.id;
 		}
 
 		private void OnShootoutFeatureFailed(int eventId)
