@@ -89,7 +89,9 @@ namespace Tests.Infra
         /// <summary>
         /// J81: the start scene's tracker starts attribution with the anonymous id and the game id
         /// that the server's answers gave, and hears when a signed-in player finishes the
-        /// introductions.
+        /// introductions. Its request for the FTUE feature at the start, before anyone is signed
+        /// in, is answered as failed (the feature's switch comes with the player's levers); it
+        /// stays subscribed and gets the feature once the lobby loads it.
         /// </summary>
         [Fact]
         public void AttributionStartsWithTheServersIds()
