@@ -34,6 +34,8 @@ namespace Tests.Events
             Assert.Equal(StandIn.GameState.StartingChips - StandIn.Web.AjaxService.ShootoutBuyIns[0], Guest.chips);
             Assert.Null(Find("ShootoutPlayNowPopup(Clone)"));
 
+            // The back menu asks before leaving only once the table knows the guest is seated.
+            WaitFor("MainPlayerChiclet");
             Tap("TableBackButton");
             Tap("00_RTLMenuButton");
             Tap("TwoButtonPopup(Clone)/LeftButton");
