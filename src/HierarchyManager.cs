@@ -24,6 +24,12 @@ public class HierarchyManager : MonoBehaviour
 
     void Awake()
     {
+        // A reloaded Bootstrap brings a second manager: the one serving keeps the port.
+        if (_instance != null)
+        {
+            Destroy(this);
+            return;
+        }
         _instance = this;
         SetupCalculator();
         SetupAutomationServerCommands();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
@@ -8,8 +9,8 @@ using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Config;
 using Wellezo.Casino.JSON;
-using Wellezo.Poker.UI;
 using Xunit;
+using StandIn = global::GameServer;
 
 namespace Tests.Automation
 {
@@ -85,6 +86,29 @@ namespace Tests.Automation
             return null;
         }
 
+        /// <summary>The values of the cards (rank and suit sprites) among the nodes, by the path of node names.</summary>
+        private static void Cards(List<object> nodes, string path, Dictionary<string, string> cards)
+        {
+            foreach (object o in nodes)
+            {
+                var node = (Dictionary<string, object>)o;
+                string at = path + "/" + node["inDriverName"];
+                if (node.TryGetValue("Type", out object type) && (string)type == "CardSprite")
+                {
+                    cards[at] = (string)node["Value"];
+                }
+                Cards((List<object>)node["children"], at, cards);
+            }
+        }
+
+        /// <summary>The values of the cards in the REFRESH reply, by the path of node names.</summary>
+        private static Dictionary<string, string> CardsIn(string reply)
+        {
+            var cards = new Dictionary<string, string>();
+            Cards((List<object>)Json.Deserialize(reply.Substring("REFRESH:".Length)), "", cards);
+            return cards;
+        }
+
         private static GameObject Widget<T>(string name, Transform parent, Vector3 position, int width, int height) where T : UIWidget
         {
             var go = new GameObject(name);
@@ -106,7 +130,8 @@ namespace Tests.Automation
 
         /// <summary>
         /// At the lobby REFRESH describes the shipped view within the 1280x720 screen, and
-        /// WAITFOROBJECT answers once the table's screen shows after Play Now.
+        /// WAITFOROBJECT answers once the table's screen shows after Play Now, where REFRESH gives
+        /// the rank and suit of the player's dealt cards, under every filter.
         /// </summary>
         [Fact]
         public void RefreshDescribesTheLobbyOnScreenAndWaitForObjectAnswersAtTheTable()
@@ -114,7 +139,8 @@ namespace Tests.Automation
             // A driver connects within the server's window from the start (30 s of game time).
             Connect();
             TapGuestLogin();
-            WaitFor("HoldemCard/Play");
+            // Play takes the stakes the card shows, which come with the table list.
+            WaitForText("$50/$100");
             string reply = Ask("REFRESH");
             Assert.StartsWith("REFRESH:", reply);
             var roots = (List<object>)Json.Deserialize(reply.Substring("REFRESH:".Length));
@@ -128,11 +154,26 @@ namespace Tests.Automation
             Tap("HoldemCard/Play");
             Assert.True(EngineHost.RunUntil(() => waited.IsCompleted, 20f), "WAITFOROBJECT did not answer");
             Assert.Equal("WAITFOROBJECT:HoldemScreen", waited.Result);
+
+            // Once seated, the stand-in deals the player the ace of spades and the ten of diamonds.
+            // The table's clocks run against the server's, so the waits keep the player's pace.
+            StandIn.GameState state = StandIn.GameState.instance;
+            StandIn.Player guest = state.FindPlayerBy(p => p.snid == StandIn.Player.SnidGuest);
+            WaitInRealTime(() => guest.roomId != StandIn.GameState.LobbyRoomId && state.rooms[guest.roomId].seats.Any(s => s.zid == guest.zid), 20f, "a seat at the table");
+            state.rooms[guest.roomId].game.StackNextDeck(new StandIn.Sfx.Card { rank = 14, suit = 3 }, new StandIn.Sfx.Card { rank = 10, suit = 1 });
+            WaitInRealTime(() => Find("MainPlayerChiclet/HoleCards/Cards/RightHoleCardAnchor/PlayingCard(Clone)") != null, 20f, "the player's dealt cards");
+            Dictionary<string, string> cards = CardsIn(Ask("REFRESH"));
+            Assert.Equal(new[] { "Ace,CornerSpade", "Ten,CornerDiamond" }, new[] { "Left", "Right" }.Select(side =>
+                cards.Single(c => c.Key.Contains("/MainPlayerChiclet_") && c.Key.Contains("/" + side + "HoleCardAnchor_")).Value));
+            // REFRESH with the label bit keeps the cards too (every filter shows them), flattened to the top.
+            string[] filters = Ask("GETFILTERS").Substring("GETFILTERS:".Length).Split(',');
+            cards = CardsIn(Ask("REFRESH:" + filters[Array.IndexOf(filters, "UILABEL") + 1]));
+            Assert.Superset(new HashSet<string> { "Ace,CornerSpade", "Ten,CornerDiamond" }, new HashSet<string>(cards.Values));
         }
 
         /// <summary>
         /// A small lobby: a camera that maps one world unit to one pixel of the 1280x720 screen, a
-        /// root with a label, a button sprite with a collider and a card, a root without children
+        /// root with a label and a button sprite with a collider, a root without children
         /// and an inactive root.
         /// </summary>
         [Fact]
@@ -148,15 +189,6 @@ namespace Tests.Automation
             title.GetComponent<UILabel>().text = "Poker Lobby";
             var play = Widget<UISprite>("Play", lobby, new Vector3(100f, -60f, 0f), 160, 80);
             play.AddComponent<BoxCollider>();
-            var card = new GameObject("Card");
-            card.transform.parent = lobby;
-            // Without its prefab's sprites and animation the card's Awake logs an error; the
-            // calculators need only the component and its "Card Front" sprites.
-            card.AddComponent<CardSprite>();
-            var front = new GameObject("Card Front").transform;
-            front.parent = card.transform;
-            Widget<UISprite>("Front Rank", front, Vector3.zero, 20, 20).GetComponent<UISprite>().spriteName = "rank_A";
-            Widget<UISprite>("Front Suit", front, Vector3.zero, 20, 20).GetComponent<UISprite>().spriteName = "suit_spade";
             new GameObject("Lonely");
             var hidden = new GameObject("Hidden");
             new GameObject("Inside").transform.parent = hidden.transform;
@@ -183,18 +215,14 @@ namespace Tests.Automation
             Assert.Equal("740", playNode["x"]);
             Assert.Equal("420", playNode["y"]);
             Assert.Equal("160", playNode["w"]);
-            var cardNode = Node(children, "Card_0");
-            Assert.Equal("CardSprite", cardNode["Type"]);
-            Assert.Equal("rank_A,suit_spade", cardNode["Value"]);
 
-            // GETFILTERS names each calculator's bit; REFRESH with the label bit keeps the labels
-            // (and cards, which every filter shows), flattened to the top.
+            // GETFILTERS names each calculator's bit; REFRESH with the label bit keeps the labels,
+            // flattened to the top.
             string[] filters = Ask("GETFILTERS").Substring("GETFILTERS:".Length).Split(',');
             Assert.Equal(new[] { "ALL", CoordinatesCalculator.SHOW_ALL.ToString() }, filters[^2..]);
             int labelBit = int.Parse(filters[Array.IndexOf(filters, "UILABEL") + 1]);
             roots = (List<object>)Json.Deserialize(Ask("REFRESH:" + labelBit).Substring("REFRESH:".Length));
             Assert.NotNull(Node(roots, "Title_0"));
-            Assert.NotNull(Node(roots, "Card_0"));
             Assert.Null(Node(roots, "Lobby_0"));
             Assert.Null(Node(roots, "Play_0"));
 

@@ -38,8 +38,11 @@ namespace Tests.Automation
                 Assert.Equal(1, paused);
                 Assert.Equal(1, resumed);
 
+                // The reloaded Bootstrap's automation server leaves the port to the one serving.
+                HierarchyManager serving = HierarchyManager.Instance;
                 EngineHost.PressGuiButton("Load Bootstrap");
                 Assert.True(EngineHost.RunUntil(() => Find("LobbyScreen") == null, 10f), "the Bootstrap scene was not loaded");
+                Assert.Same(serving, HierarchyManager.Instance);
             }
             finally
             {
