@@ -5,42 +5,63 @@ namespace Tests.Events
 {
     /// <summary>
     /// J71 by taps: the popups the game server pushes after a login show one after the other in
-    /// the lobby: the generic popup's Collect grants its chips, Player Love Week's grants the
+    /// the lobby, and so does the lobby's welcome grant, in the order they came (neither is
+    /// dropped while the other loads): the generic popup's Collect grants its chips, Player Love Week's grants the
     /// day's chips and closes, the League Center's instant promotion and week's end (J60) tell
     /// of the tiers the server moved the player up, and the messaging popup's button opens the
     /// Sit &amp; Go selector.
     /// </summary>
     public class ServerPopupTests : TournamentsTestBase
     {
+        private bool welcomeClosed;
+
         [Fact]
         public void PushedPopupsGrantTheirChipsAndLeadToTheirDestination()
         {
             StandIn.GameState.instance.messagingPopups.AddRange(new[] { "GenericPopup", "PlayerLoveWeekPopup", "InstantPromotionPopup", "EOWRolloverPopup", "MessagingPopup" });
-            TapGuestLogin();
+            TapGuestLoginToWelcome();
 
-            WaitInRealTime(() => Labels().Contains("Welcome to the tables!"), 20f, "no generic popup");
+            WaitForPushedPopup("Welcome to the tables!", "no generic popup");
             Tap("GenericPopup(Clone)/Buttons/Button1");
             WaitInRealTime(() => Guest.chips == StandIn.GameState.StartingChips + StandIn.Web.AjaxService.WelcomeChipsGrant, 10f, "the generic popup granted no chips");
             Tap("GenericPopup(Clone)/Close");
 
-            WaitInRealTime(() => Labels().Contains("Player Love Week"), 20f, "no Player Love Week popup");
+            WaitForPushedPopup("Player Love Week", "no Player Love Week popup");
             Assert.Contains("Day 1: welcome gift", Labels());
             Tap("PlayerLoveWeekPopup(Clone)/Buttons/Button1");
             WaitInRealTime(() => Find("PlayerLoveWeekPopup(Clone)") == null, 10f, "Player Love Week stayed");
             Assert.Equal(StandIn.GameState.StartingChips + StandIn.Web.AjaxService.WelcomeChipsGrant + StandIn.Web.AjaxService.PlayerLoveWeekGrant, Guest.chips);
 
-            WaitInRealTime(() => Labels().Contains("Promoted to Silver!"), 20f, "no instant promotion popup");
+            WaitForPushedPopup("Promoted to Silver!", "no instant promotion popup");
             Assert.Contains("You passed the $10,000 goal this week and move up to Silver at once.", Labels());
             Tap("InstantPromotionPopup(Clone)/ConfirmButton");
-            WaitInRealTime(() => Labels().Contains("Promoted to Gold!"), 20f, "no week's end popup");
+            WaitForPushedPopup("Promoted to Gold!", "no week's end popup");
             Assert.Contains("You finished the week in place 1 with 0 points and move up to Gold.", Labels());
             Tap("EOWRolloverPopup(Clone)/ConfirmButton");
             Assert.Equal(2, StandIn.Web.AjaxService.EventsOf(Guest).leagueTier);
             Assert.Equal(20, Guest.tickets);
 
-            WaitInRealTime(() => Labels().Contains("Sit & Go week"), 20f, "no messaging popup");
+            WaitForPushedPopup("Sit & Go week", "no messaging popup");
             Tap("MessagingPopup(Clone)/Ok");
             WaitInRealTime(() => Labels().Exists(l => l.StartsWith("Chips: $")), 10f, "the Sit & Go selector did not open");
+            Assert.True(welcomeClosed, "the lobby's welcome grant never showed");
+        }
+
+        /// <summary>
+        /// Waits for the pushed popup showing the text. The lobby's welcome grant takes its turn
+        /// among the pushed popups in the order they came, so it is closed whenever it shows.
+        /// </summary>
+        private void WaitForPushedPopup(string text, string what)
+        {
+            WaitInRealTime(() =>
+            {
+                if (!welcomeClosed && Find("LobbyFtuePopup(Clone)/Content/CloseButton") != null)
+                {
+                    CloseWelcome();
+                    welcomeClosed = true;
+                }
+                return Labels().Contains(text);
+            }, 20f, what);
         }
     }
 }

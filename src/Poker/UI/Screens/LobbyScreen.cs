@@ -74,12 +74,14 @@ namespace Wellezo.Poker.UI.Screens
             {
                 return;
             }
+            // Loaded even while a popup the game server pushed loads (the factory would drop it); it
+            // waits its turn behind the popup showing.
             PopupFactory.instance.CreatePopup(LobbyFtuePopupName, popupObj =>
             {
                 LobbyFtuePopup popup = popupObj.GetComponent<LobbyFtuePopup>();
                 popup.SetBonusAmount(grant.grantAmount);
                 popup.dismissed += (sender, e) => GetComponentInChildren<FtueArrowDisplayer>().SetSmartLobbyContainer(GetComponentInChildren<FillSmartLobbyScript>());
-            });
+            }, true);
         }
 
         private void TrialPayCompletedLoading(TrialPay trialPay)
