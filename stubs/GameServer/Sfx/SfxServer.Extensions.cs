@@ -42,14 +42,9 @@ namespace GameServer.Sfx
                     FindRoom(client, new SfxData().Add("type", "mtt").Add("maxPlayers", 9L).Add("smallBlind", 50L).Add("bigBlind", 100L));
                     break;
                 case "heartBeat":
+                    // The client's heartBeat, sent after the request's delay, asks for the next one.
                     client.player.heartbeatReplies.Add(p.GetString("id", string.Empty));
-                    After((int)Math.Min(HeartbeatDelayMilliseconds, int.MaxValue), () =>
-                    {
-                        if (!client.closed)
-                        {
-                            RequestHeartbeat(client);
-                        }
-                    });
+                    RequestHeartbeat(client);
                     break;
                 case "clientHeartbeat":
                     client.Send(SfxMessages.XtString("clientHeartbeat", client.roomId, new SfxData()
