@@ -161,6 +161,8 @@ namespace Wellezo.Casino.Smartfox
 		public override void Dispose()
 		{
 			isRunning = false;
+			// A reply still pending would go out on a session that is gone.
+			CasinoUtility.CancelInvokeByRequester(this);
 		}
 	
 		public override void LoggedIn()

@@ -689,7 +689,6 @@ namespace Wellezo.Casino.Smartfox
 			CasinoUtility.CancelInvokeByRequester(this);
 			if (heartbeatController != null)
 			{
-				CasinoUtility.CancelInvokeByRequester(heartbeatController);
 				heartbeatController.Dispose();
 				heartbeatController = null;
 			}
