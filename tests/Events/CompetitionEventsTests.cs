@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Wellezo.Casino;
 using Wellezo.Casino.Auth;
@@ -24,6 +25,7 @@ namespace Tests.Events
     public class CompetitionEventsTests : TournamentsTestBase
     {
         private const string Popup = "CompetitionEventsMainPopup(Clone)/";
+        private const string Leaderboard = "CompetitionEventsLeaderboardPopup(Clone)/";
 
         [Fact]
         public void AfterAHandAtHoldemTheEventShowsMasteryLeaderboardRulesAndSeatsTheGuestAtItsDuel()
@@ -53,10 +55,23 @@ namespace Tests.Events
             WaitForText("30 of 100 points to level 3");
             Assert.Equal("Alice", Find(Popup + "Event/Leaders/First/Name").GetComponent<UILabel>().text);
 
+            // The board: Alice first, the guest second (its own row and the "it's me" marker),
+            // and rows padded with their ranks up to nine.
             Tap(Popup + "Event/LeaderboardButton");
             WaitFor("CompetitionEventsLeaderboardPopup(Clone)/Close");
-            Assert.Equal("#2", Find("CompetitionEventsLeaderboardPopup(Clone)/Me/Rank").GetComponent<UILabel>().text);
-            Assert.Equal("Level 4", Find("CompetitionEventsLeaderboardPopup(Clone)/Leaders/First/Level").GetComponent<UILabel>().text);
+            Assert.Equal("2", Text(Leaderboard + "Me/Rank"));
+            Assert.Equal("2", Text(Leaderboard + "Me/Level"));
+            Assert.Equal("30/100", Text(Leaderboard + "Me/Progress"));
+            Assert.Equal("Alice", Text(Leaderboard + "Leaders/First/Name"));
+            Assert.Equal("4", Text(Leaderboard + "Leaders/First/Level"));
+            Assert.Null(Find(Leaderboard + "Leaders/First/ItsMe"));
+            Assert.Equal(Guest.firstName, Text(Leaderboard + "Leaders/Second/Name"));
+            Assert.Equal("2", Text(Leaderboard + "Leaders/Second/Level"));
+            Assert.NotNull(Find(Leaderboard + "Leaders/Second/ItsMe"));
+            Assert.Equal("3", Text(Leaderboard + "Leaders/Third/Rank"));
+            Assert.Equal("--", Text(Leaderboard + "Leaders/Third/Name"));
+            Assert.True(EngineHost.RunUntil(() => BoardRanks().Contains("9"), 10f), "the board shows ranks " + string.Join(", ", BoardRanks()));
+            Assert.Equal(new[] { "4", "5", "6", "7", "8", "9" }, BoardRanks());
             Assert.DoesNotContain("No one has scored yet. Play to top the board!", Labels());
             Assert.DoesNotContain("The leaderboard can't be shown right now.", Labels());
             Tap("CompetitionEventsLeaderboardPopup(Clone)/Close");
@@ -69,6 +84,26 @@ namespace Tests.Events
             WaitForScreen("HoldemScreen");
             Assert.True(EngineHost.RunUntil(() => IsSeatedAt("sitngo"), 10f), "the guest was not seated at the event's Sit & Go");
             Assert.Equal(StandIn.Web.AjaxService.CompetitionEventPlayers, StandIn.GameState.instance.GetRoom(Guest.roomId).maxPlayers);
+        }
+
+        private static string Text(string name)
+        {
+            return Find(name).GetComponent<UILabel>().text;
+        }
+
+        /// <summary>The ranks the leaderboard's rows below the top three show, top down.</summary>
+        private static List<string> BoardRanks()
+        {
+            List<UILabel> ranks = new List<UILabel>();
+            foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+            {
+                if (label.gameObject.activeInHierarchy && label.name == "Rank" && PathOf(label.gameObject).StartsWith(Leaderboard + "Board/"))
+                {
+                    ranks.Add(label);
+                }
+            }
+            ranks.Sort((a, b) => b.transform.parent.localPosition.y.CompareTo(a.transform.parent.localPosition.y));
+            return ranks.ConvertAll(label => label.text);
         }
     }
 }

@@ -107,8 +107,9 @@ namespace GameServer.Web
             });
 
             // The caller's mastery in the event (eid): level (one more per CompetitionPointsPerLevel
-            // points, from 0), progress to the next, raw score, the level's texts, the gift of the level
-            // and the top three players.
+            // points, from 0), progress to the next (also as a ratio text, tnl, which the
+            // leaderboard's own row shows), raw score, the level's texts, the gift of the level and
+            // the top three players (with their level as a text, lt, for the event popup's rows).
             On("CompetitionEvents_V2_Get_ProgressData", call =>
             {
                 Player caller = call.RequirePlayer();
@@ -116,11 +117,12 @@ namespace GameServer.Web
                 List<KeyValuePair<Player, long>> ranked = CompetitionRanking(eventId);
                 long points;
                 EventsOf(caller).competitionPoints.TryGetValue(eventId, out points);
-                int rank = ranked.FindIndex(entry => entry.Key == caller);
                 JsonArray top = new JsonArray();
                 for (int i = 0; i < Math.Min(3, ranked.Count); i++)
                 {
-                    top.Add(CompetitionLeader(ranked[i], i, caller));
+                    JsonObject leader = CompetitionLeader(ranked[i], caller);
+                    leader["lt"] = "Level " + ranked[i].Value / CompetitionPointsPerLevel;
+                    top.Add(leader);
                 }
                 long level = points / CompetitionPointsPerLevel;
                 return new JsonObject
@@ -132,9 +134,9 @@ namespace GameServer.Web
                         ["pr"] = points % CompetitionPointsPerLevel,
                         ["rs"] = points,
                         ["prm"] = CompetitionPointsPerLevel,
+                        ["tnl"] = points % CompetitionPointsPerLevel + "/" + CompetitionPointsPerLevel,
                         ["lt"] = "Level " + level,
                         ["lb"] = points % CompetitionPointsPerLevel + " of " + CompetitionPointsPerLevel + " points to level " + (level + 1),
-                        ["rt"] = rank < 0 ? "Unranked" : "#" + (rank + 1),
                         ["gi"] = level,
                         ["tiu"] = string.Empty,
                         ["ttp"] = top
@@ -144,7 +146,7 @@ namespace GameServer.Web
 
             // The event's leaderboard (eid): the players with points in it, most first, each with
             // name, picture, mastery level, progress to the next level and whether it is the
-            // caller (im); ec 0.
+            // caller (im); ec 0. The client ranks them by their place (r).
             On("CompetitionEvents_V2_Get_Leaderboard", call =>
             {
                 Player caller = call.RequirePlayer();
@@ -152,7 +154,7 @@ namespace GameServer.Web
                 JsonArray board = new JsonArray();
                 for (int i = 0; i < ranked.Count; i++)
                 {
-                    board.Add(CompetitionLeader(ranked[i], i, caller));
+                    board.Add(CompetitionLeader(ranked[i], caller));
                 }
                 return new JsonObject { ["ec"] = 0, ["lb"] = board };
             });
@@ -278,9 +280,10 @@ namespace GameServer.Web
         }
 
         /// <summary>
-        /// A player of the leaderboard at that index, with the rank and level as texts.
+        /// A player of the leaderboard: name, picture, mastery level, progress to the next level (as
+        /// numbers and as a ratio text) and whether it is the caller.
         /// </summary>
-        private static JsonObject CompetitionLeader(KeyValuePair<Player, long> entry, int index, Player caller)
+        private static JsonObject CompetitionLeader(KeyValuePair<Player, long> entry, Player caller)
         {
             long progress = entry.Value % CompetitionPointsPerLevel;
             long level = entry.Value / CompetitionPointsPerLevel;
@@ -292,8 +295,6 @@ namespace GameServer.Web
                 ["pr"] = progress,
                 ["prm"] = CompetitionPointsPerLevel,
                 ["tnl"] = progress + "/" + CompetitionPointsPerLevel,
-                ["rt"] = "#" + (index + 1),
-                ["lt"] = "Level " + level,
                 ["im"] = entry.Key == caller
             };
         }
