@@ -859,6 +859,7 @@ namespace GameServer.Sfx
             if (!holding[0].isHouse)
             {
                 SendTournamentOver(holding[0], 1, room.entryFee * tournamentEntrants);
+                Web.AjaxService.TournamentWon(GameState.instance.FindPlayer(holding[0].zid), room);
             }
             tournamentEntrants = 0;
             foreach (Seat seat in room.seats.Where(s => !s.isEmpty && !s.isHouse).ToList())

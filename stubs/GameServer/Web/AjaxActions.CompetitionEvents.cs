@@ -1,7 +1,7 @@
 // Stands in for the AJAX actions of the competition events (CompetitionEvents_V2_Get_*): the event
 // the stand-in runs (a heads-up Sit & Go duel of this week, or a shootout whose later rounds the
 // player can skip to for gold; its lobby card and the tables it is played at), a player's mastery level in it and the event's leaderboard, both from the mastery
-// points the players hold (EventsPlayer.competitionPoints), and its rules; the lobby card's picture
+// points the players hold (EventsPlayer.competitionPoints, earned by winning the event's duels), and its rules; the lobby card's picture
 // in the image folder. The Hold'em card's introduction (FTUE key holdemCard), after which the lobby
 // shows the event, counts as seen once the player has played a hand at a Hold'em table.
 using System;
@@ -23,6 +23,7 @@ namespace GameServer.Web
         public const long CompetitionEventBigBlind = 20;
         public const string CompetitionEventCardImage = "events/competition_card.png";
         public const string HoldemCardFtueKey = "holdemCard";
+        public const long CompetitionPointsPerWin = 50;
 
         /// <summary>
         /// The pictures the image folder serves, by path below it (a blank 1x1 PNG).
@@ -41,6 +42,20 @@ namespace GameServer.Web
             if (player != null && room.tableType == "holdem")
             {
                 player.ftueSeen[HoldemCardFtueKey] = true;
+            }
+        }
+
+        /// <summary>
+        /// A player has won a Sit & Go at the event's duel stakes: the event's mastery points grow
+        /// by CompetitionPointsPerWin ("Win heads-up duels to earn mastery points").
+        /// </summary>
+        public static void TournamentWon(Player player, Room room)
+        {
+            if (room.tableType == "sitngo" && room.maxPlayers == CompetitionEventPlayers && room.entryFee == CompetitionEventBuyIn)
+            {
+                long points;
+                EventsOf(player).competitionPoints.TryGetValue(CompetitionEventId, out points);
+                EventsOf(player).competitionPoints[CompetitionEventId] = points + CompetitionPointsPerWin;
             }
         }
 
