@@ -286,7 +286,7 @@ namespace HutongGames.PlayMaker
         /// <summary>
         /// Gives each action its FSM and state, and swaps each variable field that names a variable
         /// (UseVariable with a Name, an FsmVar's variableName, an FsmOwnerDefault's GameObject) for
-        /// the FSM's variable of that name, or the global one.
+        /// the FSM's variable of that name, or the global one; an FsmProperty's string likewise.
         /// </summary>
         private void BindActions()
         {
@@ -343,6 +343,16 @@ namespace HutongGames.PlayMaker
                             {
                                 fsmVar.NamedVar = found;
                             }
+                        }
+                        continue;
+                    }
+                    FsmProperty property = value as FsmProperty;
+                    if (property != null)
+                    {
+                        FsmString found = property.StringParameter == null ? null : FindNamed(property.StringParameter) as FsmString;
+                        if (found != null)
+                        {
+                            property.StringParameter = found;
                         }
                         continue;
                     }

@@ -86,6 +86,10 @@ namespace HutongGames.PlayMaker
                     {
                         field.SetValue(copy, ((FsmOwnerDefault)value).Copy());
                     }
+                    else if (value is FsmProperty)
+                    {
+                        field.SetValue(copy, ((FsmProperty)value).Copy());
+                    }
                 }
             }
             return copy;

@@ -11,6 +11,7 @@ namespace Tests.Loyalty
     public class LeaguesTests : LoyaltyTestBase
     {
         private const string Board = "LeagueboardContainer(Clone)";
+        private const string Eos = "LeaguesEOSContainer(Clone)";
 
         private static StandIn.Player LeaguePlayer(string name, long score)
         {
@@ -18,6 +19,12 @@ namespace Tests.Loyalty
             player.level = StandIn.Web.AjaxService.LeaguesMinimumLevel;
             player.leaguesScore = score;
             return player;
+        }
+
+        /// <summary>The text of the active label.</summary>
+        private static string TextOf(string name)
+        {
+            return WaitFor(name).GetComponent<UILabel>().text;
         }
 
         /// <summary>
@@ -71,8 +78,10 @@ namespace Tests.Loyalty
 
         /// <summary>
         /// A guest who finished a season sees its results (the league points earned, week by
-        /// week) and its sweepstakes (J55), entered with an e-mail that the server keeps, before
-        /// the board; once done, the button opens the board.
+        /// week) and its sweepstakes (J55) a panel at a time with the button texts the server
+        /// sends: the season's rules from the Rules button, then the e-mail entry, which the
+        /// server keeps, and the confirmation; before the board; once done, the button opens the
+        /// board.
         /// </summary>
         [Fact]
         public void FinishedSeasonShowsItsResultsBeforeTheBoard()
@@ -92,11 +101,32 @@ namespace Tests.Loyalty
             Assert.Contains("Season Sweepstakes", Labels());
             Assert.Contains("You earned 4 entries into the season's draw!", Labels());
             Assert.Contains(Labels(), l => l.StartsWith("No purchase necessary."));
-            Type("Sweepstakes/Email", "guest@example.com");
-            Tap("Sweepstakes/EnterButton");
+            Eventually(() => TextOf("EntryPanel/EnterButton/Label") == "Enter", "the entry button has no text");
+            Assert.Equal("No thanks", TextOf("EntryPanel/NoThanksButton/Label"));
+            Assert.Equal("Done", TextOf(Eos + "/DoneButton/Label"));
+            Assert.DoesNotContain("Enter your e-mail to take part:", Labels());
+            Assert.DoesNotContain("You're in!", Labels());
+
+            Assert.Null(Find(Eos + "/Sweepstakes/Rules"));
+            Tap("Sweepstakes/RulesButton");
+            WaitForText(" sweepstakes: no purchase necessary. Players earn one entry for every 100 league points");
+            Tap(Eos + "/Sweepstakes/Rules/BackButton");
+            Eventually(() => Find(Eos + "/Sweepstakes/Rules") == null, "the rules stayed open");
+            Assert.DoesNotContain(Labels(), l => l.Contains(" sweepstakes: no purchase necessary."));
+
+            Tap("EntryPanel/EnterButton");
+            Eventually(() => Labels().Contains("Enter your e-mail to take part:"), "the e-mail entry did not show");
+            Assert.Equal("Submit", TextOf("EmailPanel/SubmitButton/Label"));
+            Assert.DoesNotContain("You earned 4 entries into the season's draw!", Labels());
+            Assert.DoesNotContain("No thanks", Labels());
+            Type("EmailPanel/Email", "guest@example.com");
+            Tap("EmailPanel/SubmitButton");
             Eventually(() => guest.leaguesSweepstakesEmails.TryGetValue(7, out string email) && email == "guest@example.com", "the entry was not kept");
-            Tap("LeaguesEOSContainer(Clone)/DoneButton");
-            Eventually(() => Find("LeaguesEOSContainer(Clone)") == null, "the season's results stayed open");
+            WaitForText("You're in!");
+            Assert.Contains("We will write to you if you win.", Labels());
+            Assert.DoesNotContain("Enter your e-mail to take part:", Labels());
+            Tap(Eos + "/DoneButton");
+            Eventually(() => Find(Eos) == null, "the season's results stayed open");
 
             Tap("LeaguesButton");
             WaitForText("Bronze I");
