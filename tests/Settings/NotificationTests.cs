@@ -1,3 +1,5 @@
+using System.Text.Json;
+using System.Web;
 using UnityEngine;
 using Xunit;
 
@@ -5,9 +7,10 @@ namespace Tests.Settings
 {
     /// <summary>
     /// J74, J76, J77: the notification opt-ins of the settings menu reach the server when the menu
-    /// closes; a start registers the device for push (the token on the server); leaving the app
-    /// schedules the free bonus reminder, the lobby the leagues' reminders of a player in the
-    /// leagues, and after an opt-out each is cancelled and not scheduled again.
+    /// closes (the league results toggle's flip counted by its tracker, J78); a start registers
+    /// the device for push (the token on the server); leaving the app schedules the free bonus
+    /// reminder, the lobby the leagues' reminders of a player in the leagues, and after an
+    /// opt-out each is cancelled and not scheduled again.
     /// </summary>
     public class NotificationTests : SettingsTestBase
     {
@@ -18,14 +21,45 @@ namespace Tests.Settings
             EngineHost.SendToAll("OnApplicationPause", false);
         }
 
+        /// <summary>
+        /// The stats of the league results toggle (J78) that ztrack.php received, by genus.
+        /// </summary>
+        private int LeaguesToggleStats(string genus)
+        {
+            int count = 0;
+            foreach (string body in web.BodiesTo("/ztrack.php"))
+            {
+                using (JsonDocument stats = JsonDocument.Parse(HttpUtility.ParseQueryString(body)["stats"]))
+                {
+                    foreach (JsonElement stat in stats.RootElement.EnumerateArray())
+                    {
+                        if (Level(stat, "counter") == "leaguesv2" && Level(stat, "kingdom") == "settings" && Level(stat, "phylum") == "leagues_pn"
+                            && Level(stat, "class") == "toggle" && Level(stat, "genus") == genus)
+                        {
+                            count++;
+                        }
+                    }
+                }
+            }
+            return count;
+        }
+
+        private static string Level(JsonElement stat, string name)
+        {
+            return stat.TryGetProperty(name, out JsonElement value) ? value.ToString() : null;
+        }
+
         [Fact]
         public void OptingOutIsSentWhenTheMenuCloses()
         {
             OpenSettings();
             Tap("DailyBonusToggle");
+            Tap("LeaguesV2Toggle");
             Tap("CloseButton");
 
             WaitForServer(() => Account().notificationOptIns.TryGetValue("6", out int on) && on == 0, "the opt-out was not stored");
+            Assert.True(EngineHost.RunUntil(() => LeaguesToggleStats("opt_out") == 1, 20f), "the league results toggle's opt-out was not counted");
+            Assert.Equal(0, LeaguesToggleStats("opt_in"));
         }
 
         [Fact]
