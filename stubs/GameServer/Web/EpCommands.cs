@@ -113,12 +113,8 @@ namespace GameServer.Web
         private JsonObject Accept(Player player, ChipGift gift)
         {
             player.giftsReceived.Remove(gift);
+            // No pointsUpdate: the client adds the accepted chips itself (ChipGifts).
             player.chips += gift.amount;
-            Sfx.SfxServer server = Sfx.SfxServer.instance;
-            if (server != null)
-            {
-                server.SendPoints(player);
-            }
             return new JsonObject { ["chips"] = gift.amount, ["event_id"] = Text(gift.id), ["message"] = "Gift collected" };
         }
 
