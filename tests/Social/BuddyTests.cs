@@ -8,7 +8,7 @@ namespace Tests.Social
     /// <summary>
     /// J40 from the start by taps: another player's buddy request is accepted on its banner, and
     /// the buddy is removed again from their profile, reached through the Social Hub; their next
-    /// request is accepted in the Social Hub's Requests tab.
+    /// request is accepted in the Social Hub's Requests tab, which counts the accept (J78).
     /// </summary>
     public class BuddyTests : SocialStartTestBase
     {
@@ -34,6 +34,8 @@ namespace Tests.Social
             WaitForText(bob.name);
             Tap("SocialHubRequestCell/AcceptButton");
             Assert.True(EngineHost.RunUntil(() => me.buddies.Contains(bob.zid), 10f), "the request was not accepted");
+            Assert.True(EngineHost.RunUntil(() => StatSent("counter", "social", "kingdom", "accept_request", "phylum", "requests", "class", "buddyRequests", "family", bob.zid, "genus", "click"), 20f),
+                "the accept was not counted");
         }
     }
 }

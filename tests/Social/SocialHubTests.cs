@@ -7,7 +7,7 @@ namespace Tests.Social
     /// <summary>
     /// J39 from the start by taps: the lobby's Social Hub button lists the user's buddies with
     /// where they are, and follows a buddy who sits down at a table; its Requests tab lists a
-    /// request another player sent, which the user declines there.
+    /// request another player sent, which the user declines there (the decline is counted, J78).
     /// </summary>
     public class SocialHubTests : SocialStartTestBase
     {
@@ -32,6 +32,8 @@ namespace Tests.Social
             WaitForText(carol.name);
             Tap("SocialHubRequestCell/IgnoreButton");
             Assert.True(EngineHost.RunUntil(() => me.pendingBuddyRequests.Count == 0, 10f), "the request was not declined");
+            Assert.True(EngineHost.RunUntil(() => StatSent("counter", "social", "kingdom", "deny_request", "phylum", "requests", "class", "buddyRequests", "family", carol.zid, "genus", "click"), 20f),
+                "the decline was not counted");
             Assert.DoesNotContain(carol.zid, me.buddies);
         }
     }
