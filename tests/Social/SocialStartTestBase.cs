@@ -152,6 +152,9 @@ namespace Tests.Social
             // list has loaded); the request comes once it has.
             Assert.True(EngineHost.RunUntil(() => server.zoomServer.IsConnected(me.zid), 10f), "the presence client did not connect");
             other.Send(new Request.AddBuddy { zid = me.zid });
+            // The banner shows the other player's picture (their avatar's, from the image folder).
+            Assert.True(EngineHost.RunUntil(() => Find("BuddyRequestBanner(Clone)/Picture") != null && Find("BuddyRequestBanner(Clone)/Picture").GetComponent<UITexture>().mainTexture != null, 10f),
+                "the banner shows no picture");
             Tap("BuddyRequestBanner(Clone)/AcceptButton");
             Assert.True(EngineHost.RunUntil(() => me.buddies.Contains(other.zid), 10f), "the buddy request was not accepted");
             Tap("NewBuddyBanner(Clone)/CloseButton");

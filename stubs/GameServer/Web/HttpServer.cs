@@ -1,7 +1,8 @@
 // Stands in for the game's web servers: one HTTP listener on 127.0.0.1 serving the AJAX actions
 // (<ajaxPath>/<Action>.php), the EP commands (<baseUrl>/ep.php?cmd=...), the tracking endpoint
 // (<baseUrl>/ztrack.php), the API service (<apiUrl>, answering GETs with a REQUEST-ID header) and
-// the image folder (<imagePath>, with the pictures of AjaxService.Images).
+// the image folder (<imagePath>, with the pictures of AjaxService.Images and a blank picture for
+// every avatar).
 using System;
 using System.Collections.Specialized;
 using System.IO;
@@ -72,6 +73,13 @@ namespace GameServer.Web
         public const string ZTrackPath = "/ztrack.php";
         public const string ApiPath = "/api";
         public const string ImageFolder = "/images/";
+        public const string AvatarFolder = ImageFolder + "avatars/";
+
+        /// <summary>
+        /// The picture of every avatar (avatar_N.png, avatar_N_big.png, ...): a blank 1x1 PNG, as
+        /// missing art is.
+        /// </summary>
+        private static readonly byte[] BlankAvatar = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=");
 
         private readonly HttpListener listener = new HttpListener();
         private readonly AjaxService ajax = new AjaxService();
@@ -146,6 +154,10 @@ namespace GameServer.Web
                 else if (path.StartsWith(ImageFolder, StringComparison.Ordinal) && AjaxService.Images.ContainsKey(path.Substring(ImageFolder.Length)))
                 {
                     WriteBytes(response, "image/png", AjaxService.Images[path.Substring(ImageFolder.Length)]);
+                }
+                else if (path.StartsWith(AvatarFolder, StringComparison.Ordinal) && path.EndsWith(".png", StringComparison.Ordinal))
+                {
+                    WriteBytes(response, "image/png", BlankAvatar);
                 }
                 else
                 {
