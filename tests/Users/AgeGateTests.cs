@@ -31,8 +31,8 @@ namespace Tests.Users
             {
                 Tap("AreYouSure/YesButton");
                 Assert.True(UnityEngine.EngineHost.RunUntil(() => popup.fsm.ActiveStateName == "Locked", 10f), "the gate did not lock");
-                Assert.Null(Find("GoogleAgeVerifyPopup(Clone)/ConfirmButton"));
-                Assert.Null(Find("GoogleAgeVerifyPopup(Clone)/AgeInput"));
+                Assert.Null(Find("GoogleAgeVerifyPopup(Clone)/Content/ConfirmButton"));
+                Assert.Null(Find("GoogleAgeVerifyPopup(Clone)/Content/AgeInput"));
                 Assert.NotNull(Find("GoogleAgeVerifyPopup(Clone)"));
                 Assert.False(player.ageConfirmed);
                 return;
@@ -43,6 +43,24 @@ namespace Tests.Users
 
             Assert.True(UnityEngine.EngineHost.RunUntil(() => player.ageConfirmed && Find("GoogleAgeVerifyPopup(Clone)") == null, 10f),
                 "the age was not accepted");
+        }
+
+        /// <summary>
+        /// Until the server has said whether the player is locked, the gate takes no age: it
+        /// waits with neither the age field nor Confirm shown (here the answer never comes).
+        /// </summary>
+        [Fact]
+        public void TheGateTakesNoAgeWhileItWaitsForTheServer()
+        {
+            StandIn.GameState.instance.newPlayersAgeUnconfirmed = true;
+            web.Files["/ajax/GoogleGetUserConfirmedUnderAge.php"] = "{}";
+            TapGuestLoginToWelcome();
+            WaitForTextPastWelcome("How old are you?");
+            GoogleAgeVerifyPopup popup = WaitForPopup<GoogleAgeVerifyPopup>();
+            Assert.True(UnityEngine.EngineHost.RunUntil(() => web.BodiesTo("/ajax/GoogleGetUserConfirmedUnderAge.php").Count > 0, 10f), "the gate did not ask the server");
+            Assert.Equal("Waiting", popup.fsm.ActiveStateName);
+            Assert.Null(Find("GoogleAgeVerifyPopup(Clone)/Content/AgeInput"));
+            Assert.Null(Find("GoogleAgeVerifyPopup(Clone)/Content/ConfirmButton"));
         }
     }
 }
