@@ -110,6 +110,29 @@ namespace Tests.Social
         }
 
         /// <summary>
+        /// True once a counter stat with these levels (name, value pairs) was posted to ztrack.php.
+        /// </summary>
+        protected bool StatSent(params string[] levels)
+        {
+            foreach (string body in web.BodiesTo("/ztrack.php"))
+            {
+                foreach (JsonNode stat in JsonNode.Parse(System.Web.HttpUtility.ParseQueryString(body)["stats"]).AsArray())
+                {
+                    bool matches = true;
+                    for (int i = 0; i + 1 < levels.Length; i += 2)
+                    {
+                        matches &= stat[levels[i]] != null && stat[levels[i]].ToString() == levels[i + 1];
+                    }
+                    if (matches)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
         /// The user quits and starts the app again on the same device, which logs in again; returns
         /// at the lobby once the user has closed its welcome popup.
         /// </summary>
@@ -129,6 +152,9 @@ namespace Tests.Social
             // list has loaded); the request comes once it has.
             Assert.True(EngineHost.RunUntil(() => server.zoomServer.IsConnected(me.zid), 10f), "the presence client did not connect");
             other.Send(new Request.AddBuddy { zid = me.zid });
+            // The banner shows the other player's picture (their avatar's, from the image folder).
+            Assert.True(EngineHost.RunUntil(() => Find("BuddyRequestBanner(Clone)/Picture") != null && Find("BuddyRequestBanner(Clone)/Picture").GetComponent<UITexture>().mainTexture != null, 10f),
+                "the banner shows no picture");
             Tap("BuddyRequestBanner(Clone)/AcceptButton");
             Assert.True(EngineHost.RunUntil(() => me.buddies.Contains(other.zid), 10f), "the buddy request was not accepted");
             Tap("NewBuddyBanner(Clone)/CloseButton");
