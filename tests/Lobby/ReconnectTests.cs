@@ -59,6 +59,10 @@ namespace Tests.Lobby
                 guest.sfxHash = hash;
             }
             WaitInRealTime(() => Labels().Contains("You're back at your table and still in your seat."), 20f, "no banner told the guest they are back in their seat");
+            // Only the seated layout shows: no second (empty) body and no Sit down button beside it.
+            Assert.Null(Find("WithButton"));
+            Assert.Null(Find("ActionButton"));
+            Assert.DoesNotContain("Sit down", Labels());
             Assert.Null(Find(Banner));
             Assert.Equal(room.id, guest.roomId);
             Assert.NotNull(room.game.SeatOf(guest.zid));
