@@ -20,6 +20,7 @@ namespace Tests.TablePlay
 
             Tap("Seat3/SitButton");
             WaitForLabel("Your chips: $" + bankroll.ToString("N0"));
+            Assert.Equal("Buy in", Find("BuyInPopup(Clone)/Title").GetComponent<UILabel>().text);
             Tap("BuyIn");
             RunUntil(() => GuestSeat != null, 10f, "a seat");
             long buyIn = System.Math.Min(bankroll, Table.maxBuyIn);
