@@ -32,7 +32,8 @@ namespace Tests.Events
 
         /// <summary>
         /// J30 at a tournament table: the table tells of the blinds in play once the guest sits, the
-        /// banner goes after its time, and the next one tells of the blinds as they rise.
+        /// banner goes after its time, and the next one tells of the blinds as they rise, when the
+        /// tournament panel's next blinds (J66) move on to the level after.
         /// </summary>
         [Fact]
         public void TheTableTellsOfTheBlindsInPlay()
@@ -54,6 +55,9 @@ namespace Tests.Events
                     WaitInRealTime(() => !Labels().Exists(l => l.Contains("or raise") || l == "Check or bet"), 10f, "the turn stayed");
                 }
             }
+
+            // J66: the tournament panel's next blinds move on with them.
+            WaitInRealTime(() => Find("MttPanel/MttBlinds/Next").GetComponent<UILabel>().text == "$200/$400", 10f, "the next blinds stayed");
         }
     }
 }

@@ -3,8 +3,8 @@
 // getUserShootoutStates -> userShootoutStates) and a skip of rounds paid with gold
 // (buyRoundSkipping), from the shootouts of the AJAX stand-in
 // (AjaxService.ShootoutIds) and the player's rounds (EventsPlayer); a multi-table tournament's
-// seating and state for a player it seats (seatingArrangementsUpdated, mttStateUpdate); the
-// popups pushed after a login (umtPopup).
+// seating and state for a player it seats (seatingArrangementsUpdated, mttStateUpdate) and its
+// state again when its blinds rise; the popups pushed after a login (umtPopup).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -69,10 +69,19 @@ namespace GameServer.Sfx
         /// </summary>
         public void SendMttState(SfxClient client, Room room)
         {
+            client.Send(SfxMessages.XtString("seatingArrangementsUpdated", room.id, MttBalancedMilliseconds));
+            SendMttStateUpdate(client, room);
+        }
+
+        /// <summary>
+        /// The tournament's state alone (mttStateUpdate, as SendMttState sends it), for a player
+        /// already seated: the tables send it again when the blinds rise, so the next blinds move on.
+        /// </summary>
+        public void SendMttStateUpdate(SfxClient client, Room room)
+        {
             Seat[] seated = room.seats.Where(s => !s.isEmpty).ToArray();
             Seat own = seated.FirstOrDefault(s => s.zid == client.player.zid);
             long total = seated.Sum(s => s.stack);
-            client.Send(SfxMessages.XtString("seatingArrangementsUpdated", room.id, MttBalancedMilliseconds));
             client.Send(SfxMessages.XtString("mttStateUpdate", room.id, new JsonObject
             {
                 ["mtt"] = new JsonObject

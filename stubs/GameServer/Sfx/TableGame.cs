@@ -293,7 +293,8 @@ namespace GameServer.Sfx
 
         /// <summary>
         /// New blinds for the table (the small blind half the big one), pushed to the room as bC;
-        /// they take effect at the next hand.
+        /// they take effect at the next hand. At a multi-table tournament each player also gets the
+        /// tournament's state again, whose next blinds follow the new ones.
         /// </summary>
         public void RaiseBlinds(long newBigBlind)
         {
@@ -302,6 +303,13 @@ namespace GameServer.Sfx
                 room.bigBlind = newBigBlind;
                 room.smallBlind = Math.Max(1, newBigBlind / 2);
                 Broadcast(SfxMessages.XtString("bC", room.id, newBigBlind));
+                if (room.tableType == "mtt")
+                {
+                    foreach (SfxClient member in Members)
+                    {
+                        server.SendMttStateUpdate(member, room);
+                    }
+                }
             }
         }
 
