@@ -1,3 +1,5 @@
+using System.Web;
+using UnityEngine;
 using Xunit;
 using StandIn = global::GameServer;
 
@@ -9,7 +11,8 @@ namespace Tests.Events
     /// dropped while the other loads): the generic popup's Collect grants its chips, Player Love Week's grants the
     /// day's chips and closes, the League Center's instant promotion and week's end (J60) tell
     /// of the tiers the server moved the player up, and the messaging popup's button opens the
-    /// Sit &amp; Go selector.
+    /// Sit &amp; Go selector. The lobby left idle for the idle time asks for the popups of its
+    /// LobbyIdle event.
     /// </summary>
     public class ServerPopupTests : TournamentsTestBase
     {
@@ -45,6 +48,9 @@ namespace Tests.Events
             Tap("MessagingPopup(Clone)/Ok");
             WaitInRealTime(() => Labels().Exists(l => l.StartsWith("Chips: $")), 10f, "the Sit & Go selector did not open");
             Assert.True(welcomeClosed, "the lobby's welcome grant never showed");
+
+            Assert.True(EngineHost.RunUntil(() => web.BodiesTo("/ajax/UnifiedMessaging_GetPopups.php").Exists(b => HttpUtility.UrlDecode(b).Contains("\"realTimeEventName\":\"LobbyIdle\"")), 20f),
+                "the idle lobby did not ask for the LobbyIdle popups");
         }
 
         /// <summary>

@@ -7,7 +7,8 @@ using StandIn = global::GameServer;
 namespace Tests.Lobby
 {
     /// <summary>
-    /// J12 and J13: a connection the network drops is seen at once; the reconnect banner shows
+    /// J12 and J13: the lobby keeps the Zoom connection alive with its heartbeat (a ping); a
+    /// connection the network drops is seen at once; the reconnect banner shows
     /// while a new session logs in, a refused login (logKO) shows in the banner as a failed
     /// attempt that is tried again, and the session that gets in takes the player back to their
     /// seat, where its heartbeat answers each of the table's requests once (the replaced session
@@ -30,6 +31,9 @@ namespace Tests.Lobby
         public void DroppedConnectionShowsTheBannerUntilANewSessionIsIn()
         {
             TapGuestLogin();
+            // The first heartbeat goes as the Zoom feature arrives, before its connection may be
+            // up; the next follows a minute later.
+            Assert.True(UnityEngine.EngineHost.RunUntil(() => server.zoomServer.pings > 0, 30f), "the lobby sent no Zoom heartbeat");
             Assert.True(server.sfxServer.DropConnection(guest.zid));
             WaitInRealTime(() => Labels().Contains("Reconnecting..."), 10f, "no reconnect banner");
             WaitInRealTime(() => Find(Banner) == null && guest.roomId == StandIn.GameState.LobbyRoomId, 20f, "the session did not log in again");

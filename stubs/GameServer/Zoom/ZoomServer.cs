@@ -43,6 +43,11 @@ namespace GameServer.Zoom
         public int port { get; private set; }
 
         /// <summary>
+        /// The pings (a client's heartbeat) received.
+        /// </summary>
+        public int pings { get; private set; }
+
+        /// <summary>
         /// Whether the player's presence client has connected (sent its connect).
         /// </summary>
         public bool IsConnected(string zid)
@@ -191,6 +196,7 @@ namespace GameServer.Zoom
                     Broadcast(client);
                     break;
                 case "ping":
+                    pings++;
                     Send(client, ProtocolVersion + " ping" + (fields.TryGetValue("t", out value) ? " t:" + value : string.Empty));
                     break;
                 default:
