@@ -96,27 +96,30 @@ namespace Tests.Infra
         [Fact]
         public void AttributionStartsWithTheServersIds()
         {
-            TapGuestLogin();
+            TapGuestLoginToWelcome();
 
             Assert.True(StartedTracker().IsStarted);
             Assert.StartsWith("start user=" + UserData.anonymousId.rawValue + " game=" + StandIn.Web.AjaxService.GameId, StartedTracker().Events[0]);
 
-            // The guest plays a hand (the Hold'em card's introduction), starts the app again and
-            // claims the welcome grant (the last introduction): the tracker is told.
+            // The new player's order: the guest claims the welcome grant, plays a hand (the
+            // Hold'em card's introduction, the last, which the server marks) and goes back to the
+            // lobby: the tracker is told.
             StandIn.Player guest = StandIn.GameState.instance.FindPlayerBy(p => p.snid == StandIn.Player.SnidGuest);
+            WaitForText("Claim $10,000");
+            Tap("LobbyFtuePopup(Clone)/Content/ClaimButton");
+            Assert.True(EngineHost.RunUntil(() => guest.ftueSeen.ContainsKey("appEntryGrantPopup"), 20f), "the welcome grant was not marked seen");
+            CloseWelcome();
             WaitForText("$50/$100");
             Tap("HoldemCard/Play");
             WaitInRealTime(() => Find("FoldButton") != null, 30f, "the table did not get there");
             Tap("FoldButton");
             WaitInRealTime(() => guest.ftueSeen.ContainsKey("holdemCard"), 30f, "the table did not get there");
+            Assert.DoesNotContain("event " + Tracker.FTUECompletedEvent, StartedTracker().Events);
             WaitFor("SideQuickChatModal(Clone)/Macros");
             Tap("TableBackButton");
             Tap("00_RTLMenuButton");
             WaitForScreen("LobbyScreen");
-            Restart();
-            WaitForScreen("LobbyScreen");
-            Tap("LobbyFtuePopup(Clone)/Content/ClaimButton");
-            Assert.True(EngineHost.RunUntil(() => StartedTracker() != null && StartedTracker().Events.Contains("event " + Tracker.FTUECompletedEvent), 20f),
+            Assert.True(EngineHost.RunUntil(() => StartedTracker().Events.Contains("event " + Tracker.FTUECompletedEvent), 20f),
                 "the finished introductions did not reach the tracker");
         }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Wellezo.Casino.FeatureFramework;
 using Wellezo.Casino.Network;
+using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Utility;
 
 namespace Wellezo.Casino.Features.Ftue
@@ -9,7 +10,9 @@ namespace Wellezo.Casino.Features.Ftue
     /// The player's first-time experience: which introductions (FTUE keys) they have already
     /// seen, as the server keeps them ("ftue": key to seen). Marking a key seen counts at once and
     /// is sent to the server; when the last unseen key is marked the whole FTUE is done and
-    /// ftueCompleted is raised.
+    /// ftueCompleted is raised. The server marks some keys itself (the Hold'em card's after a
+    /// hand), so while the FTUE is unfinished the data is fetched again on each return to the
+    /// lobby, and ftueCompleted is raised as well when that data turns complete.
     /// </summary>
     [CasinoFeature(FeatureName)]
     public class FtueFeature : AjaxFeature
@@ -26,6 +29,29 @@ namespace Wellezo.Casino.Features.Ftue
 
         private readonly Dictionary<string, bool> seenKeys = new Dictionary<string, bool>();
 
+        protected override void Init()
+        {
+            // Init runs again when the feature is requested while not initialized; removing
+            // first keeps one handler.
+            if (ScreenManager.IsInstanceValid())
+            {
+                ScreenManager.instance.onScreenLoaded -= OnScreenLoaded;
+                ScreenManager.instance.onScreenLoaded += OnScreenLoaded;
+            }
+
+            base.Init();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (ScreenManager.IsInstanceValid())
+            {
+                ScreenManager.instance.onScreenLoaded -= OnScreenLoaded;
+            }
+
+            base.Dispose(disposing);
+        }
+
         protected override AjaxRequest GetRequest()
         {
             return new FtueRequest(FtueRequest.GetAction);
@@ -39,6 +65,9 @@ namespace Wellezo.Casino.Features.Ftue
 
         protected override void HandleSuccess(AjaxResponse response)
         {
+            // Nothing loaded yet counts as complete, so only data fetched again that finds the
+            // last introduction done raises ftueCompleted.
+            bool wasComplete = IsFtueComplete();
             seenKeys.Clear();
             CheckableDictionary ftue = response.responseData.GetDictionaryCheckable<CheckableDictionary>(FtueKey);
             foreach (string key in ftue.keys)
@@ -46,6 +75,11 @@ namespace Wellezo.Casino.Features.Ftue
                 seenKeys[key] = ftue.GetBool(key, false);
             }
             FinishInitialization(true);
+
+            if (!wasComplete && IsFtueComplete() && ftueCompleted != null)
+            {
+                ftueCompleted();
+            }
         }
 
         protected override void HandleFailure(AjaxResponse response)
@@ -98,6 +132,14 @@ namespace Wellezo.Casino.Features.Ftue
             if (!wasComplete && IsFtueComplete() && ftueCompleted != null)
             {
                 ftueCompleted();
+            }
+        }
+
+        private void OnScreenLoaded(string screenName, bool loadSuccess)
+        {
+            if (isInitialized && !IsFtueComplete() && ScreenManager.instance.AtLobbyScreen())
+            {
+                RefreshFeature();
             }
         }
 
