@@ -29,6 +29,12 @@ namespace Wellezo.Casino.Features.Ftue
 
         private readonly Dictionary<string, bool> seenKeys = new Dictionary<string, bool>();
 
+        /// <summary>
+        /// Set by each answer until the next screen load: data that came while the lobby loaded
+        /// (the first load, requested by the lobby itself) is not fetched again as it finishes.
+        /// </summary>
+        private bool fetchedDuringScreenLoad;
+
         protected override void Init()
         {
             // Init runs again when the feature is requested while not initialized; removing
@@ -74,6 +80,7 @@ namespace Wellezo.Casino.Features.Ftue
             {
                 seenKeys[key] = ftue.GetBool(key, false);
             }
+            fetchedDuringScreenLoad = true;
             FinishInitialization(true);
 
             if (!wasComplete && IsFtueComplete() && ftueCompleted != null)
@@ -137,10 +144,11 @@ namespace Wellezo.Casino.Features.Ftue
 
         private void OnScreenLoaded(string screenName, bool loadSuccess)
         {
-            if (isInitialized && !IsFtueComplete() && ScreenManager.instance.AtLobbyScreen())
+            if (isInitialized && !fetchedDuringScreenLoad && !IsFtueComplete() && ScreenManager.instance.AtLobbyScreen())
             {
                 RefreshFeature();
             }
+            fetchedDuringScreenLoad = false;
         }
 
         private class FtueRequest : AjaxRequest
