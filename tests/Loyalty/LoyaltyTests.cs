@@ -12,7 +12,8 @@ namespace Tests.Loyalty
     {
         /// <summary>
         /// A new guest's hub: the tier and the points to the next one, what each tier gives and
-        /// the FAQ; its close button dismisses it.
+        /// the FAQ; a way of earning points' tooltip button shows its tooltip, with the header and
+        /// text the server gave; its close button dismisses it.
         /// </summary>
         [Fact]
         public void LoyaltyButtonOpensTheHubWithTierStatusBenefitsAndFaq()
@@ -27,6 +28,11 @@ namespace Tests.Loyalty
             Assert.Contains("Chip purchase bonus", Labels());
             Assert.Contains("+15%", Labels());
             Assert.Equal("lobby_button", Find("LoyaltyHub(Clone)").GetComponent<LoyaltyHubPopup>().source);
+
+            Tap("LoyaltyHub(Clone)/StatusTab/AccumulationCells/Cell0/TooltipButton");
+            WaitFor("Cell0/LoyaltyButtonTooltip");
+            Assert.Equal("Buy chips or gold", Find("Cell0/LoyaltyButtonTooltip/Header").GetComponent<UILabel>().text);
+            Assert.Equal("1 point per cent spent", Find("Cell0/LoyaltyButtonTooltip/Content").GetComponent<UILabel>().text);
 
             Tap("LoyaltyHub(Clone)/CloseButton");
             Eventually(() => Find("LoyaltyHub(Clone)") == null, "the hub stayed open");
