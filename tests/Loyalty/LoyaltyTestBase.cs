@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using Wellezo.Casino.Unity;
+using Wellezo.Casino.Unity.ObjectPool;
 using Wellezo.Casino.Utility.DeviceInformation;
+using Wellezo.Poker.UI.Screens;
 using StandIn = global::GameServer;
 
 namespace Tests.Loyalty
@@ -29,6 +33,27 @@ namespace Tests.Loyalty
         protected static StandIn.Player Guest()
         {
             return StandIn.GameState.instance.FindPlayerBy(p => p.snid == StandIn.Player.SnidGuest);
+        }
+
+        /// <summary>
+        /// The texts the lobby's "+N points" floaters were given: those floating now, and those
+        /// that faded out and went back to the pool, whose labels keep the text they showed.
+        /// </summary>
+        protected static List<string> PointsFloaterTexts()
+        {
+            List<string> texts = new List<string>();
+            foreach (LoyaltyPtsPopup floater in UnityEngine.Object.FindObjectsOfType<LoyaltyPtsPopup>())
+            {
+                texts.Add(floater.textLabel.text);
+            }
+            if (BehaviorSingleton<PrefabPoolManager>.IsInstanceValid())
+            {
+                foreach (LoyaltyPtsPopup floater in BehaviorSingleton<PrefabPoolManager>.instance.GetComponentsInChildren<LoyaltyPtsPopup>(true))
+                {
+                    texts.Add(floater.textLabel.text);
+                }
+            }
+            return texts;
         }
 
         /// <summary>

@@ -39,7 +39,9 @@ namespace Tests.Loyalty
         }
 
         /// <summary>
-        /// A guest coming back with 1,500 points never shown sees them float up in the lobby, the
+        /// A guest coming back with 1,500 points never shown sees them float up in the lobby (read
+        /// from the floater's label, which keeps its text once the floater has faded back into
+        /// the pool: frames run fast, so it may be gone before the login's taps are done), the
         /// server records them seen, and the server announces the tier they reached: the first
         /// announcement opens with the program's introduction, and its button opens the hub on
         /// that tier.
@@ -50,7 +52,7 @@ namespace Tests.Loyalty
             StandIn.Player guest = ReturningGuest(p => p.loyaltyPoints = 1500);
 
             TapGuestLogin();
-            WaitForText("+1500 points");
+            Eventually(() => PointsFloaterTexts().Contains("+1500 points"), "no \"+1500 points\" floater was shown");
             Eventually(() => StandIn.Web.AjaxService.EventsOf(guest).loyaltyPointsSeen == 1500, "the points shown were not marked seen");
 
             WaitForText("VIP rewards");
