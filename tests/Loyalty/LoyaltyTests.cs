@@ -1,3 +1,4 @@
+using Wellezo.Poker.UI.Screens;
 using Wellezo.Poker.Unity.Loyalty.VipHub;
 using Xunit;
 using StandIn = global::GameServer;
@@ -39,19 +40,25 @@ namespace Tests.Loyalty
         }
 
         /// <summary>
-        /// A guest coming back with 1,500 points never shown sees them float up in the lobby (read
-        /// from the floater's label, which keeps its text once the floater has faded back into
-        /// the pool: frames run fast, so it may be gone before the login's taps are done), the
-        /// server records them seen, and the server announces the tier they reached: the first
-        /// announcement opens with the program's introduction, and its button opens the hub on
-        /// that tier.
+        /// A guest coming back, who had the welcome grant before, with 1,500 points never shown
+        /// sees them float up in the lobby (read from the floater's label, which keeps its text
+        /// once the floater has faded back into the pool: frames run fast, so it may be gone
+        /// before a wait looks), the server records them seen, and the server announces the tier
+        /// they reached: the first announcement opens with the program's introduction, and its
+        /// button opens the hub on that tier. (A welcome grant would wait its turn behind the
+        /// tier-up popup when that came first, as it does on a loaded machine.)
         /// </summary>
         [Fact]
         public void ReturningGuestSeesTheirNewPointsAndTierUp()
         {
-            StandIn.Player guest = ReturningGuest(p => p.loyaltyPoints = 1500);
+            StandIn.Player guest = ReturningGuest(p =>
+            {
+                p.loyaltyPoints = 1500;
+                p.lobbyFtueGranted = true;
+            });
 
-            TapGuestLogin();
+            Tap("GuestLoginButton");
+            WaitForScreen(LobbyScreen.Name);
             Eventually(() => PointsFloaterTexts().Contains("+1500 points"), "no \"+1500 points\" floater was shown");
             Eventually(() => StandIn.Web.AjaxService.EventsOf(guest).loyaltyPointsSeen == 1500, "the points shown were not marked seen");
 
