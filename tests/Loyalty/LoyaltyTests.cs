@@ -35,6 +35,11 @@ namespace Tests.Loyalty
             Assert.Equal("Buy chips or gold", Find("Cell0/LoyaltyButtonTooltip/Header").GetComponent<UILabel>().text);
             Assert.Equal("1 point per cent spent", Find("Cell0/LoyaltyButtonTooltip/Content").GetComponent<UILabel>().text);
 
+            // A tap elsewhere deselects the tooltip, which closes it.
+            Tap("LoyaltyHub(Clone)/StatusTab/AccumulationCells/Cell1/TooltipButton");
+            WaitFor("Cell1/LoyaltyButtonTooltip");
+            Assert.Null(Find("Cell0/LoyaltyButtonTooltip"));
+
             Tap("LoyaltyHub(Clone)/CloseButton");
             Eventually(() => Find("LoyaltyHub(Clone)") == null, "the hub stayed open");
         }
