@@ -1,5 +1,6 @@
 using System;
 using Wellezo.Casino.FeatureFramework;
+using Wellezo.Casino.FriendManagement;
 using Wellezo.Casino.Network;
 using Wellezo.Casino.Platform.Zoom;
 using Wellezo.Casino.Utility;
@@ -8,8 +9,8 @@ namespace Wellezo.Casino.Zoom
 {
 	/// <summary>
 	/// Friend presence over Zoom. On load it asks the web server for the Zoom server and the
-	/// player's Zoom hash and timestamp, opens a Zoom session and, once connected, lets the game
-	/// send its connection request. A dropped or failed connection is retried after a delay, up to
+	/// player's Zoom hash and timestamp, opens a Zoom session and, once connected and the friend
+	/// list has loaded (the request names the friends), lets the game send its connection request. A dropped or failed connection is retried after a delay, up to
 	/// a number of attempts (both from levers).
 	/// </summary>
 	public abstract class ZoomFeature : AjaxFeature
@@ -34,6 +35,8 @@ namespace Wellezo.Casino.Zoom
 		private int port;
 
 		private int failedAttempts;
+
+		private ICancelable friendListRequest = EmptyCancelable.Instance;
 
 		public ZoomSession zoomSession { get; private set; }
 
@@ -121,7 +124,11 @@ namespace Wellezo.Casino.Zoom
 		private void OnZoomConnected()
 		{
 			failedAttempts = 0;
-			SendConnectionRequest();
+			// The feature may be asked for (by the heartbeat) before anything has loaded the friend
+			// list, which the connection request reads from the cache.
+			friendListRequest.Cancel();
+			friendListRequest = CasinoApp.instance.features.Request<FriendListFeature>(friendList => SendConnectionRequest(),
+				() => Singleton<Log>.instance.Error("ZoomFeature could not load the friend list, no connection request sent"));
 		}
 
 		private void OnZoomDisconnected()
@@ -164,6 +171,7 @@ namespace Wellezo.Casino.Zoom
 
 		protected override void Dispose(bool disposing)
 		{
+			friendListRequest.Cancel();
 			CloseSession();
 			base.Dispose(disposing);
 		}
