@@ -26,11 +26,16 @@ namespace GameServer.Web
         public const long CompetitionPointsPerWin = 50;
 
         /// <summary>
-        /// The pictures the image folder serves, by path below it (a blank 1x1 PNG).
+        /// A blank 1x1 PNG, as missing art is.
+        /// </summary>
+        public static readonly byte[] BlankPicture = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=");
+
+        /// <summary>
+        /// The pictures the image folder serves, by path below it (blank).
         /// </summary>
         public static readonly Dictionary<string, byte[]> Images = new Dictionary<string, byte[]>
         {
-            [CompetitionEventCardImage] = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=")
+            [CompetitionEventCardImage] = BlankPicture
         };
 
         /// <summary>

@@ -75,12 +75,6 @@ namespace GameServer.Web
         public const string ImageFolder = "/images/";
         public const string AvatarFolder = ImageFolder + "avatars/";
 
-        /// <summary>
-        /// The picture of every avatar (avatar_N.png, avatar_N_big.png, ...): a blank 1x1 PNG, as
-        /// missing art is.
-        /// </summary>
-        private static readonly byte[] BlankAvatar = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=");
-
         private readonly HttpListener listener = new HttpListener();
         private readonly AjaxService ajax = new AjaxService();
         private readonly EpService ep = new EpService();
@@ -157,7 +151,8 @@ namespace GameServer.Web
                 }
                 else if (path.StartsWith(AvatarFolder, StringComparison.Ordinal) && path.EndsWith(".png", StringComparison.Ordinal))
                 {
-                    WriteBytes(response, "image/png", BlankAvatar);
+                    // Every avatar's picture (avatar_N.png, avatar_N_big.png, ...) is blank.
+                    WriteBytes(response, "image/png", AjaxService.BlankPicture);
                 }
                 else
                 {
