@@ -313,5 +313,59 @@ namespace Tests.Infra
             CasinoApp.instance.user.LogIn();
             Assert.True(EngineHost.RunUntil(() => completed, 20f), "the guest did not log in");
         }
+
+        /// <summary>
+        /// The count stats posted to ztrack.php so far, each as its level names and values.
+        /// </summary>
+        protected List<Dictionary<string, string>> SentStats()
+        {
+            List<Dictionary<string, string>> stats = new List<Dictionary<string, string>>();
+            foreach (string body in web.BodiesTo("/ztrack.php"))
+            {
+                using (JsonDocument document = JsonDocument.Parse(HttpUtility.ParseQueryString(body)["stats"]))
+                {
+                    foreach (JsonElement stat in document.RootElement.EnumerateArray())
+                    {
+                        Dictionary<string, string> fields = new Dictionary<string, string>();
+                        foreach (JsonProperty field in stat.EnumerateObject())
+                        {
+                            fields[field.Name] = field.Value.ToString();
+                        }
+                        if (fields.ContainsKey("counter"))
+                        {
+                            stats.Add(fields);
+                        }
+                    }
+                }
+            }
+            return stats;
+        }
+
+        /// <summary>
+        /// True once a stat with these levels (name, value pairs) was posted.
+        /// </summary>
+        protected bool StatSent(params string[] levels)
+        {
+            return StatsSent(levels) > 0;
+        }
+
+        /// <summary>
+        /// How many stats with these levels (name, value pairs) were posted.
+        /// </summary>
+        protected int StatsSent(params string[] levels)
+        {
+            return SentStats().FindAll(stat =>
+            {
+                for (int i = 0; i + 1 < levels.Length; i += 2)
+                {
+                    string value;
+                    if (!stat.TryGetValue(levels[i], out value) || value != levels[i + 1])
+                    {
+                        return false;
+                    }
+                }
+                return true;
+            }).Count;
+        }
     }
 }

@@ -1,5 +1,3 @@
-using System.Text.Json;
-using System.Web;
 using UnityEngine;
 using Xunit;
 
@@ -26,27 +24,7 @@ namespace Tests.Settings
         /// </summary>
         private int LeaguesToggleStats(string genus)
         {
-            int count = 0;
-            foreach (string body in web.BodiesTo("/ztrack.php"))
-            {
-                using (JsonDocument stats = JsonDocument.Parse(HttpUtility.ParseQueryString(body)["stats"]))
-                {
-                    foreach (JsonElement stat in stats.RootElement.EnumerateArray())
-                    {
-                        if (Level(stat, "counter") == "leaguesv2" && Level(stat, "kingdom") == "settings" && Level(stat, "phylum") == "leagues_pn"
-                            && Level(stat, "class") == "toggle" && Level(stat, "genus") == genus)
-                        {
-                            count++;
-                        }
-                    }
-                }
-            }
-            return count;
-        }
-
-        private static string Level(JsonElement stat, string name)
-        {
-            return stat.TryGetProperty(name, out JsonElement value) ? value.ToString() : null;
+            return StatsSent("counter", "leaguesv2", "kingdom", "settings", "phylum", "leagues_pn", "class", "toggle", "genus", genus);
         }
 
         [Fact]

@@ -110,29 +110,6 @@ namespace Tests.Social
         }
 
         /// <summary>
-        /// True once a counter stat with these levels (name, value pairs) was posted to ztrack.php.
-        /// </summary>
-        protected bool StatSent(params string[] levels)
-        {
-            foreach (string body in web.BodiesTo("/ztrack.php"))
-            {
-                foreach (JsonNode stat in JsonNode.Parse(System.Web.HttpUtility.ParseQueryString(body)["stats"]).AsArray())
-                {
-                    bool matches = true;
-                    for (int i = 0; i + 1 < levels.Length; i += 2)
-                    {
-                        matches &= stat[levels[i]] != null && stat[levels[i]].ToString() == levels[i + 1];
-                    }
-                    if (matches)
-                    {
-                        return true;
-                    }
-                }
-            }
-            return false;
-        }
-
-        /// <summary>
         /// The user quits and starts the app again on the same device, which logs in again; returns
         /// at the lobby once the user has closed its welcome popup.
         /// </summary>
