@@ -10,8 +10,9 @@ namespace Wellezo.Casino.Zoom
 	/// <summary>
 	/// Friend presence over Zoom. On load it asks the web server for the Zoom server and the
 	/// player's Zoom hash and timestamp, opens a Zoom session and, once connected and the friend
-	/// list has loaded (the request names the friends), lets the game send its connection request. A dropped or failed connection is retried after a delay, up to
-	/// a number of attempts (both from levers).
+	/// list has loaded (the request names the friends), lets the game send its connection request.
+	/// A dropped or failed connection is retried after a delay, up to a number of attempts (both
+	/// from levers).
 	/// </summary>
 	public abstract class ZoomFeature : AjaxFeature
 	{

@@ -58,9 +58,10 @@ namespace GameServer.Web
         {
             if (room.tableType == "sitngo" && room.maxPlayers == CompetitionEventPlayers && room.entryFee == CompetitionEventBuyIn)
             {
-                long points;
-                EventsOf(player).competitionPoints.TryGetValue(CompetitionEventId, out points);
-                EventsOf(player).competitionPoints[CompetitionEventId] = points + CompetitionPointsPerWin;
+                Dictionary<int, long> points = EventsOf(player).competitionPoints;
+                long held;
+                points.TryGetValue(CompetitionEventId, out held);
+                points[CompetitionEventId] = held + CompetitionPointsPerWin;
             }
         }
 
