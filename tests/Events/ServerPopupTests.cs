@@ -54,6 +54,31 @@ namespace Tests.Events
         }
 
         /// <summary>
+        /// A pushed surprise briefcase shows the amount of its payload, and one pushed expired its
+        /// expired view; the leagues' introduction's Confirm opens the League Center.
+        /// </summary>
+        [Fact]
+        public void PushedPopupsShowTheirPayloadAndTheLeaguesIntroductionLeadsToTheLeagueCenter()
+        {
+            StandIn.GameState.instance.messagingPopups.AddRange(new[] { "SurpriseBriefcasePopup", "SurpriseBriefcasePopup:expired", "LeaguesV2FtuePopup" });
+            TapGuestLoginToWelcome();
+
+            WaitForPushedPopup("A surprise briefcase!", "no surprise briefcase");
+            Assert.Contains("$25,000", Labels());
+            Tap("SurpriseBriefcasePopup(Clone)/Ok");
+            WaitForPushedPopup("Your briefcase has expired", "no expired briefcase");
+            Assert.Contains("Surprise briefcases must be opened within 24 hours. Watch for the next one!", Labels());
+            Assert.NotNull(Find("SurpriseBriefcasePopup(Clone)/Content/RewardInvalid"));
+            Assert.Null(Find("SurpriseBriefcasePopup(Clone)/Content/RewardValid"));
+            Tap("SurpriseBriefcasePopup(Clone)/Ok");
+
+            WaitForPushedPopup("Introducing Leagues", "no leagues introduction");
+            Tap("LeaguesV2FtuePopup(Clone)/Content/ConfirmButton");
+            WaitInRealTime(() => Find("LeagueCenterPopup(Clone)") != null, 10f, "the League Center did not open");
+            Assert.True(welcomeClosed, "the lobby's welcome grant never showed");
+        }
+
+        /// <summary>
         /// Waits for the pushed popup showing the text. The lobby's welcome grant takes its turn
         /// among the pushed popups in the order they came, so it is closed whenever it shows.
         /// </summary>

@@ -104,7 +104,9 @@ namespace GameServer.Sfx
         /// messaging popup carries its texts and a button to the Sit &amp; Go selector, the "enjoying
         /// the game?" popup the id of the rate-the-app popup its "yes" opens, the League Center's
         /// instant promotion and week's end the tier change they make (none for a player they
-        /// don't apply to). Each waits behind the popup showing.
+        /// don't apply to), the popups of AjaxService.FillPushedPopup their values and payload
+        /// (an entry's ":variant" is not part of its prefab name). Each waits behind the popup
+        /// showing.
         /// </summary>
         public void SendMessagingPopups(SfxClient client)
         {
@@ -119,7 +121,7 @@ namespace GameServer.Sfx
                     {
                         ["id"] = MessagingPopupIds + GameState.instance.messagingPopups.IndexOf(prefab),
                         ["triggerId"] = 1,
-                        ["prefabName"] = prefab,
+                        ["prefabName"] = AjaxService.PushedPopupPrefab(prefab),
                         ["hasXOut"] = true,
                         ["wait"] = "Wait",
                         ["storePreference"] = "Store"
@@ -153,7 +155,7 @@ namespace GameServer.Sfx
                     {
                         popup["payload"] = new JsonObject { ["rateAppPopupId"] = RateAppPopupId };
                     }
-                    else
+                    else if (!AjaxService.FillPushedPopup(prefab, popup))
                     {
                         popup["payload"] = new JsonObject { ["feature"] = prefab == "PlayerLoveWeekPopup" ? AjaxService.PlayerLoveWeekFeature : AjaxService.WelcomeChipsFeature };
                     }

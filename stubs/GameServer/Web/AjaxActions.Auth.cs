@@ -62,7 +62,8 @@ namespace GameServer.Web
         {
             // AjaxMessagingManager: the popups of a trigger ({id, triggerId, prefabName, values...}):
             // the account checks at app entry, else the ad slot; the ad slot at a later lobby load
-            // (the one screen load asked about); the referral claimers on their event.
+            // (the one screen load asked about); the referral claimers on their event; the League
+            // Center on the leagues introduction's confirm.
             On("UnifiedMessaging_GetPopups", call =>
             {
                 JsonArray popups = new JsonArray();
@@ -71,7 +72,7 @@ namespace GameServer.Web
                 JsonObject popup = call.player == null || trigger == null ? null
                     : type == "AppEntry" ? AccountPopup(call.player) ?? AdPopup(AppEntryTriggerId)
                     : type == "SceneTransition" && trigger["destinationScene"]?.ToString() == LobbyScreenName ? AdPopup(LobbyLoadTriggerId)
-                    : type == "RealTimeEvent" ? ReferralClaimersPopup(call.player, trigger) : null;
+                    : type == "RealTimeEvent" ? ReferralClaimersPopup(call.player, trigger) ?? LeagueCenterPopup(trigger) : null;
                 if (popup != null)
                 {
                     popups.Add(popup);
