@@ -31,6 +31,9 @@ namespace Tests.TablePlay
         public void TableShowsTheCardsThePotAndTheWinner()
         {
             PlayNow();
+            // The house's seat shows their picture (from the image folder), not the blank default.
+            UITexture seatPicture = WaitFor("Seat1/PlayerChiclet/Inner/Picture").GetComponent<UITexture>();
+            RunUntil(() => seatPicture.mainTexture != null && seatPicture.mainTexture.name != "BlankTexture", 10f, "the house's picture");
             StackNextDeck("As", "Ah", "7c", "2d", "Ad", "Kd", "9s", "4c", "3h");
 
             ActOnTurn("Call $50 or raise", "CallButton");

@@ -245,12 +245,21 @@ namespace GameServer.Sfx
             Broadcast(SitJoinedMessage(free, 0, null));
         }
 
+        /// <summary>The picture of the seat's player (house players have accounts too), from the image folder.</summary>
+        private static string PictureOf(Seat seat)
+        {
+            Player account = GameState.instance.FindPlayer(seat.zid);
+            return account == null ? string.Empty : account.pictureUrl;
+        }
+
         private string SitJoinedMessage(Seat seat, int chatId, Player player)
         {
             SfxData data = new SfxData()
                 .Add("seat", seat.number)
                 .Add("zid", seat.zid)
                 .Add("name", seat.name)
+                .Add("pic", PictureOf(seat))
+                .Add("picBig", PictureOf(seat))
                 .Add("chatId", chatId)
                 .Add("buyin", seat.stack)
                 .Add("chips", player == null ? 0 : player.chips)
@@ -386,6 +395,8 @@ namespace GameServer.Sfx
                     .Add("seat", seat.number)
                     .Add("zid", seat.zid)
                     .Add("name", seat.name)
+                    .Add("pic", PictureOf(seat))
+                    .Add("picBig", PictureOf(seat))
                     .Add("stack", seat.stack)
                     .Add("bankroll", player == null ? 0 : player.chips)
                     .Add("bet", bet)
