@@ -23,7 +23,7 @@ namespace Tests.Social
             Assert.Equal("$20K", Find("ProfilePopup(Clone)/Bankroll").GetComponent<UILabel>().text);
             Assert.NotNull(Find("ProfilePopup(Clone)/Self/Avatar"));
             Assert.Null(Find("ProfilePopup(Clone)/Other"));
-            Assert.True(EngineHost.RunUntil(() => Find("ProfilePopup(Clone)/Picture").GetComponent<UITexture>().mainTexture != null, 10f), "the profile shows no picture");
+            Assert.True(EngineHost.RunUntil(() => Find("ProfilePopup(Clone)/Picture")?.GetComponent<UITexture>().mainTexture != null, 10f), "the profile shows no picture");
 
             Tap("ProfilePopup(Clone)/CloseButton");
             WaitForText("$50/$100");
@@ -33,7 +33,7 @@ namespace Tests.Social
             StandIn.Seat house = System.Array.Find(table.seats, s => s.isHouse);
             TapUntil("PlayerChiclet/Inner", "SideProfilePopup(Clone)/Other");
             Assert.Equal(house.name, Find("SideProfilePopup(Clone)/Name").GetComponent<UILabel>().text);
-            Assert.True(EngineHost.RunUntil(() => Find("SideProfilePopup(Clone)/Picture").GetComponent<UITexture>().mainTexture != null, 10f), "the side profile shows no picture");
+            Assert.True(EngineHost.RunUntil(() => Find("SideProfilePopup(Clone)/Picture")?.GetComponent<UITexture>().mainTexture != null, 10f), "the side profile shows no picture");
             Tap("SideProfilePopup(Clone)/Other/AddBuddy");
             Assert.True(EngineHost.RunUntil(() => StandIn.GameState.instance.FindPlayer(house.zid).pendingBuddyRequests.Contains(me.zid), 10f), "no buddy request reached the other player");
         }

@@ -20,7 +20,7 @@ namespace Tests.Social
 
             OpenSocialHub();
             WaitForFriendInHub(bob.name);
-            Assert.True(EngineHost.RunUntil(() => Find("SocialHubFriendCell/Picture").GetComponent<UITexture>().mainTexture != null, 10f), "the cell shows no picture");
+            Assert.True(EngineHost.RunUntil(() => Find("SocialHubFriendCell/Picture")?.GetComponent<UITexture>().mainTexture != null, 10f), "the cell shows no picture");
             OtherSitsAtTable(bob);
             WaitForText("Playing $50/$100");
             Assert.NotNull(Find("SocialHubFriendCell/JoinButton"));
