@@ -37,12 +37,17 @@ namespace GameServer.Web
         };
 
         /// <summary>
-        /// The social hub's buddy requests pane and the friend pictures that open a profile.
+        /// The social hub's buddy requests pane and the friend pictures that open a profile; the
+        /// default avatar pictures (of a player with none) come from the image folder.
         /// </summary>
         partial void AddSocialLevers(List<string> enables, JsonObject featureLevers)
         {
             enables.Add("feature.UnifiedClient.ShowBuddyRequestsPane");
             enables.Add("feature.UnifiedClient.useRedesignedHalfscreenPopup");
+            foreach (string lever in new[] { "defaultAvatarPicture", "defaultAvatarPictureBig", "defaultAvatarPictureSmall" })
+            {
+                featureLevers["UnifiedClient"][lever] = GameState.instance.imageUrl + "/avatars/avatar_0.png";
+            }
         }
 
         private void RegisterSocialActions()
