@@ -12,7 +12,7 @@ namespace Tests.Lobby
     /// while a new session logs in, a refused login (logKO) shows in the banner as a failed
     /// attempt that is tried again, and the session that gets in takes the player back to their
     /// seat, where its heartbeat answers each of the table's requests once (the replaced session
-    /// sends none).
+    /// sends none); the table's reconnected banner counts its view (J78's disconnect_banner).
     /// </summary>
     public class ReconnectTests : LobbyTestBase
     {
@@ -70,6 +70,7 @@ namespace Tests.Lobby
             Assert.Null(Find(Banner));
             Assert.Equal(room.id, guest.roomId);
             Assert.NotNull(room.game.SeatOf(guest.zid));
+            WaitInRealTime(() => StatSent("counter", "flow", "kingdom", "disconnect_banner", "class", "seated", "genus", "view"), 20f, "the banner's view was not counted");
 
             // The table asks for a heartbeat within 20 s; a second reply would follow within seconds.
             var errors = new List<string>();

@@ -136,7 +136,8 @@ namespace Wellezo.Poker.UI.Popups {
                 .PhylumStrict(Wellezo.Poker.StatTracking.ZTrackUtil.CurrentLocation())
                 .Class(trackClass)
                 .Family(Casino.Utility.DeviceInformation.DeviceInfo.currentDevice.appVersion.ToString())
-                .Genus(trackGenus);
+                .Genus(trackGenus)
+                .Report();
         }
 
         #region Unity
