@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 namespace Tests.TablePlay
@@ -5,7 +6,8 @@ namespace Tests.TablePlay
     /// <summary>
     /// J26 and J28 by taps at the table: the back menu stands the player up, an empty seat's sit
     /// button buys in through the buy-in popup, the menu's New Table moves to a table of the same
-    /// stakes and its lobby entry leaves the table.
+    /// stakes and its lobby entry leaves the table; a player standing at a table whose last seat
+    /// another player takes is offered a new table by a banner.
     /// </summary>
     public class SeatTests : TableStartTestBase
     {
@@ -28,6 +30,35 @@ namespace Tests.TablePlay
             Assert.Equal(buyIn, GuestSeat.stack);
             Assert.Equal(bankroll - buyIn, Guest.chips);
             WaitForLabel("You will be dealt in at the next hand");
+        }
+
+        [Fact]
+        public void BannerOffersANewTableWhenTheLastSeatIsTaken()
+        {
+            PlayNow();
+            Tap("TableBackButton");
+            Tap("01_StandUpMenuButton");
+            RunUntil(() => GuestSeat == null, 10f, "standing up");
+            global::GameServer.Room first = Table;
+            // Players of other devices sit down; with the house player they take every seat.
+            List<OtherPlayer> others = new List<OtherPlayer>();
+            try
+            {
+                while (others.Count < first.maxPlayers - 1)
+                {
+                    others.Add(new OtherPlayer(server, "Player " + (others.Count + 1), first.id));
+                }
+                WaitForLabel("Another player took the last seat at this table.");
+                Assert.DoesNotContain(first.seats, s => s.isEmpty);
+                TapText("New table");
+                RunUntil(() => Guest.roomId != first.id && Guest.roomId != global::GameServer.GameState.LobbyRoomId, 10f, "another table");
+                WaitForScreenLoaded("HoldemScreen");
+                Assert.Null(Find("TwoButtonBanner(Clone)"));
+            }
+            finally
+            {
+                others.ForEach(o => o.Dispose());
+            }
         }
 
         [Fact]
