@@ -5,8 +5,8 @@ namespace Tests.TablePlay
 {
     /// <summary>
     /// J32 and J33 at the table: a player who loses all their chips is stood up and offered the
-    /// buy page, and a player's gift spot opens the gift shop for that player and shows a gift
-    /// bought for them.
+    /// bust-out sale and the buy page, and a player's gift spot opens the gift shop for that
+    /// player and shows a gift bought for them.
     /// </summary>
     public class BustOutAndGiftTests : TableStartTestBase
     {
@@ -25,7 +25,8 @@ namespace Tests.TablePlay
             RunUntil(() => GuestSeat == null, 20f, "the bust-out");
             Assert.Equal(0, Guest.chips);
             WaitFor("Seat0/SitButton");
-            // With no chips left the table offers the buy page.
+            // With no chips left the table offers the bust-out sale, and through it the buy page.
+            Tap("CustomizedSalePopup(Clone)/BuyPageButton");
             WaitFor("BuyPagePopup(Clone)");
         }
 

@@ -2,7 +2,7 @@
 // replacement and first-time grants, the buy page's products and receipt verification (refused: no
 // store can confirm a payment), the custom sale, the lucky bonus pay table, the vault, spin-to-win,
 // sweepstakes and the ad network (whose videos never play here, so no grant is validated), and the
-// offer wall's vendor levers.
+// offer wall's vendor levers; the table's bust-out sale and its free chips.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -26,6 +26,7 @@ namespace GameServer.Web
             "feature.UnifiedClient.Vault",
             "Sweepstakes",
             "feature.UnifiedClient.CustomizedSale",
+            "ChipGrantFeature",
             "feature.UnifiedClient.TrialPay",
             "feature.UnifiedClient.ZadeAdManager"
         };
@@ -128,11 +129,16 @@ namespace GameServer.Web
 
             // BaseCustomizedSaleFeature: the one sale this server runs (the chips button's
             // "customizedSale"), a day's chip packs ending at midnight UTC, in
-            // SaleConfiguration; another sale type is refused.
+            // SaleConfiguration; the table's bust-out sale (BustOutSale); another sale type is
+            // refused.
             On("CustomSale_GetConfiguration", call =>
             {
                 call.RequirePlayer();
                 string source = call.GetString("source", string.Empty);
+                if (source == BustOutSaleType)
+                {
+                    return BustOutSale();
+                }
                 if (source != CustomSaleType)
                 {
                     throw new AjaxError(NoSuchSaleCode, "No sale of type " + source);
@@ -156,6 +162,18 @@ namespace GameServer.Web
                         ["packages"] = packages
                     }
                 };
+            });
+            // ChipGrantFeature, for the bust-out sale's free package: a player with fewer chips
+            // than the grant gets it; the grant and the player's chips after it.
+            On("CustomSale_GetBustOutFreeGrant", call =>
+            {
+                Player player = call.RequirePlayer();
+                if (player.chips >= BustOutFreeGrant)
+                {
+                    throw new AjaxError(NoFreeGrantCode, "The player is not out of chips");
+                }
+                player.chips += BustOutFreeGrant;
+                return new JsonObject { ["grantAmount"] = BustOutFreeGrant, ["total"] = player.chips };
             });
             // CustomSalePopup and PurchasablePackage: the sale stays valid until it ends.
             On("CustomSale_PopupViewed", call => new JsonObject { ["isSaleStillValid"] = SweepstakesSecondsLeft() > 0 });
@@ -214,6 +232,39 @@ namespace GameServer.Web
         public const int ReceiptRefusedCode = 2001;
         public const int NoSuchSaleCode = 2002;
         public const string CustomSaleType = "customizedSale";
+        public const int NoFreeGrantCode = 2003;
+        public const string BustOutSaleType = "BustOut";
+        public const long BustOutFreeGrant = 5000;
+
+        /// <summary>
+        /// The sale BustOutNotification asks for when the player at a table runs out of chips, in
+        /// the popup and package views the chips button's sale has: a free package
+        /// (FreeGrantPackage: pid, amount, buttonText) and the first two packs at twice the chips.
+        /// </summary>
+        private static JsonObject BustOutSale()
+        {
+            JsonArray packages = new JsonArray
+            {
+                new JsonObject { ["type"] = "freeGrant", ["pid"] = "bust_out_free_chips", ["amount"] = BustOutFreeGrant, ["buttonText"] = "Free" }
+            };
+            for (int i = 0; i < 2; i++)
+            {
+                packages.Add(new JsonObject { ["pid"] = ChipProducts[i].pid, ["name"] = ChipProducts[i].pid, ["chips"] = ChipProducts[i].amount * 2, ["oldChips"] = ChipProducts[i].amount });
+            }
+            return new JsonObject
+            {
+                ["SaleConfiguration"] = new JsonObject
+                {
+                    ["popupPrefab"] = "CustomizedSalePopup",
+                    ["packagesPrefab"] = "CustomSalePackage",
+                    ["titleText"] = "Out of chips",
+                    ["bodyText"] = "Free chips to play on, or a pack at twice the chips",
+                    ["buyPageButtonText"] = "More packs",
+                    ["isCacheable"] = false,
+                    ["packages"] = packages
+                }
+            };
+        }
 
         public const string MoreGamesAdSlot = "poker_mgl";
         public const string InterstitialAdSlot = "poker_interstitial";

@@ -73,7 +73,7 @@ namespace Wellezo.Poker.Features.CustomSale
 
       var pid = data.GetString(PackageIdKey, string.Empty);
       // A missing amount gives 0. The displayed quantity is formatted from this value, while the
-      // wallet is credited with the amount the grant callback reports.
+      // wallet takes the total the grant's answer reports.
       var amount = data.GetLong(AmountKey, 0);
       var buttonText = data.GetString(ButtonTextKey, string.Empty);
 
@@ -149,10 +149,8 @@ namespace Wellezo.Poker.Features.CustomSale
         type = GrantType.Chips;
       }
 
-      // Runs whether or not the grant succeeded, using whatever amount the grant reported. The
-      // acceptance report is also sent in both cases.
-      AddGrantAmountToWallet(amount);
-
+      // ChipGrantFeature has already set the balance to the server's total, so the amount is not
+      // added again. The acceptance report is sent whether or not the grant succeeded.
       //send the FreeGrant accepted request
       var customSalePurchasedRequest = new CustomSalePurchasedRequest(FreeGrantSaleType);
       customSalePurchasedRequest.Send();
