@@ -18,7 +18,8 @@ namespace Tests.Events
             StandIn.GameState.instance.competitionEvent = "Shootout";
             StandIn.GameState.instance.newPlayersFtueSeen.Add("holdemCard");
             TapGuestLogin();
-            Assert.Equal("Buy-in", Find("ShootoutCard/AmountTitle").GetComponent<UILabel>().text);
+            // The lobby builds its cards as the lobby's answers come in: the user reads the card once it shows.
+            Assert.Equal("Buy-in", WaitFor("ShootoutCard/AmountTitle").GetComponent<UILabel>().text);
             Assert.Equal("Shown to Facebook players", Find("ShootoutCard/Amount").GetComponent<UILabel>().text);
             Tap("ShootoutCard/Edit");
             WaitFor("ShootoutPlayNowPopup(Clone)/Main/PlayNow");

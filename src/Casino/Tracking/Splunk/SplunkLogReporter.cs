@@ -205,8 +205,9 @@ namespace Wellezo.Casino.Tracking.Splunk
 				Singleton<Log>.instance.Channel(Channel, "ContinuouslySendLogs called");
 
 				// Only one batch is in flight at a time. A new one starts only after the previous
-				// request's handler has cleared logsInFlight.
-				if (Bootstrap.instance.netReachabilityMonitor.IsOnline() && logs.Count > 0 && logsInFlight.Count == 0)
+				// request's handler has cleared logsInFlight. An empty memory queue is no reason to
+				// skip the round: the lines may all have gone to the disk cache, which SendLogs reads.
+				if (Bootstrap.instance.netReachabilityMonitor.IsOnline() && logsInFlight.Count == 0)
 				{
 					SendLogs();
 				}
