@@ -5,7 +5,7 @@ namespace Tests.Loyalty
 {
     /// <summary>
     /// J60 and J63 from the start, by taps: the League Center's lobby button, its introduction,
-    /// its tabs, and tickets redeemed on its rewards tab.
+    /// its tabs, the banner of an instant promotion, and tickets redeemed on its rewards tab.
     /// </summary>
     public class LeagueCenterTests : LoyaltyTestBase
     {
@@ -57,6 +57,33 @@ namespace Tests.Loyalty
             Tap("TwoButtonPopup(Clone)/LeftButton");
             Eventually(() => !StandIn.Web.AjaxService.EventsOf(guest).leagueOptedIn, "the opt-out was not recorded");
             WaitForText("Rejoin the leagues");
+        }
+
+        /// <summary>
+        /// The server moves the guest up a tier at once: the banner tells of the new tier over the
+        /// promotion popup and stays; once the popup is closed, its button opens the League Center,
+        /// and the lobby button shows the new tier.
+        /// </summary>
+        [Fact]
+        public void InstantPromotionBannerOpensTheLeagueCenter()
+        {
+            ReturningGuest(p => StandIn.Web.AjaxService.EventsOf(p).leagueCenterFtue = false);
+            StandIn.GameState.instance.messagingPopups.Add("InstantPromotionPopup");
+            TapGuestLogin();
+            WaitForText("You reached Silver!");
+            Assert.Contains("An instant promotion: tap to see your new tier in the League Center.", Labels());
+            Assert.Equal("Silver", Find("InstantPromotionBanner(Clone)/Badge/TierName").GetComponent<UILabel>().text);
+
+            Tap("InstantPromotionPopup(Clone)/ConfirmButton");
+            Eventually(() => Find("InstantPromotionPopup(Clone)") == null, "the promotion popup stayed");
+            Tap("InstantPromotionBanner(Clone)/Button");
+            WaitFor(Popup);
+            Assert.Null(Find("InstantPromotionBanner(Clone)"));
+            Eventually(() =>
+            {
+                var tier = Find("LeaguesV2LobbyButton(Clone)/TierBadge/Name");
+                return tier != null && tier.GetComponent<UILabel>().text == "Silver";
+            }, "the lobby button shows no Silver tier");
         }
 
         /// <summary>

@@ -4,7 +4,8 @@
 // (buyRoundSkipping), from the shootouts of the AJAX stand-in
 // (AjaxService.ShootoutIds) and the player's rounds (EventsPlayer); a multi-table tournament's
 // seating and state for a player it seats (seatingArrangementsUpdated, mttStateUpdate) and its
-// state again when its blinds rise; the popups pushed after a login (umtPopup).
+// state again when its blinds rise; the popups pushed after a login (umtPopup), with the
+// league status update of an instant promotion (leaguesV2UserUpdate).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -127,13 +128,19 @@ namespace GameServer.Sfx
                     if (prefab == "InstantPromotionPopup" || prefab == "EOWRolloverPopup")
                     {
                         JsonObject payload;
+                        long score;
                         lock (GameState.instance.sync)
                         {
                             payload = prefab == "InstantPromotionPopup" ? AjaxService.LeagueInstantPromotion(player) : AjaxService.LeagueWeekRollover(player);
+                            score = AjaxService.EventsOf(player).leagueScore;
                         }
                         if (payload == null)
                         {
                             return;
+                        }
+                        if (prefab == "InstantPromotionPopup")
+                        {
+                            SendLeagueInstantPromotion(client, score, payload);
                         }
                         popup["payload"] = payload;
                         popup["values"] = new JsonObject { ["okTxt"] = "Continue" };
@@ -160,6 +167,24 @@ namespace GameServer.Sfx
                     client.Send(SfxMessages.XtJson("umtPopup", client.roomId, new JsonObject { ["popup"] = popup }));
                 });
             }
+        }
+
+        /// <summary>
+        /// The player's league status update (leaguesV2UserUpdate, its data object in field 4 as
+        /// LeaguesV2UserUpdate reads it) for a move up a tier at once: the week's score (s), the
+        /// new tier (t), no rollover (r), the instant promotion (p) and whether that tier is the
+        /// top one (tt).
+        /// </summary>
+        private static void SendLeagueInstantPromotion(SfxClient client, long score, JsonObject promotion)
+        {
+            client.Send(SfxMessages.XtString("leaguesV2UserUpdate", client.roomId, new JsonObject
+            {
+                ["s"] = score,
+                ["t"] = (int)promotion["tier"],
+                ["r"] = false,
+                ["p"] = true,
+                ["tt"] = (bool)promotion["topTier"]
+            }));
         }
 
         public const int MessagingPopupDelayMilliseconds = 2000;
