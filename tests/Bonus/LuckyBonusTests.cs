@@ -7,12 +7,13 @@ namespace Tests.Bonus
 {
     /// <summary>
     /// J69 and J70 by taps: the lobby's lucky bonus button opens the slot with the player's daily
-    /// streak; the free spin pays chips and starts the button's countdown, and then a spin costs
-    /// gold.
+    /// streak; its PayTable button lists the payouts; the free spin pays chips and starts the
+    /// button's countdown, and then a spin costs gold, whose paytable pays for the gold bet.
     /// </summary>
     public class LuckyBonusTests : ProgramStartTestBase
     {
         private const string Popup = "ProgressiveLuckyBonusPopup(Clone)";
+        private const string Paytable = "LuckyBonusPaytable(Clone)";
 
         private static StandIn.Player Guest
         {
@@ -25,12 +26,31 @@ namespace Tests.Bonus
             return amount == null ? null : amount.GetComponent<UILabel>().text;
         }
 
+        /// <summary>
+        /// Opens the slot's paytable by its button, waits for its title and returns the payouts
+        /// of its rows; closes it again.
+        /// </summary>
+        private static string[] TapPaytable(string title)
+        {
+            Tap(Popup + "/PayTable");
+            WaitForText(title);
+            string[] payouts = new string[5];
+            for (int i = 0; i < payouts.Length; i++)
+            {
+                payouts[i] = Find(Paytable + "/Rows/Row" + (i + 1) + "/Payout").GetComponent<UILabel>().text;
+            }
+            Tap(Paytable + "/Close");
+            Assert.True(EngineHost.RunUntil(() => Find(Paytable) == null, 10f), "the paytable stayed");
+            return payouts;
+        }
+
         [Fact]
         public void FreeSpinPaysChipsThenASpinCostsGold()
         {
             TapGuestLogin();
             Tap("LuckyBonus/ProgressiveLuckyBonusButton");
             WaitForText("Your free spin is ready!");
+            Assert.Equal(new[] { "$1,000", "$2,500", "$5,000", "$10,000", "$25,000" }, TapPaytable("Lucky Bonus payouts"));
             Tap(Popup + "/Spin");
 
             Assert.True(EngineHost.RunUntil(() => TotalWinnings() == "$2,500", 20f), "the total winnings show " + TotalWinnings());
@@ -38,6 +58,7 @@ namespace Tests.Bonus
             Assert.True(EngineHost.RunUntil(() => Find(Popup + "/MultiplierExplanation") == null, 20f), "no mega slot after the win");
             Assert.Equal(StandIn.GameState.StartingChips + StandIn.Web.EpService.FreeSpinChips, Guest.chips);
             Assert.NotNull(Find("LuckyBonus/ProgressiveLuckyBonusButton/Cooldown/Timer"));
+            Assert.Equal(new[] { "$4,000", "$10,000", "$20,000", "$40,000", "$100,000" }, TapPaytable("Mega Lucky Bonus payouts"));
 
             Tap(Popup + "/Spin");
             Assert.True(EngineHost.RunUntil(() => Guest.gold == StandIn.GameState.StartingGold - LuckyBonusController.DefaultGoldAmount, 10f), "the spin took no gold");
