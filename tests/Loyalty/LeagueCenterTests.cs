@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 using StandIn = global::GameServer;
 
@@ -10,6 +11,15 @@ namespace Tests.Loyalty
     public class LeagueCenterTests : LoyaltyTestBase
     {
         private const string Popup = "LeagueCenterPopup(Clone)";
+        private readonly string[] messagingPopups = StandIn.GameState.instance.messagingPopups.ToArray();
+
+        /// <summary>The stand-in pushes the popups it pushed before the test.</summary>
+        public override void Dispose()
+        {
+            StandIn.GameState.instance.messagingPopups.Clear();
+            StandIn.GameState.instance.messagingPopups.AddRange(messagingPopups);
+            base.Dispose();
+        }
 
         /// <summary>
         /// A new guest's button invites them in; the introduction shows over the League Center
