@@ -535,9 +535,10 @@ namespace Wellezo.Poker.Features.LuckyBonus
 				payTable = list;
 				payoutFinishInitialization = true;
 			}
-			// Both flags are cleared before the event fires, so a handler can start another retry
-			// from a clean state.
-			if (failureFetchingPaytableQueued && retryingFetchingPaytableData)
+			// A paytable asked for while a table was missing (failed or not yet answered) opens
+			// once both tables are in. Both flags are cleared before the event fires, so a handler
+			// can start another retry from a clean state.
+			if (retryingFetchingPaytableData && payoutFinishInitialization && goldPayoutFinishInitialization)
 			{
 				retryingFetchingPaytableData = false;
 				failureFetchingPaytableQueued = false;
