@@ -21,6 +21,8 @@ namespace Tests.Automation
         [Fact]
         public void HarnessButtonsSetTheDropRateSuspendAndResumeAndReloadTheBootstrap()
         {
+            // A driver connected keeps the automation server from closing its window on a slow login.
+            using TcpClient driver = new TcpClient("127.0.0.1", 9001);
             TapGuestLogin();
             int paused = 0, resumed = 0;
             Bootstrap.instance.AppPaused += () => paused++;
