@@ -20,16 +20,20 @@ namespace Tests.Events
     /// J67 by taps: once the guest has played a hand at a Hold'em table, the next start's lobby
     /// shows the competition event's card; its popup shows the guest's mastery and the top
     /// players, the leaderboard ranks the event's players (and tells of no empty board or error),
-    /// the rules come from the server, and Play seats the guest at the event's heads-up Sit &amp; Go.
+    /// the rules come from the server, and Play seats the guest at the event's heads-up Sit &amp; Go,
+    /// whose outro shows the guest's progress to the next level and, at a level-up, the new level.
     /// </summary>
     public class CompetitionEventsTests : TournamentsTestBase
     {
         private const string Popup = "CompetitionEventsMainPopup(Clone)/";
         private const string Leaderboard = "CompetitionEventsLeaderboardPopup(Clone)/";
+        private const string Outro = "SNGOutroPopupTopThreePlace(Clone)/";
 
         [Fact]
         public void AfterAHandAtHoldemTheEventShowsMasteryLeaderboardRulesAndSeatsTheGuestAtItsDuel()
         {
+            // One blind's worth each: the duel's first hand is all-in for both seats.
+            StandIn.GameState.instance.tournamentStack = 10;
             TapGuestLogin();
             WaitForText("$50/$100");
             Assert.DoesNotContain("Duel Masters", Labels());
@@ -84,6 +88,31 @@ namespace Tests.Events
             WaitForScreen("HoldemScreen");
             Assert.True(EngineHost.RunUntil(() => IsSeatedAt("sitngo"), 10f), "the guest was not seated at the event's Sit & Go");
             Assert.Equal(StandIn.Web.AjaxService.CompetitionEventPlayers, StandIn.GameState.instance.GetRoom(Guest.roomId).maxPlayers);
+
+            // The guest wins the duel (280 points): the event's outro shows the progress to level 3,
+            // and its Play again seats the guest at the next duel, whose win reaches level 3.
+            GuestWinsNextHand();
+            WaitInRealTime(() => Find(Outro + "WinsToNext") != null, 40f, "no event outro");
+            Assert.Equal("80 of 100 points to the next level", Text(Outro + "WinsToNext"));
+            Assert.Equal(0.8f, Find(Outro + "ProgressBar").GetComponent<UISlider>().value, 3);
+            Tap(Outro + "PlayAgain");
+            WaitInRealTime(() => IsSeatedAt("sitngo"), 10f, "play again did not seat the guest at the next duel");
+            GuestWinsNextHand();
+            WaitInRealTime(() => Labels().Contains("You won the duel and reached mastery level 3!"), 40f, "no level-up outro");
+        }
+
+        /// <summary>
+        /// Stacks the deck of the guest's duel (two seats, dealt by seat number): aces to the guest,
+        /// seven-deuce to the house player and a third ace on the board.
+        /// </summary>
+        private static void GuestWinsNextHand()
+        {
+            StandIn.Room room = StandIn.GameState.instance.GetRoom(Guest.roomId);
+            string[] guest = { "As", "Ah" }, house = { "7c", "2d" };
+            List<string> cards = new List<string>(room.seats[0].zid == Guest.zid ? guest : house);
+            cards.AddRange(room.seats[0].zid == Guest.zid ? house : guest);
+            cards.AddRange(new[] { "Ad", "Kd", "9s", "4c", "3h" });
+            room.game.StackNextDeck(cards.ConvertAll(c => new StandIn.Sfx.Card { rank = "23456789TJQKA".IndexOf(c[0]) + 2, suit = "cdhs".IndexOf(c[1]) }).ToArray());
         }
 
         private static string Text(string name)

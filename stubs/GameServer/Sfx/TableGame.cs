@@ -4,7 +4,8 @@
 // call/bet/allin/fold, flop, street, river, defaultWinner or winners, clear. A lone player gets a
 // house player to play against, who checks and calls. Tournament blinds rise (bC); a test can stack
 // the next deck and buy table gifts (boughtGift2). A tournament ends when one seat holds all the
-// chips (tournamentOver to each player as they go out and to the winner). Not a poker server: no
+// chips (tournamentOver to each player as they go out and to the winner; at the competition event's
+// tables, which say so in tableState, after the player's event mastery). Not a poker server: no
 // side pots (an all-in player plays for the whole pot).
 using System;
 using System.Collections.Generic;
@@ -420,6 +421,11 @@ namespace GameServer.Sfx
                 .Add("community", community.Select(c => (object)c.ToData()).ToList())
                 .Add("dealt", isHandInProgress ? holeCards.Keys.Select(k => (object)(long)k).ToList() : new List<object>())
                 .Add("pots", pot > 0 ? new List<object> { pot } : new List<object>());
+            if (Web.AjaxService.IsCompetitionEventTable(room))
+            {
+                // The table is played for the week's event (the sub-game its outro looks up).
+                data.Add("subGame", new SfxData().Add("mode", "CompetitionEvents").Add("id", Web.AjaxService.CompetitionEventId.ToString()));
+            }
             Seat viewerSeat = viewer.player == null ? null : SeatOf(viewer.player.zid);
             Card[] cards;
             if (viewerSeat != null && isHandInProgress && holeCards.TryGetValue(viewerSeat.number, out cards))
@@ -869,7 +875,7 @@ namespace GameServer.Sfx
             List<Seat> holding = room.seats.Where(s => !s.isEmpty && s.stack > 0).ToList();
             foreach (Seat busted in room.seats.Where(s => !s.isEmpty && !s.isHouse && s.stack <= 0))
             {
-                SendTournamentOver(busted, holding.Count + 1, 0);
+                SendTournamentOver(busted, holding.Count + 1, 0, false);
             }
             if (holding.Count != 1)
             {
@@ -877,8 +883,8 @@ namespace GameServer.Sfx
             }
             if (!holding[0].isHouse)
             {
-                SendTournamentOver(holding[0], 1, room.entryFee * tournamentEntrants);
-                Web.AjaxService.TournamentWon(GameState.instance.FindPlayer(holding[0].zid), room);
+                bool leveledUp = Web.AjaxService.TournamentWon(GameState.instance.FindPlayer(holding[0].zid), room);
+                SendTournamentOver(holding[0], 1, room.entryFee * tournamentEntrants, leveledUp);
             }
             tournamentEntrants = 0;
             foreach (Seat seat in room.seats.Where(s => !s.isEmpty && !s.isHouse).ToList())
@@ -889,7 +895,13 @@ namespace GameServer.Sfx
             return true;
         }
 
-        private void SendTournamentOver(Seat seat, int place, long prize)
+        /// <summary>
+        /// At the competition event's tables the player first gets the event's mastery as it now
+        /// stands (competitionEventsMasteryLevelUpdate: whether the level rose, in the piece other
+        /// commands hold the room id in, then level, progress and the points of a level), which
+        /// the event's outro shows.
+        /// </summary>
+        private void SendTournamentOver(Seat seat, int place, long prize, bool leveledUp)
         {
             Player player = GameState.instance.FindPlayer(seat.zid);
             if (player == null)
@@ -900,6 +912,12 @@ namespace GameServer.Sfx
             SfxClient client = server.FindClient(player);
             if (client != null && client.roomId == room.id)
             {
+                if (Web.AjaxService.IsCompetitionEventTable(room))
+                {
+                    long points = Web.AjaxService.CompetitionPointsOf(player);
+                    long perLevel = Web.AjaxService.CompetitionPointsPerLevel;
+                    client.Send(SfxMessages.XtString("competitionEventsMasteryLevelUpdate", leveledUp ? 1 : 0, points / perLevel, points % perLevel, perLevel));
+                }
                 client.Send(SfxMessages.XtString("tournamentOver", room.id, place, prize, 0));
             }
         }

@@ -1,7 +1,7 @@
 // Stands in for the AJAX actions of the competition events (CompetitionEvents_V2_Get_*): the event
 // the stand-in runs (a heads-up Sit & Go duel of this week, or a shootout whose later rounds the
 // player can skip to for gold; its lobby card and the tables it is played at), a player's mastery level in it and the event's leaderboard, both from the mastery
-// points the players hold (EventsPlayer.competitionPoints, earned by winning the event's duels), and its rules; the lobby card's picture
+// points the players hold (EventsPlayer.competitionPoints, earned by winning at the event's tables), and its rules; the lobby card's picture
 // in the image folder. The Hold'em card's introduction (FTUE key holdemCard), after which the lobby
 // shows the event, counts as seen once the player has played a hand at a Hold'em table.
 using System;
@@ -51,24 +51,51 @@ namespace GameServer.Web
         }
 
         /// <summary>
-        /// A player has won a Sit & Go at the event's duel stakes: the event's mastery points grow
-        /// by CompetitionPointsPerWin ("Win heads-up duels to earn mastery points").
+        /// A table of the week's event: a Sit & Go at the duel's stakes, or, when the event is the
+        /// shootout (GameState.competitionEvent), a table of its shootout (the first of
+        /// ShootoutIds, by its buy-in).
         /// </summary>
-        public static void TournamentWon(Player player, Room room)
+        public static bool IsCompetitionEventTable(Room room)
         {
-            if (room.tableType == "sitngo" && room.maxPlayers == CompetitionEventPlayers && room.entryFee == CompetitionEventBuyIn)
+            if (GameState.instance.competitionEvent == "Shootout")
             {
-                Dictionary<int, long> points = EventsOf(player).competitionPoints;
-                long held;
-                points.TryGetValue(CompetitionEventId, out held);
-                points[CompetitionEventId] = held + CompetitionPointsPerWin;
+                return room.tableType == "shootout" && room.entryFee == ShootoutBuyIns[0];
             }
+            return room.tableType == "sitngo" && room.maxPlayers == CompetitionEventPlayers && room.entryFee == CompetitionEventBuyIn;
+        }
+
+        /// <summary>
+        /// A player has won a tournament at the event's tables: the event's mastery points grow
+        /// by CompetitionPointsPerWin ("Win heads-up duels to earn mastery points"). True when
+        /// they reach a new level.
+        /// </summary>
+        public static bool TournamentWon(Player player, Room room)
+        {
+            if (!IsCompetitionEventTable(room))
+            {
+                return false;
+            }
+            Dictionary<int, long> points = EventsOf(player).competitionPoints;
+            long held;
+            points.TryGetValue(CompetitionEventId, out held);
+            points[CompetitionEventId] = held + CompetitionPointsPerWin;
+            return (held + CompetitionPointsPerWin) / CompetitionPointsPerLevel > held / CompetitionPointsPerLevel;
+        }
+
+        /// <summary>
+        /// The player's event points (0 before any).
+        /// </summary>
+        public static long CompetitionPointsOf(Player player)
+        {
+            long held;
+            EventsOf(player).competitionPoints.TryGetValue(CompetitionEventId, out held);
+            return held;
         }
 
         private void RegisterCompetitionEventActions()
         {
             // The event's config (ec 0, cd): type, id, stat name, card prefab and destination
-            // popup, card picture, this week as its time, the card's and popup's texts, and the
+            // popup, card picture, its outro at the tables (ho), this week as its time, the card's and popup's texts, and the
             // table with the texts of the popup's table row; or the shootout event
             // (GameState.competitionEvent).
             On("CompetitionEvents_V2_Get_Config", call =>
@@ -95,6 +122,7 @@ namespace GameServer.Web
                         ["wtiu"] = GameState.instance.imageUrl + "/" + CompetitionEventCardImage,
                         ["en"] = "Duel Masters",
                         ["ed"] = "Win heads-up duels to earn mastery points and climb the levels.",
+                        ["ho"] = true,
                         ["t"] = new JsonObject { ["st"] = start, ["et"] = start + week },
                         ["loc"] = new JsonObject
                         {
@@ -259,6 +287,7 @@ namespace GameServer.Web
                     ["wtiu"] = GameState.instance.imageUrl + "/" + CompetitionEventCardImage,
                     ["en"] = "Shootout Masters",
                     ["ed"] = "Beat the table in three rounds to earn mastery points.",
+                    ["ho"] = true,
                     ["t"] = new JsonObject { ["st"] = start, ["et"] = end },
                     ["loc"] = new JsonObject
                     {
