@@ -129,13 +129,13 @@ namespace GameServer.Web
 
             // BaseCustomizedSaleFeature: the one sale this server runs (the chips button's
             // "customizedSale"), a day's chip packs ending at midnight UTC, in
-            // SaleConfiguration; the table's bust-out sale (BustOutSale); another sale type is
-            // refused.
+            // SaleConfiguration; the table's bust-out sale (BustOutSale) to a player out of chips;
+            // another sale type, or the bust-out sale to a player with chips, is refused.
             On("CustomSale_GetConfiguration", call =>
             {
-                call.RequirePlayer();
+                Player player = call.RequirePlayer();
                 string source = call.GetString("source", string.Empty);
-                if (source == BustOutSaleType)
+                if (source == BustOutSaleType && player.chips < BustOutFreeGrant)
                 {
                     return BustOutSale();
                 }
