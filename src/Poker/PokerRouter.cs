@@ -540,9 +540,10 @@ namespace Wellezo.Poker
         /// </summary>
         private void OnPokerEvent(Wellezo.Casino.StateMachine.State requestingState, string eventKey, object eventData)
         {
-            // A login while a table is being looked for is the move to another server; the search
-            // goes on and ends at the table.
-            if (eventKey == PokerStateMachine.LoggedIn && requestingState is FindingTableState)
+            // A login while a table is being looked for is the move to another server, and a lobby
+            // join then is the step on the way (a shootout's play again leaves the table for the
+            // lobby and looks for the next table on its joinOK); the search goes on and ends at the table.
+            if ((eventKey == PokerStateMachine.LoggedIn || eventKey == PokerStateMachine.ReturnedToLobby) && requestingState is FindingTableState)
             {
                 return;
             }

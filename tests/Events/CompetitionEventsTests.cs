@@ -101,20 +101,6 @@ namespace Tests.Events
             WaitInRealTime(() => Labels().Contains("You won the duel and reached mastery level 3!"), 40f, "no level-up outro");
         }
 
-        /// <summary>
-        /// Stacks the deck of the guest's duel (two seats, dealt by seat number): aces to the guest,
-        /// seven-deuce to the house player and a third ace on the board.
-        /// </summary>
-        private static void GuestWinsNextHand()
-        {
-            StandIn.Room room = StandIn.GameState.instance.GetRoom(Guest.roomId);
-            string[] guest = { "As", "Ah" }, house = { "7c", "2d" };
-            List<string> cards = new List<string>(room.seats[0].zid == Guest.zid ? guest : house);
-            cards.AddRange(room.seats[0].zid == Guest.zid ? house : guest);
-            cards.AddRange(new[] { "Ad", "Kd", "9s", "4c", "3h" });
-            room.game.StackNextDeck(cards.ConvertAll(c => new StandIn.Sfx.Card { rank = "23456789TJQKA".IndexOf(c[0]) + 2, suit = "cdhs".IndexOf(c[1]) }).ToArray());
-        }
-
         private static string Text(string name)
         {
             return Find(name).GetComponent<UILabel>().text;

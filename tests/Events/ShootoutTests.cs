@@ -45,11 +45,21 @@ namespace Tests.Events
             Tap("CompetitionEventsCard/Content/Play");
             WaitFor("002_CompetitionEventsMainTableCell/Skip");
             Assert.Equal("Skip for 10 gold", Find("002_CompetitionEventsMainTableCell/Skip").GetComponent<UILabel>().text);
+            StandIn.GameState.instance.tournamentStack = 10;
             Tap("002_CompetitionEventsMainTableCell/Skip");
 
             Assert.True(EngineHost.RunUntil(() => IsSeatedAt("shootout") && StandIn.GameState.instance.GetRoom(Guest.roomId).round == 2, 10f),
                 "the guest was not seated at round 2");
             Assert.Equal(StandIn.GameState.StartingGold - StandIn.Web.AjaxService.ShootoutSkipGold[0], Guest.gold);
+
+            // The guest wins the round (stacks of 10); the outro's Play again goes by the lobby room
+            // to the next shootout table, which the table screen shows (once any screen load is done).
+            GuestWinsNextHand();
+            WaitInRealTime(() => Find("PlayAgain") != null, 40f, "no outro");
+            Tap("PlayAgain");
+            WaitInRealTime(() => IsSeatedAt("shootout"), 10f, "play again did not seat the guest at the next shootout table");
+            WaitForScreen("HoldemScreen");
+            WaitFor("TableBackButton");
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using Tests.Infra;
@@ -33,6 +34,20 @@ namespace Tests.Events
             return room != null && room.tableType == tableType && Array.Exists(room.seats, s => s.zid == player.zid);
         }
 
+
+        /// <summary>
+        /// Stacks the deck of the guest's table (two seats, dealt by seat number): aces to the guest,
+        /// seven-deuce to the house player and a third ace on the board.
+        /// </summary>
+        protected static void GuestWinsNextHand()
+        {
+            StandIn.Room room = StandIn.GameState.instance.GetRoom(Guest.roomId);
+            string[] guest = { "As", "Ah" }, house = { "7c", "2d" };
+            List<string> cards = new List<string>(room.seats[0].zid == Guest.zid ? guest : house);
+            cards.AddRange(room.seats[0].zid == Guest.zid ? house : guest);
+            cards.AddRange(new[] { "Ad", "Kd", "9s", "4c", "3h" });
+            room.game.StackNextDeck(cards.ConvertAll(c => new StandIn.Sfx.Card { rank = "23456789TJQKA".IndexOf(c[0]) + 2, suit = "cdhs".IndexOf(c[1]) }).ToArray());
+        }
 
         public override void Dispose()
         {
