@@ -1,4 +1,5 @@
 using System.Linq;
+using Wellezo.Poker.UI.Screens;
 using Xunit;
 using StandIn = global::GameServer;
 
@@ -77,9 +78,11 @@ namespace Tests.Loyalty
         [Fact]
         public void InstantPromotionBannerOpensTheLeagueCenter()
         {
-            ReturningGuest(p => StandIn.Web.AjaxService.EventsOf(p).leagueCenterFtue = false);
+            // A guest who had the welcome grant: it would wait behind the pushed popup when that came first.
+            ReturningGuest(p => { StandIn.Web.AjaxService.EventsOf(p).leagueCenterFtue = false; p.lobbyFtueGranted = true; });
             StandIn.GameState.instance.messagingPopups.Add("InstantPromotionPopup");
-            TapGuestLogin();
+            Tap("GuestLoginButton");
+            WaitForScreen(LobbyScreen.Name);
             WaitForText("You reached Silver!");
             Assert.Contains("An instant promotion: tap to see your new tier in the League Center.", Labels());
             Assert.Equal("Silver", Find("InstantPromotionBanner(Clone)/Badge/TierName").GetComponent<UILabel>().text);

@@ -1,4 +1,6 @@
 using UnityEngine;
+using Wellezo.Casino.Utility.DeviceInformation;
+using Wellezo.Poker.UI.Screens;
 using Xunit;
 using StandIn = global::GameServer;
 
@@ -15,10 +17,19 @@ namespace Tests.Settings
         [Fact]
         public void ARatingIsRecordedAndTheStoreOpens()
         {
+            // A guest who had the welcome grant: it would come in whichever turn timing gives it
+            // among the pushed popups (behind the one pushed when that came first).
+            lock (StandIn.GameState.instance.sync)
+            {
+                StandIn.Player guest = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, null);
+                guest.ipid = DeviceInfo.currentDevice.uniqueDeviceId;
+                guest.lobbyFtueGranted = true;
+            }
             StandIn.GameState.instance.messagingPopups.Add("EnjoyPokerPopup");
             try
             {
-                TapGuestLogin();
+                Tap("GuestLoginButton");
+                WaitForScreen(LobbyScreen.Name);
                 Tap("EnjoyPokerPopup(Clone)/YesButton");
                 Tap("RateAppReviewPopup(Clone)/RateButton");
                 Assert.Contains(openedUrls, u => u.StartsWith("market://details?id="));
