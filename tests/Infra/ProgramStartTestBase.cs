@@ -14,6 +14,7 @@ using Wellezo.Casino.Tracking.ZTrack;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.Popups;
+using Wellezo.Casino.Utility.DeviceInformation;
 using Wellezo.Metrics.UserAcquisition;
 using Wellezo.UserAcquisition.Unity;
 using Wellezo.Poker;
@@ -312,6 +313,21 @@ namespace Tests.Infra
             Singleton<PokerRouter>.instance.OnLoginInitiatedByUser();
             CasinoApp.instance.user.LogIn();
             Assert.True(EngineHost.RunUntil(() => completed, 20f), "the guest did not log in");
+        }
+
+        /// <summary>
+        /// The stand-in's account of this device's guest, made now and set up as given; the guest
+        /// login then logs in to it.
+        /// </summary>
+        protected static StandIn.Player ReturningGuest(Action<StandIn.Player> earned)
+        {
+            lock (StandIn.GameState.instance.sync)
+            {
+                StandIn.Player guest = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, null);
+                guest.ipid = DeviceInfo.currentDevice.uniqueDeviceId;
+                earned(guest);
+                return guest;
+            }
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Wellezo.Casino.Unity;
 using Wellezo.Casino.Unity.ObjectPool;
-using Wellezo.Casino.Utility.DeviceInformation;
 using Wellezo.Poker.UI.Screens;
 using StandIn = global::GameServer;
 
@@ -14,21 +13,6 @@ namespace Tests.Loyalty
     /// </summary>
     public abstract class LoyaltyTestBase : Tests.Infra.ProgramStartTestBase
     {
-        /// <summary>
-        /// The stand-in's account of this device's guest, made now and set up as given; the guest
-        /// login then logs in to it.
-        /// </summary>
-        protected static StandIn.Player ReturningGuest(Action<StandIn.Player> earned)
-        {
-            lock (StandIn.GameState.instance.sync)
-            {
-                StandIn.Player guest = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, null);
-                guest.ipid = DeviceInfo.currentDevice.uniqueDeviceId;
-                earned(guest);
-                return guest;
-            }
-        }
-
         /// <summary>The stand-in's account of the guest logged in.</summary>
         protected static StandIn.Player Guest()
         {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wellezo.Casino.Utility.DeviceInformation;
 using Wellezo.Poker.UI.Screens;
 using Xunit;
 using StandIn = global::GameServer;
@@ -19,12 +18,7 @@ namespace Tests.Settings
         {
             // A guest who had the welcome grant: it would come in whichever turn timing gives it
             // among the pushed popups (behind the one pushed when that came first).
-            lock (StandIn.GameState.instance.sync)
-            {
-                StandIn.Player guest = StandIn.GameState.instance.CreatePlayer(StandIn.Player.SnidGuest, null);
-                guest.ipid = DeviceInfo.currentDevice.uniqueDeviceId;
-                guest.lobbyFtueGranted = true;
-            }
+            ReturningGuest(p => p.lobbyFtueGranted = true);
             StandIn.GameState.instance.messagingPopups.Add("EnjoyPokerPopup");
             try
             {
