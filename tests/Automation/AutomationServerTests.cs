@@ -152,7 +152,8 @@ namespace Tests.Automation
 
             Task<string> waited = Send("WAITFOROBJECT:HoldemScreen");
             Tap("HoldemCard/Play");
-            Assert.True(EngineHost.RunUntil(() => waited.IsCompleted, 20f), "WAITFOROBJECT did not answer");
+            // The command gives up after 30 s of game time, so the table's load is waited for at the player's pace.
+            WaitInRealTime(() => waited.IsCompleted, 20f, "the answer to WAITFOROBJECT");
             Assert.Equal("WAITFOROBJECT:HoldemScreen", waited.Result);
 
             // Once seated, the stand-in deals the player the ace of spades and the ten of diamonds.
