@@ -75,10 +75,8 @@ namespace GameServer.Web
             {
                 return false;
             }
-            Dictionary<int, long> points = EventsOf(player).competitionPoints;
-            long held;
-            points.TryGetValue(CompetitionEventId, out held);
-            points[CompetitionEventId] = held + CompetitionPointsPerWin;
+            long held = CompetitionPointsOf(player);
+            EventsOf(player).competitionPoints[CompetitionEventId] = held + CompetitionPointsPerWin;
             return (held + CompetitionPointsPerWin) / CompetitionPointsPerLevel > held / CompetitionPointsPerLevel;
         }
 
