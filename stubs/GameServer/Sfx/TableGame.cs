@@ -255,12 +255,13 @@ namespace GameServer.Sfx
 
         private string SitJoinedMessage(Seat seat, int chatId, Player player)
         {
+            string picture = PictureOf(seat);
             SfxData data = new SfxData()
                 .Add("seat", seat.number)
                 .Add("zid", seat.zid)
                 .Add("name", seat.name)
-                .Add("pic", PictureOf(seat))
-                .Add("picBig", PictureOf(seat))
+                .Add("pic", picture)
+                .Add("picBig", picture)
                 .Add("chatId", chatId)
                 .Add("buyin", seat.stack)
                 .Add("chips", player == null ? 0 : player.chips)
@@ -390,14 +391,15 @@ namespace GameServer.Sfx
             foreach (Seat seat in room.seats.Where(s => !s.isEmpty))
             {
                 Player player = GameState.instance.FindPlayer(seat.zid);
+                string picture = player == null ? string.Empty : player.pictureUrl;
                 long bet;
                 roundBets.TryGetValue(seat.number, out bet);
                 players.Add(new SfxData()
                     .Add("seat", seat.number)
                     .Add("zid", seat.zid)
                     .Add("name", seat.name)
-                    .Add("pic", PictureOf(seat))
-                    .Add("picBig", PictureOf(seat))
+                    .Add("pic", picture)
+                    .Add("picBig", picture)
                     .Add("stack", seat.stack)
                     .Add("bankroll", player == null ? 0 : player.chips)
                     .Add("bet", bet)
