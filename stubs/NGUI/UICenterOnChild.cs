@@ -1,6 +1,7 @@
 // Stands in for NGUI's UICenterOnChild: springs the scroll view above it so that a chosen child
 // sits at the centre of the view, remembers that child, and calls onFinished when the spring
-// stops.
+// stops. When enabled it centres on the child nearest to the view's centre (by the children's
+// positions in the panel's space).
 using UnityEngine;
 
 public class UICenterOnChild : MonoBehaviour
@@ -13,6 +14,30 @@ public class UICenterOnChild : MonoBehaviour
     public GameObject centeredObject
     {
         get { return mCenteredObject; }
+    }
+
+    private void OnEnable()
+    {
+        UIScrollView scrollView = NGUITools.FindInParents<UIScrollView>(gameObject);
+        UIPanel panel = scrollView == null ? null : scrollView.panel;
+        if (panel == null)
+        {
+            return;
+        }
+        Vector3[] corners = panel.worldCorners;
+        Vector3 center = panel.transform.InverseTransformPoint(Vector3.Lerp(corners[0], corners[2], 0.5f));
+        Transform nearest = null;
+        float nearestDistance = float.MaxValue;
+        foreach (Transform child in transform)
+        {
+            float distance = Vector3.Distance(panel.transform.InverseTransformPoint(child.position), center);
+            if (child.gameObject.activeSelf && distance < nearestDistance)
+            {
+                nearest = child;
+                nearestDistance = distance;
+            }
+        }
+        CenterOn(nearest);
     }
 
     public void CenterOn(Transform target)

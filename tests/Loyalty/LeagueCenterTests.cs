@@ -36,6 +36,13 @@ namespace Tests.Loyalty
             WaitForText("Welcome to the League Center");
 
             Tap("LeagueCenterFTUE(Clone)/NextButton");
+            Glance();
+            Assert.Contains("How it works", Labels());
+            Tap("LeagueCenterFTUE(Clone)/NextButton");
+            WaitForText("Let's go");
+            Assert.Contains("Instant promotion", Labels());
+            Tap("LeagueCenterFTUE(Clone)/NextButton");
+            Eventually(() => Find("LeagueCenterFTUE(Clone)") == null, "the introduction stayed open");
             Eventually(() => !StandIn.Web.AjaxService.EventsOf(Guest()).leagueCenterFtue, "the introduction was not recorded seen");
             WaitForText("Rank 1");
             Assert.Contains("Bronze", Labels());
