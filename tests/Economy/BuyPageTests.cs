@@ -22,6 +22,7 @@ namespace Tests.Economy
             WaitForText("$500,000");
             long chipsBefore = Guest().chips;
             Assert.Contains("USD 4.99", Labels());
+            Assert.Null(Find("ChipsTab"));
             Tap("Products/BuyPageItem");
             Assert.True(EngineHost.RunUntil(() => RequestsTo("Payments_VerifyPurchase") == 1, 10f), "the receipt was not sent");
             EngineHost.RunUntil(() => false, 1f);

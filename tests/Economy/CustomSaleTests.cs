@@ -30,6 +30,9 @@ namespace Tests.Economy
 
             TapToBuyPage();
             WaitForText("Spin to win up to 300% more chips");
+            // Back from the buy page the sale, which has no expiry, shows no timer.
+            Tap("BuyPagePopup(Clone)/CloseButton");
+            Assert.DoesNotContain("Ends in 00:00", Labels());
         }
 
         [Fact]
