@@ -38,12 +38,15 @@ namespace GameServer.Web
 
         /// <summary>
         /// The social hub's buddy requests pane and the friend pictures that open a profile; the
-        /// default avatar pictures (of a player with none) come from the image folder.
+        /// referrals popup's refer and redeem tabs (with their header); the default avatar pictures
+        /// (of a player with none) come from the image folder.
         /// </summary>
         partial void AddSocialLevers(List<string> enables, JsonObject featureLevers)
         {
             enables.Add("feature.UnifiedClient.ShowBuddyRequestsPane");
             enables.Add("feature.UnifiedClient.useRedesignedHalfscreenPopup");
+            enables.Add("feature.UnifiedClient.ReferralsReferTab");
+            enables.Add("feature.UnifiedClient.ReferralsRedeemTab");
             foreach (string lever in new[] { "defaultAvatarPicture", "defaultAvatarPictureBig", "defaultAvatarPictureSmall" })
             {
                 featureLevers["UnifiedClient"][lever] = GameState.instance.imageUrl + "/avatars/avatar_0.png";
