@@ -50,12 +50,14 @@ namespace Tests.Bonus
             TapGuestLogin();
             Tap("LuckyBonus/ProgressiveLuckyBonusButton");
             WaitForText("Your free spin is ready!");
+            Assert.Null(Find("Mega") ?? Find("Vip"));
             Assert.Equal(new[] { "$1,000", "$2,500", "$5,000", "$10,000", "$25,000" }, TapPaytable("Lucky Bonus payouts"));
             Tap(Popup + "/Spin");
 
             Assert.True(EngineHost.RunUntil(() => TotalWinnings() == "$2,500", 20f), "the total winnings show " + TotalWinnings());
             // The mega slot, where a spin costs gold, follows the win (the free spin's explanation goes).
             Assert.True(EngineHost.RunUntil(() => Find(Popup + "/MultiplierExplanation") == null, 20f), "no mega slot after the win");
+            Assert.DoesNotContain("Your free spin is ready!", Labels());
             Assert.Equal(StandIn.GameState.StartingChips + StandIn.Web.EpService.FreeSpinChips, Guest.chips);
             Assert.NotNull(Find("LuckyBonus/ProgressiveLuckyBonusButton/Cooldown/Timer"));
             Assert.Equal(new[] { "$4,000", "$10,000", "$20,000", "$40,000", "$100,000" }, TapPaytable("Mega Lucky Bonus payouts"));

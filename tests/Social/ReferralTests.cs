@@ -21,6 +21,7 @@ namespace Tests.Social
 
             TapUntil("ReferralsButton", "FriendReferralPopup(Clone)");
             WaitForText("R" + me.uidText);
+            Assert.Null(Find("MoreInfo"));
             Tap("RedeemTabButton");
             Type("RedeemTab/CodeInput", "R" + bob.uid);
             Tap("RedeemTab/RedeemButton");
