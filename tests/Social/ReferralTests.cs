@@ -22,6 +22,10 @@ namespace Tests.Social
             TapUntil("ReferralsButton", "FriendReferralPopup(Clone)");
             WaitForText("R" + me.uidText);
             Assert.Null(Find("MoreInfo"));
+            Tap("MoreInfoButton");
+            WaitForText("A code can be redeemed once, by a player other than its owner.");
+            Tap("MoreInfo/CloseButton");
+            Assert.Null(Find("MoreInfo"));
             Tap("RedeemTabButton");
             Type("RedeemTab/CodeInput", "R" + bob.uid);
             Tap("RedeemTab/RedeemButton");
