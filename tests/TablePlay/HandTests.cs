@@ -31,9 +31,11 @@ namespace Tests.TablePlay
         public void TableShowsTheCardsThePotAndTheWinner()
         {
             PlayNow();
-            // The house's seat shows their picture (from the image folder), not the blank default.
+            // The house's seat and the player's own show their pictures (from the image folder), not the blank default.
             UITexture seatPicture = WaitFor("Seat1/PlayerChiclet/Inner/Picture").GetComponent<UITexture>();
             RunUntil(() => seatPicture.mainTexture != null && seatPicture.mainTexture.name != "BlankTexture", 10f, "the house's picture");
+            UITexture ownPicture = WaitFor("Seat0/MainPlayerChiclet/Inner/Picture").GetComponent<UITexture>();
+            RunUntil(() => ownPicture.mainTexture != null && ownPicture.mainTexture.name != "BlankTexture", 10f, "the player's own picture");
             StackNextDeck("As", "Ah", "7c", "2d", "Ad", "Kd", "9s", "4c", "3h");
 
             ActOnTurn("Call $50 or raise", "CallButton");

@@ -124,6 +124,7 @@ namespace GameServer.Web
                 ["zid"] = player.uidText,
                 ["first_name"] = player.firstName,
                 ["last_name"] = player.lastName,
+                ["picture"] = player.pictureUrl,
                 ["created"] = player.isNew,
                 ["sfx_zid"] = player.zid,
                 ["sfx_hash"] = player.sfxHash,
