@@ -57,7 +57,7 @@ namespace Tests.Events
             GuestWinsNextHand();
             WaitInRealTime(() => Find("PlayAgain") != null, 40f, "no outro");
             Tap("PlayAgain");
-            WaitInRealTime(() => IsSeatedAt("shootout"), 10f, "play again did not seat the guest at the next shootout table");
+            WaitInRealTime(() => IsSeatedAt("shootout") && StandIn.GameState.instance.GetRoom(Guest.roomId).round == 3, 10f, "play again did not seat the guest at round 3");
             WaitForScreen("HoldemScreen");
             WaitFor("TableBackButton");
         }

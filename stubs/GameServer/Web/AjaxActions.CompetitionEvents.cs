@@ -65,12 +65,17 @@ namespace GameServer.Web
         }
 
         /// <summary>
-        /// A player has won a tournament at the event's tables: the event's mastery points grow
+        /// A player has won a tournament: at a shootout's table they go on to its next round (after
+        /// round 3, round 1 again); at the event's tables the event's mastery points grow
         /// by CompetitionPointsPerWin ("Win heads-up duels to earn mastery points"). True when
         /// they reach a new level.
         /// </summary>
         public static bool TournamentWon(Player player, Room room)
         {
+            if (room.tableType == "shootout" && room.round.HasValue)
+            {
+                EventsOf(player).shootoutRounds[ShootoutIds[Math.Max(0, Array.IndexOf(ShootoutBuyIns, room.entryFee))]] = room.round.Value % 3 + 1;
+            }
             if (!IsCompetitionEventTable(room))
             {
                 return false;
