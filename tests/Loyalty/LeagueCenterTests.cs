@@ -1,5 +1,4 @@
 using System.Linq;
-using Wellezo.Poker.UI.Screens;
 using Xunit;
 using StandIn = global::GameServer;
 
@@ -88,8 +87,7 @@ namespace Tests.Loyalty
             // A guest who had the welcome grant: it would wait behind the pushed popup when that came first.
             ReturningGuest(p => { StandIn.Web.AjaxService.EventsOf(p).leagueCenterFtue = false; p.lobbyFtueGranted = true; });
             StandIn.GameState.instance.messagingPopups.Add("InstantPromotionPopup");
-            Tap("GuestLoginButton");
-            WaitForScreen(LobbyScreen.Name);
+            TapGuestLoginToWelcome();
             WaitForText("You reached Silver!");
             Assert.Contains("An instant promotion: tap to see your new tier in the League Center.", Labels());
             Assert.Equal("Silver", Find("InstantPromotionBanner(Clone)/Badge/TierName").GetComponent<UILabel>().text);

@@ -1,4 +1,3 @@
-using Wellezo.Poker.UI.Screens;
 using Wellezo.Poker.Unity.Loyalty.VipHub;
 using Xunit;
 using StandIn = global::GameServer;
@@ -62,8 +61,7 @@ namespace Tests.Loyalty
                 p.lobbyFtueGranted = true;
             });
 
-            Tap("GuestLoginButton");
-            WaitForScreen(LobbyScreen.Name);
+            TapGuestLoginToWelcome();
             Eventually(() => PointsFloaterTexts().Contains("+1500 points"), "no \"+1500 points\" floater was shown");
             Eventually(() => StandIn.Web.AjaxService.EventsOf(guest).loyaltyPointsSeen == 1500, "the points shown were not marked seen");
 

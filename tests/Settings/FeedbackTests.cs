@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wellezo.Poker.UI.Screens;
 using Xunit;
 using StandIn = global::GameServer;
 
@@ -22,8 +21,7 @@ namespace Tests.Settings
             StandIn.GameState.instance.messagingPopups.Add("EnjoyPokerPopup");
             try
             {
-                Tap("GuestLoginButton");
-                WaitForScreen(LobbyScreen.Name);
+                TapGuestLoginToWelcome();
                 Tap("EnjoyPokerPopup(Clone)/YesButton");
                 Tap("RateAppReviewPopup(Clone)/RateButton");
                 Assert.Contains(openedUrls, u => u.StartsWith("market://details?id="));
