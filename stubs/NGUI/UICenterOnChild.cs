@@ -24,8 +24,7 @@ public class UICenterOnChild : MonoBehaviour
         {
             return;
         }
-        Vector3[] corners = panel.worldCorners;
-        Vector3 center = panel.transform.InverseTransformPoint(Vector3.Lerp(corners[0], corners[2], 0.5f));
+        Vector3 center = PanelCenter(panel);
         Transform nearest = null;
         float nearestDistance = float.MaxValue;
         foreach (Transform child in transform)
@@ -49,9 +48,7 @@ public class UICenterOnChild : MonoBehaviour
             return;
         }
         Transform panelTransform = panel.transform;
-        Vector3[] corners = panel.worldCorners;
-        Vector3 center = Vector3.Lerp(corners[0], corners[2], 0.5f);
-        Vector3 offset = panelTransform.InverseTransformPoint(target.position) - panelTransform.InverseTransformPoint(center);
+        Vector3 offset = panelTransform.InverseTransformPoint(target.position) - PanelCenter(panel);
         if (!scrollView.MovesHorizontally)
         {
             offset.x = 0f;
@@ -63,5 +60,12 @@ public class UICenterOnChild : MonoBehaviour
         offset.z = 0f;
         mCenteredObject = target.gameObject;
         SpringPanel.Begin(panel.gameObject, panelTransform.localPosition - offset, springStrength).onFinished = onFinished;
+    }
+
+    /// <summary>The centre of the panel's view, in the panel's space.</summary>
+    private static Vector3 PanelCenter(UIPanel panel)
+    {
+        Vector3[] corners = panel.worldCorners;
+        return panel.transform.InverseTransformPoint(Vector3.Lerp(corners[0], corners[2], 0.5f));
     }
 }
