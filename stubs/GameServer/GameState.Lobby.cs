@@ -1,5 +1,5 @@
-// Stands in for the game server's state of a player's lobby extras: the Uber account link and the
-// introductions a new account has already seen.
+// Stands in for the game server's state of a player's lobby extras: the Uber account link, the
+// introductions a new account has already seen and whether the progressive lucky bonus is offered.
 using System;
 using System.Collections.Generic;
 
@@ -22,5 +22,11 @@ namespace GameServer
         /// competition event from the first start).
         /// </summary>
         public readonly List<string> newPlayersFtueSeen = new List<string>((Environment.GetEnvironmentVariable("STANDIN_FTUE_SEEN") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries));
+
+        /// <summary>
+        /// STANDIN_NO_PROGRESSIVE_LUCKY_BONUS=1: the levers leave the progressive lucky bonus out,
+        /// so the lobby shows the plain lucky bonus button.
+        /// </summary>
+        public bool noProgressiveLuckyBonus = Setting("STANDIN_NO_PROGRESSIVE_LUCKY_BONUS") == "1";
     }
 }

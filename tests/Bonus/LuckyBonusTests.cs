@@ -9,15 +9,23 @@ namespace Tests.Bonus
     /// J69 and J70 by taps: the lobby's lucky bonus button opens the slot with the player's daily
     /// streak; its PayTable button lists the payouts; the free spin pays chips and starts the
     /// button's countdown, and then a spin costs gold, whose paytable pays for the gold bet.
+    /// Without the progressive bonus the lobby's plain button opens the plain slot.
     /// </summary>
     public class LuckyBonusTests : ProgramStartTestBase
     {
         private const string Popup = "ProgressiveLuckyBonusPopup(Clone)";
         private const string Paytable = "LuckyBonusPaytable(Clone)";
+        private const string PlainPopup = "LuckyBonusPopup(Clone)";
 
         private static StandIn.Player Guest
         {
             get { return StandIn.GameState.instance.FindPlayerBy(p => p.snid == StandIn.Player.SnidGuest); }
+        }
+
+        public override void Dispose()
+        {
+            StandIn.GameState.instance.noProgressiveLuckyBonus = false;
+            base.Dispose();
         }
 
         private static string TotalWinnings()
@@ -66,6 +74,18 @@ namespace Tests.Bonus
             Assert.True(EngineHost.RunUntil(() => Guest.gold == StandIn.GameState.StartingGold - LuckyBonusController.DefaultGoldAmount, 10f), "the spin took no gold");
             Assert.True(EngineHost.RunUntil(() => TotalWinnings() == "$12,500", 20f), "the total winnings show " + TotalWinnings());
             Assert.Equal("8", Find(Popup + "/Gold").GetComponent<UILabel>().text);
+        }
+
+        [Fact]
+        public void WithoutTheProgressiveBonusThePlainSlotPaysTheFreeSpin()
+        {
+            StandIn.GameState.instance.noProgressiveLuckyBonus = true;
+            TapGuestLogin();
+            Tap("LuckyBonus/LuckyBonusButton");
+            WaitForText("Your free spin is ready!");
+            Assert.Null(Find("Mega"));
+            Tap(PlainPopup + "/Spin");
+            Assert.True(EngineHost.RunUntil(() => Find(PlainPopup + "/Multiplier/ChipsWon")?.GetComponent<UILabel>().text == "$2,500", 20f), "the free spin's win doesn't show");
         }
 
         [Fact]

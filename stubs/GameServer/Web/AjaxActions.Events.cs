@@ -360,6 +360,10 @@ namespace GameServer.Web
         {
             featureLevers["UnifiedClient"]["SitNGoPrizeDistribution"] = new JsonArray(0.5, 0.3, 0.2);
             enables.Add("feature.UnifiedClient.ShowLuckyBonusButtonLever");
+            if (GameState.instance.noProgressiveLuckyBonus)
+            {
+                enables.Remove("feature.UnifiedClient.ProgressiveLuckyBonus");
+            }
             enables.Add("feature.UnifiedClient.GenericPopupInstantFeature");
             enables.Add("feature.UnifiedClient.PlayerLoveWeekInstantFeature");
             enables.Add("SmartfoxMessaging");
