@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -5,7 +7,8 @@ using Xunit;
 namespace Tests.Social
 {
     /// <summary>
-    /// J47 from the start by taps: the referrals popup shows the user's code, and another player's
+    /// J47 from the start by taps: the referrals popup shows the user's code, says when Copy has
+    /// copied it and opens an e-mail holding its link once; another player's
     /// code redeemed on its redeem tab brings chips; once that player has redeemed the user's code
     /// too, the button of the next start shows who joined, whose chips the user claims before the
     /// referrals popup opens.
@@ -21,6 +24,14 @@ namespace Tests.Social
 
             TapUntil("ReferralsButton", "FriendReferralPopup(Clone)");
             WaitForText("R" + me.uidText);
+            Tap("CopyButton");
+            WaitForText("Copied!");
+            List<string> opened = new List<string>();
+            Application.LogCallback listener = (message, stack, type) => { if (message.StartsWith("Application.OpenURL mailto:")) opened.Add(message); };
+            Application.logMessageReceivedThreaded += listener;
+            Tap("EmailButton");
+            Application.logMessageReceivedThreaded -= listener;
+            Assert.Equal(2, Assert.Single(opened).Split(Uri.EscapeDataString(server.baseUrl + "/r/R" + me.uidText)).Length);
             Assert.Null(Find("MoreInfo"));
             Tap("MoreInfoButton");
             WaitForText("A code can be redeemed once, by a player other than its owner.");

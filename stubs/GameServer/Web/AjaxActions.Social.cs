@@ -277,7 +277,7 @@ namespace GameServer.Web
                     ["rb"] = "Each friend who joins brings you both chips.",
                     ["tc"] = "A code can be redeemed once, by a player other than its owner.",
                     ["st"] = "Play poker with me",
-                    ["sm"] = "Join me with my code " + code + ": " + link,
+                    ["sm"] = "Join me with my code " + code + ".",
                     ["es"] = "Join me at the poker table",
                     ["el"] = link,
                     ["tl"] = link,
