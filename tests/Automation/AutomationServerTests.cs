@@ -148,7 +148,9 @@ namespace Tests.Automation
             Assert.NotNull(play);
             Assert.InRange(float.Parse((string)play["x"]), 0f, 1280f);
             Assert.InRange(float.Parse((string)play["y"]), 0f, 720f);
-            Assert.InRange(float.Parse((string)play["w"]), 1f, 1280f);
+            // The cards may still be springing into place: at a fractional position the Play button's
+            // collider, 1 px wide, measures 0.99994 or 1.00006 in floats.
+            Assert.InRange(MathF.Round(float.Parse((string)play["w"])), 1f, 1280f);
 
             Task<string> waited = Send("WAITFOROBJECT:HoldemScreen");
             Tap("HoldemCard/Play");
