@@ -28,8 +28,8 @@ namespace Tests.Infra
     /// <summary>
     /// A start as the player makes it (player/Program.Start) in a fresh data folder with no app, as
     /// a new process would, against the game server stand-in behind a FileHost that keeps what the
-    /// game sends, up to the login screen. What the start changes in the process is put back
-    /// afterwards.
+    /// game sends, up to the login screen, with the addresses the device opened
+    /// (Application.OpenURL) kept. What the start changes in the process is put back afterwards.
     /// </summary>
     public abstract class ProgramStartTestBase : IDisposable
     {
@@ -44,6 +44,8 @@ namespace Tests.Infra
         private readonly string dataPath;
         private readonly StandIn.GameServerHost host;
         protected readonly FileHost web = new FileHost();
+        protected readonly List<string> openedUrls = new List<string>();
+        private readonly Application.LogCallback listener;
 
         protected ProgramStartTestBase()
         {
@@ -79,10 +81,22 @@ namespace Tests.Infra
                 && ScreenManager.instance.GetCurrentScreen() == LoginScreen.Name
                 && !ScreenManager.instance.isScreenLoading, 20f),
                 "the login screen was not loaded");
+            listener = (message, stackTrace, type) =>
+            {
+                if (message.StartsWith("Application.OpenURL "))
+                {
+                    lock (openedUrls)
+                    {
+                        openedUrls.Add(message.Substring("Application.OpenURL ".Length));
+                    }
+                }
+            };
+            Application.logMessageReceivedThreaded += listener;
         }
 
         public virtual void Dispose()
         {
+            Application.logMessageReceivedThreaded -= listener;
             Tracker.TearDown();
             if (SmartfoxConnectionManager.IsInstanceValid())
             {

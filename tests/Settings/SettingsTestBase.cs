@@ -24,34 +24,10 @@ namespace Tests.Settings
         /// </summary>
         private readonly bool freshNotificationManager = ReleaseNotificationManager();
 
-        protected readonly List<string> openedUrls = new List<string>();
-        private readonly Application.LogCallback listener;
-
         private static bool ReleaseNotificationManager()
         {
             Singleton<CasinoNotificationManager>.Release();
             return true;
-        }
-
-        protected SettingsTestBase()
-        {
-            listener = (message, stackTrace, type) =>
-            {
-                if (message.StartsWith("Application.OpenURL "))
-                {
-                    lock (openedUrls)
-                    {
-                        openedUrls.Add(message.Substring("Application.OpenURL ".Length));
-                    }
-                }
-            };
-            Application.logMessageReceivedThreaded += listener;
-        }
-
-        public override void Dispose()
-        {
-            Application.logMessageReceivedThreaded -= listener;
-            base.Dispose();
         }
 
         /// <summary>The first account of the social network (a guest's by default) on the stand-in server.</summary>

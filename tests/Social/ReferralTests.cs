@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -26,12 +25,8 @@ namespace Tests.Social
             WaitForText("R" + me.uidText);
             Tap("CopyButton");
             WaitForText("Copied!");
-            List<string> opened = new List<string>();
-            Application.LogCallback listener = (message, stack, type) => { if (message.StartsWith("Application.OpenURL mailto:")) opened.Add(message); };
-            Application.logMessageReceivedThreaded += listener;
             Tap("EmailButton");
-            Application.logMessageReceivedThreaded -= listener;
-            Assert.Equal(2, Assert.Single(opened).Split(Uri.EscapeDataString(server.baseUrl + "/r/R" + me.uidText)).Length);
+            Assert.Equal(2, Assert.Single(openedUrls, u => u.StartsWith("mailto:")).Split(Uri.EscapeDataString(server.baseUrl + "/r/R" + me.uidText)).Length);
             Assert.Null(Find("MoreInfo"));
             Tap("MoreInfoButton");
             WaitForText("A code can be redeemed once, by a player other than its owner.");

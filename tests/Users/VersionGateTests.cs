@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using UnityEngine;
 using Wellezo.Casino.Utility.DeviceInformation;
 using Wellezo.Poker.UI.Screens;
 using Xunit;
@@ -17,32 +15,13 @@ namespace Tests.Users
         [Fact]
         public void BelowTheMinimumVersionTheStartShowsTheUpdatePopupWhichOpensTheUpgrade()
         {
-            List<string> opened = new List<string>();
-            Application.LogCallback listener = (message, stack, type) =>
-            {
-                if (message.StartsWith("Application.OpenURL "))
-                {
-                    lock (opened)
-                    {
-                        opened.Add(message.Substring("Application.OpenURL ".Length));
-                    }
-                }
-            };
-            Application.logMessageReceivedThreaded += listener;
-            try
-            {
-                StandIn.GameState.instance.minimumClientVersion = 2f;
-                Restart();
+            StandIn.GameState.instance.minimumClientVersion = 2f;
+            Restart();
 
-                WaitForScreen(LoginScreen.Name);
-                WaitForText("This version of the game is no longer supported.");
-                Tap("OneButtonPersistentPopup(Clone)/Button");
-                Assert.Equal(new[] { StandIn.GameState.instance.baseUrl + "/upgrade" }, opened.ToArray());
-            }
-            finally
-            {
-                Application.logMessageReceivedThreaded -= listener;
-            }
+            WaitForScreen(LoginScreen.Name);
+            WaitForText("This version of the game is no longer supported.");
+            Tap("OneButtonPersistentPopup(Clone)/Button");
+            Assert.Equal(new[] { StandIn.GameState.instance.baseUrl + "/upgrade" }, openedUrls.ToArray());
         }
 
         [Fact]
