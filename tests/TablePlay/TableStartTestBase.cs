@@ -98,7 +98,8 @@ namespace Tests.TablePlay
         {
             WaitForText("$50/$100");
             Tap("HoldemCard/Play");
-            RunUntil(() => ScreenManagerShows("HoldemScreen") && Guest.roomId != StandIn.GameState.LobbyRoomId && GuestSeat != null, 20f, "a seat at the table");
+            // The server seats the guest before the table has its sitJoined; the user's own seat shows once it has.
+            RunUntil(() => ScreenManagerShows("HoldemScreen") && Guest.roomId != StandIn.GameState.LobbyRoomId && GuestSeat != null && Find("MainPlayerChiclet") != null, 20f, "a seat at the table");
         }
 
         /// <summary>Runs real-time frames until the screen manager has loaded the screen and removed the one before.</summary>
