@@ -30,8 +30,8 @@ namespace Tests.Social
             Tap("HoldemCard/Play");
             WaitForScreen("HoldemScreen");
             StandIn.Room table = StandIn.GameState.instance.rooms[me.roomId];
-            StandIn.Seat house = System.Array.Find(table.seats, s => s.isHouse);
             TapUntil("PlayerChiclet/Inner", "SideProfilePopup(Clone)/Other");
+            StandIn.Seat house = System.Array.Find(table.seats, s => s.isHouse);
             Assert.Equal(house.name, Find("SideProfilePopup(Clone)/Name").GetComponent<UILabel>().text);
             Assert.True(EngineHost.RunUntil(() => Find("SideProfilePopup(Clone)/Picture")?.GetComponent<UITexture>().mainTexture != null, 10f), "the side profile shows no picture");
             Tap("SideProfilePopup(Clone)/Other/AddBuddy");
