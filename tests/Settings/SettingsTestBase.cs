@@ -4,6 +4,7 @@ using UnityEngine;
 using Tests.Infra;
 using Wellezo.Casino;
 using Wellezo.Casino.Unity.Notifications;
+using Wellezo.Poker.Notifications;
 using Wellezo.Poker.UI.Popups;
 using Xunit;
 using StandIn = global::GameServer;
@@ -63,8 +64,10 @@ namespace Tests.Settings
         {
             Tap("SettingsButton");
             WaitFor("MainPanel");
-            // The menu's toggles show the stored settings a frame after it is displayed.
+            // The menu's toggles show the stored settings a frame after it is displayed and the
+            // opt-ins the lobby asked for (GET_OPT_IN) have come; a toggle tapped before is not kept.
             Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<SettingsMenu>().isDisplaying, 5f), "the settings menu was not displayed");
+            Assert.True(EngineHost.RunUntil(() => CasinoApp.instance.features.GetCached<NotificationSettings>() != null, 10f), "the notification settings were not loaded");
             EngineHost.RunFrame(1f / 30f);
             EngineHost.RunFrame(1f / 30f);
         }
