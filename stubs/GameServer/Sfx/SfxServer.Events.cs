@@ -100,7 +100,8 @@ namespace GameServer.Sfx
 
         /// <summary>
         /// The popups of GameState.messagingPopups the player has not had yet, pushed as umtPopup
-        /// after the login, one every MessagingPopupDelayMilliseconds (the lobby is up by then): the
+        /// after the login, one every MessagingPopupDelayMilliseconds (the League Center's once its
+        /// boards went out that long before, so that its feature takes them and the update): the
         /// generic popups name their feature (whose configuration the AJAX stand-in answers), the
         /// messaging popup carries its texts and a button to the Sit &amp; Go selector, the "enjoying
         /// the game?" popup the id of the rate-the-app popup its "yes" opens, the League Center's
@@ -116,7 +117,8 @@ namespace GameServer.Sfx
             for (int i = 0; i < popups.Count; i++)
             {
                 string prefab = popups[i];
-                After(MessagingPopupDelayMilliseconds * (i + 1), () =>
+                Action push = null;
+                push = () =>
                 {
                     JsonObject popup = new JsonObject
                     {
@@ -129,6 +131,12 @@ namespace GameServer.Sfx
                     };
                     if (prefab == "InstantPromotionPopup" || prefab == "EOWRolloverPopup")
                     {
+                        DateTime? boards = AjaxService.EventsOf(player).leagueBoardsServed;
+                        if (boards == null || DateTime.UtcNow < boards.Value.AddMilliseconds(MessagingPopupDelayMilliseconds))
+                        {
+                            After(MessagingPopupDelayMilliseconds, push);
+                            return;
+                        }
                         JsonObject payload;
                         long score;
                         lock (GameState.instance.sync)
@@ -167,7 +175,8 @@ namespace GameServer.Sfx
                         popup["payload"] = new JsonObject { ["feature"] = prefab == "PlayerLoveWeekPopup" ? AjaxService.PlayerLoveWeekFeature : AjaxService.WelcomeChipsFeature };
                     }
                     client.Send(SfxMessages.XtJson("umtPopup", client.roomId, new JsonObject { ["popup"] = popup }));
-                });
+                };
+                After(MessagingPopupDelayMilliseconds * (i + 1), push);
             }
         }
 

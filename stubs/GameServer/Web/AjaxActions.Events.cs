@@ -265,6 +265,7 @@ namespace GameServer.Web
                 List<Player> friends = new List<Player>();
                 lock (GameState.instance.sync)
                 {
+                    events.leagueBoardsServed ??= DateTime.UtcNow;
                     foreach (Player other in GameState.instance.playersByZid.Values)
                     {
                         EventsPlayer otherEvents = EventsOf(other);

@@ -37,12 +37,14 @@ namespace GameServer.Web
 
         /// <summary>
         /// League Center (leagues v2): the tier this week, the week's score, whether the player
-        /// takes part (opted in) and whether the League Center introduction is still to show.
+        /// takes part (opted in), whether the League Center introduction is still to show and
+        /// when its boards first went out (its feature loaded).
         /// </summary>
         public int leagueTier;
         public long leagueScore;
         public bool leagueOptedIn = true;
         public bool leagueCenterFtue = true;
+        public System.DateTime? leagueBoardsServed;
 
         /// <summary>
         /// Leagues (v1): whether the player opted out.
