@@ -328,18 +328,21 @@ namespace GameServer.Web
             });
 
             // MttFeature: the next multi-table tournament of group MttGroupId starts at the next
-            // MttIntervalMinutes boundary; players check in from the boundary before it on.
+            // MttIntervalMinutes boundary, or at the one after when the next is less than
+            // MttCountdownMinSeconds away (its lobby card would stop counting down and hide Join
+            // before a player could tap it); players check in from the last boundary on.
             On("MultiTableTournament_Get", call =>
             {
                 call.RequirePlayer();
                 long interval = MttIntervalMinutes * 60 * 1000L;
                 long nowMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                 long start = (nowMs / interval + 1) * interval;
+                start += start - nowMs < MttCountdownMinSeconds * 1000L ? interval : 0;
                 return new JsonObject
                 {
                     ["tournamentId"] = MttGroupId.ToString(System.Globalization.CultureInfo.InvariantCulture),
                     ["startTimestamp"] = start,
-                    ["joinableTimestamp"] = start - interval,
+                    ["joinableTimestamp"] = nowMs / interval * interval,
                     ["tournamentState"] = "checkingIn",
                     ["infoPage"] = new JsonObject
                     {
@@ -565,10 +568,12 @@ namespace GameServer.Web
         }
 
         /// <summary>
-        /// The multi-table tournament group the stand-in runs, and how often it starts.
+        /// The multi-table tournament group the stand-in runs, how often it starts, and the least
+        /// time its lobby card gets to count down to the start.
         /// </summary>
         public const int MttGroupId = 7;
         public const int MttIntervalMinutes = 30;
+        public const int MttCountdownMinSeconds = 60;
         /// <summary>
         /// The ticket reward tiers (bronze, silver, gold): cost in tickets and what each gives.
         /// </summary>
