@@ -42,10 +42,11 @@ namespace Wellezo.Poker.Features.Buddies {
     private const string BuddyRequestsDictionaryKey = "requests";
 
     /// <summary>
-    /// Stops overlapping fetches of pending requests; a call made while one is in flight is
-    /// dropped.
+    /// Stops overlapping fetches of pending requests; a call made while one is in flight fetches
+    /// again once it is answered (requestAgain), as that answer may predate the call.
     /// </summary>
     private bool requesting = false;
+    private bool requestAgain = false;
 
     /// <summary>
     /// Holds at most one card-options callback per zid; HandleCardOptions removes the entry when
@@ -126,6 +127,8 @@ namespace Wellezo.Poker.Features.Buddies {
           HandlePendingPokerBuddiesResponse,
           response => requesting = false
         );
+      } else {
+        requestAgain = true;
       }
     }
 
@@ -140,6 +143,10 @@ namespace Wellezo.Poker.Features.Buddies {
 
     private void HandlePendingPokerBuddiesResponse(AjaxResponse response) {
       requesting = false;
+      if (requestAgain) {
+        requestAgain = false;
+        GetPendingPokerBuddyRequests();
+      }
 
       CheckableList friendArray = response.responseData.GetArrayCheckable<CheckableList>(BuddyRequestsDictionaryKey);
 
