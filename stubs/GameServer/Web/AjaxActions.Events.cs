@@ -336,13 +336,14 @@ namespace GameServer.Web
                 call.RequirePlayer();
                 long interval = MttIntervalMinutes * 60 * 1000L;
                 long nowMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                long start = (nowMs / interval + 1) * interval;
+                long lastBoundary = nowMs / interval * interval;
+                long start = lastBoundary + interval;
                 start += start - nowMs < MttCountdownMinSeconds * 1000L ? interval : 0;
                 return new JsonObject
                 {
                     ["tournamentId"] = MttGroupId.ToString(System.Globalization.CultureInfo.InvariantCulture),
                     ["startTimestamp"] = start,
-                    ["joinableTimestamp"] = nowMs / interval * interval,
+                    ["joinableTimestamp"] = lastBoundary,
                     ["tournamentState"] = "checkingIn",
                     ["infoPage"] = new JsonObject
                     {
