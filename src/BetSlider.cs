@@ -126,7 +126,7 @@ public class BetSlider : MonoBehaviour
     }
 
     public int GetBetTapIndex (float sliderPosition) {
-        float normalized  = sliderPosition / MySliderSize - MyHalfSliderSize;
+        float normalized  = (sliderPosition + MyHalfSliderSize) / MySliderSize;
         return (int)(normalized * MyBetTapCount);
     }
     public float MyBetTapSpacing {
@@ -207,11 +207,11 @@ public class BetSlider : MonoBehaviour
         
         set {
 		    if (value <= 1 && value >= 0) {
-		        MySliderAbsolutePosition = value / MySliderSize;
-		    } else if (value < 1) {
-		        MySliderAbsolutePosition = 1;
+		        MySliderAbsolutePosition = value * MySliderSize;
+		    } else if (value < 0) {
+		        MySliderAbsolutePosition = 0;
 		    } else {
-				MySliderAbsolutePosition = 0;
+				MySliderAbsolutePosition = MySliderSize;
 		    }
         }
     }
@@ -348,7 +348,7 @@ public class BetSlider : MonoBehaviour
     public void InterpToPosition() {
         if (isInterping) {
             float delta = (MyInterpTargetPosition - MySliderActualPosition) * 0.2f;
-            MySliderActualPosition += 10 + delta;
+            MySliderActualPosition += delta;
             if (Mathf.Abs(delta) < 10) {
                 MySliderActualPosition = MyInterpTargetPosition;
                 isInterping = false;
