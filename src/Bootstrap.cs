@@ -80,10 +80,15 @@ public abstract class Bootstrap : Behavior
     // is attached to is spawned.
     public void Awake()
     {
-        // A second Bootstrap leaves the first as the instance but still runs the rest of Awake.
+        // A second Bootstrap leaves the first as the instance and destroys itself.
         if (null == internalInstance)
         {
             SetInstance(this);
+        }
+        else if (this != internalInstance)
+        {
+            Destroy(gameObject);
+            return;
         }
 
         netReachabilityMonitor = GetComponent<NetReachabilityMonitor>();
