@@ -54,8 +54,8 @@ namespace Wellezo.Casino.Auth {
             private const string Channel = "Facebook";
 
             /// <summary>
-            /// LogIn and Api share this single handler. A later call replaces it, so each SDK
-            /// response goes to whichever callback was stored last.
+            /// LogIn stores its callback in this single handler. A later LogIn replaces it, so each
+            /// login response goes to whichever callback was stored last. Api keeps its own callback.
             /// </summary>
             private FacebookApiComplete facebookApiCompleteHandler;
             private FacebookInitComplete facebookInitCompleteHandler;
@@ -111,9 +111,12 @@ namespace Wellezo.Casino.Auth {
 
             public void Api(string query, FacebookHttpMethod httpMethod,
                 FacebookApiComplete callback = null, Dictionary<string, string> parameters = null) {
-                facebookApiCompleteHandler = callback;
                 var method = ConvertToFacebookHttpMethod(httpMethod);
-                FB.API(query, method, OnFacebookResponse, parameters);
+                FB.API(query, method, result => {
+                    if (callback != null) {
+                        callback(result.Error, result.Text);
+                    }
+                }, parameters);
             }
 
             public void ActivateApp() {
