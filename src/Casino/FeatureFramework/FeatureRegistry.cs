@@ -48,13 +48,13 @@ namespace Wellezo.Casino.FeatureFramework
 			
 			// Get the feature experiment value
 			uint variant = app.experiments.Get(name);
-			// A missing lever yields null, and the loop below would then throw on a null array.
+			// A missing lever yields null, which the loop below treats as an empty list.
 			string[] featureApps = app.levers.Get<string[]>("client.fallbackApps", null);
 			
 			T feature = null;
 
 			// Apps are tried in lever order; the first app that yields a feature wins.
-			foreach (string featureApp in featureApps)
+			foreach (string featureApp in featureApps ?? new string[0])
 			{
 				feature = this.Get<T>(featureApp, name, variant, forceNew);
 
@@ -419,6 +419,7 @@ namespace Wellezo.Casino.FeatureFramework
 			if (forceNew && feature != null)
 			{
 				feature.Dispose();
+				classInstances.Remove(key);
 				feature = null;
 			}
 			
