@@ -158,7 +158,10 @@ namespace Wellezo.Casino.FriendManagement
 				return false;
 			}
 			
+			long savedExpireTime = expireTime;
 			InitFriendList(new AjaxResponse(friendListCache));
+			expireTime = savedExpireTime;
+			LocalStorage.instance.SetLong(cacheExpireTimeKey, expireTime);
 			return true;
 		}
 		
@@ -539,6 +542,11 @@ namespace Wellezo.Casino.FriendManagement
 		protected override void Dispose (bool disposing)
 		{
 			FriendListUpdated = null;
+			User user = CasinoApp.instance.user;
+			if (user != null) {
+				user.logout -= ResetCacheKey;
+				user.logout -= ResetCacheTimeExpireKey;
+			}
 			base.Dispose (disposing);
 		}
 	}
