@@ -200,9 +200,9 @@ namespace Wellezo.Casino.Network
                     return String.Empty;
                 }
 
-                urlBuilder.Append(Uri.EscapeUriString(field.Key));
+                urlBuilder.Append(Uri.EscapeDataString(field.Key));
                 urlBuilder.Append("=");
-                urlBuilder.Append(Uri.EscapeUriString(field.Value.ToString()));
+                urlBuilder.Append(Uri.EscapeDataString(field.Value.ToString()));
                 addDelimiter = false;
             }
 
