@@ -183,6 +183,7 @@ namespace Wellezo.Casino.Performance
 		public void ClearGlobals()
 		{
 			globalTimers.Clear();
+			markerNameToReportCount.Clear();
 		}
 	}
 }
