@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Wellezo.Casino.Platform;
 using Wellezo.Casino.Platform.SmartFox.Packets.Response;
 using Wellezo.Casino.Platform.PacketParsing;
@@ -169,7 +170,7 @@ namespace Wellezo.Casino.Platform.SmartFox.Packets.Response
 				prizeDistribution = new float[prizes.Length];
 				for(int currPrizeIdx = 0, currPrizeIdxMax = prizes.Length; currPrizeIdx < currPrizeIdxMax; currPrizeIdx++)
 				{
-					prizeDistribution[currPrizeIdx] = float.Parse(prizes[currPrizeIdx]) / MaxPrize;
+					prizeDistribution[currPrizeIdx] = float.Parse(prizes[currPrizeIdx], CultureInfo.InvariantCulture) / MaxPrize;
 				}
 				
 				// Flags are exact, case-sensitive string matches. Fields 15, 16, 19 and 21 are
