@@ -59,9 +59,10 @@ namespace Wellezo.Casino.PrivateChat
 			return messages.Count > 0 ? (int)messages.GetKey(messages.Count - 1) : 0;
 		}
 
-		public void AddMessages(long zLiveId, IList<PrivateChatMessage> messages, bool hasEarlierMessages = false)
+		public void AddMessages(long zLiveId, IList<PrivateChatMessage> messages, bool? hasEarlier = null)
 		{
 			var messageObjects = GetMessages(zLiveId);
+			bool hasEarlierMessages = hasEarlier ?? GetMessageCollection(zLiveId).hasEarlierMessages;
 			foreach (var message in messages)
 			{
 				// An existing id is overwritten, so adding the same message again does not

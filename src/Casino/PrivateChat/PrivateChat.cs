@@ -208,7 +208,7 @@ namespace Wellezo.Casino.PrivateChat
             // MarkRead compares against the cache's last id to work out how many messages became
             // read. It therefore has to run before AddMessages adds these messages.
             MarkRead(buddyId, maxMessageId);
-            messageCache.AddMessages(buddyId, messages, false);
+            messageCache.AddMessages(buddyId, messages);
         }
 
         /// <summary>
