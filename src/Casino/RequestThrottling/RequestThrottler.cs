@@ -242,11 +242,15 @@ namespace Wellezo.Casino.RequestThrottling
 					 || rule.duration.scale == ScaledTime.Scale.Minute
 					 || rule.duration.scale == ScaledTime.Scale.Session)
 				{
+					for (int i = 0; i < throttle.Value.Length; i++)
+					{
+						throttle.Value[i] = RequestThrottler.NoThrottleEntry;
+					}
 					continue;
 				}
 
 				// With nothing stored, count is 0 and every slot is set free.
-				int count = LocalStorage.instance.GetInt(string.Format(CountKeyFormat, throttle.Key), 0);
+				int count = Math.Min(LocalStorage.instance.GetInt(string.Format(CountKeyFormat, throttle.Key), 0), throttle.Value.Length);
 				for (int i = 0; i < count; i++)
 				{
 					throttle.Value[i] = LocalStorage.instance.GetLong(string.Format(ThrottleEntryFormat, throttle.Key, i), RequestThrottler.NoThrottleEntry);
