@@ -262,7 +262,8 @@ namespace Wellezo.Casino.Social.Feature
 			SmartfoxSession session = Singleton<SmartfoxConnectionManager>.instance.activeSession;
 			if(session == null)
 			{
-				// With no session, the queued changes and the batch flag stay as they are.
+				// With no session, the queued changes stay as they are and the next change schedules a new flush.
+				batchInvokeCalled = false;
 				return;
 			}
 
