@@ -89,9 +89,6 @@ namespace Wellezo.Casino.StateMachine
                 var record = eventMappings[i];
                 if (record.eventKey == eventKey)
                 {
-                    // Keep track of how many records we had before spawning the child handler.
-                    int numRecordsBefore = eventMappings.Count;
-                    
                     // Event handler will likely call back to this.parentStateMachine and RequestState()
                     if (record.eventHandler != null)
                     {
@@ -104,8 +101,10 @@ namespace Wellezo.Casino.StateMachine
 
                     eventHandled = true;
 
-                    // Count difference in the mapping's registered handler count to make sure we don't skip over a mapping.
-                    i -= (eventMappings.Count - numRecordsBefore);
+                    // Resume after this mapping's current position (or at its old slot if it was
+                    // removed) so no mapping is skipped or repeated.
+                    int recordIndex = eventMappings.IndexOf(record);
+                    i = (recordIndex >= 0) ? recordIndex : i - 1;
                 }
             }
             
