@@ -254,7 +254,7 @@ namespace Wellezo.Casino.Tracking.Crittercism
 			{
 				Singleton<Log>.instance.Channel(Channel, "Setting meta data with different number of keys than values. Keys={0} and values={1}", keys.Length, values.Length);
 			}
-			AndroidJavaClass metaDataObject = new AndroidJavaClass("java.lang.Object");
+			AndroidJavaObject metaDataObject = new AndroidJavaObject("org.json.JSONObject");
 			int pairCount = Math.Min(keys.Length, values.Length);
 			for (int i = 0; i < pairCount; ++i)
 			{
@@ -264,7 +264,7 @@ namespace Wellezo.Casino.Tracking.Crittercism
 				{
 					// A failed put is logged and the loop moves on, so one bad pair does not stop
 					// the remaining ones.
-					metaDataObject.Call("put", key, value);
+					metaDataObject.Call<AndroidJavaObject>("put", key, value);
 				}
 				catch (Exception e)
 				{
