@@ -75,7 +75,7 @@ namespace Wellezo.Casino.Tracking.Splunk
 			{
 				// The "SplunkLogging" lever wins whenever it is set. The assigned value is only
 				// the fallback.
-				return CasinoApp.instance.levers.Get<bool>(SplunkLoggingEnabledKey, internalEnabled);
+				return CasinoApp.IsInstanceValid() ? CasinoApp.instance.levers.Get<bool>(SplunkLoggingEnabledKey, internalEnabled) : internalEnabled;
 			}
 			set { internalEnabled = value; }
 		}
