@@ -30,7 +30,6 @@ namespace Wellezo.Casino.UI
                 {
                     UIWidget image = t.gameObject.GetComponent<UIWidget>();
                     image.width = width;
-                    image.width = 0;
                 }
                 grid.cellWidth = width;
             }
@@ -42,7 +41,6 @@ namespace Wellezo.Casino.UI
                 {
                     UIWidget image = t.gameObject.GetComponent<UIWidget>();
                     image.height = height;
-                    image.height = 0;
                 }
                 grid.cellHeight = height;
             }
