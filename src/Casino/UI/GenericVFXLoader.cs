@@ -91,6 +91,10 @@ namespace Wellezo.Casino.UI
             // Execute parameter callback delegate once animations complete.
             if (callback != null)
             {
+                if (this.savedCallback == callback)
+                {
+                    this.savedCallback = null;
+                }
                 callback(true);
             }
 
