@@ -280,9 +280,10 @@ namespace Wellezo.Casino.UI.Vfx
 		/// <param name="enable">Enable/Disable Emission</param>
 		public void DisableEnablePersistentVFXEmitters(string persistentFxHandlerName, bool enable)
 		{
-			foreach(VfxVisualFx fxHandler in persistentFxHandler)
+			for (int index = 0; index < persistentFxHandler.Count; index++)
 			{
-				foreach(GameObject go in persistentFxs)
+				VfxVisualFx fxHandler = persistentFxHandler[index];
+				GameObject go = persistentFxs[index];
 				{
 					if(fxHandler.vfxName == persistentFxHandlerName)
 					{
@@ -435,6 +436,13 @@ namespace Wellezo.Casino.UI.Vfx
 					// instance again after the pool reuses it.
 					if(vfx.vfxCorutine != null)
 						StopCoroutine(vfx.vfxCorutine);
+
+					int persistentIndex = persistentFxs.IndexOf(vfx.onEnableVfxPrefab);
+					if(persistentIndex >= 0)
+					{
+						persistentFxs.RemoveAt(persistentIndex);
+						persistentFxHandler.RemoveAt(persistentIndex);
+					}
 
 					PrefabPoolManager.instance.Recycle(vfx.onEnableVfxPrefab);
 				}
