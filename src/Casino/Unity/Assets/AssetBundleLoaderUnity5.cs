@@ -220,11 +220,21 @@ namespace Wellezo.Casino.Unity.Assets
             FireManifestLoadComplete(fullPathToCoreBundleManifest, true);
 
             AssetBundle manifestBundle = wwwManifest.assetBundle;
-            AssetBundleManifest manifest = manifestBundle.LoadAsset("AssetBundleManifest") as AssetBundleManifest;
+            AssetBundleManifest manifest = manifestBundle != null ? manifestBundle.LoadAsset("AssetBundleManifest") as AssetBundleManifest : null;
 
             // Unload(false) releases the bundle but keeps the manifest object already loaded from
             // it.
-            manifestBundle.Unload(false);
+            if (manifestBundle != null)
+            {
+                manifestBundle.Unload(false);
+            }
+
+            if (manifest == null)
+            {
+                Log.instance.Error("class=\"AssetBundleLoaderUnity5\" method=\"LoadManifests\" msg=\"Manifest bundle or manifest object missing.\" url=\"{0}\"", fullPathToCoreBundleManifest);
+                FireLoadAllBundlesComplete(false);
+                yield break;
+            }
 
             string url = string.Empty;
 
@@ -243,7 +253,7 @@ namespace Wellezo.Casino.Unity.Assets
                 // changed version string loads it again.
                 if (assetBundleNames.ContainsKey(assetBundleName) && 
                     versionNumberForBundles != null && versionNumberForBundles.ContainsKey(assetBundleName) &&
-                    assetBundleNames[assetBundleName].Equals(versionNumberForBundles[assetBundleName] as string))
+                    string.Equals(assetBundleNames[assetBundleName], versionNumberForBundles[assetBundleName] as string))
                 {
                     continue;
                 }
@@ -255,6 +265,18 @@ namespace Wellezo.Casino.Unity.Assets
                 if (versionNumberForBundles != null && versionNumberForBundles.ContainsKey(assetBundleName))
                 {
                     int.TryParse(versionNumberForBundles[assetBundleName] as string, out bundleVersion);
+                }
+
+                if (assetBundleNames.ContainsKey(assetBundleName))
+                {
+                    foreach (AssetBundle loadedBundle in fullPathToAssetBundle.Values)
+                    {
+                        if (loadedBundle != null && loadedBundle.name == assetBundleName)
+                        {
+                            loadedBundle.Unload(false);
+                            break;
+                        }
+                    }
                 }
 
                 WWW assetBundleRequest = WWW.LoadFromCacheOrDownload(url, bundleVersion);
