@@ -139,7 +139,7 @@ namespace Wellezo.Casino.Unity.Assets
                 Log.instance.Channel(LogChannel, "Attempting to load resource at path={0}", path);
 
                 // we need to remove the file extension. otherwise we won't be loaded from the assets directory.
-                string pathWithoutExtension = Path.GetFileNameWithoutExtension(path);
+                string pathWithoutExtension = path.Substring(0, path.Length - Path.GetExtension(path).Length);
 
                 // try to load it from the local object, this is the behavior we had before
                 UnityEngine.Object o = UnityEngine.Resources.Load(pathWithoutExtension);
@@ -210,14 +210,13 @@ namespace Wellezo.Casino.Unity.Assets
 
             public void WebRequestCallback(Wellezo.Zdk.IWebRequest request, Wellezo.Zdk.IWebResponse response)
             {
-                // Set first so that every exit, including failures, ends the caller's wait loop.
-                isRequestComplete = true;
-
+                // isRequestComplete is set on every exit, including failures, to end the caller's wait loop.
                 if (response == null)
                 {
                     Log.instance.Warning("No response for asset at path={0}, nothing to return", path);
 
                     loadProgressCallback(LoadProgress.FAILED, 0, null);
+                    isRequestComplete = true;
 
                     return;
                 }
@@ -227,6 +226,7 @@ namespace Wellezo.Casino.Unity.Assets
                     Log.instance.Channel(LogChannel, "HTTP load failed with error={0} path={1}", response.Status, path);
 
                     loadProgressCallback(LoadProgress.FAILED, 0, null);
+                    isRequestComplete = true;
 
                     return;
                 }
@@ -249,11 +249,22 @@ namespace Wellezo.Casino.Unity.Assets
 
                 Log.instance.Channel(LogChannel, "Starting custom load for path={0}", path);
 
-                loadOperation.StartCustomLoad(response.Bytes);
+                try
+                {
+                    loadOperation.StartCustomLoad(response.Bytes);
+                }
+                catch (Exception e)
+                {
+                    Log.instance.LogException(e, "Encountered exception in AssetDownload.LoadHttpAssetHandler.WebRequestCallback", new object[] { "Asset", "Network" });
+                    loadProgressCallback(LoadProgress.FAILED, 0, null);
+                    isRequestComplete = true;
+                    return;
+                }
 
                 // Set after the load has started. IsDoneLoading then waits on the operation and
                 // reports FINISHED.
                 isLoading = true;
+                isRequestComplete = true;
             }
         }
     }
