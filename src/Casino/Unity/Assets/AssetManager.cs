@@ -336,7 +336,11 @@ namespace Wellezo.Casino.Unity.Assets
 					UnityEngine.AssetBundleCreateRequest acr = UnityEngine.AssetBundle.LoadFromMemoryAsync(cachedAssetData);
 					yield return acr;
 					UnityEngine.AssetBundle tempBundle = acr.assetBundle;
-					obj = tempBundle.LoadAsset<T>(path);
+					if (tempBundle != null)
+					{
+						obj = tempBundle.LoadAsset<T>(path);
+						tempBundle.Unload(false);
+					}
 				}
 			}
 
@@ -435,7 +439,11 @@ namespace Wellezo.Casino.Unity.Assets
 						UnityEngine.AssetBundleCreateRequest acr = UnityEngine.AssetBundle.LoadFromMemoryAsync(response.Bytes);
 						yield return acr;
 						UnityEngine.AssetBundle tempBundle = acr.assetBundle;
-						obj = tempBundle.LoadAsset<T>(fileName);
+						if (tempBundle != null)
+						{
+							obj = tempBundle.LoadAsset<T>(fileName);
+							tempBundle.Unload(false);
+						}
 					}
 				}
 			}
