@@ -378,6 +378,9 @@ namespace Wellezo.Casino.Unity.Assets
 			// Layout is cachePath/targetPath/name. An LRU entry, for example, lands in
 			// cachePath/Cache/LRU/ under its 32-character hash.
 			ICacheStrategy cacheStrategy = CacheStrategyForCacheEntry(cacheEntry);
+			if(cacheStrategy == null){
+				return null;
+			}
 			string cacheEntryDirectory = Path.Combine(cachePath, cacheStrategy.targetPath);
 			return Path.Combine(cacheEntryDirectory, cacheEntry.name);
 		}
@@ -467,11 +470,13 @@ namespace Wellezo.Casino.Unity.Assets
 					"from path={0} to path={1}", existingFilePath, newFilePath, "Cache");
 
 					NotifyIOException(e);
+					RemoveFileFromCacheByFileName(cacheEntry.name);
 				}
 				catch (Exception e)
 				{
 					Log.instance.LogException(e, "DiskCache.MoveFileToCache_Internal encountered IOException moving file " + 
 					"from path={0} to path={1}", existingFilePath, newFilePath, "Cache");
+					RemoveFileFromCacheByFileName(cacheEntry.name);
 				}
 			};
 			
@@ -850,7 +855,7 @@ namespace Wellezo.Casino.Unity.Assets
 		{
 			// Current total comes from the manifest's running per-category sizes, not from the
 			// disk.
-			long totalSizeInCacheForThisCategory = cacheManifest.GetSizeOfCategory(Name);
+			long totalSizeInCacheForThisCategory = cacheManifest.GetSizeOfCategory(newEntry.cacheCategory);
 			
 			if(totalSizeInCacheForThisCategory + newEntry.size > maximumSize)
 			{
@@ -861,7 +866,7 @@ namespace Wellezo.Casino.Unity.Assets
 				// shortfall grows by the overrun.
 				long amountOfFreeSpaceNeeded = newEntry.size - freeSpaceAvailableForThisFile;
 				
-				long actualAmountFreed = FreeDiskSpace(amountOfFreeSpaceNeeded, cacheManifest);
+				long actualAmountFreed = FreeDiskSpace(amountOfFreeSpaceNeeded, cacheManifest, newEntry.cacheCategory);
 				
 				// Entries freed by a partial attempt stay deleted even when this returns false.
 				if(actualAmountFreed < amountOfFreeSpaceNeeded)
@@ -888,7 +893,7 @@ namespace Wellezo.Casino.Unity.Assets
 			return true;
 		}
 		
-		public long FreeDiskSpace(long minimumAmountRequired, DiskCacheManifest cacheManifest)
+		public long FreeDiskSpace(long minimumAmountRequired, DiskCacheManifest cacheManifest, string cacheCategory)
 		{
 			// Zero or a negative amount means nothing needs freeing.
 			if(minimumAmountRequired <= 0){
@@ -907,7 +912,7 @@ namespace Wellezo.Casino.Unity.Assets
 			{
 				// Only expired entries are removed. When too few have expired, the caller refuses
 				// the new file.
-				if(currentEpochTime > cacheEntry.timestamp + timeBeforeFilesExpire)
+				if(cacheEntry.cacheCategory == cacheCategory && currentEpochTime > cacheEntry.timestamp + timeBeforeFilesExpire)
 				{
 					// This entry is expired.
 					haveFreed += cacheEntry.size;
@@ -1276,7 +1281,7 @@ namespace Wellezo.Casino.Unity.Assets
 		
 		public bool IsOKToCacheFile(DiskCache.CacheEntry newEntry, DiskCacheManifest cacheManifest)
 		{
-			long totalSizeInCacheForThisCategory = cacheManifest.GetSizeOfCategory(Name);
+			long totalSizeInCacheForThisCategory = cacheManifest.GetSizeOfCategory(newEntry.cacheCategory);
 			
 			if(totalSizeInCacheForThisCategory + newEntry.size > maximumSize)
 			{
@@ -1286,7 +1291,7 @@ namespace Wellezo.Casino.Unity.Assets
 				// new size of 10 means 5 must be freed.
 				long amountOfFreeSpaceNeeded = newEntry.size - freeSpaceAvailableForThisFile;
 				
-				long actualAmountFreed = FreeDiskSpace(amountOfFreeSpaceNeeded, cacheManifest);
+				long actualAmountFreed = FreeDiskSpace(amountOfFreeSpaceNeeded, cacheManifest, newEntry.cacheCategory);
 
 				if(actualAmountFreed < amountOfFreeSpaceNeeded)
 				{
@@ -1305,7 +1310,7 @@ namespace Wellezo.Casino.Unity.Assets
 			return true;
 		}
 
-		public long FreeDiskSpace(long minimumAmountRequired, DiskCacheManifest cacheManifest)
+		public long FreeDiskSpace(long minimumAmountRequired, DiskCacheManifest cacheManifest, string cacheCategory)
 		{
 			if (minimumAmountRequired <= 0)
 			{
@@ -1327,6 +1332,9 @@ namespace Wellezo.Casino.Unity.Assets
 			// required may be released.
 			foreach(DiskCache.CacheEntry cacheEntry in cacheManifestCopy)
 			{
+				if(cacheEntry.cacheCategory != cacheCategory){
+					continue;
+				}
 				// Remove a file
 				haveFreed += cacheEntry.size;
 				Singleton<DiskCache>.instance.RemoveFileFromCacheByFileName(cacheEntry.name);
