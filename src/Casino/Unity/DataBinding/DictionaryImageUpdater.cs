@@ -70,6 +70,7 @@ namespace Wellezo.Casino.Unity.DataBinding
 
             // requestedAsset is set before the load starts so OnImageLoaded can reject a reply for
             // an older request.
+            Assets.AssetManager.instance.RemoveRequestHandlersForObject(gameObject);
             Assets.AssetManager.instance.Load<Texture2D>(gameObject, assetName, OnImageLoaded);
 		}
 
