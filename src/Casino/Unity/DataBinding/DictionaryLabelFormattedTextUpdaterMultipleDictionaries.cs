@@ -52,6 +52,11 @@ namespace Wellezo.Casino.Unity.DataBinding
 			// The whole key array is passed in a single lookup.
 			string labelText = dictionary.GetTargetString(dictionaryKeys);
 
+			if (localize && !string.IsNullOrEmpty(labelText))
+			{
+				labelText = labelText.ZLocalize();
+			}
+
 			//Format the label's text
 			if ( !string.IsNullOrEmpty(labelText) && dictionaryFormatKeys.Length > 0 )
 			{
@@ -68,18 +73,13 @@ namespace Wellezo.Casino.Unity.DataBinding
 					// set it in the dictionary to pass through to format as a group
 					replaceTokens.Add(formatKey, formatValue);
 				}
-				// Substitution runs before localization, so ZLocalize receives the already filled
+				// Localization runs before substitution, so ZLocalize receives the unfilled
 				// text.
 				labelText = labelText.TokenizeUsingDictionary(replaceTokens);		
 			}
 
 			if (!string.IsNullOrEmpty(labelText))
 			{
-				if(localize)
-				{
-					labelText = labelText.ZLocalize();
-				}
-				
 				if(formatAsCurrency)
 				{
 					long currencyValue;
