@@ -21,10 +21,11 @@ public class DictionarySliderUpdater : Behavior, IDictionaryDataBindingUpdater
                 // 0.45, 130 gives 1.
                 var sliderValue = dictionary.GetIntClamped(dictionaryKey, 0, 100);
                 slider.value = sliderValue / 100f;
+                slider.gameObject.SetActive(true);
             }
             else
             {
-                // This only hides the slider; a later successful update sets its value but never
+                // This only hides the slider; a later successful update sets its value and
                 // reactivates it.
                 slider.gameObject.SetActive(false);
             }
