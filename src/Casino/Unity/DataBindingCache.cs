@@ -50,6 +50,9 @@ namespace Wellezo.Casino.Unity
 		protected System.Collections.Generic.List<CheckableDictionary>
 				cachedDataDictionaries = new System.Collections.Generic.List<CheckableDictionary>();
 		
+		// True while this component is sending its own remapped data down the hierarchy.
+		private bool isBroadcasting;
+		
 		protected virtual void OnDestroy()
 		{
 			CasinoUtility.CancelInvokeByRequester(this);
@@ -57,6 +60,9 @@ namespace Wellezo.Casino.Unity
 		
 		public virtual void UpdateFromDictionary( CheckableDictionary dictionary )
 		{
+			// Data this component broadcasts itself is meant for the objects beneath it only.
+			if( this.isBroadcasting ) { return; }
+			
 			CheckableDictionary remappedDictionary;
 			
 			// map the original message data to the key expected by the component(s) beneath this object in the hierarchy.
@@ -80,7 +86,15 @@ namespace Wellezo.Casino.Unity
 				// invocation that is still pending.
 				CasinoUtility.InvokeOnNextFrame(this, delegate
 				{
-					this.UpdateChildren(remappedDictionary);
+					this.isBroadcasting = true;
+					try
+					{
+						this.UpdateChildren(remappedDictionary);
+					}
+					finally
+					{
+						this.isBroadcasting = false;
+					}
 				});
 			}
 			else
