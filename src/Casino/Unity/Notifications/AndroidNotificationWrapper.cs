@@ -108,7 +108,14 @@ namespace Wellezo.Casino.Unity.Notifications
 		{
 			// After this method, badgingPlugin is either usable or null. SetAppBadgeNumber treats
 			// null as "no badging".
-			badgingPlugin = new AndroidJavaClass(BadgingPluginClass);
+			try
+			{
+				badgingPlugin = new AndroidJavaClass(BadgingPluginClass);
+			}
+			catch (AndroidJavaException)
+			{
+				badgingPlugin = null;
+			}
 			if(null == badgingPlugin)
 			{
 				Log.instance.Error("AndroidNotificationWrapper.InitBadgingPlugin could not find plugin class={0}, aborting", BadgingPluginClass);
