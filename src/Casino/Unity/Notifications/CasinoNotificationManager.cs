@@ -363,7 +363,7 @@ namespace Wellezo.Casino.Unity.Notifications
 
 		public void ScheduleLocalNotification(CasinoLocalNotification localNotification)
 		{
-			if (localNotification.fireDate < DateTime.UtcNow)
+			if (localNotification.fireDate.ToUniversalTime() < DateTime.UtcNow)
 			{
 				Singleton<Log>.instance.Warning("ScheduleLocalNotification fireDate is in past localNotification={0}", localNotification);
 				return;
