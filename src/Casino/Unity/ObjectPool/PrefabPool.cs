@@ -147,9 +147,13 @@ namespace Wellezo.Casino.Unity.ObjectPool
         /// </summary>
         public void PrimeInstances(int numInstances)
         {
+            List<GameObject> instances = new List<GameObject>();
             for (int i = 0; i < numInstances; ++i)
             {
-                GameObject instance = this.RequestInstance(transform);
+                instances.Add(this.RequestInstance(transform));
+            }
+            foreach (GameObject instance in instances)
+            {
                 this.Recycle(instance);
             }
         }
