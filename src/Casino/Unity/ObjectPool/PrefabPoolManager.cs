@@ -144,10 +144,13 @@ namespace Wellezo.Casino.Unity.ObjectPool
 
             GameObject gameObject = loadedObject as GameObject;
             // On this path the request stays tracked.
-            if (null == gameObject && callback != null)
+            if (null == gameObject)
             {
                 Log.instance.Error("prefabName={0} is not a valid prefab file.", prefabName);
-                callback(null);
+                if (callback != null)
+                {
+                    callback(null);
+                }
                 return;
             }
 
@@ -165,6 +168,11 @@ namespace Wellezo.Casino.Unity.ObjectPool
             if (null == pool)
             {
                 pool = PrefabPool.CreatePool(transform, gameObject);
+            }
+            // A pool that has lost its prefab takes the freshly loaded one.
+            else if (null == pool.prefabInstance)
+            {
+                pool.prefabInstance = gameObject;
             }
 
             if (callback != null)
