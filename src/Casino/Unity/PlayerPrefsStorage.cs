@@ -139,7 +139,7 @@ namespace Wellezo.Casino.Unity
 		
 		public long GetLong (string key)
 		{
-			return Int64.Parse(UnityEngine.PlayerPrefs.GetString(key));
+			return GetLong(key, 0L);
 		}
 		
 		public long GetLong (string key, long defaultValue)
