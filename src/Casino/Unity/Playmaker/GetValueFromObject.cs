@@ -85,6 +85,10 @@ namespace Wellezo.Casino.Unity.Playmaker
 			}
 
 			this.AssertTrueWithContext(sourceProperty != null, "this.sourceProperty was null");
+			if(sourceProperty == null)
+			{
+				return;
+			}
 
 			Type variableType = storeResult.RealType;
 
@@ -139,7 +143,8 @@ namespace Wellezo.Casino.Unity.Playmaker
 			else if(variableType == typeof(string))
 			{
 				// Any property type is accepted here through ToString.
-				storeResult.SetValue(sourceProperty.GetValue(sourceObject, null).ToString());
+				object sourcePropertyObject = sourceProperty.GetValue(sourceObject, null);
+				storeResult.SetValue(sourcePropertyObject != null ? sourcePropertyObject.ToString() : string.Empty);
 			}
 			else
 			{
