@@ -25,8 +25,8 @@ namespace Wellezo.Casino.Unity.Playmaker
         {
             if (gameObject != null)
             {
-                // Reads the GameObject variable directly rather than resolving the owner option.
-                NGUITools.MarkParentAsChanged(gameObject.GameObject.Value);
+                // Resolves the owner option to the target GameObject.
+                NGUITools.MarkParentAsChanged(Fsm.GetOwnerDefaultTarget(gameObject));
             }
 
             Finish();
