@@ -25,8 +25,15 @@ public sealed class CasinoSharingManager: Singleton<CasinoSharingManager>
         public CasinoSharingManager()
         {
             // The wrapper is fixed here and never replaced, so every call below goes through
-            // AndroidSharingWrapper.
-            platformWrapper = new AndroidSharingWrapper();
+            // AndroidSharingWrapper on Android and the default wrapper elsewhere.
+            if (Application.platform == RuntimePlatform.Android)
+            {
+                platformWrapper = new AndroidSharingWrapper();
+            }
+            else
+            {
+                platformWrapper = new DefaultSharingWrapper();
+            }
         }
 
 #endregion
