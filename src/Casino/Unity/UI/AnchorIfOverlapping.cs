@@ -108,6 +108,7 @@ namespace Wellezo.Casino.Unity.UI
 						myPosition.y = startPosition.y;
 						
 						myTransform.position = myPosition;
+						myAnchor.enabled = false;
 					}
 					isBeingAnchored = false;
 				}
@@ -158,7 +159,7 @@ namespace Wellezo.Casino.Unity.UI
 		/// <param name="rect">Rect.</param>
 		private Bounds GetBoundsFromUIRect(UIRect rect)
 		{
-			Vector3[] corners = rect.GetSides(null);
+			Vector3[] corners = rect.worldCorners;
 			Bounds bounds = new Bounds();
 			
 			bounds.SetMinMax(corners[BottomLeft], corners[TopRight]);
