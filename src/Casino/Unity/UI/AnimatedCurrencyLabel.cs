@@ -263,7 +263,7 @@ namespace Wellezo.Casino.Unity.UI
 			
 			curPercentage = Mathf.Clamp01 (curPercentage);
 			
-			long newChangeAmount = (long)((float)totalChangeNeeded * curPercentage);
+			long newChangeAmount = (long)((double)totalChangeNeeded * curPercentage);
 			
 			displayValue = baseline + newChangeAmount;
 			
