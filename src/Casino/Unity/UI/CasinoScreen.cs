@@ -327,6 +327,7 @@ namespace Wellezo.Casino.Unity.UI
 				// The counter is set before any request is made, so a callback that arrives during
 				// the loop cannot take it to zero early.
 				screenIndependentPrefabsLeftToLoad = screenIndependentPrefabsSet.Length; 
+				areScreenIndependentPrefabsLoaded = false;
 				foreach(string path in screenIndependentPrefabsSet)
 				{
 					BehaviorSingleton<AssetManager>.instance.Load<GameObject>(gameObject,
