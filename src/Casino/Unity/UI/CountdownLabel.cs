@@ -60,8 +60,8 @@ namespace Wellezo.Casino.Unity.UI
 			if (daysRemaining > daysNeededForDaysHoursMinutes) {
 				targetLabel.text = string.Format(daysLocalizationFormat.ZLocalize(), daysRemaining, hoursRemainingString, minutesRemainingString, secondsRemainingString);
 			}
-			else if (hoursRemaining > 0) {
-				targetLabel.text = string.Format(hoursMinutesSecondsLocalizationFormat.ZLocalize(), hoursRemainingString, minutesRemainingString, secondsRemainingString);
+			else if (internalCountdownTimeInSeconds >= SecondsInHour) {
+				targetLabel.text = string.Format(hoursMinutesSecondsLocalizationFormat.ZLocalize(), (internalCountdownTimeInSeconds / SecondsInHour).ToString ("D2"), minutesRemainingString, secondsRemainingString);
 			}
 			else if (!string.IsNullOrEmpty(minutesSecondsLocalizationFormat))
 			{
