@@ -46,6 +46,7 @@ namespace Wellezo.Casino.Unity.UI
 
 		private DateTime timeAtCountdownStart;
 		private long secondsRemainingAtCountdownStart;
+		private bool isCounting = true;
 
 		#endregion
 
@@ -74,12 +75,14 @@ namespace Wellezo.Casino.Unity.UI
 						StartCoroutine(UpdateLabel());
 					}
 					internalCountdownTimeInSeconds = value;
+					isCounting = true;
 					secondsRemainingAtCountdownStart = value;
 					timeAtCountdownStart = DateTime.Now;
 					SetTimeRemainingLabelText();
 				}
 				else
 				{
+					isCounting = false;
 					targetLabel.text = dataUnavailabletext;
 				}
 			}
@@ -92,7 +95,8 @@ namespace Wellezo.Casino.Unity.UI
 		void OnEnable()
 		{
 			StopAllCoroutines();
-			StartCoroutine(UpdateLabel());
+			if (isCounting)
+				StartCoroutine(UpdateLabel());
 		}
 
 		/// <summary>
@@ -111,6 +115,7 @@ namespace Wellezo.Casino.Unity.UI
 				if(secondsBetweenUpdates >= internalCountdownTimeInSeconds)
 				{
 					internalCountdownTimeInSeconds = 0;
+					isCounting = false;
 					if(countDownCompleted != null)
 					{
 						countDownCompleted();
@@ -140,6 +145,7 @@ namespace Wellezo.Casino.Unity.UI
 		{
 			StopAllCoroutines();
 			internalCountdownTimeInSeconds = 0;
+			isCounting = false;
 			targetLabel.text = text;
 		}
 
