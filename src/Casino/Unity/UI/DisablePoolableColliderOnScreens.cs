@@ -15,7 +15,7 @@ namespace Wellezo.Casino.Unity.UI {
 		public void OnRetrievedFromPool() {
 			if (ScreenManager.IsInstanceValid() && screenNames.Contains(ScreenManager.instance.GetCurrentScreen())) {
 				colliderToDisable.enabled = false;
-			} else if (!screenNames.Contains(ScreenManager.instance.GetCurrentScreen())) {
+			} else {
 				colliderToDisable.enabled = true;
 			}
 		}
