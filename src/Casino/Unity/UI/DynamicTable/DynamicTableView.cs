@@ -187,7 +187,7 @@ namespace Wellezo.Casino.Unity.UI.DynamicTable
 			}
 			else
 			{
-				off += new Vector3(rowNumber * dataSource.GetCellDimensions().x, 0f);
+				off += new Vector3(-rowNumber * dataSource.GetCellDimensions().x, 0f);
 			}
 			
 			GoToVector(off, onFinishCallback);
@@ -758,15 +758,15 @@ namespace Wellezo.Casino.Unity.UI.DynamicTable
 					cellsDeselected.Remove(index);
 					cellsSelected.Add(index);
 					
-					// Indices beyond the loaded slots are still recorded in the selection sets,
+					// Indices outside the loaded window are still recorded in the selection sets,
 					// but no cell shows them.
-					if (index >= cells.Count)
+					if (index < firstCellIndex || index >= firstCellIndex + cells.Count)
 					{
 						//should never happen.  Maintains backwards compatability of silently failing the selection
 						continue;
 					}
 					
-					cell = cells[index];
+					cell = cells[index % cells.Count];
 					DynamicTableCellSelection cellSelection = cell.GetComponent<DynamicTableCellSelection>();
 					
 					if (cellSelection != null && cellSelection.isSelected == false)
