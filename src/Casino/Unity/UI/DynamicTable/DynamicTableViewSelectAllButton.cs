@@ -84,7 +84,7 @@ namespace Wellezo.Casino.Unity.UI.DynamicTable
                 isInitialSelectionSet = true;
                 this.isAllSelected = isAllSelected;
                 selectedIcon.SetActive(this.isAllSelected);
-                unselectedIcon.SetActive(true);
+                unselectedIcon.SetActive(!this.isAllSelected);
             }
         }
     }
