@@ -24,7 +24,7 @@ namespace Wellezo.Casino.Unity.UI.DynamicTable
         /// </summary>
         protected override int Compare(CheckableDictionary dict1, CheckableDictionary dict2)
         {
-            bool dict1Subset = dict1.GetBool(subsetKey, true);
+            bool dict1Subset = dict1.GetBool(subsetKey, false);
             bool dict2Subset = dict2.GetBool(subsetKey, false);
             if (dict1Subset && dict2Subset)
             {
