@@ -54,6 +54,7 @@ namespace Wellezo.Casino.Unity.UI
         public override void ParentHasChanged()
         {
             base.ParentHasChanged();
+            UpdateOuterPanel();
             UpdateDepth();
         }
 
