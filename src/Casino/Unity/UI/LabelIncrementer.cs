@@ -6,12 +6,15 @@ namespace Wellezo.Casino.Unity.UI
 {
     /// <summary>
     /// Steps a numeric label by one. Returns false and leaves the text unchanged when the label is
-    /// missing, empty or not a plain integer.
+    /// missing, empty or neither a plain integer nor the text this class last wrote.
     /// </summary>
     public class LabelIncrementer : Behavior
     {
         [SerializeField]
         private UILabel label;
+        
+        private string lastText;
+        private long lastValue;
         
         public bool IncrementLabel(bool isShort)
         {
@@ -29,9 +32,9 @@ namespace Wellezo.Casino.Unity.UI
             long val = 0;
             try
             {
-                // Only plain integers parse, so a label already formatted as "1,234" or with a
-                // currency suffix cannot be stepped again.
-                val = Convert.ToInt64(curr);
+                // Only plain integers parse; a label this class formatted as "1,234" or with a
+                // currency suffix is stepped from the value it stored.
+                val = curr == lastText ? lastValue : Convert.ToInt64(curr);
             }
             catch (Exception)
             {
@@ -40,6 +43,8 @@ namespace Wellezo.Casino.Unity.UI
             
             ++val;
             label.text = FormatLong(val, isShort);
+            lastText = label.text;
+            lastValue = val;
             
             return true;
         }
@@ -60,7 +65,7 @@ namespace Wellezo.Casino.Unity.UI
             long val = 0;
             try
             {
-                val = Convert.ToInt64(curr);
+                val = curr == lastText ? lastValue : Convert.ToInt64(curr);
             }
             catch (Exception)
             {
@@ -69,6 +74,8 @@ namespace Wellezo.Casino.Unity.UI
             
             --val;
             label.text = FormatLong(val, isShort);
+            lastText = label.text;
+            lastValue = val;
             
             return true;
         }
