@@ -288,7 +288,8 @@ namespace Wellezo.Casino.Unity.UI.Popups
             this.button = this.contactUsButton;
 
             // If it's a warning, than it's an "I understand" button
-            if (this.statusId == BanStatusWarned)
+            if (this.statusId != BanStatusBanned && this.statusId != BanStatusSuspended &&
+                this.statusId != BanStatusUnderInvestigation && this.statusId != BanStatusSuspendStands)
             {
                 // Track understand button click on ZTrack
                 this.TrackStats(ZtrackFamilyUnderstand, ZtrackGenusClick);
