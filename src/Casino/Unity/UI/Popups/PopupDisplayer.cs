@@ -106,6 +106,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
 			// we are caught in a loop and should not show this popup
 			if (attemptedPopups.Contains(p))
 			{
+				collection.Add(p);
 				return false;
 			}
 
