@@ -561,6 +561,15 @@ namespace Wellezo.Casino.Unity.UI.Popups
 			// loading is dropped, and neither callback runs.
 			CreatePopup(prefabName, delegate(GameObject popup) {
 
+				if (popup == null)
+				{
+					if (popupLoadFailedCallback != null)
+					{
+						popupLoadFailedCallback();
+					}
+					return;
+				}
+
 				WebViewPopup webViewPopup = popup.GetComponent<WebViewPopup>();
 				if (webViewPopup == null)
 				{
