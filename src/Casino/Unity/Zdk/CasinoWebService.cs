@@ -49,13 +49,13 @@ namespace Wellezo.Casino.Unity.Zdk
         {
             IWebRequest wr = null;
 
-            if((false && Application.platform == RuntimePlatform.WindowsEditor) || allowInEditMode)
+            if(!Application.isEditor && allowInEditMode)
             {
 	            Log.instance.Error("Attempting to create an editor flagged WebService when on device, denying request {0}.", url);
             }
             else
             {
-                wr = CreateWWWRequest(method, url, parameters, payload, timeout, responseAction);
+                wr = allowInEditMode ? CreateEditorWWWRequest(method, url, parameters, payload, timeout, responseAction) : CreateWWWRequest(method, url, parameters, payload, timeout, responseAction);
             }
 
             // This is null whenever the request was refused, so callers of the factory must handle
