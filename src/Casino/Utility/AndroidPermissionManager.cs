@@ -50,6 +50,11 @@ namespace Wellezo.Casino.Utility {
         }
 
         public void TryRequestPermission(AndroidPermission permission, System.Action<bool> callback) {
+            if (requestInFlight) {
+                currentRequestCallback += callback;
+                return;
+            }
+
             if (!ShouldRequestPermission(permission)) {
                 callback(true);
                 return;
