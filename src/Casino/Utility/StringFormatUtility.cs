@@ -385,15 +385,17 @@ namespace Wellezo.Casino.Utility
 		public static string FormatStringPriceForLocalPrice(string currencyCode, string price)
 		{
 			var region = System.Globalization.RegionInfo.CurrentRegion;
+			decimal parsedPrice;
+			object priceValue = decimal.TryParse(price, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedPrice) ? (object)parsedPrice : price;
 			// Only when the device region's ISO currency matches currencyCode, ignoring case, is
 			// the price written without the code in front. currencyCode must not be null.
 			if(region != null && region.ISOCurrencySymbol.ToUpper().Equals(currencyCode.ToUpper()))
 			{
-				return string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0:C}", price);
+				return string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0:C}", priceValue);
 			}
 			else
 			{
-				return currencyCode + " " + string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0:F}", price);
+				return currencyCode + " " + string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0:F}", priceValue);
 			}
 		}
 		
