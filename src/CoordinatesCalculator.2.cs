@@ -165,29 +165,30 @@ public class CoordinatesCalculator
             return false;
         }
         Vector3 topLeft = corners[0];
+        Vector3 bottomRight = corners[0];
 
         foreach(Vector3 corner in corners)
         {
-            if(corner.x > topLeft.x)
+            if(corner.x > bottomRight.x)
             {
-                dimensions.x = corner.x - topLeft.x;
+                bottomRight.x = corner.x;
             }
             else if(corner.x < topLeft.x)
             {
-                dimensions.x = topLeft.x - corner.x;
                 topLeft.x = corner.x;
             }
 
-            if(corner.y> topLeft.y)
+            if(corner.y> bottomRight.y)
             {
-                dimensions.y = corner.y - topLeft.y;
+                bottomRight.y = corner.y;
             }
             else if(corner.y < topLeft.y)
             {
-                dimensions.y = topLeft.y - corner.y;
                 topLeft.y = corner.y;
             }
         }
+        dimensions.x = bottomRight.x - topLeft.x;
+        dimensions.y = bottomRight.y - topLeft.y;
 
         center = topLeft + dimensions*0.5f;
         center = RunCorrectionTable(center);
