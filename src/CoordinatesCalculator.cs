@@ -245,13 +245,13 @@ public class GeometryFilterCoordinateCalculator : ICoordenateCalculatorCommand
 	}
 
 	/// <summary>
-	/// When the filter has any of the low 24 bits set, the screen test is skipped and the decision
+	/// When the filter has none of the low 24 bits set, the screen test is skipped and the decision
 	/// goes straight to next. That dereference has no null check, so this link needs a next.
 	/// </summary>
 	public override bool IsValidObjectWrapper(GameObject go)
 	{
 		//Check if is still active in this filter
-		if (base.IsValidObject(go))
+		if (!base.IsValidObject(go))
 			return next.IsValidObjectWrapper(go);
 
 		if (!IsValidObject(go)) return false;
