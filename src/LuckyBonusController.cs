@@ -403,6 +403,7 @@ public class LuckyBonusController : Wellezo.Casino.Unity.Behavior
         {
             // Stops the looping reel sound so it doesn't play on with no result.
             MasterAudio.StopAllOfSound("reel_spin");
+            SwitchToCorrectBaseState();
             return;
         }
 
@@ -410,6 +411,7 @@ public class LuckyBonusController : Wellezo.Casino.Unity.Behavior
         if(luckyBonusFeature.requestStatus == LuckyBonusFeature.SpinSlotRequestStatus.Failure)
         {
             luckyBonusViewScript.SpinFailure();
+            SwitchToCorrectBaseState();
         }
         else
         {
