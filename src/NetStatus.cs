@@ -209,7 +209,7 @@ public abstract class NetStatus : MonoBehaviourSingleton<NetStatus>, INetStatus
         {
             // The static status suppresses repeats, so consecutive down notifications fire
             // LostReachability once.
-            if (currentStatus != Reachability.Offline)
+            if (currentStatus != Reachability.Offline || MonoBehaviourSingleton<NetStatus>.Singleton.IsOnline())
             {
                 currentStatus = Reachability.Offline;
                 MonoBehaviourSingleton<NetStatus>.Singleton.NotifyNetworkDownInternal();
@@ -298,6 +298,7 @@ public abstract class NetStatus : MonoBehaviourSingleton<NetStatus>, INetStatus
 		TcpClient client = new TcpClient();
 
 		ConnectWithTimeout(testHost, testPort, seconds, client, (success) => {
+			client.Close();
 				
 			// The internal hooks run before onComplete, so subclass state is updated first.
 			if(!success)
