@@ -98,7 +98,7 @@ public class OverrideLocFeature : InstantFeature
             // the paths are different, we must redownload the file from the CDN
             // version number is different, this is a client update
             // delete the cached data, load the baked client loc data, request overridden data from CDN
-            if (!cachedFilePath.Equals(overrideFilePath))
+            if (!cachedFilePath.Equals(overrideFilePath) || GetCachedLocDataForCurrentVersionAndLanguage().Length == 0)
             {
                 Log.instance.Channel(FeatureChannelName, "OverridePath={0} is different from cachedPath={1} in SetLocOverride. Calling load asset from URL with new path.", overrideFilePath, cachedFilePath);
                 // Clearing before the download means nothing from the previous URL survives, even
