@@ -211,7 +211,7 @@ namespace Wellezo.Poker.Features.CompetitionEvents
 		private void SetupSkipRoundBuyGoldButtons(CheckableDictionary dictionary)
 		{
 			PokerUserData userData = Wellezo.Casino.CasinoApp.instance.user.userData as PokerUserData;
-			long userGold = userData.gold;
+			long userGold = (userData != null) ? userData.gold : 0;
 			long costToSkipLevel = dictionary.GetLong("sc", 0);
 
 			bool isBuyInButtonValid = userGold >= costToSkipLevel;
