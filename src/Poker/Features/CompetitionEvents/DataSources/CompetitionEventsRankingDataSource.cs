@@ -182,7 +182,7 @@ namespace Wellezo.Poker.Features.CompetitionEvents.DataSources
         return 0;
       }
 
-      return leaderboardDataSource.leaders.Count;
+      return (leaderboardDataSource.leaders != null) ? leaderboardDataSource.leaders.Count : 0;
     }
 
     public override Vector2 GetCellDimensions()
