@@ -202,7 +202,9 @@ namespace Wellezo.Poker.Features.CustomSale
       // type.
       this.inflightRequests[type] = false;
 
-      var responseData = response.responseData.GetDictionaryCheckable<CheckableDictionary>(SaleConfigurationKey);
+      var responseData = response.responseData != null
+        ? response.responseData.GetDictionaryCheckable<CheckableDictionary>(SaleConfigurationKey)
+        : null;
       // Callbacks get whatever this returns, including null when the payload does not pass
       // IsRawDataValid, on both paths.
       CustomSaleData data = CustomSaleData.FromRawData(type, responseData);
