@@ -104,11 +104,12 @@ namespace Wellezo.Poker.Features.CustomSale
       // Cleared before the callback runs, so the callback may start another grant.
       this.requestInFlight = false;
 
-      if (this.grantCallback != null)
-      {
-        this.grantCallback.Invoke(success, type, amount, grantData);
-      }
+      var callback = this.grantCallback;
       this.grantCallback = null;
+      if (callback != null)
+      {
+        callback.Invoke(success, type, amount, grantData);
+      }
     }
 
     /// <summary>
