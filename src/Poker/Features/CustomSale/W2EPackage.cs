@@ -130,14 +130,15 @@ namespace Wellezo.Poker.Features.CustomSale
 
         private void OnVideoFinished(bool didFailToLoad)
         {
-            if (didFailToLoad)
-            {
-                return;
-            }
-
             ZadeAdManager zadeAdManager = CasinoApp.instance.features.GetCached<ZadeAdManager>();
             // Detach once the video finishes so later videos do not grant this package again.
             zadeAdManager.OnVideoFinished -= this.OnVideoFinished;
+
+            if (didFailToLoad)
+            {
+                this.NotifyGrantResult(false, GrantType.Unknown, 0, null);
+                return;
+            }
 
             this.NotifyGrantResult(true, GrantType.Chips, amount, null);
         }
