@@ -124,7 +124,7 @@ namespace GameServer.Web
                 bucket["season_end_rewards"] = new JsonObject
                 {
                     ["Chips"] = new JsonObject { ["v"] = new JsonObject() },
-                    ["Item"] = new JsonObject { ["season_end_rewards"] = new JsonObject() },
+                    ["Item"] = new JsonObject { ["v"] = new JsonObject() },
                     ["sweepstakes"] = new JsonObject { ["v"] = new JsonObject() },
                     ["discount"] = new JsonObject { ["v"] = new JsonObject() },
                     ["LeaguePoints"] = new JsonObject { ["v"] = new JsonObject() },

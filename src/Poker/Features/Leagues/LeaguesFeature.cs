@@ -692,6 +692,11 @@ namespace Wellezo.Poker.Features.Leagues
                  currentUserStatus == UserStatus.BackendFeaturesNotInitialized)
             {
                 //these are all failures, but still get marked as init success.
+                if (currentUserStatus == UserStatus.UserLevelTooLow)
+                {
+                    TurnOffUpdateListeners();
+                    TurnOnUpdateListeners();
+                }
                 FinishInitialization(true);
                 return;
             }
@@ -744,6 +749,7 @@ namespace Wellezo.Poker.Features.Leagues
             }
 
             Singleton<Log>.instance.Error("Failed to retrieve GetBucket in LeaguesFeature.cs with error={0}", reasonString, ChannelName, "Leagues", "GetBucket");
+            CompleteEndpointUpdate(LeaguesEndpoint.GetBucket);
         }
 
         void HandleSuccessfulGetBucketResponse(AjaxResponse response)
@@ -761,6 +767,7 @@ namespace Wellezo.Poker.Features.Leagues
             }
 
             Singleton<Log>.instance.Error("Failed to retrieve FriendsLeaderboard in LeaguesFeature.cs with error={0}", reasonString, ChannelName, "Leagues", "FriendsLeaderboard");
+            CompleteEndpointUpdate(LeaguesEndpoint.GetFriendsLB);
         }
 
         void HandleSuccessfulFriendsLeaderboardResponse(AjaxResponse response)
@@ -1531,6 +1538,7 @@ namespace Wellezo.Poker.Features.Leagues
                     return;
                 }
 
+                TurnOffUpdateListeners();
                 RefreshFeature();
             });
         }
@@ -1707,7 +1715,7 @@ namespace Wellezo.Poker.Features.Leagues
                 inProgressSweepstakesRequests = new Dictionary<int, SweepstakesRulesCallback>();
                 inProgressSweepstakesRequests[seasonId] = callback;
             }
-            else if (inProgressSweepstakesRequests.ContainsKey(seasonId))
+            else if (inProgressSweepstakesRequests.ContainsKey(seasonId) && inProgressSweepstakesRequests[seasonId] != null)
             {
                 // A second caller for a season already in flight is chained onto the same
                 // multicast delegate instead of sending another request.
@@ -1725,7 +1733,11 @@ namespace Wellezo.Poker.Features.Leagues
             }
 
             SweepstakesRulesRequest request = new SweepstakesRulesRequest();
-            request.Send(request.DefaultResponseValidator, HandleSuccessfulSweepstakesRulesRequest, HandleFailedSweepstakesRulesRequest);
+            request.Send(request.DefaultResponseValidator, HandleSuccessfulSweepstakesRulesRequest, delegate(AjaxResponse response)
+            {
+                inProgressSweepstakesRequests.Remove(seasonId);
+                HandleFailedSweepstakesRulesRequest(response);
+            });
         }
 
         public void RemoveSweepstakesRulesRequest(int seasonId, SweepstakesRulesCallback callback)
@@ -2100,9 +2112,9 @@ namespace Wellezo.Poker.Features.Leagues
             }
 
             CheckableDictionary tableGiftRewardsData = rewardsData.GetDictionaryCheckable<CheckableDictionary>(SeasonRewardsTableGiftsKey);
-            // The gift list is read from the key named by SeasonRewardsKey inside the item entry,
-            // not from the count key used by the other reward types.
-            CheckableDictionary tableGiftsData = tableGiftRewardsData.GetDictionaryCheckable<CheckableDictionary>(SeasonRewardsKey);
+            // The gift list is read from the count key inside the item entry, like the other
+            // reward types.
+            CheckableDictionary tableGiftsData = tableGiftRewardsData.GetDictionaryCheckable<CheckableDictionary>(CountKey);
             CheckableList tableGiftsArray = tableGiftsData.ToArrayCheckable<CheckableList>();
             // Gift and discount ids are kept as sets so duplicates are counted once, while chips,
             // entries, points and XP are summed.
