@@ -83,7 +83,7 @@ namespace Wellezo.Poker.Features.Leagues
                     }
                     else
                     {
-                        playerAbove.ranking--;
+                        playerAbove.ranking++;
                     }
 
                     leaguesPlayers[playersIndex] = user;
@@ -100,7 +100,7 @@ namespace Wellezo.Poker.Features.Leagues
                 playersIndex--;
             }
 
-            // Rankings only decrease in this loop, so the unsigned difference cannot wrap.
+            // The user's ranking only decreases in this loop, so the unsigned difference cannot wrap.
             return (int)(prevUserRanking - user.ranking);
         }
     }
