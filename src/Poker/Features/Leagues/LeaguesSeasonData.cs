@@ -42,12 +42,13 @@ namespace Wellezo.Poker.Features.Leagues
         public bool hasSweepstakes { get; private set; }
 
         /// <summary>
-        /// The grand prize is kept from an earlier parse when the new data has none, and
+        /// The grand prize is cleared when the new data has none, and
         /// hasSweepstakes follows only the grand prize, not the runner-up prizes.
         /// </summary>
         public void ParseSeasonSweepstakesRewards(CheckableDictionary rewardsDictionary)
         {
             sweepstakesPrizes.Clear();
+            sweepstakesGrandPrize = null;
 
             // build grand prize object
             string imageUrl;
