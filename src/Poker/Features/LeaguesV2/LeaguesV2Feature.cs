@@ -286,7 +286,7 @@ namespace Wellezo.Poker.Features.LeaguesV2
 				optInOutHandler = null;
 				optInOutRequest = null;
 			}
-			if (response.success)
+			if (response != null && response.success)
 			{
 				RefreshFeature();
 			}
@@ -294,7 +294,10 @@ namespace Wellezo.Poker.Features.LeaguesV2
 
 		public void UpdateLeagueCenterFTUEFlag()
 		{
-			FeatureUpdated(this);
+			if (FeatureUpdated != null)
+			{
+				FeatureUpdated(this);
+			}
 		}
 
 		public string GetSpriteNameForTier(int tierIndex)
