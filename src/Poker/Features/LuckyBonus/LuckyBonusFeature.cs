@@ -566,7 +566,7 @@ namespace Wellezo.Poker.Features.LuckyBonus
 		/// </summary>
 		public long GetPayoutAmountAtIndex(int index, int goldAmount, bool isMegaLuckyBonus)
 		{
-			if (index < 0 || (index >= payTable.Count && !isMegaLuckyBonus) || (index >= payTableGold.Count && isMegaLuckyBonus))
+			if (index < 0 || (!isMegaLuckyBonus && index >= payTable.Count) || (isMegaLuckyBonus && index >= payTableGold.Count))
 			{
 				Singleton<Log>.instance.Error("Index out of range for payout amount. At index={0}, gold amount={1}, isMegaLuckyBonus={2}", index, goldAmount, isMegaLuckyBonus);
 				return 0L;
