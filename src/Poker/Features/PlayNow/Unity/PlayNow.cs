@@ -312,7 +312,7 @@ namespace Wellezo.Poker.Features.PlayNow.Unity
 		{
 			object value = defaultValue;
 			
-			if( tableListFeature != null )
+			if( tableListFeature != null && tableListFeature.TableList != null )
 			{
 				LobbyConfig cfg = ScriptableObjectSingleton<LobbyConfig>.instance;
 				List<object> validBuyinMapsList = tableListFeature.TableList.GetArray( cfg.defaultHoldEmTableType );
