@@ -103,7 +103,15 @@ namespace Wellezo.Poker.Features.PlayerPreferences
 			if( !LocalStorage.IsInstanceValid() )
 			{
 				Singleton<Casino.Log>.instance.Error( "PlayerPreferences.LoadSettingsFromLocalStorage: invalid local storage instance!" );
-				CreateDefaultSettings();
+				// Defaults are applied in memory only, since local storage cannot be written.
+				settings[OptionVibrate] = true;
+				settings[OptionSoundFX] = true;
+				DarkTonic.MasterAudio.MasterAudio.wellezo_sfxEnabled = true;
+				settings[OptionMusic] = true;
+				DarkTonic.MasterAudio.MasterAudio.wellezo_musicEnabled = true;
+				settings[OptionChatBubble] = true;
+				settings[OptionHandStrengthMeter] = true;
+				settings[OptionTableQuickChat] = true;
 				return;
 			}
 
