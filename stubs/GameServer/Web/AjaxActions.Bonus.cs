@@ -93,7 +93,7 @@ namespace GameServer.Web
                 long rollover = new DateTimeOffset(DateTime.UtcNow.Date.AddDays(1), TimeSpan.Zero).ToUnixTimeSeconds();
                 return new JsonObject
                 {
-                    ["vipBonus"] = player.loyaltyPoints > 0 ? "5" : "0",
+                    ["vipBonus"] = player.loyaltyPoints > 0 ? "0.05" : "0",
                     ["dailyBonus"] = Json.Strings(StreakDailyBonus),
                     ["previousStreak"] = streak.previous,
                     ["currentStreak"] = streak.current,

@@ -197,7 +197,7 @@ namespace Wellezo.Poker.Features.ProgressiveLuckyBonus
             // initialization as unsuccessful.
             if(DataNowReadyForPopupDelegate != null && isInitialized)
             {
-                DataNowReadyForPopupDelegate(true);
+                DataNowReadyForPopupDelegate(false);
             }
             else
             {
@@ -211,15 +211,16 @@ namespace Wellezo.Poker.Features.ProgressiveLuckyBonus
         /// </summary>
         private void InitializeStreakPercentageValues(CheckableList dailyStreakData)
         {
-            // The list is created once and appended to, not replaced, across responses.
+            // The list is created once and refilled, not replaced, across responses.
             if (dailyStreakValues == null)
             {
                 dailyStreakValues = new List<string>();
             }
+            dailyStreakValues.Clear();
 
             for (int i = 0; i < dailyStreakData.Count; i++)
             {
-                float rawValue = Convert.ToSingle(dailyStreakData.GetString(i, string.Empty)) * PercentageOneHundredScale;
+                float rawValue = Convert.ToSingle(dailyStreakData.GetString(i, string.Empty), System.Globalization.CultureInfo.InvariantCulture) * PercentageOneHundredScale;
                 string formattedValue = FormatWithPercentage(rawValue);
                 dailyStreakValues.Add(formattedValue);
 
@@ -242,8 +243,8 @@ namespace Wellezo.Poker.Features.ProgressiveLuckyBonus
             if (vipBonusValue != null && vipBonusValue != DefaultLoyaltyBenefitPercentage)
             {
                 hasVipBonus = true;
-                // Used as given, without the ×100 scaling applied to the daily values.
-                rawVipBonus = Convert.ToSingle(vipBonusValue);
+                // Scaled by 100, the same as the daily values.
+                rawVipBonus = Convert.ToSingle(vipBonusValue, System.Globalization.CultureInfo.InvariantCulture) * PercentageOneHundredScale;
                 vipBonus = FormatWithPercentage(rawVipBonus);
             }
         }
