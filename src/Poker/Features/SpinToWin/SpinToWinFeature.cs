@@ -184,7 +184,7 @@ namespace Wellezo.Poker.Features.SpinToWin
 
         private void ProcessMultiplierResponseData(AjaxResponse response)
         {
-            // Entries are strings parsed with Convert.ToSingle in the current culture; an empty or
+            // Entries are strings parsed with Convert.ToSingle in the invariant culture; an empty or
             // unparsable entry throws. maxMultiplier starts at 0, so an empty list leaves it at 0.
             CheckableList multiplierValueList = response.responseData.GetArrayCheckable<CheckableList>(SpinToWinRequest.MultiplierValuesKey);
             multiplierValues = new float[multiplierValueList.Count];
@@ -193,7 +193,7 @@ namespace Wellezo.Poker.Features.SpinToWin
 
             for (int i = 0; i < multiplierValueList.Count; i++)
             {
-                float multiplierValue = System.Convert.ToSingle(multiplierValueList.GetString(i, string.Empty));
+                float multiplierValue = System.Convert.ToSingle(multiplierValueList.GetString(i, string.Empty), System.Globalization.CultureInfo.InvariantCulture);
                 multiplierValues[i] = multiplierValue;
                 
                 if(maxMultiplier < multiplierValue)
