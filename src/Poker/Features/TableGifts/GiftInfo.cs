@@ -69,6 +69,7 @@ namespace Wellezo.Poker.Features.TableGifts
             id = data.GetIntFromString(GiftIdKey, 0);
             actionText = data.GetString(GiftActionTextKey, string.Empty);
             categoryIds = (new List<int>());
+            categoryRank = data.GetIntFromString(CategoryRankKey, 0);
             permanent = data.GetIntFromString(GiftPermanentKey, 0);
             picIphoneUrl = data.GetString(GiftIphonePictureUrlKey, string.Empty);
             pictureUrl = data.GetString(GiftPictureUrlKey, string.Empty);
