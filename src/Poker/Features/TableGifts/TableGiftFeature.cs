@@ -195,6 +195,11 @@ namespace Wellezo.Poker.Features.TableGifts
             foreach (int categoryID in allGiftCategoryIds)
             {
                 CheckableDictionary giftCategory = responseDictionary.GetDictionaryCheckable<CheckableDictionary>(categoryID.ToString());
+                if (null == giftCategory)
+                {
+                    Casino.Log.instance.Warning("Missing categoryId={0} in TableGiftFeature response", categoryID);
+                    continue;
+                }
                 CategoryInfo newCategoryInfo = ConstructCategoryInfo(categoryID, giftCategory);
 
                 // A gift listed in several categories keeps the rank of the first category it
@@ -306,7 +311,7 @@ namespace Wellezo.Poker.Features.TableGifts
                     {
                         GiftPriceInfo giftPriceInfo = giftInfoPair.Value;
                         GiftInfo gift = GetGiftInfoForId(giftPriceInfo.giftId);
-                        if (null != gift)
+                        if (null != gift && !categoryGifts.Contains(gift))
                         {
                             // Overwrites the price on the shared GiftInfo, so GetGiftInfoForId
                             // returns the shop price afterwards.
@@ -389,6 +394,12 @@ namespace Wellezo.Poker.Features.TableGifts
                 giftPriceInfoResponses[giftCategoryId] = false;
                 RequestGiftPrices(CasinoApp.instance.user.zid, giftCategoryId);
             }
+
+            // All price requests together count as one pending step.
+            if (giftShopCategoryIds.Count > 0)
+            {
+                pendingSFXRequests -= giftShopCategoryIds.Count - 1;
+            }
         }
 
         /// <summary>
@@ -404,8 +415,7 @@ namespace Wellezo.Poker.Features.TableGifts
         }
 
         /// <summary>
-        /// Packets that fail the cast or hold no gifts return early and do not mark their category
-        /// as answered.
+        /// Packets that fail the cast return early and do not mark their category as answered.
         /// </summary>
         public void OnGiftPrices(string commandKey, ISmartFoxPacket packet)
         {
@@ -419,7 +429,6 @@ namespace Wellezo.Poker.Features.TableGifts
             if (0 >= giftPricesInfo.numGifts)
             {
                 Log.instance.Error("No gifts in response packet.", ChannelName, Channel);
-                return;
             }
 
             for (int i = 0; i < giftPricesInfo.numGifts; i++)
