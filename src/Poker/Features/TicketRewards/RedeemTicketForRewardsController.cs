@@ -524,10 +524,11 @@ namespace Wellezo.Poker.Features.TicketRewards
                 return;
             }
 
+            bool isClaimingAnother = this.canClaimAnother;
             RenderRedeemRewardsPanel();
 
             // track only if user is claiming another ticket, rather than going back from failed state pane, when there is a bad reward claim request
-            if (this.canClaimAnother == true)
+            if (isClaimingAnother == true)
             {
                 ticketRewardFeature.TrackRedeemTicketsForRewardsActions(ZTrackConst.Counter.challenge_menu, ZTrackConst.Kingdom.redeem_menu, null, ZTrackConst.Class.claim_another);
             }
