@@ -223,6 +223,11 @@ namespace Wellezo.Poker.Features.TicketRewards
             SetTicketBalance(rewardsAvailableBalance);
 
             var rewardsData = response.responseData.GetDictionaryCheckable<CheckableDictionary>(TicketRewardsDataResponseKey);
+            if (rewardsData == null)
+            {
+                HandleTicketRewardFailure(response);
+                return;
+            }
 
             int chips = rewardsData.GetInt(ChipsRewardsKey, InvalidRewardValue);
             int xp = rewardsData.GetInt(XPRewardsKey, InvalidRewardValue);
