@@ -69,6 +69,10 @@ namespace Wellezo.Poker.Features.TournamentOutros.DataModels
         private void PreloadEligibleImages(CheckableDictionary payload)
         {
             CheckableDictionary imageUrls = payload.GetDictionaryCheckable<CheckableDictionary>(TournamentOutroTreatmentModel.UrlKey);
+            if (imageUrls == null)
+            {
+                return;
+            }
             foreach(string filename in imageUrls.keys)
             {
                 // The callback drops the result, because only the load is wanted here. An entry
