@@ -170,11 +170,11 @@ namespace Wellezo.Poker.Features.TournamentOutros
         private void InitializeTournamentOutroTreatmentModel(CheckableDictionary treatment)
         {
             TournamentOutroTreatmentModel model = new TournamentOutroTreatmentModel(treatment);
-            // Add throws ArgumentException if two treatments share an eligible rank.
+            // A later treatment with the same eligible rank replaces an earlier one.
             if (model.isValidModel)
-                tournamentOutroTreatments.Add(model.eligibleRankForConfig, model);
+                tournamentOutroTreatments[model.eligibleRankForConfig] = model;
             else
-                tournamentOutroTreatments.Add(model.eligibleRankForConfig, null);
+                tournamentOutroTreatments[model.eligibleRankForConfig] = null;
         }
 
         /// <summary>
