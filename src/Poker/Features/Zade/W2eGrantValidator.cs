@@ -162,6 +162,11 @@ namespace Wellezo.Poker.Features.Zade
 
         protected void RequestFailure(AjaxResponse response)
         {
+            if (response == null || response.responseData == null)
+            {
+                Track(ZTrackConst.Genus.error);
+                return;
+            }
             // An empty status is tracked as an error and any other status as a failure.
             string grantStatus = response.responseData.GetString(GrantStatusKey, string.Empty);
             if (string.IsNullOrEmpty(grantStatus))
