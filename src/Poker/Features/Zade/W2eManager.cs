@@ -544,8 +544,10 @@ namespace Wellezo.Poker.Features.Zade {
 			{
 				return;
 			}
-			List<VideoResult> callbacks = callbackLookup[slot];
-			// Each stored callback fires once, then the list is emptied for the next load or show.
+			List<VideoResult> callbacks = new List<VideoResult>(callbackLookup[slot]);
+			callbackLookup[slot].Clear();
+			// The stored list is emptied first for the next load or show, then each callback
+			// taken from it fires once.
 			for(int i = 0, iMax = callbacks.Count; i < iMax; ++i)
 			{
 				if(callbacks[i] != null)
