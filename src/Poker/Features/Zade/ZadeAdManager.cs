@@ -1027,6 +1027,7 @@ namespace Wellezo.Poker.Features.Zade
 				rewardedAd.AdDismissed += OnRewardedAdDismissed;
 				rewardedAd.AdFailedToDisplay += OnRewardedAdFailedToDisplay;
 				rewardedAd.AdFailedToLoad += OnRewardedAdFailedToLoad;
+				rewardedAd.AdSkipped += OnRewardedAdSkipped;
 			}
 		}
 
@@ -1041,6 +1042,7 @@ namespace Wellezo.Poker.Features.Zade
 				rewardedAd.AdDismissed -= OnRewardedAdDismissed;
 				rewardedAd.AdFailedToDisplay -= OnRewardedAdFailedToDisplay;
 				rewardedAd.AdFailedToLoad -= OnRewardedAdFailedToLoad;
+				rewardedAd.AdSkipped -= OnRewardedAdSkipped;
 			}
 		}
 
