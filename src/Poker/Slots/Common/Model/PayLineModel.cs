@@ -47,7 +47,7 @@ namespace Wellezo.Poker.Slots.Common.Model
 
                 foreach (int node in this.rawNodes)
                 {
-                    nodes.Add(new PayLineNode(node % numRows, node / numColumns));
+                    nodes.Add(new PayLineNode(node % numRows, node / numRows));
                 }
 
                 this.cachedRows = numRows;
