@@ -24,6 +24,7 @@ namespace Wellezo.Poker.Slots.Common.Model
         public void SetBetIncrements(List<int> betIncrements)
         {
             this.bets = betIncrements;
+            this.betIndex = 0;
             this.SetBetAmount(this.bets[0]);
         }
 
