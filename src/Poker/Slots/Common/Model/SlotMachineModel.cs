@@ -116,7 +116,7 @@ namespace Wellezo.Poker.Slots.Common.Model
 			List<PayLineModel> oldPayLine = this.payLines;
 			List<PayLineModel> newPayLine = new List<PayLineModel>();
 			
-			foreach (List<int> payLine in payLines)
+			foreach (List<int> payLine in payLines ?? new List<List<int>>())
 			{
 				PayLineModel line = new PayLineModel(payLine);
 				newPayLine.Add(line);
