@@ -163,8 +163,8 @@ namespace Wellezo.Poker.Slots.Common.Model
         ""blank"",
         ""singleBarBasic"",
         ""blank"",
-        ""sevenMult2""
-        ""blank"",
+        ""sevenMult2"",
+        ""blank""
       ]
     },
     {
@@ -206,8 +206,8 @@ namespace Wellezo.Poker.Slots.Common.Model
         ""blank"",
         ""singleBarBasic"",
         ""blank"",
-        ""sevenBasic""
-        ""blank"",
+        ""sevenBasic"",
+        ""blank""
       ]
     },
     {
@@ -249,8 +249,8 @@ namespace Wellezo.Poker.Slots.Common.Model
         ""blank"",
         ""singleBarBasic"",
         ""blank"",
-        ""sevenMult2""
-        ""blank"",
+        ""sevenMult2"",
+        ""blank""
       ]
     }
   ],
