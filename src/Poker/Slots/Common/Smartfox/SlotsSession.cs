@@ -121,13 +121,18 @@ namespace Wellezo.Poker.Slots.Common.Smartfox
 				return;
 			}
 			
-			// The slots login is sent only from OnNonSlotsSessionLogOut, after the current zone's
-			// logout completes. When the session is not logged in, no request is sent here.
+			// When another zone is logged in, the slots login is sent from OnNonSlotsSessionLogOut
+			// after that zone's logout completes. Otherwise the request is sent here directly.
 			if (this.smartfoxSession.isLoggedIn)
 			{
 				// need to log out of current zone first
 				this.smartfoxSession.loggedOut += OnNonSlotsSessionLogOut;
 				this.smartfoxSession.LogOut();
+			}
+			else
+			{
+				Singleton<Log>.instance.Channel(LogChannel, "Sending Slots Login Request");
+				this.smartfoxSession.LogIn(new CasinoLogin(), SlotsSession.Zone);
 			}
 		}
 		
