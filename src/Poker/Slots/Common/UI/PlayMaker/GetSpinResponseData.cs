@@ -139,8 +139,8 @@ namespace Wellezo.Poker.Slots.Common.UI.PlayMaker
             }
 
             object propValue = propInfo.GetValue( response, null); 
-            // A property that returns null makes this GetType call throw.
-            System.Type propType = propValue.GetType();
+            // A property that returns null falls back to its declared type.
+            System.Type propType = propValue != null ? propValue.GetType() : propInfo.PropertyType;
                
             // The runtime type is matched exactly; types such as long, double or enums are not
             // converted and go to the unsupported-type log.
@@ -162,7 +162,7 @@ namespace Wellezo.Poker.Slots.Common.UI.PlayMaker
             }
             else
             {
-                Log.instance.Channel(LogChannel, "Property '" + responsePropertyName.Value + "' is of type unsupported by PlayMaker: " + propValue.GetType());
+                Log.instance.Channel(LogChannel, "Property '" + responsePropertyName.Value + "' is of type unsupported by PlayMaker: " + propType);
             }
         }
     }
