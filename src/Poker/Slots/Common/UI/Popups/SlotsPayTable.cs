@@ -37,8 +37,8 @@ namespace Wellezo.Poker.Slots.Common.UI.Popups
             base.Start();
             displayed += PopupDisplayed;
             dismissed += PopupDismissed;
-            // Rows are built directly in Start as well as on each displayed event, and nothing
-            // clears old rows, so each call adds another full set.
+            // Rows are built directly in Start as well as on each displayed event; each build
+            // clears the old rows first.
             PopupDisplayed(null, null);
         }
 
@@ -60,12 +60,17 @@ namespace Wellezo.Poker.Slots.Common.UI.Popups
 
         public void PopupDisplayed(Popup sender, PopupDisplayedEventArgs e)
         {
+            for (int i = symbolDetailsGrid.transform.childCount - 1; i >= 0; i--)
+            {
+                Transform oldRow = symbolDetailsGrid.transform.GetChild(i);
+                oldRow.parent = null;
+                Destroy(oldRow.gameObject);
+            }
             IList<SlotMachinePayTableSymbolModel> symbolDetails = payTableModel.symbolPayoutsList;
             foreach (SlotMachinePayTableSymbolModel reelSymbolModel in symbolDetails)
             {
-                // Loads the prefab and instantiates it, then AddChild makes a second copy under
-                // the grid; the first copy stays at the scene root.
-                GameObject symbolDetailsPrefab = Instantiate(Resources.Load("Slots/Prefab/SlotsPayTableSymbolDetails")) as GameObject;
+                // Loads the prefab, then AddChild makes the only copy under the grid.
+                GameObject symbolDetailsPrefab = Resources.Load("Slots/Prefab/SlotsPayTableSymbolDetails") as GameObject;
                 GameObject symbolDetailsPrefabClone = NGUITools.AddChild(symbolDetailsGrid.gameObject, symbolDetailsPrefab);
                 SlotsPayTableSymbol symbolDetailsComponent = symbolDetailsPrefabClone.GetComponent<SlotsPayTableSymbol>();
                 symbolDetailsComponent.SetSymbolDetails(reelSymbolModel);
