@@ -61,6 +61,8 @@ namespace Wellezo.Poker.Slots.Common.UI
 
         public void OnDestroy()
         {
+            slotsSession.casinoLoginSuccess -= OnCasinoLogin;
+            slotsSession.getRoomListSuccess -= OnGetRoomListSuccess;
             if (BehaviorSingleton<AssetManager>.IsInstanceValid())
             {
                 BehaviorSingleton<AssetManager>.instance.RemoveRequestHandlersForObject(gameObject);
