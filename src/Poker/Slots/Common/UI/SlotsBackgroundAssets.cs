@@ -45,6 +45,7 @@ namespace Wellezo.Poker.Slots.Common.UI
         void InstantiateAsset(GameObject go)
         {
             GameObject backgroundInstance = (GameObject)Object.Instantiate(go);
+            backgroundInstance.name = prefabName;
             // Resets scale and position after parenting so the background sits at the parent's
             // origin at unit scale.
             backgroundInstance.transform.parent = transform;
