@@ -503,7 +503,10 @@ namespace Wellezo.Poker.SmartLobby.UI
 			card.BroadcastMessage("TransitionOn", SendMessageOptions.DontRequireReceiver);
 
 			// List order is irrelevant, because the scroll target is chosen by sibling index.
-			newVisibleCards.AddFirst(new ExpiringCardReference(card, newCardBatchingDuration));
+			if (isVisible)
+			{
+				newVisibleCards.AddFirst(new ExpiringCardReference(card, newCardBatchingDuration));
+			}
 
 			ScrollToNewCards();
 		}
