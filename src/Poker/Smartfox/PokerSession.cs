@@ -365,7 +365,7 @@ namespace Wellezo.Poker.Smartfox
 			IEnumerator<string> enumerator = addresses.keys.GetEnumerator();
 			// Server ids arrive as string keys; a non-numeric key makes int.Parse throw, and two
 			// keys that parse to the same id (such as "7" and "07") make Add throw. The first key
-			// enumerated becomes the server to connect to.
+			// enumerated decides the server type to join.
 			while (enumerator.MoveNext())
 			{
 				string key = enumerator.Current;
@@ -397,7 +397,7 @@ namespace Wellezo.Poker.Smartfox
 				this.GetServerListRequestSucceeded();
 			}
 			Singleton<AuthFlowTracker>.instance.OnFetchSFXComplete();
-			ConnectToServer(serverIdToConnect);
+			ConnectToServer(typeToJoin);
 		}
 
 		private void PopuplatePreferredServersFromEndpointVariables()
