@@ -59,7 +59,7 @@ namespace Wellezo.Poker.StatTracking
         public static string CurrentGameMode()
         {
             PokerTableFeature pokerTableFeature = PokerApp.instance.features.GetCached<PokerTableFeature>(PokerTableFeature.Name);
-            if (pokerTableFeature != null && pokerTableFeature.table != null)
+            if (pokerTableFeature != null && pokerTableFeature.table != null && pokerTableFeature.table.config != null)
             {
                 if (pokerTableFeature.table.config.gameType == TableConfiguration.GameType.Jump)
                 {
