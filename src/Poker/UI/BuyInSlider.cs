@@ -146,10 +146,10 @@ namespace Wellezo.Poker.UI {
           // ShouldSetSliderToPreviousBuyIn runs before the checkbox test, so its reset of a
           // non-positive previous buy-in happens even when the box is checked.
           if (this.ShouldSetSliderToPreviousBuyIn(config) && this.maxBuyInCheckboxState == MaxBuyInCheckboxState.Unchecked) {
-            double num3 = (double)(this.prevBuyIn - this.minValue) / (double)num1;
-            // The value snaps down to a step fraction. For example, min 200, range 1800 and
-            // previous 1100 give 0.5, and 0.5 * 91 = 45.5 floors to 45, so the value is 45/91.
-            this.buyInSlider.value = Convert.ToSingle(Math.Floor(num3 * (double)this.buyInSlider.NumberOfSteps)) / (float)this.buyInSlider.NumberOfSteps;
+            double num3 = Math.Floor((double)(this.prevBuyIn - this.minValue) / (double)this.stepValue);
+            // The value snaps down to a whole step. For example, min 200, big blind 20 and
+            // previous 1110 give 45.5 steps, which floors to 45, so the value is 45/90.
+            this.buyInSlider.value = Convert.ToSingle(num3) / (float)(this.buyInSlider.NumberOfSteps - 1);
           } else
             this.buyInSlider.value = 1f;
         } else if (this.maxValue - this.minValue > 0L) {
