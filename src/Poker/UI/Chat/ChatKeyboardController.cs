@@ -60,6 +60,7 @@ namespace Wellezo.Poker.UI.Chat {
       if (!((UnityEngine.Object) this.chatWindow != (UnityEngine.Object) null))
         return;
       this.activeKeyboard = TouchScreenKeyboard.Open(string.Empty, TouchScreenKeyboardType.Default, true, false, false, false, "chatwindow.textentry".ZLocalize());
+      this.wasAutoClosed = false;
       if (!string.IsNullOrEmpty(ChatKeyboardController.keyboardCache)) {
         // The draft moves into the keyboard and the cache is cleared. Update copies the text back
         // as it changes.
@@ -94,7 +95,8 @@ namespace Wellezo.Poker.UI.Chat {
           ChatKeyboardController.keyboardCache = string.Empty;
           this.activeKeyboard = (TouchScreenKeyboard) null;
         } else {
-          // A finished keyboard is sent only if this instance has not auto-closed one with text.
+          // A finished keyboard is sent only if this instance has not auto-closed one with text
+          // since the keyboard was last opened.
           if (this.activeKeyboard.done && !this.wasAutoClosed) {
             if ((UnityEngine.Object) this.chatWindow != (UnityEngine.Object) null)
               this.chatWindow.SendChatMessage(this.activeKeyboard.text, PlayerChatWindow.ChatMessageType.CustomMessage);
