@@ -242,7 +242,8 @@ namespace Wellezo.Poker.UI.IncentivizedInvite
             if (e.buttonClicked != PopupDismissedEventArgs.EmptyInstance.buttonClicked)
             {
                 loadingSpinner.Start();
-                CasinoApp.instance.features.Request<IncentivizedInvites>(OnIncentivizedInvitesLoaded, true);
+                incentivizedInvitesFeatureRequest = CasinoApp.instance.features.Request<IncentivizedInvites>(
+                    OnIncentivizedInvitesLoaded, OnIncentivizedInvitesFailed, true);
             }
         }
 
