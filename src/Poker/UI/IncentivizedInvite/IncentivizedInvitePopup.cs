@@ -232,7 +232,10 @@ public class IncentivizedInvitePopup : Popup, IMessageInitializable
         // the feature was not cached.
         var selectAllVal = isSetAllPreselected ? 1 : 0;
         this.FireZtrackStat(selectAllVal, ZTrackConst.Genus.click, inviteCount);
-        this.Dismiss();
+        if (this.pendingFbInviteRequest == null)
+        {
+            this.Dismiss();
+        }
     }
 
     private void OnSelectAllButtonPreciseUp()
