@@ -28,9 +28,9 @@ public class LoyaltyBadgeLoader : LoyaltyUIUpdater
 
     private void Update()
     {
-        // Layering waits until a badge exists and stops once the root is on the layer. Only the
-        // root's layer is checked.
-        if(badgeObject == null || gameObject.layer == LayerMask.NameToLayer(this.layerName))
+        // Layering waits until a badge exists and stops once the badge is on the layer. Only the
+        // badge's layer is checked.
+        if(badgeObject == null || badgeObject.layer == LayerMask.NameToLayer(this.layerName))
         {
             return;
         }
@@ -76,7 +76,7 @@ public class LoyaltyBadgeLoader : LoyaltyUIUpdater
 		}
 
         BehaviorSingleton<PrefabPoolManager>.instance.RequestInstance(this, currentTier.tierPrefabName, this.transform, OnBadgeLoaded);
-        // Layer is applied right after the request; Update reapplies it while the root is off the
+        // Layer is applied right after the request; Update reapplies it while the badge is off the
         // layer.
         SetLayerOfGameObjectAndChildren(this.layerName);
 	}
