@@ -409,6 +409,24 @@ public abstract class BaseMessagingPopup : Popup, IDelayDisplayRegistration, IMe
         }
 
         // The load callback only receives the asset name, so this map leads back to the target.
+        // A target whose image name is already mapped gets its own callback instead.
+        if (this.requestedImages.ContainsKey(textureName))
+        {
+            GameObject target = value.target;
+            BehaviorSingleton<AssetManager>.instance.LoadExternalAsset<Texture>(this, textureName,
+                (assetPath, asset) =>
+                    {
+                        Texture loaded = asset as Texture;
+                        UITexture element = target != null ? target.GetComponentInChildren<UITexture>() : null;
+                        if (loaded != null && element != null)
+                        {
+                            element.mainTexture = loaded;
+                        }
+                    },
+                "LRU");
+            return true;
+        }
+
         this.requestedImages.Add(textureName, value.target);
         BehaviorSingleton<AssetManager>.instance.LoadExternalAsset<Texture>(this, textureName, this.OnImageLoaded, "LRU");
         return true;
