@@ -215,11 +215,11 @@ namespace Wellezo.Poker.UI.Messaging
 							// App entry shows the prestitial and a scene transition shows the
 							// interstitial. Other trigger types request nothing but still set the
 							// flag.
-							if (triggerAtRequestTime.triggerType == MessagingTrigger.TriggerType.AppEntry)
+							if (triggerAtRequestTime != null && triggerAtRequestTime.triggerType == MessagingTrigger.TriggerType.AppEntry)
 							{
 								zadeAdManager.ShowPrestitialAd();
 							}
-							else if (triggerAtRequestTime.triggerType == MessagingTrigger.TriggerType.SceneTransition)
+							else if (triggerAtRequestTime != null && triggerAtRequestTime.triggerType == MessagingTrigger.TriggerType.SceneTransition)
 							{
 								zadeAdManager.ShowInterstitialAd();
 							}
@@ -312,7 +312,7 @@ namespace Wellezo.Poker.UI.Messaging
 			// Only scene transitions are checked, and every other trigger type is valid. A
 			// transition is valid when its destination still equals the screen being moved to and
 			// loading has finished.
-			if (trigger.triggerType == MessagingTrigger.TriggerType.SceneTransition)
+			if (trigger != null && trigger.triggerType == MessagingTrigger.TriggerType.SceneTransition)
 			{
 				//There is a chance by the time this request comes back, we've transitioned already. Skip messaging for this case.
 				return trigger.destinationScene == BehaviorSingleton<ScreenManager>.instance.toScreen && !BehaviorSingleton<ScreenManager>.instance.isScreenLoading;
@@ -615,7 +615,11 @@ namespace Wellezo.Poker.UI.Messaging
 
 		private string GetTriggerTypeString(MessagingTrigger trigger)
 		{
-			if (trigger.triggerType == MessagingTrigger.TriggerType.AppEntry)
+			if (trigger == null)
+			{
+				return string.Empty;
+			}
+			else if (trigger.triggerType == MessagingTrigger.TriggerType.AppEntry)
 			{
 				return TriggerTypeAppEntry;
 			}
