@@ -494,6 +494,7 @@ namespace Wellezo.Poker.UI.Popups
                 // Gem A is not requested in this branch, so it is marked loaded. PickGemAnimation
                 // then waits only on gem B.
                 isGemALoaded = true;
+                currentAnimationTierIndex = currentTierIndex;
                 BehaviorSingleton<PrefabPoolManager>.instance.RequestInstance(this, gemName, icGemB.transform, SecondGemLoaded);
                 return;
             }
