@@ -117,6 +117,7 @@ namespace Wellezo.Poker.UI.Popups
 			if (luckyBonusFeature != null)
 			{
 				luckyBonusFeature.luckyBonusOnRetryPaytable -= this.ShowPayTablePopup;
+				luckyBonusFeature.luckyBonusOnFailurePopup -= this.OnDisplayPaytableError;
 			}
 			if (reelContainer != null)
 			{
