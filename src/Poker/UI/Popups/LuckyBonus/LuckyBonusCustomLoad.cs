@@ -105,14 +105,16 @@ namespace Wellezo.Poker.UI.Popups.LuckyBonus
             if(luckyBonusFeature == null)
             {
                 Singleton<Log>.instance.Warning("LuckyBonusCustomLoad.LoadLuckyBonus - Lucky bonus feature failed to load.");
-                // Each early exit below returns without calling customLoadCompleteCallback; only
-                // OnLuckyBonusPopupLoaded reports completion.
+                // Each early exit below reports failure through customLoadCompleteCallback;
+                // OnLuckyBonusPopupLoaded reports success.
+                ReportLoadFailed(popupInstance);
                 yield break;
             }
 
             if(string.IsNullOrEmpty(luckyBonusJsonString))
             {
                 Singleton<Log>.instance.Warning("LuckyBonusCustomLoad.LoadLuckyBonus - Lucky bonus popup is being loaded with no data.");
+                ReportLoadFailed(popupInstance);
                 yield break;
             }
 
@@ -120,6 +122,7 @@ namespace Wellezo.Poker.UI.Popups.LuckyBonus
             if(luckyBonusPopup == null)
             {
                 Singleton<Log>.instance.Warning("LuckyBonusCustomLoad.LoadLuckyBonus - The LuckyBonusPopup script component could not be found on popup instance.");
+                ReportLoadFailed(popupInstance);
                 yield break;
             }
 
@@ -127,6 +130,7 @@ namespace Wellezo.Poker.UI.Popups.LuckyBonus
             if(popupContent == null)
             {
                 Singleton<Log>.instance.Error("LuckyBonusCustomLoad.LoadLuckyBonus - The ILuckyBonusPopupContent script component could not be found on popup instance.");
+                ReportLoadFailed(popupInstance);
                 yield break;
             }
 
@@ -134,6 +138,7 @@ namespace Wellezo.Poker.UI.Popups.LuckyBonus
             if(statTracker == null)
             {
                 Singleton<Log>.instance.Error("ILuckyBonusStatTracker component could not be found on popup instance.");
+                ReportLoadFailed(popupInstance);
                 yield break;
             }
 
@@ -142,6 +147,14 @@ namespace Wellezo.Poker.UI.Popups.LuckyBonus
             // Subscribed before Setup so a load event raised during Setup is still caught.
             luckyBonusPopup.luckyBonusPopupLoaded += OnLuckyBonusPopupLoaded;
             luckyBonusPopup.Setup(info, popupContent, statTracker);
+        }
+
+        private void ReportLoadFailed(GameObject popupInstance)
+        {
+            if(customLoadCompleteCallback != null)
+            {
+                customLoadCompleteCallback(popupInstance, false);
+            }
         }
 
         private void OnLuckyBonusPopupLoaded(LuckyBonusView luckyBonus)
