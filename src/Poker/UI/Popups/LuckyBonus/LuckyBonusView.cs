@@ -262,6 +262,12 @@ namespace Wellezo.Poker.UI.Popups.LuckyBonus
 
         protected override PopupDismissedEventArgs OnDismissed()
         {
+            LuckyBonusFeature lbFeature = PokerApp.instance.features.GetCached<LuckyBonusFeature>();
+            if (lbFeature != null)
+            {
+                lbFeature.luckyBonusOnFailurePopup -= new LuckyBonusFeature.LuckyBonusFailurePopupHandler(this.DisplayPaytableError);
+            }
+
             if (OnLuckyBonusDismissed != null)
             {
                 OnLuckyBonusDismissed();
@@ -329,6 +335,7 @@ namespace Wellezo.Poker.UI.Popups.LuckyBonus
         {
             // The reels stop before the error popup opens, so they don't keep spinning behind it.
             reelContainer.StopMachine(ReelDelayTimeFloat);
+            MasterAudio.FadeOutAllOfSound(ReelSpinningAudio, 0.5f);
             PopupFactory.instance.CreateOneButtonPopup("slots.error.title".ZLocalize(), "slots.error.message2".ZLocalize());
             Dismiss();
         }
