@@ -150,12 +150,18 @@ namespace Wellezo.Poker.UI.Popups.LuckyBonus
                 //If the bonus data is missing, we'll display a no bonus result.
                 showVipMultiplier = false;
                 showStreakMultiplier = false;
+                chipsWonLabel.text = StringFormatUtility.FormatLongForDollarCurrency(actualWinnings, true);
+                if (animationComplete != null)
+                {
+                    animationComplete();
+                }
                 return;
             }
 
+            showVipMultiplier = plbFeature.hasValidVipBonus;
+            showStreakMultiplier = true;
             if (plbFeature.hasValidVipBonus)
             {
-                showVipMultiplier = true;
                 vipBonus = plbFeature.vipBonus;
             }
 
@@ -254,7 +260,7 @@ namespace Wellezo.Poker.UI.Popups.LuckyBonus
 
         private void PlayTotalWinningsRollup()
         {
-            PlayRollupEffect(totalWinningsRollup, startingAmountDisplayed, myTotalWinnings, OnAnimationComplete);
+            PlayRollupEffect(totalWinningsRollup, myTotalWinnings - actualWinnings, myTotalWinnings, OnAnimationComplete);
         }
 
         public void PlayChipExplosion(GameObject requestedPrefab)
