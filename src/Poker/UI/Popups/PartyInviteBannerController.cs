@@ -98,6 +98,10 @@ namespace Wellezo.Poker.UI.Popups
 
 		private void OnLiveJoinPartyFeatureLoaded(LiveJoinPartyFeature liveJoinPartyFeature)
 		{
+			liveJoinPartyFeature.PartyInviteReceived -= OnPartyInviteReceived;
+			liveJoinPartyFeature.PartyInviteReplyReceived -= OnPartyInviteReplyReceived;
+			liveJoinPartyFeature.PartyDeadReceived -= OnPartyDead;
+			liveJoinPartyFeature.NotifyClearCurrentInvite -= OnNotifyClearCurrentInvite;
 			liveJoinPartyFeature.PartyInviteReceived += OnPartyInviteReceived;
 			liveJoinPartyFeature.PartyInviteReplyReceived += OnPartyInviteReplyReceived;
 			liveJoinPartyFeature.PartyDeadReceived += OnPartyDead;
