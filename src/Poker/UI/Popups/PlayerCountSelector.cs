@@ -83,7 +83,7 @@ namespace Wellezo.Poker.UI.Popups
 		private void SetSliderValue(int index)
 		{
 			// With 4 counts, index 2 gives 2/3, about 0.667.
-			countSlider.value = (float)index / (validPlayerCounts.Count - 1);
+			countSlider.value = validPlayerCounts.Count > 1 ? (float)index / (validPlayerCounts.Count - 1) : 0f;
 		}
 
 		private void UpdateUI()
