@@ -140,10 +140,11 @@ namespace Wellezo.Poker.UI.Popups {
         }
 
         private void SweepstakesFeatureFailed() {
-            // Only logs and tracks a fail. No countdown, prize or rules destination is set up.
+            // Logs and tracks a fail, then dismisses. No countdown, prize or rules destination is set up.
             API.Log.Warning("Cannot get sweepstakes feature or valid data, not displaying popup");
             
             TrackAction(ZtrackGenusFail);
+            this.Dismiss();
         }
 
         #endregion WaitForCompleteActivation
