@@ -269,6 +269,9 @@ namespace Wellezo.Poker.UI.Popups {
             Casino.Unity.Behavior.AssertTrue(null != tableFeature, "SelectNewTable, tableFeature is null", ReconnectedPopupName);
 
             TableConfiguration currentTableConfig = tableFeature.table.config;
+            if (null == currentTableConfig) {
+                return;
+            }
 
             ServerInformation.ServerType serverType = currentTableConfig.tableServerType;
             // Only hold'em servers open a selector; any other server type does nothing.
