@@ -82,7 +82,7 @@ namespace Wellezo.Poker.UI.Popups
             AssertTrue(pokerUserData != null, "Initialize, pokerUserData is null", PopupPrefabName);
             this.chipsTotalAmountLabel.text = StringFormatUtility.FormatLongForShortCurrency(pokerUserData.totalChips);
 
-            if (this.reconnectInfo.reconnectCase == UnreachableProtectReconnectCase.HandComplete)
+            if (this.reconnectInfo.reconnectCase != UnreachableProtectReconnectCase.HandComplete)
             {
                 this.handCompletedLearnMore.SetActive(false);
             }
