@@ -125,6 +125,11 @@ namespace Wellezo.Poker.UI
         public void DisplayWinner(int winnerToDisplay)
         {
             AssertTrue(winnerToDisplay >= 0, "winnerToDisplay={0} < 0", winnerToDisplay, "table", "feature", "PokerTable", "pot");
+            if (this.winnersData == null)
+            {
+                this.FailedToSetupFloater(null);
+                return;
+            }
             // winnersData must have been set by a PokerOnWinners event before this is called.
             AssertTrue(winnerToDisplay < this.winnersData.Count, "winnerToDisplay={0} >= this.winnersData.Count={1}", winnerToDisplay, this.winnersData.Count, "table", "feature", "PokerTable", "pot");
 
