@@ -249,8 +249,9 @@ namespace Wellezo.Poker.UI
                 return;
             }
 
-            if (ptf.table.defaultWinner == null && ptf.table.winnerList == null)
+            if (ptf.table.defaultWinner == null && (ptf.table.winnerList == null || ptf.table.winnerList.Count == 0))
             {
+                prefabRequestInFlight = false;
                 Log.instance.Error("PotDisplayController.RequestPrefabForWinners was called but both defaultWinner and winnerList in PTM are null! Pot will not animate to winner!");
                 return;
             }
@@ -317,7 +318,11 @@ namespace Wellezo.Poker.UI
             string log = string.Empty;
             if (!WasPrefabRequestSuccessful(potFloaterGameObject, out log))
             {
-                // On this path the winner entry is not dequeued.
+                // On this path the winner entry is dequeued without being shown.
+                if (winners.Count > 0)
+                {
+                    winners.RemoveAt(0);
+                }
                 RecyclePrefab(potFloaterGameObject, log);
                 return;
             }
