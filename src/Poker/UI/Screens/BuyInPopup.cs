@@ -119,9 +119,10 @@ namespace Wellezo.Poker.UI.Screens
 			minBuyInLabel.text = StringFormatUtility.FormatLongForShortCurrency(config.minimumBuyIn, true);
 			maxBuyInLabel.text = StringFormatUtility.FormatLongForShortCurrency(config.maximumBuyIn, true);
 
-			// The starting amount is capped by both the table maximum and the bankroll. For
+			// The starting amount is capped by both the table maximum and the bankroll, but never
+			// starts below the table minimum. For
 			// example, a maximum of 10000 with a balance of 4000 starts at 4000.
-			buyInAmount = Math.Min(config.maximumBuyIn, userBalance);
+			buyInAmount = Math.Max(config.minimumBuyIn, Math.Min(config.maximumBuyIn, userBalance));
 			// Unsubscribed in OnDestroy so the slider cannot call back into a destroyed popup.
 			buyInSlider.BuyInAmountChanged += OnNewBuyInAmount;
 		}
