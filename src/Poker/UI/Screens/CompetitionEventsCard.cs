@@ -194,7 +194,7 @@ namespace Wellezo.Poker.UI.Screens
 			if (!IsCompetitionEventsFeatureValid(competitionEventsFeature))
 			{
 				TrackAction(ZTrackConst.Phylum.failed.ToString(),
-				            ZTrackConst.Genus.click, competitionEventsFeature.GetUserChipsAsZTrackString());
+				            ZTrackConst.Genus.click, competitionEventsFeature != null ? competitionEventsFeature.GetUserChipsAsZTrackString() : String.Empty);
 				classLogger.Warning("ExecutePlayAction", "Failed to load valid competition events feature from cache.", "EventId={0}", eventId);
 				// SmartLobbyCard.isStartingPlay is static and shared by all lobby cards. It is
 				// reset here because no popup will open.
@@ -233,6 +233,7 @@ namespace Wellezo.Poker.UI.Screens
 		            if (mainUIFeature == null)
 		            {
 		                classLogger.Warning("ExecutePlayAction", "Failed to retrieve the mainUIFeature");
+		                SmartLobbyCard.isStartingPlay = false;
 		                return;
 		            }
 
@@ -301,7 +302,10 @@ namespace Wellezo.Poker.UI.Screens
 		private void OnProgressDataSucceeded()
 		{
 			CompetitionEventsFeature competitionEventsFeature = PokerApp.instance.features.GetCached<CompetitionEventsFeature>();
-			competitionEventsFeature.CreateDestinationPopup(eventId);
+			if (!competitionEventsFeature.CreateDestinationPopup(eventId))
+			{
+				SmartLobbyCard.isStartingPlay = false;
+			}
 		}
 
 		private void OnProgressDataFailed()
@@ -406,6 +410,10 @@ namespace Wellezo.Poker.UI.Screens
 				competitionEventsFeatureRequest.Cancel();
 				competitionEventsFeatureRequest = CasinoApp.instance.features.Request<CompetitionEventsFeature>(OnCompetitionEventsLoaded, OnCompetitionEventsFailed);
 			}
+			else
+			{
+				OnCompetitionEventsLoaded(feature);
+			}
 			// One-shot handler: it always unsubscribes, whether or not it made a request.
 			TableListFeature.tableListLoaded -= HandleTableListLoaded;
 		}
@@ -418,9 +426,12 @@ namespace Wellezo.Poker.UI.Screens
 			// default empty type therefore shows the SnG duel field.
 			if(string.Equals(competitionEventType, "HoldEm"))
 			{
-				fastCashField.SetActive(true);
+				if (fastCashField != null)
+				{
+					fastCashField.SetActive(true);
+				}
 			}
-			else
+			else if (sngDuelField != null)
 			{
 				sngDuelField.SetActive(true);
 			}
