@@ -90,6 +90,9 @@ namespace Wellezo.Poker.UI.Screens
 			{
 				dataSource.dataSourceRefreshed -= new DynamicViewDataSource.DataSourceRefreshedHandler(DataSourceChanged);
 				dataSource.dataSourceInitialized -= new DynamicViewDataSource.DataSourceInitializedHandler(DataSourceChanged);
+			}
+			if(chipGiftsFeature != null)
+			{
 				chipGiftsFeature.ChipGiftsReceived -= new ChipGiftsFeature.ChipGiftsReceivedHandler(OnChipGiftsReceived);
 			}
 			
