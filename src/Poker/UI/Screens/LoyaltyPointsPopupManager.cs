@@ -93,6 +93,7 @@ namespace Wellezo.Poker.UI.Screens
 			}
 
 			// timeBetweenAnimations is used as the delay, 1000 by default.
+			lobbyLoyaltyPointsScheduled = true;
 			CasinoUtility.InvokeAfterDelay(this, timeBetweenAnimations, CreateLobbyLoyaltyPoints);
 		}
 
@@ -111,6 +112,7 @@ namespace Wellezo.Poker.UI.Screens
 				Singleton<Log>.instance.Error("LoyaltyPointsPopupManager: Got a LoyaltyPoint Popup with no LoyaltyPoint Popup script");
 
 				BehaviorSingleton<PrefabPoolManager>.instance.Recycle(prefab);
+				lobbyLoyaltyPointsScheduled = false;
 				return;
 			}
 			// Recorded before the points check, so this popup is recycled with the others even
@@ -121,6 +123,7 @@ namespace Wellezo.Poker.UI.Screens
 			if (pointsToShow <= 0)
 			{
 				Singleton<Log>.instance.Warning("LoyaltyPointsPopupManager: Popup triggered but no points to show.");
+				lobbyLoyaltyPointsScheduled = false;
 				return;
 			}
 
