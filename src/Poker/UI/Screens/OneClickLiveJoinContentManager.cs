@@ -114,6 +114,11 @@ namespace Wellezo.Poker.UI.Screens
 			}
 			else
 			{
+				if (currentPlayerInfo == null)
+				{
+					return false;
+				}
+
 				LiveJoinFeature liveJoinFeature = CasinoApp.instance.features.GetCached<LiveJoinFeature>("LiveJoinFeature");
 
 				bool liveJoinCommenced = false;
