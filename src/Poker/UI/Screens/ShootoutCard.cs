@@ -84,14 +84,13 @@ namespace Wellezo.Poker.UI.Screens
 		
 		private void ShootoutFeatureLoaded( ShootoutFeature feature )
 		{
-			// Without labelReference the feature is not stored either, so later plays still see it
-			// as unloaded and request it again.
+			// Without labelReference the feature is stored but the labels are not updated.
+			this.feature = feature;
+
 			if( labelReference == null )
 			{
 				return;
 			}
-
-			this.feature = feature;
 
 			UpdateBuyInLabels();
 		}
@@ -248,7 +247,10 @@ namespace Wellezo.Poker.UI.Screens
 		{
 			ShootoutFeatureLoaded(feature);
 			CreateSettingsPopup(GetEditPopupName());
-			UpdateBuyInLabels();
+			if( labelReference != null )
+			{
+				UpdateBuyInLabels();
+			}
 		}
 
 		private void ShootoutFeatureReloadedGoToTournament( ShootoutFeature feature )
