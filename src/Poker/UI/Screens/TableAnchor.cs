@@ -103,6 +103,9 @@ namespace Wellezo.Poker.UI.Screens
                 if (loadedPrefabs[i] == null) loadedPrefabs.RemoveAt(i);
             }
 
+            // Listeners that were destroyed along with their prefabs are dropped as well.
+            seatDependentItems.RemoveAll(listener => listener == null);
+
             // Matches by name and removes only the first match, so if two tracked entries share a
             // name, one stays.
             for(int i = 0; i < loadedPrefabs.Count; i++)
@@ -110,6 +113,10 @@ namespace Wellezo.Poker.UI.Screens
 				// Check if we found a GameObject in the loaded GameObject list and remove it
 				if (loadedPrefabs[i].name == gameObject.name)
                 {
+                    foreach (SeatNumberListener listener in loadedPrefabs[i].GetComponentsInChildren<SeatNumberListener>(true))
+                    {
+                        seatDependentItems.Remove(listener);
+                    }
                     loadedPrefabs.RemoveAt(i);
                     break;
 				}
