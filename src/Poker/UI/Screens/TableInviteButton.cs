@@ -19,11 +19,16 @@ public class TableInviteButton : Wellezo.Casino.Unity.Behavior
 
   public string tableInviteDestination = "TableInvite";
 
+  private static int activeButtonCount = 0;
+  private bool counted = false;
+
 
   public void Start()
   {
     // The handler is static, so registration by any instance serves all of them; the check avoids
     // adding the same destination twice.
+    activeButtonCount++;
+    counted = true;
     if (PokerRouter.instance.IsDestinationValid(tableInviteDestination) == false)
     {
       PokerRouter.instance.AddDestination(tableInviteDestination, TableInvite);
@@ -32,7 +37,16 @@ public class TableInviteButton : Wellezo.Casino.Unity.Behavior
 
   public void OnDestroy()
   {
-    PokerRouter.instance.RemoveDestination(tableInviteDestination);
+    if (counted == false)
+    {
+      return;
+    }
+    counted = false;
+    activeButtonCount--;
+    if (activeButtonCount == 0)
+    {
+      PokerRouter.instance.RemoveDestination(tableInviteDestination);
+    }
   }
 
   public void OnPress (bool isDown)
