@@ -48,7 +48,10 @@ namespace Wellezo.Poker.UI.Screens
 
         private void DoInitialSceneLoad(PokerTableFeature tableFeature)
         {
-            SetSceneFromFeature(tableFeature);
+            if(tableFeature == null || tableFeature.tableStateMachine == null || tableFeature.table != null)
+            {
+                SetSceneFromFeature(tableFeature);
+            }
 
             if(tableFeature != null && tableFeature.tableStateMachine != null)
             {
@@ -75,7 +78,7 @@ namespace Wellezo.Poker.UI.Screens
                 return;
             }
 
-            // Reads table with no null check. StateChange checks table before calling here.
+            // Reads table with no null check. StateChange and DoInitialSceneLoad check table before calling here.
             gameType = tableFeature.table.config.gameType;
             serverType = tableFeature.table.config.tableServerType;
             tableSceneConfig = tableFeature.table.tableSceneConfig;
