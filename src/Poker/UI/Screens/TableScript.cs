@@ -31,6 +31,16 @@ namespace Wellezo.Poker.UI.Screens
 		private TwoButtonBanner tableFullBannerScript;
 		bool isDealingCards;
 		
+		void OnEnable()
+		{
+			// Restores the subscription OnDisable removed; Start makes the first one.
+			PokerTableFeature tableFeature = PokerApp.instance.features.GetCached<PokerTableFeature>("PokerTableFeature");
+			if (tableFeature != null && tableFeature.tableStateMachine != null)
+			{
+				tableFeature.tableStateMachine.SubscribeToAllEvents(this);
+			}
+		}
+		
 		void Start()
 		{
 			isDealingCards = false;
@@ -179,8 +189,8 @@ namespace Wellezo.Poker.UI.Screens
 		}
 
 		/// <summary>
-		/// Only the game-event subscription ends here. The TableState handlers stay until
-		/// OnDestroy.
+		/// Only the game-event subscription ends here; OnEnable restores it. The TableState
+		/// handlers stay until OnDestroy.
 		/// </summary>
 		private void OnDisable()
 		{
