@@ -80,6 +80,7 @@ public class XpProgressBar : Wellezo.Casino.Unity.Behavior
         // HOWEVER! If levelEnxXp was -1, we still need that transition to play.
         if (this.targetValue == targetValue && levelEndXp != -1)
         {
+            this.isInitialXpChangeComplete = true;
             return;
         }
 
