@@ -214,6 +214,12 @@ namespace Wellezo.Poker.UI.SocialHub
 			// coroutine and the message is never added.
 			yield return null;
 
+			GameObject existingGridObject;
+			if (chatMessages.TryGetValue(messageId, out existingGridObject) && existingGridObject != null)
+			{
+				yield break;
+			}
+
 			AddDateSeparator(timestamp);
 			chatMessages[messageId] = SetupNewMessage(messageBoundWidget, MessageName(messageId, 0, timestamp), messageInfo);
 		}
