@@ -84,6 +84,7 @@ namespace Wellezo.Poker.UI.SocialHub
 
                                                            // Set only when the pool returns an instance. On
                                                            // failure, the container stays empty.
+                                                           ClearCurrentContent();
                                                            loadedContentInstance = prefab;
                                                        });
         }
