@@ -32,6 +32,7 @@ namespace Wellezo.Poker.UI.Tracking {
     }
 
     private void OnDestroy() {
+      TableState.UserLevelledUp -= TrackLevelledUp;
       this.ftueFeatureRequest.Cancel();
       UserData.AnonymousIdChanged -= OnAnonymousIdChanged;
 
