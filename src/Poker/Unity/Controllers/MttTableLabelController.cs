@@ -57,6 +57,7 @@ namespace Wellezo.Poker.Unity.Controllers
 			// the label objects keep their prefab activation.
 			if (ServerInformation.IsUserAtMttTable())
 			{
+				this.mttFeatureRequest.Cancel();
 				this.mttFeatureRequest = CasinoApp.instance.features.Request<MttFeature>(this.OnMttFeatureLoaded, this.OnMttFeatureFailed, false);
 			}
 		}
