@@ -214,7 +214,7 @@ namespace Wellezo.Poker.Unity.CustomSale
 
             this.textureLoader.DisableStretchableTextureGameObject();
 
-            return new PopupDismissedEventArgs(this.isCancelClicked ? DismissEvent.OkayClicked : DismissEvent.CanceledByEscapeKey, null);
+            return new PopupDismissedEventArgs(this.isCancelClicked ? DismissEvent.CanceledByEscapeKey : DismissEvent.OkayClicked, null);
         }
 
         private void HandleSuccessfulViewRequest(AjaxResponse response)
