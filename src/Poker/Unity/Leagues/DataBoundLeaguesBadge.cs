@@ -231,6 +231,11 @@ namespace Wellezo.Poker.Unity.Leagues
 				return;
 			}
 
+			if(this.badgeAtlas != null && this.badgeAtlas.gameObject != imageAtlas)
+			{
+				BehaviorSingleton<PrefabPoolManager>.instance.Recycle(this.badgeAtlas.gameObject);
+			}
+
 			this.badgeAtlas = imageAtlas.GetComponent<UIAtlas>();
 			if(this.badgeAtlas == null)
 			{
