@@ -211,16 +211,16 @@ namespace Wellezo.Poker.Unity.Leagues.Ftue
 
 			int currentUserTier = cachedLeaguesFeature.currentTier;
 			// Looks for the pair of tier starts that bracket currentTier and turns the tier
-			// position into a reversed cell index. The right bound is inclusive, so a subtier
-			// equal to a start falls into the earlier pair. The last tier is never checked and the
+			// position into a reversed cell index. The right bound is exclusive, so a subtier
+			// equal to a start falls into the later pair. The last tier is never checked and the
 			// index stays as it was.
 			for (int i = 1, count = this.tierStartIndices.Count; i < count; i++)
 			{
 				int lhs = this.tierStartIndices[i - 1];
 				int rhs = this.tierStartIndices[i];
-				if (lhs <= currentUserTier && rhs >= currentUserTier)
+				if (lhs <= currentUserTier && rhs > currentUserTier)
 				{
-					this.userTierIndex = count - i - 1;
+					this.userTierIndex = count - i;
 					return;
 				}
 			}
@@ -313,9 +313,8 @@ namespace Wellezo.Poker.Unity.Leagues.Ftue
 				{
 					// The tier has more subtiers than what we want to display so we will want to center our display
 					// around the users current tier
-					int subtiersRemaining = tierEnd - tierSubTierEnd;
-					int subtiersAround = subtiersRemaining / 2;
-					// Example: tier 0..9, max 4, user at 7. remaining = 9-4 = 5 and around = 2, so
+					int subtiersAround = this.maxSubtiersToDisplay / 2;
+					// Example: tier 0..9, max 4, user at 7. around = 4/2 = 2, so
 					// the window becomes 5..9.
 					tierSubTierStart = System.Math.Max(tierStart, currentUserTier - subtiersAround);
 					tierSubTierEnd = System.Math.Min(tierEnd, tierSubTierStart + this.maxSubtiersToDisplay);
