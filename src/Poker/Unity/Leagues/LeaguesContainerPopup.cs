@@ -80,13 +80,14 @@ namespace Wellezo.Poker.Unity.Leagues
     }
 
     /// <summary>
-    /// currentView is not cleared after recycling. The spinner stays on until the next view loads.
+    /// currentView is cleared after recycling. The spinner stays on until the next view loads.
     /// </summary>
     public void ClearView()
     {
       if (currentView != null)
       {
         BehaviorSingleton<PrefabPoolManager>.instance.Recycle(currentView);
+        currentView = null;
       }
 
       if (loadingSpinnerRoot != null)
