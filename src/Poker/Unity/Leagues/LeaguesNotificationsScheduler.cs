@@ -120,6 +120,11 @@ namespace Wellezo.Poker.Unity.Leagues
 		
 		private void CancelNotifications()
 		{
+			LeaguesFeature leaguesFeature = Wellezo.Casino.CasinoApp.instance.features.GetCached<LeaguesFeature>("feature.UnifiedClient.Leagues");
+			if (leaguesFeature != null)
+			{
+				leaguesFeature.BucketLeaderboardChanged -= OnBucketLeaderboardChanged;
+			}
 			foreach (var notificationType in LeaguesNotificationTypes)
 			{
 				Wellezo.Casino.Singleton<Wellezo.Casino.Unity.Notifications.CasinoNotificationManager>.instance.CancelScheduledNotification(notificationType.GetId());
