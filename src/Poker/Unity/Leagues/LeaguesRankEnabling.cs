@@ -146,10 +146,10 @@ namespace Wellezo.Poker.Unity.Leagues {
         LeaguesSubTierData tier = leaguesFeature.subTiers[leaguesFeature.currentTier];
         // The high check comes first, so when the cutoffs overlap a ranking that meets both counts
         // as high.
-        if(player.ranking >= tier.promotionCutoff) {
+        if(player.ranking < tier.promotionCutoff) {
           enable = enableOnHighRank;
         }
-        else if(player.ranking <= tier.demotionCutoff) {
+        else if(player.ranking >= leaguesFeature.maxBucketSize - tier.demotionCutoff) {
           enable = enableOnLowRank;
         }
         else {

@@ -334,7 +334,7 @@ namespace Wellezo.Poker.Unity.Leagues {
         }
 
         LeaguesSubTierData subTierData = leaguesFeature.subTiers[currentTier];
-        // This zone test differs from LeaguesRankEnabling. Here promotionCutoff is a count of top
+        // This zone test matches LeaguesRankEnabling. Here promotionCutoff is a count of top
         // places, and demotionCutoff counts places from the bottom of maxBucketSize. For example,
         // with maxBucketSize 50 and demotionCutoff 10, rankings 40 to 49 fall in the demotion
         // zone.
