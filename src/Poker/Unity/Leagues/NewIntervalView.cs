@@ -136,13 +136,24 @@ namespace Wellezo.Poker.Unity.Leagues
         {
             // Removing before adding keeps the handler attached only once if this runs more than
             // once.
-            this.buttonDriver.onPreciseUpPressed -= this.HandleStateChange;
-            this.buttonDriver.onPreciseUpPressed += this.HandleStateChange;
+            this.buttonDriver.onPreciseUpPressed -= this.OnButtonPressed;
+            this.buttonDriver.onPreciseUpPressed += this.OnButtonPressed;
+        }
+
+        private void OnButtonPressed()
+        {
+            // The tier swap animation advances the state itself when it ends.
+            if (currentState == ControllerState.FadeOutOldWeek)
+            {
+                return;
+            }
+
+            this.HandleStateChange();
         }
 
         private void UnsubscribeButtonDriverEvents()
         {
-            this.buttonDriver.onPreciseUpPressed -= this.HandleStateChange;
+            this.buttonDriver.onPreciseUpPressed -= this.OnButtonPressed;
         }
 
         private void OnDestroy()
