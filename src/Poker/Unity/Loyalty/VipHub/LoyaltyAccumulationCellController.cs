@@ -161,7 +161,11 @@ namespace Wellezo.Poker.Unity.Loyalty.VipHub
 
         private void OnTooltipDeselected(GameObject tooltip)
         {
-            // Returns the tooltip to the pool and lets the player open it again.
+            // Detaches from the tooltip, returns it to the pool and lets the player open it again.
+            if (tooltipController != null)
+            {
+                tooltipController.OnTooltipDeselected -= OnTooltipDeselected;
+            }
             BehaviorSingleton<PrefabPoolManager>.instance.Recycle(tooltip);
             tooltipButton.isEnabled = true;
         }
