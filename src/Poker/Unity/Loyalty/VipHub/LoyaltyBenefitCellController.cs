@@ -34,6 +34,7 @@ namespace Wellezo.Poker.Unity.Loyalty.VipHub
             {
                 // Uses the same localization key as the tier benefits data source's multiplier
                 // text.
+                multiplierLabel.gameObject.SetActive(true);
                 multiplierLabel.text = MultiplierTextKey.ZLocalize(multiplierPercent);
             }
             
