@@ -192,7 +192,7 @@ namespace Wellezo.Poker.Unity.LuckyBonus
 		private void ShowFreeSpinReadyState()
 		{
 			state = ButtonState.Ready;
-			FreeSpinReadyTimeStamp = DateTime.MinValue;
+			FreeSpinReadyTimeStamp = DateTime.Now;
 			ReadyStateObject.SetActive(true);
 			CooldownStateObject.SetActive(false);
 
