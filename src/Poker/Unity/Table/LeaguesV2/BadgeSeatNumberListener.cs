@@ -191,6 +191,10 @@ namespace Wellezo.Poker.Unity.Table.LeaguesV2
             {
                 badgeDisplayer.SetupBadge(tierId);
             }
+            else
+            {
+                tierId = -1;
+            }
 
             if (tierId != -1)
             {
