@@ -49,13 +49,13 @@ public class CountdownTimer : Behavior
 			}
 
 			// convert the passed in countdown time into what the corresponding speed the animation should run at
-			float animationLengthAtNewSpeed = state.length * countdownAmount;
+			float animationLengthAtNewSpeed = countdownAmount;
 			float newAnimationSpeed;
 			if (animationLengthAtNewSpeed > 0.0f)
 			{
 				// For example, a clip of length 1 with base speed 1 and a countdown of 20 gives
 				// speed 0.05, so the clip takes 20 to play through.
-				newAnimationSpeed = (baseAnimationSpeed / animationLengthAtNewSpeed);
+				newAnimationSpeed = (state.length / animationLengthAtNewSpeed);
 			}
 			else
 			{
