@@ -114,6 +114,9 @@ public class InnerPlayerChicletStats : BaseChicletStats {
 			BehaviorSingleton<PrefabPoolManager>.instance.Recycle(prefab);
 			return;
 		}
+		if (badgeAtlasPrefab != null && badgeAtlasPrefab != prefab) {
+			BehaviorSingleton<PrefabPoolManager>.instance.Recycle(badgeAtlasPrefab);
+		}
 		// Kept so OnDestroy can return the atlas instance to the pool.
 		badgeAtlasPrefab = prefab;
 		tierSprite.atlas = badgeAtlas;
