@@ -644,8 +644,11 @@ namespace Wellezo.Poker.Unity.Table.PlayerChiclet
 			// example a wait banner becoming a win) does.
 			if (currentWinAnimationType != winType || currentWinnerBannerLocKey != winBannerTextLocKey)
 			{
-				winnerBannerLabel.SetActive(false);
-				winnerBannerBackground.SetActive(false);
+				if (winnerBannerLabel != null && winnerBannerBackground != null)
+				{
+					winnerBannerLabel.SetActive(false);
+					winnerBannerBackground.SetActive(false);
+				}
 
 				winAnimationProcessor.StopWinAnimations();
 
