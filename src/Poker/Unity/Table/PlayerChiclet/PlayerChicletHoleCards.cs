@@ -408,13 +408,15 @@ namespace Wellezo.Poker.Unity.Table.PlayerChiclet
 			PokerTableModel tableModel = tableFeature.table;
 	
 			// No seat holding hole cards means the hand is over, so shown cards flip back.
-			// SetHoleCardState still runs afterwards.
+			// Otherwise SetHoleCardState updates the shown state.
 			if (tableModel.holeCardsBySeat == null || 0 >= tableModel.holeCardsBySeat.Count)
 			{
 				HideHoleCards();
 			}
-	
-			SetHoleCardState();
+			else
+			{
+				SetHoleCardState();
+			}
 			
 			PlayerData playerData = tableFeature.GetPlayerDataAtSeat(seatNumber);
 			// Handle hiding if player left or arrived at table
