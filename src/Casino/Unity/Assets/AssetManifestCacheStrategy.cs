@@ -95,7 +95,7 @@ namespace Wellezo.Casino.Unity.Assets
 		public bool IsOKToCacheFile(DiskCache.CacheEntry newEntry, DiskCacheManifest cacheManifest)
 		{
 			// if we can store the file right away then we'll return true
-			long estimatedSizeOfCategory = cacheManifest.GetSizeOfCategory(Name);
+			long estimatedSizeOfCategory = cacheManifest.GetSizeOfCategory(newEntry.cacheCategory);
 
 			// E.g. max 200MB, category at 190MB, new file 15MB: 10MB available, so 5MB must be
 			// freed first.
@@ -104,7 +104,7 @@ namespace Wellezo.Casino.Unity.Assets
 				long availableSize = maximumSize - estimatedSizeOfCategory;
 				long remainingSpaceRequired = newEntry.size - availableSize;
 
-				long actualFreedSpace = FreeDiskSpace(remainingSpaceRequired, cacheManifest);
+				long actualFreedSpace = FreeDiskSpace(remainingSpaceRequired, cacheManifest, newEntry.cacheCategory);
 				// If eviction cannot free enough, the file is refused and nothing already removed
 				// is restored.
 				if (actualFreedSpace < remainingSpaceRequired)
@@ -129,7 +129,8 @@ namespace Wellezo.Casino.Unity.Assets
 		/// <returns>Number of bytes freed on disk.</returns>
 		/// <param name="minimumAmountRequired">Minimum amount of bytes to free on disk if possible.</param>
 		/// <param name="cacheManifest">Cache manifest, where we'll determine which files to delete</param>
-		public long FreeDiskSpace(long minimumAmountRequired, DiskCacheManifest cacheManifest)
+		/// <param name="cacheCategory">Category whose entries may be removed.</param>
+		public long FreeDiskSpace(long minimumAmountRequired, DiskCacheManifest cacheManifest, string cacheCategory)
 		{
 			// Zero or a negative amount frees nothing.
 			if (minimumAmountRequired <= 0)
@@ -142,9 +143,13 @@ namespace Wellezo.Casino.Unity.Assets
 
 			long totalFreedSpace = 0;
 
-			// Walks every manifest entry in order, not only this category's.
+			// Walks this category's manifest entries in order.
 			foreach (DiskCache.CacheEntry entry in cacheEntries)
 			{
+				if (entry.cacheCategory != cacheCategory)
+				{
+					continue;
+				}
 				// An entry's size is counted as freed once removal is requested.
 				totalFreedSpace += entry.size;
 				Singleton<DiskCache>.instance.RemoveFileFromCacheByFileName(entry.name);
