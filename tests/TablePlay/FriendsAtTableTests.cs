@@ -18,6 +18,9 @@ namespace Tests.TablePlay
             Tap("InviteFriendsButton");
             WaitFor("TableInvitePopup(Clone)/Friends/UserListCell");
             Tap("SelectAllButton");
+            // With every friend selected the button shows its selected icon instead of the unselected one.
+            Assert.NotNull(Find("SelectAllButton/Selected"));
+            Assert.Null(Find("SelectAllButton/Unselected"));
             Tap("TableInvitePopup(Clone)/InviteButton");
 
             RunUntil(() => friend.tableInvites.Count == 1, 10f, "the friend's invite");
