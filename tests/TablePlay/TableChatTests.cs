@@ -65,6 +65,22 @@ namespace Tests.TablePlay
             RunUntil(() => Bubble("MainPlayerChiclet") == "Good luck", 5f, "the quick chat's line over the guest's seat");
         }
 
+        /// <summary>The guest leaves the app while typing a line, comes back, opens the keyboard again and finishes it.</summary>
+        [Fact]
+        public void ALineTypedAcrossAPauseIsSent()
+        {
+            PlayNow();
+            OpenChat();
+            Tap("KeyboardButton");
+            EngineHost.Keyboard.text = "Back in a minute";
+            EngineHost.SendToAll("OnApplicationPause", true);
+            EngineHost.SendToAll("OnApplicationPause", false);
+            Assert.NotNull(Find("ChatWindowPopup(Clone)"));
+            Tap("KeyboardButton");
+            TypeOnKeyboard("Back in a minute");
+            RunUntil(() => Bubble("MainPlayerChiclet") == "Back in a minute", 5f, "the line over the guest's seat");
+        }
+
         [Fact]
         public void ChatWindowShowsTheLinesOfTheTable()
         {
