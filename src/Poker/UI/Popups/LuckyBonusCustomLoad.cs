@@ -39,8 +39,8 @@ namespace Wellezo.Poker.UI.Popups
 		
 		public override void DoCustomLoad(GameObject popupInstance, PopupLoaded popupLoaded)
 		{
-			// Called only after the popup reports its reels loaded; on any failure below it is
-			// never called.
+			// Called with success once the popup reports its reels loaded, or with failure when
+			// the load below stops early.
 			customLoadCompleteCallback = popupLoaded;
 			featureLoaded = false;
 
@@ -115,12 +115,14 @@ namespace Wellezo.Poker.UI.Popups
 			if (this.luckyBonusFeature == null)
 			{
 				Singleton<Log>.instance.Warning("LuckyBonusFeature failed to load");
+				ReportLoadFailed(popupInstance);
 				yield break;
 			}
 			
 			if (string.IsNullOrEmpty(this.luckyBonusJsonString))
 			{
 				Singleton<Log>.instance.Warning("Lucky bonus being loaded with no data");
+				ReportLoadFailed(popupInstance);
 				yield break;
 			}
 
@@ -128,6 +130,7 @@ namespace Wellezo.Poker.UI.Popups
 			if (luckyBonusPopup == null)
 			{
 				Singleton<Log>.instance.Warning("LuckyBonusPopup component could not be found on popup instance");
+				ReportLoadFailed(popupInstance);
 				yield break;
 			}
 
@@ -137,6 +140,14 @@ namespace Wellezo.Poker.UI.Popups
 			// during it.
 			luckyBonusPopup.luckyBonusPopupLoaded += OnLuckyBonusPopupLoaded;
 			luckyBonusPopup.SetupUI(machineInfo, this.luckyBonusFeature);
+		}
+
+		private void ReportLoadFailed(GameObject popupInstance)
+		{
+			if (this.customLoadCompleteCallback != null)
+			{
+				this.customLoadCompleteCallback(popupInstance, false);
+			}
 		}
 
 		private void OnLuckyBonusPopupLoaded(LuckyBonusPopup luckyBonus)
