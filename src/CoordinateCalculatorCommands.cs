@@ -130,10 +130,10 @@ public class ActiveInHierarchyFilter : ICoordenateCalculatorCommand
 	public override string GetCalculatorName() { return null; }
 
 	/// <summary>
-	/// 16777215 has the low 24 bits set, so the inherited bit test accepts any filter with one of
+	/// SHOW_ALL has the low 24 bits set, so the inherited bit test accepts any filter with one of
 	/// those bits on.
 	/// </summary>
-	public override int GetFilterValue() { return 16777215; }
+	public override int GetFilterValue() { return CoordinatesCalculator.SHOW_ALL; }
 
 	protected override bool IsValidObject(GameObject go)
 	{
@@ -216,7 +216,7 @@ public class GeometryFilterCoordinateCalculator : ICoordenateCalculatorCommand
 
 	public override string GetCalculatorName() { return null; }
 
-	public override int GetFilterValue() { return 16777215; }
+	public override int GetFilterValue() { return CoordinatesCalculator.SHOW_ALL; }
 
 	protected override bool IsValidObject(GameObject go)
 	{
@@ -357,7 +357,7 @@ public class PokerCardsValues : ICoordenateCalculatorCommand
 
 	public override string GetCalculatorName() { return null; }
 
-	public override int GetFilterValue() { return 16777215; }
+	public override int GetFilterValue() { return CoordinatesCalculator.SHOW_ALL; }
 
 	protected override Vector3[] CalculateCorners(GameObject go) { return null; }
 
@@ -404,7 +404,7 @@ public class PokerLoadingScreenBlocker : ICoordenateCalculatorCommand
 
 	public override string GetCalculatorName() { return null; }
 
-	public override int GetFilterValue() { return 16777215; }
+	public override int GetFilterValue() { return CoordinatesCalculator.SHOW_ALL; }
 
 	/// <summary>
 	/// Ignores go, because the answer depends only on screen state, so every object checked in the
@@ -480,7 +480,7 @@ public class PokerTableTime : ICoordenateCalculatorCommand
 
 	public override string GetCalculatorName() { return null; }
 
-	public override int GetFilterValue() { return 16777215; }
+	public override int GetFilterValue() { return CoordinatesCalculator.SHOW_ALL; }
 
 	protected override Vector3[] CalculateCorners(GameObject go) { return null; }
 

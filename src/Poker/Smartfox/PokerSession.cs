@@ -588,9 +588,8 @@ namespace Wellezo.Poker.Smartfox
 			loginRequest.clientId = (int)DeviceInfo.currentDevice.platformId;
 			loginRequest.clientType = DeviceInfo.currentDevice.platformId.ToString();
 			loginRequest.zone = zone;
-			// The lever can lower the protocol version. Its default of 14 equals
-			// SmartfoxProtocolVersion.
-			loginRequest.protocolVersion = CasinoApp.instance.levers.Get("feature.UnifiedClient.smartfoxProtocolVersionDowngrade", 14);
+			// The lever can lower the protocol version.
+			loginRequest.protocolVersion = CasinoApp.instance.levers.Get("feature.UnifiedClient.smartfoxProtocolVersionDowngrade", SmartfoxProtocolVersion);
 			loginRequest.ipid = DeviceInfo.currentDevice.uniqueDeviceId;
 			loginRequest.versionName = "Ultron";
 			// Credentials are filled only for poker user data; for any other user the request

@@ -106,7 +106,7 @@ public class SecureGuestCreate : Behavior {
         // Server sub-codes map to messages. For example, a payload of {"res":{"errcode":-5}} shows
         // the email-exists popup. Any code not listed shows the unknown-error popup.
         switch(subError) {
-            case -13:
+            case SecureGuestSignupRequest.DeviceExistsErrorCode:
                 Wellezo.Casino.Singleton<PopupFactory>.instance.CreateOneButtonPopup(ErrorTitleKey.ZLocalize(), ErrorDeviceExistsKey.ZLocalize(), Wellezo.Casino.Singleton<PopupFactory>.instance.LeftButtonDefault, CreatePopupCallbackForErrorCode(subError));
                 break;
             case -5:

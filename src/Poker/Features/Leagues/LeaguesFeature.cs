@@ -1522,7 +1522,7 @@ namespace Wellezo.Poker.Features.Leagues
 
             // Falls back to 30 seconds when rate limits were never parsed, for example when the
             // config returned the level-too-low error.
-            long delayTimeSeconds = 30;
+            long delayTimeSeconds = DefaultHandWonUpdateDelayInSeconds;
             if (rateLimits != null)
             {
                 delayTimeSeconds = rateLimits.playAHandDelayInSeconds;

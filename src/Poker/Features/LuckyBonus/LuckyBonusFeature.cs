@@ -76,7 +76,7 @@ namespace Wellezo.Poker.Features.LuckyBonus
 		public const string LocalNotifyBody = "slots.lucky_bonus_notif_body";
 
 		/// <summary>
-		/// Matches the -1.0 that spin results pass when no next free-spin time applies.
+		/// What spin results pass when no next free-spin time applies.
 		/// </summary>
 		public const double TimeLeftUnavailable = -1.0;
 
@@ -309,7 +309,7 @@ namespace Wellezo.Poker.Features.LuckyBonus
 			Singleton<Log>.instance.Warning("LuckyBonus SpinFreeSlotRequestFailed.");
 			if (luckyBonusOnSpinResult != null)
 			{
-				luckyBonusOnSpinResult(-1.0);
+				luckyBonusOnSpinResult(TimeLeftUnavailable);
 			}
 		}
 
@@ -439,7 +439,7 @@ namespace Wellezo.Poker.Features.LuckyBonus
 			if (luckyBonusOnSpinResult != null)
 			{
 				// A paid spin does not report free-spin timing, so -1 is passed.
-				luckyBonusOnSpinResult(-1.0);
+				luckyBonusOnSpinResult(TimeLeftUnavailable);
 			}
 		}
 

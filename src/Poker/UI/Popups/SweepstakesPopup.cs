@@ -41,7 +41,7 @@ namespace Wellezo.Poker.UI.Popups {
         /// <summary>
         /// These are defaults only; setup() overwrites both with the feature's values.
         /// </summary>
-        private long prizeAmount = 3150000000;
+        private long prizeAmount = SweepstakesFeature.DefaultPrizeAmount;
         private long countDownTime = 86400;
         /// <summary>
         /// AnimateChips decrements this field, so it also holds the remaining steps. The count-up

@@ -142,7 +142,7 @@ namespace Wellezo.Poker.Unity.JumpPoker
 		{
 			this.isWaitingForStandUp = false;
 			this.jumpTableList = new Dictionary<long, long>();
-			this.jumpNowStandUpMaxAllowedTimeMilliseconds = CasinoApp.instance.levers.Get("feature.UnifiedClient.JumpPokerStandDelay", 3000);
+			this.jumpNowStandUpMaxAllowedTimeMilliseconds = CasinoApp.instance.levers.Get("feature.UnifiedClient.JumpPokerStandDelay", DefaultJumpNowStandTimeMilliseconds);
 			this.InitIdleCheck();
 			// Preferences must be loaded before the table list arrives, because
 			// UpdateJumpTableList adjusts minBuyIn only while the defaults are in use.

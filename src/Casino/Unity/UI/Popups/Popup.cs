@@ -66,7 +66,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
     /// you keep this value for most dialog boxes since popups vary considerably in how the
     /// appear.
     /// </summary>
-    public int depth = 1000;
+    public int depth = DefaultPopupDepth;
 
     /// <summary>
     /// Matches the initializer of the depth field.

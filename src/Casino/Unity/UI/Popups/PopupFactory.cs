@@ -368,7 +368,7 @@ namespace Wellezo.Casino.Unity.UI.Popups
 				// The high depth keeps it drawn above ordinary popups. Immediate wait behavior
 				// puts it in the queue's front lane, so it is shown before any normal pending
 				// popup.
-				popupComp.depth = 10000;
+				popupComp.depth = ErrorPopupDepth;
 				popupComp.waitBehavior = Popup.WaitBehavior.Immediate;
 				popupComp.SetMetadata("errorPopup", "true");
 
