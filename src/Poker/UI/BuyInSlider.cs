@@ -42,10 +42,10 @@ namespace Wellezo.Poker.UI {
     private ICancelable tableFeatureRequest = EmptyCancelable.Instance;
 
     private void Awake() {
-      Behavior.AssertTrue((UnityEngine.Object)this.tunableSliderLoader != (UnityEngine.Object)null, "this.tunableSliderLoader was null", new object[2]
+      Behavior.AssertTrue(this.tunableSliderLoader != null, "this.tunableSliderLoader was null", new object[2]
       {
-        (object) "slider",
-        (object) "table"
+        "slider",
+        "table"
       });
       this.tunableSliderLoader.PrefabCreated += new PrefabLoaderDependency.PrefabCreatedHandler(this.PrefabLoaded);
       // The prefab and the table feature can arrive in either order. Whichever arrives second
@@ -54,7 +54,7 @@ namespace Wellezo.Poker.UI {
     }
 
     private void OnDestroy() {
-      if ((UnityEngine.Object)this.buyInSlider != (UnityEngine.Object)null) {
+      if (this.buyInSlider != null) {
         EventDelegate.Remove(this.buyInSlider.onChange, new EventDelegate.Callback(this.SliderChanged));
         this.buyInSlider.onDragFinished -= new UIProgressBar.OnDragFinished(this.SliderChanged);
       }
@@ -67,23 +67,23 @@ namespace Wellezo.Poker.UI {
     private void OnTableFeatureLoaded(PokerTableFeature feature) {
       // If the slider prefab has not loaded yet, PrefabLoaded finishes initialization when it
       // arrives.
-      if (!((UnityEngine.Object)this.buyInSlider != (UnityEngine.Object)null))
+      if (!(this.buyInSlider != null))
         return;
       this.FinishInitialization();
     }
 
     private void PrefabLoaded(GameObject instance) {
-      Behavior.AssertTrue((UnityEngine.Object)instance != (UnityEngine.Object)null, "Requested prefab returned null", new object[3]
+      Behavior.AssertTrue(instance != null, "Requested prefab returned null", new object[3]
       {
-        (object) "slider",
-        (object) "table",
-        (object) "prefab"
+        "slider",
+        "table",
+        "prefab"
       });
       this.buyInSlider = instance.GetComponentInChildren<FineTunableSlider>();
-      Behavior.AssertTrue((UnityEngine.Object)this.buyInSlider != (UnityEngine.Object)null, "No FineTunableSlider component found on prefab", new object[2]
+      Behavior.AssertTrue(this.buyInSlider != null, "No FineTunableSlider component found on prefab", new object[2]
       {
-        (object) "slider",
-        (object) "table"
+        "slider",
+        "table"
       });
       EventDelegate.Add(this.buyInSlider.onChange, new EventDelegate.Callback(this.SliderChanged));
       this.buyInSlider.onDragFinished += new UIProgressBar.OnDragFinished(this.SliderChanged);
@@ -103,19 +103,19 @@ namespace Wellezo.Poker.UI {
         this.maxValue = config.maximumBuyIn;
         this.minValue = config.minimumBuyIn;
         // The big blind becomes the step size and is the divisor below, so it must be positive.
-        Behavior.AssertTrue((long)config.bigBlind > 0L, "config.bigBlind={0} was <= 0", new object[3]
+        Behavior.AssertTrue(config.bigBlind > 0L, "config.bigBlind={0} was <= 0", new object[3]
         {
-          (object) config.bigBlind,
-          (object) "slider",
-          (object) "table"
+          config.bigBlind,
+          "slider",
+          "table"
         });
-        this.stepValue = (long)config.bigBlind;
+        this.stepValue = config.bigBlind;
         long num1 = this.maxValue - this.minValue;
         Behavior.AssertTrue(num1 > 0L, "range={0} <= 0", new object[3]
         {
-          (object) num1,
-          (object) "table",
-          (object) "slider"
+          num1,
+          "table",
+          "slider"
         });
         // Steps are the whole big blinds in the range plus one for the minimum. For example, min
         // 200, max 2000 and big blind 20 give 1800 / 20 + 1 = 91 steps. Integer division drops any
@@ -124,16 +124,16 @@ namespace Wellezo.Poker.UI {
         // At least two steps are needed so the slider can move off the minimum.
         Behavior.AssertTrue(steps > 1, "step={0} <= 1", new object[3]
         {
-          (object) steps,
-          (object) "table",
-          (object) "slider"
+          steps,
+          "table",
+          "slider"
         });
         this.buyInSlider.NumberOfSteps = steps;
         PokerUserData userData = PokerApp.instance.user.userData as PokerUserData;
         Behavior.AssertTrue(userData != null, "PokerUserData was null", new object[2]
         {
-          (object) "table",
-          (object) "slider"
+          "table",
+          "slider"
         });
         long num2 = userData.totalChips;
         // Start from the minimum before choosing a preset below.
@@ -165,10 +165,10 @@ namespace Wellezo.Poker.UI {
     }
 
     private void SliderChanged() {
-      Behavior.AssertTrue((UnityEngine.Object)this.buyInSlider != (UnityEngine.Object)null, "this.buyInSlder was null", new object[2]
+      Behavior.AssertTrue(this.buyInSlider != null, "this.buyInSlder was null", new object[2]
       {
-        (object) "table",
-        (object) "slider"
+        "table",
+        "slider"
       });
       // amount = round(value * (steps - 1)) * bigBlind + min. For example, value 1 with 91 steps
       // and big blind 20 gives 90 * 20 + 200 = 2000.

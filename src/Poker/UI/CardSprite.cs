@@ -90,9 +90,9 @@ namespace Wellezo.Poker.UI {
       this.currentState = CardSprite.State.Unknown;
       // Only the three flip clips are checked here. The Rank, Corner and Front clips are assumed
       // to exist.
-      Behavior.AssertTrue(this.animationComponent["CardFlip"] != (TrackedReference)null, "this.animation[{0}] was null", (object) "CardFlip", (object) "cards", (object) "table");
-      Behavior.AssertTrue(this.animationComponent["CardFlipHorizontal"] != (TrackedReference)null, "this.animation[{0}] was null", (object) "CardFlipHorizontal", (object) "cards", (object) "table");
-      Behavior.AssertTrue(this.animationComponent["CardFlipReverse"] != (TrackedReference)null, "this.animation[{0}] was null", (object) "CardFlipReverse", (object) "cards", (object) "table");
+      Behavior.AssertTrue(this.animationComponent["CardFlip"] != (TrackedReference)null, "this.animation[{0}] was null", "CardFlip", "cards", "table");
+      Behavior.AssertTrue(this.animationComponent["CardFlipHorizontal"] != (TrackedReference)null, "this.animation[{0}] was null", "CardFlipHorizontal", "cards", "table");
+      Behavior.AssertTrue(this.animationComponent["CardFlipReverse"] != (TrackedReference)null, "this.animation[{0}] was null", "CardFlipReverse", "cards", "table");
       // Offsets are read from the prefab layout before any depth change, so the authored stacking
       // order is kept. For example, back 10 and rank 13 give delta 3, and SetStartingDepth(50)
       // then puts rank at 53.
@@ -222,7 +222,7 @@ namespace Wellezo.Poker.UI {
 
     public void PlayCardFlipAnimation(bool useNewCardFlipAnimation) {
       // When skipped, currentState is not changed either.
-      if (!this.gameObject.activeSelf || !((UnityEngine.Object)this.animationComponent != (UnityEngine.Object)null))
+      if (!this.gameObject.activeSelf || !(this.animationComponent != null))
         return;
       // false plays CardFlip and true plays CardFlipHorizontal. Both end with the card face up.
       this.animationComponent.Play(!useNewCardFlipAnimation ? "CardFlip" : "CardFlipHorizontal");
@@ -230,7 +230,7 @@ namespace Wellezo.Poker.UI {
     }
 
     public void PlayCardFlipReverseAnimation() {
-      if (!this.gameObject.activeSelf || !((UnityEngine.Object)this.animationComponent != (UnityEngine.Object)null))
+      if (!this.gameObject.activeSelf || !(this.animationComponent != null))
         return;
       this.animationComponent.Play("CardFlipReverse");
       this.currentState = CardSprite.State.FaceDown;
@@ -412,7 +412,7 @@ namespace Wellezo.Poker.UI {
       sprite.gameObject.SetActive(true);
       // The atlas sprite name is the enum member's name exactly, so renaming a member breaks the
       // lookup for that sprite.
-      sprite.spriteName = Enum.GetName(typeof (CardSprite.SpriteName), (object) spriteName);
+      sprite.spriteName = Enum.GetName(typeof (CardSprite.SpriteName), spriteName);
       // Forces full opacity, overwriting any alpha set earlier on this sprite.
       spriteColor.a = 1f;
       sprite.color = spriteColor;

@@ -145,7 +145,7 @@ namespace Wellezo.Casino.Platform.SmartFox
                     // Convert.ToInt32 throws OverflowException for values outside the int range.
                     if( fieldObject is Int64 )
                     {
-                        typeFields.Add(mInfo, (object)Convert.ToInt32(fieldObject));
+                        typeFields.Add(mInfo, Convert.ToInt32(fieldObject));
                     }
                     else
                     {

@@ -17,7 +17,7 @@ namespace Wellezo.Poker.UI.Chat {
     private Color userNameTextColor = new Color(1f, 0.451f, 0.235f, 1f);
 
     private void Awake() {
-      Behavior.AssertTrue((UnityEngine.Object) this.messageLabel != (UnityEngine.Object) null, "ChatGridItem: messageLabel is null. Was the prefab set up properly?");
+      Behavior.AssertTrue(this.messageLabel != null, "ChatGridItem: messageLabel is null. Was the prefab set up properly?");
     }
 
     public void Set(string nameText, string messageText) {
@@ -38,7 +38,7 @@ namespace Wellezo.Poker.UI.Chat {
         string str3 = NGUIText.EncodeColor(this.userNameTextColor);
         // The result looks like "[rrggbb]Name[-]   message". [-] ends the name colour, and three
         // spaces separate the name from the message.
-        this.messageLabel.text = string.Format("[{0}]{1}[-]   {2}", (object) str3, (object) str1, (object) str2);
+        this.messageLabel.text = string.Format("[{0}]{1}[-]   {2}", str3, str1, str2);
       }
     }
 

@@ -37,9 +37,9 @@ namespace Wellezo.Poker.UI.Chat {
 
 
     private void Awake() {
-      Behavior.AssertTrue((UnityEngine.Object) this.keyboardButton != (UnityEngine.Object) null, "this.keyboardButton was null", (object) "chat", (object) "table");
-      Behavior.AssertTrue((UnityEngine.Object) this.chatWindow != (UnityEngine.Object) null, "this.chatWindow was null", (object) "chat", (object) "table");
-      Behavior.AssertTrue((UnityEngine.Object) this.chatPopup != (UnityEngine.Object) null, "this.chatPopup was null", (object) "chat", (object) "table", (object) "popup");
+      Behavior.AssertTrue(this.keyboardButton != null, "this.keyboardButton was null", "chat", "table");
+      Behavior.AssertTrue(this.chatWindow != null, "this.chatWindow was null", "chat", "table");
+      Behavior.AssertTrue(this.chatPopup != null, "this.chatPopup was null", "chat", "table", "popup");
       if (string.IsNullOrEmpty(ChatKeyboardController.keyboardCache))
         return;
       // Reopening waits until Update finds no active keyboard.
@@ -51,13 +51,13 @@ namespace Wellezo.Poker.UI.Chat {
         this.EnableKeyboard();
       });
       Bootstrap.instance.AppPaused += new Bootstrap.AppPauseResumeHandler(this.AppPausedHandler);
-      if (!((UnityEngine.Object) this.chatPopup != (UnityEngine.Object) null))
+      if (!(this.chatPopup != null))
         return;
       this.chatPopup.dismissed += new Popup.DismissedEventHandler(this.PopupDismissed);
     }
 
     public void EnableKeyboard() {
-      if (!((UnityEngine.Object) this.chatWindow != (UnityEngine.Object) null))
+      if (!(this.chatWindow != null))
         return;
       this.activeKeyboard = TouchScreenKeyboard.Open(string.Empty, TouchScreenKeyboardType.Default, true, false, false, false, "chatwindow.textentry".ZLocalize());
       this.wasAutoClosed = false;
@@ -98,14 +98,14 @@ namespace Wellezo.Poker.UI.Chat {
           // A finished keyboard is sent only if this instance has not auto-closed one with text
           // since the keyboard was last opened.
           if (this.activeKeyboard.done && !this.wasAutoClosed) {
-            if ((UnityEngine.Object) this.chatWindow != (UnityEngine.Object) null)
+            if (this.chatWindow != null)
               this.chatWindow.SendChatMessage(this.activeKeyboard.text, PlayerChatWindow.ChatMessageType.CustomMessage);
             // The cache and keyboard are cleared before Dismiss. If Dismiss raises dismissed,
             // DisableKeyboard then finds no keyboard and does not put the sent text back in the
             // cache.
             ChatKeyboardController.keyboardCache = string.Empty;
             this.activeKeyboard = (TouchScreenKeyboard) null;
-            if (!((UnityEngine.Object) this.chatPopup != (UnityEngine.Object) null))
+            if (!(this.chatPopup != null))
               return;
             this.chatPopup.Dismiss();
             return;
@@ -135,7 +135,7 @@ namespace Wellezo.Poker.UI.Chat {
       // Unsubscribe only while the Bootstrap instance still exists.
       if (Bootstrap.doesInstanceExist)
         Bootstrap.instance.AppPaused -= new Bootstrap.AppPauseResumeHandler(this.AppPausedHandler);
-      if (!((UnityEngine.Object) this.chatPopup != (UnityEngine.Object) null))
+      if (!(this.chatPopup != null))
         return;
       this.chatPopup.dismissed -= new Popup.DismissedEventHandler(this.PopupDismissed);
     }

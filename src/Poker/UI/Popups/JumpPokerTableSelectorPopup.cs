@@ -84,10 +84,10 @@ namespace Wellezo.Poker.UI.Popups
 
     private void Awake()
     {
-      Behavior.AssertTrue((UnityEngine.Object) this.playButton != (UnityEngine.Object) null, "this.playButton was null", "Jump", "table", "selector", "popup");
-      Behavior.AssertTrue((UnityEngine.Object) this.buyButton != (UnityEngine.Object) null, "this.buyButton was null", "Jump", "table", "selector", "popup");
-      Behavior.AssertTrue((UnityEngine.Object) this.tableStakesSlider != (UnityEngine.Object) null, "this.tableStakesSlider was null", "Jump", "table", "selector", "popup");
-      Behavior.AssertTrue((UnityEngine.Object) this.chipCountLabel != (UnityEngine.Object) null, "this.chipCountLabel was null", "Jump", "table", "selector", "popup");
+      Behavior.AssertTrue(this.playButton != null, "this.playButton was null", "Jump", "table", "selector", "popup");
+      Behavior.AssertTrue(this.buyButton != null, "this.buyButton was null", "Jump", "table", "selector", "popup");
+      Behavior.AssertTrue(this.tableStakesSlider != null, "this.tableStakesSlider was null", "Jump", "table", "selector", "popup");
+      Behavior.AssertTrue(this.chipCountLabel != null, "this.chipCountLabel was null", "Jump", "table", "selector", "popup");
       // Subscribed here, before OnDisplayed requests the feature, so the slider load is seen
       // whichever arrives first.
       this.tableStakesSlider.OnLoad += new TableStakeSlider.StakeSliderLoaded(this.SliderLoaded);
@@ -156,7 +156,7 @@ namespace Wellezo.Poker.UI.Popups
       }
       else
       {
-        Log.instance.Warning("Table stakes ({0}) set by JumpPokerFeature not found on JumpPokerTableSelectorPopup slider. Loading defaults.", (object) this.feature.minBuyIn);
+        Log.instance.Warning("Table stakes ({0}) set by JumpPokerFeature not found on JumpPokerTableSelectorPopup slider. Loading defaults.", this.feature.minBuyIn);
         this.LoadDefaultPreferences();
       }
     }
@@ -248,7 +248,7 @@ namespace Wellezo.Poker.UI.Popups
       this.tableStakesSlider.StakesChanged += new TableStakeSlider.NewStakesHandler(this.TableSliderChanged);
       this.userData = CasinoApp.instance.user.userData as PokerUserData;
       Behavior.AssertTrue(this.userData != null, "this.userData was null", "Jump", "table", "selector", "popup");
-      this.chipCountLabel.text = string.Format(ChipCountLocKey.ZLocalize(), (object) StringFormatUtility.FormatLongForDollarCurrency(this.userData.totalChips, true));
+      this.chipCountLabel.text = string.Format(ChipCountLocKey.ZLocalize(), StringFormatUtility.FormatLongForDollarCurrency(this.userData.totalChips, true));
       // Challenge pins appear only when opened with requester "challenges".
       this.tableStakesSlider.includeChallengesPins = this.requester == "challenges";
       // LoadPreferences reads the slider's stake lists and sets its value, so InitSlider has to
@@ -282,13 +282,13 @@ namespace Wellezo.Poker.UI.Popups
       string genus = "view";
       if (this.tableStakesSlider.currentStakeInfo == null)
       {
-        ZTrackPhpWrapper.FailedToMakeZTrackCall((object) kingdom, (object) value, (object) phylum, (object) game, (object) family, (object) detail, (object) genus, (object) null);
+        ZTrackPhpWrapper.FailedToMakeZTrackCall(kingdom, value, phylum, game, family, detail, genus, null);
       }
       else
       {
         // The big blind is taken as twice the small blind here.
         value = (this.tableStakesSlider.currentStakeInfo.smallBlind * 2L).ToString();
-        ZTrackPhpWrapper.instance.AppendCounter((object) kingdom, (object) value, (object) phylum, (object) game, (object) family, (object) detail, (object) genus, (object) null, new int?());
+        ZTrackPhpWrapper.instance.AppendCounter(kingdom, value, phylum, game, family, detail, genus, null, new int?());
       }
     }
 
@@ -305,13 +305,13 @@ namespace Wellezo.Poker.UI.Popups
       string genus = "view";
       if (this.tableStakesSlider.currentStakeInfo == null)
       {
-        ZTrackPhpWrapper.FailedToMakeZTrackCall((object) kingdom, (object) value, (object) counter, (object) game, (object) phylum, (object) family, (object) genus, (object) null);
+        ZTrackPhpWrapper.FailedToMakeZTrackCall(kingdom, value, counter, game, phylum, family, genus, null);
       }
       else
       {
         // Uses the stored bigBlind field, unlike the doubled small blind in TrackDisplayed.
         value = this.tableStakesSlider.currentStakeInfo.bigBlind.ToString();
-        ZTrackPhpWrapper.instance.AppendCounter((object) kingdom, (object) value, (object) counter, (object) game, (object) phylum, (object) family, (object) genus, (object) null, new int?());
+        ZTrackPhpWrapper.instance.AppendCounter(kingdom, value, counter, game, phylum, family, genus, null, new int?());
       }
     }
 
@@ -371,9 +371,9 @@ namespace Wellezo.Poker.UI.Popups
     private void PlayButtonClicked()
     {
       long bigBlind = this.tableStakesSlider.currentStakeInfo.smallBlind * 2L;
-      ZTrackPhpWrapper.instance.AppendCounter((object) "table", (object) bigBlind.ToString(), (object) "table_select", (object) "jump_poker", (object) null, (object) null, (object) "click", (object) null, new int?());
+      ZTrackPhpWrapper.instance.AppendCounter("table", bigBlind.ToString(), "table_select", "jump_poker", null, null, "click", null, new int?());
       if (this.source != JumpPokerTableSelectorPopup.Source.User)
-        ZTrackPhpWrapper.instance.AppendCounter((object) "table", (object) bigBlind.ToString(), (object) "jump_bust_out", (object) "jump_poker", (object) "table_select", (object) (this.source == JumpPokerTableSelectorPopup.Source.BuyPageClosed ? "close" : "post_small_purchase"), (object) "click", (object) null, new int?());
+        ZTrackPhpWrapper.instance.AppendCounter("table", bigBlind.ToString(), "jump_bust_out", "jump_poker", "table_select", (this.source == JumpPokerTableSelectorPopup.Source.BuyPageClosed ? "close" : "post_small_purchase"), "click", null, new int?());
       // The stake is saved before FindRoom, which copies the slider's stake into the feature
       // again.
       this.SavePreferences();
@@ -384,10 +384,10 @@ namespace Wellezo.Poker.UI.Popups
     private void BuyButtonClicked()
     {
       long bigBlind = this.tableStakesSlider.currentStakeInfo.smallBlind * 2L;
-      ZTrackPhpWrapper.instance.AppendCounter((object) "table", (object) bigBlind.ToString(), (object) "table_select", (object) "jump_poker", (object) null, (object) null, (object) "get_chips", (object) null, new int?());
+      ZTrackPhpWrapper.instance.AppendCounter("table", bigBlind.ToString(), "table_select", "jump_poker", null, null, "get_chips", null, new int?());
       Dictionary<string, object> data = new Dictionary<string, object>();
       // Tells the buy page which popup sent the player there.
-      data.Add("destinationRequestor", (object) "table_selector");
+      data.Add("destinationRequestor", "table_selector");
       PokerRouter.instance.RequestDestination("BuyPage", new CheckableDictionary(data));
       this.Dismiss();
     }
@@ -418,10 +418,10 @@ namespace Wellezo.Poker.UI.Popups
     private void AttachOnClickToScreenCollider()
     {
       Transform child = this.gameObject.transform.Find("Screen Collider");
-      if (!((UnityEngine.Object) child != (UnityEngine.Object) null))
+      if (!(child != null))
         return;
       GameObject screenCollider = child.gameObject;
-      if ((UnityEngine.Object) screenCollider == (UnityEngine.Object) null)
+      if (screenCollider == null)
         return;
       screenCollider.AddComponent<UIEventTrigger>();
       // NGUI resolves the method by name, so renaming DisableFaqPopup breaks tap-outside-to-close.

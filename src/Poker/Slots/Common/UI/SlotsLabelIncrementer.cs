@@ -34,7 +34,7 @@ namespace Wellezo.Poker.Slots.Common.UI
 
         public void Awake() 
         {
-            Behavior.AssertTrue((UnityEngine.Object)label!=null, "this.label was null", new object[] { "slots" });
+            Behavior.AssertTrue(label!=null, "this.label was null", new object[] { "slots" });
         }
 		
 		/// <summary>
