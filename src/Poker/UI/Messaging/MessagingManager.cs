@@ -49,7 +49,7 @@ namespace Wellezo.Poker.UI.Messaging
 		public const string CooldownPrefix = "MessagingManager.Cooldown.";
 
 		/// <summary>
-		/// Keys used to get data from response , moving from SPAM1-1275
+		/// Keys used to get data from response
 		/// </summary>
 		public const string CooldownKey = "cooldown";
 		public const string TriggerKey = "triggerInfo";
@@ -68,7 +68,6 @@ namespace Wellezo.Poker.UI.Messaging
 		protected const string PopupId = "id";
 
 		//Name of trigger id to identify popup trigger type.
-		//Moved from SPAM1-1279
 		private const string TriggerId = "triggerId";
 
 		/// <summary>
@@ -80,14 +79,12 @@ namespace Wellezo.Poker.UI.Messaging
 		private const string WebViewUrl = "webViewUrl";
 
 		//Name of turn off count variable
-		//Moved from SPAM1-1286
 		private const string TurnOffCount = "turnOffCount";
 
 		//Name of turn off count by version variable
 		private const string TurnOffVersionCount = "turnOffVersionCount";
 
 		//Data record for xOut availability
-		//Moved from SPAM1-1298
 		private const string HasCloseButton = "hasXOut";
 
 		//Only show an associated popup on installation and not during other startups
@@ -110,7 +107,6 @@ namespace Wellezo.Poker.UI.Messaging
 		private const int InvalidTriggerId = -1;
 
 		// Components of various ztrack phyla we will send out from this module.
-		// Moved from SPAM1-1292
 		private const string ZTrackPhylymLobby = "lobby";
 		private const string ZTrackPhylumRTL = "rtl";
 		private const string ZtrackPhylumRealTimeEvent = "rte";

@@ -108,7 +108,7 @@ namespace Wellezo.Poker.UI.Screens
 					string deviceInfoVersion = DeviceInfo.currentDevice.appVersion.ToString();
 					string click = ZTrackConst.Genus.click.ToString();
 
-					//HOLD-2447 Track feedback Lobby Click event in stat-a-tor
+					//Track feedback Lobby Click event in stat-a-tor
 					Singleton<ZTrackPhpWrapper>.instance.AppendCounter(
 						counter: counter,
 						kingdom: kingdom,

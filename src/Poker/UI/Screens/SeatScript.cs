@@ -102,7 +102,7 @@ namespace Wellezo.Poker.UI.Screens
 
         /// <summary>
         /// Some old code left in for safety.  Moved to OnDestroy from OnDisable
-        /// for WELLEZO_IOS:DGT-4144 since the View Game requires the pool objects
+        /// since the View Game requires the pool objects
         /// be sustained when the OnDisable() functions are called.
         /// </summary>
         private void OnDestroy()
