@@ -110,17 +110,17 @@ namespace Wellezo.Poker.UI {
           "table"
         });
         this.stepValue = config.bigBlind;
-        long num1 = this.maxValue - this.minValue;
-        Behavior.AssertTrue(num1 > 0L, "range={0} <= 0", new object[3]
+        long range = this.maxValue - this.minValue;
+        Behavior.AssertTrue(range > 0L, "range={0} <= 0", new object[3]
         {
-          num1,
+          range,
           "table",
           "slider"
         });
         // Steps are the whole big blinds in the range plus one for the minimum. For example, min
         // 200, max 2000 and big blind 20 give 1800 / 20 + 1 = 91 steps. Integer division drops any
         // remainder, so the top reachable amount is min + (steps - 1) * bigBlind.
-        int steps = (int)(num1 / this.stepValue) + 1;
+        int steps = (int)(range / this.stepValue) + 1;
         // At least two steps are needed so the slider can move off the minimum.
         Behavior.AssertTrue(steps > 1, "step={0} <= 1", new object[3]
         {
@@ -135,7 +135,7 @@ namespace Wellezo.Poker.UI {
           "table",
           "slider"
         });
-        long num2 = userData.totalChips;
+        long totalChips = userData.totalChips;
         // Start from the minimum before choosing a preset below.
         this.buyInSlider.value = 0.0f;
         // A saved max-buy-in choice (checked or unchecked) means the player has bought in before:
@@ -155,8 +155,8 @@ namespace Wellezo.Poker.UI {
         } else if (this.maxValue - this.minValue > 0L) {
           // Chips below the minimum give a negative fraction and chips above the maximum give more
           // than 1. No clamping happens here.
-          double num3 = (double)(num2 - this.minValue) / (double)num1;
-          this.buyInSlider.value = Convert.ToSingle(Math.Floor(num3 * (double)this.buyInSlider.NumberOfSteps)) / (float)this.buyInSlider.NumberOfSteps;
+          double chipsFraction = (double)(totalChips - this.minValue) / (double)range;
+          this.buyInSlider.value = Convert.ToSingle(Math.Floor(chipsFraction * (double)this.buyInSlider.NumberOfSteps)) / (float)this.buyInSlider.NumberOfSteps;
         } else {
           Singleton<Log>.instance.Error("Error in BuyInSlider::OnTableFeatureLoaded. Table configuration maximumBuyIn <= minimumBuyIn!");
           this.buyInSlider.value = 1f;
@@ -172,12 +172,12 @@ namespace Wellezo.Poker.UI {
       });
       // amount = round(value * (steps - 1)) * bigBlind + min. For example, value 1 with 91 steps
       // and big blind 20 gives 90 * 20 + 200 = 2000.
-      long num1 = (long)Mathf.RoundToInt(this.buyInSlider.value * (float)(this.buyInSlider.NumberOfSteps - 1)) * this.stepValue + this.minValue;
+      long buyInAmount = (long)Mathf.RoundToInt(this.buyInSlider.value * (float)(this.buyInSlider.NumberOfSteps - 1)) * this.stepValue + this.minValue;
       // This handler is bound to both onChange and onDragFinished, so one drag can report the same
       // amount more than once.
       if (this.BuyInAmountChanged == null)
         return;
-      this.BuyInAmountChanged(num1);
+      this.BuyInAmountChanged(buyInAmount);
     }
 
     /// <summary>

@@ -326,19 +326,19 @@ namespace Wellezo.Poker.UI
 			}
 			// Each marker must hold exactly one CardSprite. The true argument makes inactive
 			// children count too.
-			CardSprite[] componentsInChildren = this.leftHoleMarker.GetComponentsInChildren<CardSprite>(true);
-			if (componentsInChildren != null && 1 == componentsInChildren.Length)
+			CardSprite[] leftCardSprites = this.leftHoleMarker.GetComponentsInChildren<CardSprite>(true);
+			if (leftCardSprites != null && 1 == leftCardSprites.Length)
 			{
-				this.leftCard = componentsInChildren[0];
+				this.leftCard = leftCardSprites[0];
 			}
 			else
 			{
 				Singleton<Log>.instance.Error("UserCardMarker.OnCardsLoaded: LeftHoleMarker has unexpected card sprite in it's child objects, user won't see left hole card.");
 			}
-			CardSprite[] componentsInChildren2 = this.rightHoleMarker.GetComponentsInChildren<CardSprite>(true);
-			if (componentsInChildren2 != null && 1 == componentsInChildren2.Length)
+			CardSprite[] rightCardSprites = this.rightHoleMarker.GetComponentsInChildren<CardSprite>(true);
+			if (rightCardSprites != null && 1 == rightCardSprites.Length)
 			{
-				this.rightCard = componentsInChildren2[0];
+				this.rightCard = rightCardSprites[0];
 			}
 			else
 			{

@@ -18,17 +18,17 @@ namespace Wellezo.Casino.Unity.Playmaker
 		{
 			// Vibration defaults to on. It is suppressed only when the preferences feature exists
 			// and its setting is off.
-			bool flag = true;
+			bool vibrate = true;
 			PlayerPreferencesFeature cached = CasinoApp.instance.features.GetCached<PlayerPreferencesFeature>();
 			if (cached != null)
 			{
-				flag = cached.GetVibrateSetting();
+				vibrate = cached.GetVibrateSetting();
 			}
 			else
 			{
 				FSMUtilities.LogWarningWithContext(this, "PlayerPreferencesFeature is not available. Defaulting vibrate to be on.");
 			}
-			if (flag)
+			if (vibrate)
 			{
 				Handheld.Vibrate();
 			}

@@ -42,9 +42,9 @@ namespace Wellezo.Casino.Unity.Playmaker
 				Finish();
 				return;
 			}
-			catch (OverflowException exception2)
+			catch (OverflowException exception)
 			{
-				FSMUtilities.LogExceptionWithContext(this, exception2, "Input string='{0}' cannot fit in an int64 (long)", inputNumberString.Value);
+				FSMUtilities.LogExceptionWithContext(this, exception, "Input string='{0}' cannot fit in an int64 (long)", inputNumberString.Value);
 				Finish();
 				return;
 			}

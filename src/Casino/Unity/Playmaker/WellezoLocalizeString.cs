@@ -34,13 +34,13 @@ namespace Wellezo.Casino.Unity.Playmaker
 				{
 					// Token values are copied in order, so the array index matches the position in
 					// the localized text.
-					int num = replacementTokens.Length;
-					string[] array = new string[num];
-					for (int i = 0; i < num; i++)
+					int tokenCount = replacementTokens.Length;
+					string[] tokenValues = new string[tokenCount];
+					for (int i = 0; i < tokenCount; i++)
 					{
-						array[i] = replacementTokens[i].Value;
+						tokenValues[i] = replacementTokens[i].Value;
 					}
-					storeString.Value = value.ZLocalize(array);
+					storeString.Value = value.ZLocalize(tokenValues);
 				}
 			}
 			Finish();

@@ -135,24 +135,24 @@ namespace HutongGames.PlayMaker.Actions
 			// The distance must strictly exceed the threshold. Shorter touches send no event.
 			if (Vector2.Distance(position, this.touchStartPos) > this.minSwipeDistancePixels)
 			{
-				float num = position.y - this.touchStartPos.y;
-				float num2 = position.x - this.touchStartPos.x;
+				float deltaY = position.y - this.touchStartPos.y;
+				float deltaX = position.x - this.touchStartPos.x;
 				// Converts radians to degrees. Atan2(dx, dy) measures clockwise from screen up,
 				// since screen y grows upward.
-				float num3 = 57.29578f * Mathf.Atan2(num2, num);
+				float angle = 57.29578f * Mathf.Atan2(deltaX, deltaY);
 				// Shifts by 45 and wraps into [0, 360), so each 90-degree sector is centred on an
 				// axis. Right: 90 becomes 45. Down: 180 becomes 135. Left: -90 becomes 225. Up: 0
 				// becomes 315.
-				num3 = (360f + num3 - 45f) % 360f;
-				if (num3 < 90f)
+				angle = (360f + angle - 45f) % 360f;
+				if (angle < 90f)
 				{
 					base.Fsm.Event(this.swipeRightEvent);
 				}
-				else if (num3 < 180f)
+				else if (angle < 180f)
 				{
 					base.Fsm.Event(this.swipeDownEvent);
 				}
-				else if (num3 < 270f)
+				else if (angle < 270f)
 				{
 					base.Fsm.Event(this.swipeLeftEvent);
 				}

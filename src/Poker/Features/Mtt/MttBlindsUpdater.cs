@@ -25,16 +25,16 @@ namespace Wellezo.Poker.Features.Mtt
 		{
 			if (mttModel != null && tournamentModel != null)
 			{
-				string text = NotStartedUIText;
-				string text2 = NotStartedUIText;
+				string smallBlindText = NotStartedUIText;
+				string bigBlindText = NotStartedUIText;
 				long countdownTimeInSeconds = -1L;
 				if (mttModel.IsInProgress())
 				{
-					text = StringFormatUtility.FormatLongForShortCurrency(tournamentModel.nextBigBlind / 2, true, 1, 0, 0);
-					text2 = StringFormatUtility.FormatLongForShortCurrency(tournamentModel.nextBigBlind, true, 1, 0, 0);
+					smallBlindText = StringFormatUtility.FormatLongForShortCurrency(tournamentModel.nextBigBlind / 2, true, 1, 0, 0);
+					bigBlindText = StringFormatUtility.FormatLongForShortCurrency(tournamentModel.nextBigBlind, true, 1, 0, 0);
 					countdownTimeInSeconds = tournamentModel.timeBeforeNextBlindsIncrease;
 				}
-				nextBlindsLabel.text = $"{text}/{text2}";
+				nextBlindsLabel.text = $"{smallBlindText}/{bigBlindText}";
 				blindsCountdownLabel.countdownTimeInSeconds = countdownTimeInSeconds;
 			}
 		}

@@ -22,15 +22,15 @@ namespace Wellezo.Poker.Features.Mtt
 		{
 			if (mttModel != null)
 			{
-				string text = NotStartedUIText;
-				string text2 = NotStartedUIText;
+				string averageChipText = NotStartedUIText;
+				string leaderChipText = NotStartedUIText;
 				if (mttModel.IsInProgress())
 				{
-					text = StringFormatUtility.FormatLongForDollarCurrency(mttModel.averageChipstack, true);
-					text2 = StringFormatUtility.FormatLongForDollarCurrency(mttModel.leadersChipstack, true);
+					averageChipText = StringFormatUtility.FormatLongForDollarCurrency(mttModel.averageChipstack, true);
+					leaderChipText = StringFormatUtility.FormatLongForDollarCurrency(mttModel.leadersChipstack, true);
 				}
-				averageChipLabel.text = text;
-				leaderChipLabel.text = text2;
+				averageChipLabel.text = averageChipText;
+				leaderChipLabel.text = leaderChipText;
 			}
 		}
 	}

@@ -33,12 +33,12 @@ namespace Wellezo.Poker.UI.Chat {
         this.messageLabel.supportEncoding = true;
         // Stripping symbols stops names and messages from bringing their own colour or formatting
         // tags into the encoded label.
-        string str1 = NGUIText.StripSymbols(nameText);
-        string str2 = NGUIText.StripSymbols(messageText);
-        string str3 = NGUIText.EncodeColor(this.userNameTextColor);
+        string strippedName = NGUIText.StripSymbols(nameText);
+        string strippedMessage = NGUIText.StripSymbols(messageText);
+        string nameColor = NGUIText.EncodeColor(this.userNameTextColor);
         // The result looks like "[rrggbb]Name[-]   message". [-] ends the name colour, and three
         // spaces separate the name from the message.
-        this.messageLabel.text = string.Format("[{0}]{1}[-]   {2}", str3, str1, str2);
+        this.messageLabel.text = string.Format("[{0}]{1}[-]   {2}", nameColor, strippedName, strippedMessage);
       }
     }
 

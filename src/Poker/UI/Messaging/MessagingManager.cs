@@ -515,18 +515,18 @@ namespace Wellezo.Poker.UI.Messaging
 			popup.dismissed += OnPopupDismissed;
 
 			IMessageInitializable iInitializeable = popup as IMessageInitializable;
-			CheckableDictionary data2 = popupData[popupId];
+			CheckableDictionary popupInformation = popupData[popupId];
 
 			if (iInitializeable != null)
 			{
-				iInitializeable.InitializeFromData(data2);
+				iInitializeable.InitializeFromData(popupInformation);
 			}
 
 			// The popup gets Wait and Discard when the data leaves these keys out.
-			if (data2 != null)
+			if (popupInformation != null)
 			{
-				popup.waitBehavior = data2.GetEnum(WaitBehaviorKey, Popup.WaitBehavior.Wait);
-				popup.storePreference = data2.GetEnum(StorePreferenceKey, Popup.StorePreference.Discard);
+				popup.waitBehavior = popupInformation.GetEnum(WaitBehaviorKey, Popup.WaitBehavior.Wait);
+				popup.storePreference = popupInformation.GetEnum(StorePreferenceKey, Popup.StorePreference.Discard);
 			}
 
 			// Popups that register themselves receive both ids and make the displayed request

@@ -63,15 +63,15 @@ namespace Wellezo.Poker.UI.Screens
 			this.SetRankSprite(rank);
 			// The rank sprite stands for one card, so only the rest are stacked. For example, 4
 			// shows 3 card objects, and 0 or 1 shows none.
-			int num = numCardsToShow - 1;
-			if (num > 0)
+			int stackCount = numCardsToShow - 1;
+			if (stackCount > 0)
 			{
 				if (this.cardTable == null)
 				{
 					Singleton<Log>.instance.Error("WinBannerCardStack: UITable component is null. Not showing layered cards.");
 					return;
 				}
-				this.ShowStack(num);
+				this.ShowStack(stackCount);
 				// Repositioned on the next frame, after the activation changes have taken effect.
 				// OnDestroy cancels this if the object goes first.
 				CasinoUtility.InvokeOnNextFrame(this, new InvocationHandler(this.cardTable.Reposition));

@@ -189,16 +189,16 @@ namespace Wellezo.Poker.Unity.JumpPoker
 				Singleton<Log>.instance.Error("JumpPokerFeature.LoadPreferences encountered invalid local storage, aborting");
 				return;
 			}
-			LobbyConfig instance2 = ScriptableObjectSingleton<LobbyConfig>.instance;
+			LobbyConfig lobbyConfig = ScriptableObjectSingleton<LobbyConfig>.instance;
 			if (instance.HasKeyForUser("jump.MinBuyIn"))
 			{
-				this.minBuyIn = instance.GetLongForUser("jump.MinBuyIn", instance2.defaultJumpMinimumBuyIn);
-				this.smallBlind = instance.GetLongForUser("jump.SmallBlind", instance2.defaultJumpSmallBlind);
+				this.minBuyIn = instance.GetLongForUser("jump.MinBuyIn", lobbyConfig.defaultJumpMinimumBuyIn);
+				this.smallBlind = instance.GetLongForUser("jump.SmallBlind", lobbyConfig.defaultJumpSmallBlind);
 				this.isUsingDefaultValues = false;
 				return;
 			}
-			this.minBuyIn = instance2.defaultJumpMinimumBuyIn;
-			this.smallBlind = instance2.defaultJumpSmallBlind;
+			this.minBuyIn = lobbyConfig.defaultJumpMinimumBuyIn;
+			this.smallBlind = lobbyConfig.defaultJumpSmallBlind;
 			// Set after the smallBlind setter, which always clears this flag.
 			this.isUsingDefaultValues = true;
 		}
@@ -231,7 +231,7 @@ namespace Wellezo.Poker.Unity.JumpPoker
 				Singleton<Log>.instance.Error("TableListFeature null in JumpPokerFeature updateMinimumBuyIn.");
 				return;
 			}
-			long num = ScriptableObjectSingleton<LobbyConfig>.instance.defaultJumpMinimumBuyIn;
+			long affordableCap = ScriptableObjectSingleton<LobbyConfig>.instance.defaultJumpMinimumBuyIn;
 			if (CasinoApp.instance.user == null)
 			{
 				Singleton<Log>.instance.Error("CasinoApp.instance.user null in JumpPokerFeature UpdateMinimumBuyIn");
@@ -247,15 +247,15 @@ namespace Wellezo.Poker.Unity.JumpPoker
 				{
 					// Affordable cap is the player's chips times the configured ratio. For
 					// example, 10000 chips at a 0.2 ratio gives a 2000 cap.
-					num = (long)(pokerUserData.totalChips * ScriptableObjectSingleton<LobbyConfig>.instance.defaultJumpPlayerChipsMaxBuyInRatio);
+					affordableCap = (long)(pokerUserData.totalChips * ScriptableObjectSingleton<LobbyConfig>.instance.defaultJumpPlayerChipsMaxBuyInRatio);
 				}
 			}
 			// The list is cleared before the null check, so a missing stake list leaves
 			// jumpTableList empty rather than stale.
 			this.jumpTableList.Clear();
-			bool flag = false;
-			long num2 = ScriptableObjectSingleton<LobbyConfig>.instance.defaultJumpMinimumBuyIn;
-			long num3 = ScriptableObjectSingleton<LobbyConfig>.instance.defaultJumpSmallBlind;
+			bool foundMinBuyIn = false;
+			long stakeBuyIn = ScriptableObjectSingleton<LobbyConfig>.instance.defaultJumpMinimumBuyIn;
+			long stakeSmallBlind = ScriptableObjectSingleton<LobbyConfig>.instance.defaultJumpSmallBlind;
 			List<object> list = feature.TableList.GetArray("unifiedJump");
 			if (list == null)
 			{
@@ -265,38 +265,38 @@ namespace Wellezo.Poker.Unity.JumpPoker
 			foreach (object current in list)
 			{
 				CheckableDictionary checkableDictionary = new CheckableDictionary(current as Dictionary<string, object>);
-				num2 = checkableDictionary.GetLongStrict("buyIn");
-				num3 = checkableDictionary.GetLongStrict("smBlind");
+				stakeBuyIn = checkableDictionary.GetLongStrict("buyIn");
+				stakeSmallBlind = checkableDictionary.GetLongStrict("smBlind");
 				// Only while on defaults, move up to the largest buy-in that is at most the
 				// affordable cap. Because minBuyIn rises as the loop runs, list order does not
 				// matter. Example: cap 2000 with buy-ins 500, 1000, 2500 ends at 1000.
-				if (this.isUsingDefaultValues && num2 <= num && num2 > this.minBuyIn)
+				if (this.isUsingDefaultValues && stakeBuyIn <= affordableCap && stakeBuyIn > this.minBuyIn)
 				{
-					this.minBuyIn = num2;
-					this.smallBlind = num3;
+					this.minBuyIn = stakeBuyIn;
+					this.smallBlind = stakeSmallBlind;
 					// The smallBlind setter has just cleared isUsingDefaultValues, so it is set
 					// back to true here: a stake picked automatically still counts as a default
 					// and may be raised again on the next list update.
 					this.isUsingDefaultValues = true;
 				}
-				if (this.minBuyIn == num2)
+				if (this.minBuyIn == stakeBuyIn)
 				{
-					flag = true;
+					foundMinBuyIn = true;
 				}
-				this.jumpTableList[num2] = num3;
+				this.jumpTableList[stakeBuyIn] = stakeSmallBlind;
 			}
 			// If the current buy-in is not in the list, fall back to the last list entry. If the
-			// list is empty, fall back to the config defaults, since num2 and num3 keep their
+			// list is empty, fall back to the config defaults, since stakeBuyIn and stakeSmallBlind keep their
 			// starting values.
-			if (!flag)
+			if (!foundMinBuyIn)
 			{
 				Singleton<Log>.instance.Warning("Minimum Jump buyin value ({0}) is no longer valid in UpdateJumpTableList. Resetting to last valid value received: {1}", new object[]
 				{
 					this.minBuyIn,
-					num2
+					stakeBuyIn
 				});
-				this.minBuyIn = num2;
-				this.smallBlind = num3;
+				this.minBuyIn = stakeBuyIn;
+				this.smallBlind = stakeSmallBlind;
 				this.isUsingDefaultValues = true;
 			}
 		}
@@ -612,14 +612,14 @@ namespace Wellezo.Poker.Unity.JumpPoker
 			{
 				for (int i = 0; i < cached.table.winnerList.Count; i++)
 				{
-					PlayerData playerBySeat2 = cached.table.GetPlayerBySeat(cached.table.winnerList[i].seatNumber);
-					if (playerBySeat2 != null && playerBySeat2.IsUser())
+					PlayerData playerBySeat = cached.table.GetPlayerBySeat(cached.table.winnerList[i].seatNumber);
+					if (playerBySeat != null && playerBySeat.IsUser())
 					{
-						GooglePlayUser instance2 = Singleton<GooglePlayUser>.instance;
-						if (instance2.IsLoggedIn)
+						GooglePlayUser instance = Singleton<GooglePlayUser>.instance;
+						if (instance.IsLoggedIn)
 						{
-							JumpPokerAchievement achievement2 = new JumpPokerAchievement();
-							instance2.ReportAchievement(achievement2);
+							JumpPokerAchievement achievement = new JumpPokerAchievement();
+							instance.ReportAchievement(achievement);
 							break;
 						}
 						// Stop at the player's own entry whether or not they are signed in, so the
@@ -717,15 +717,15 @@ namespace Wellezo.Poker.Unity.JumpPoker
 		{
 			// Move the JoinJump listener from the old session's state machine to the new one, so
 			// it survives reconnects without firing twice.
-			PokerSession pokerSession = oldSession as PokerSession;
-			PokerSession pokerSession2 = newSession as PokerSession;
-			if (pokerSession != null && pokerSession.stateMachine != null)
+			PokerSession oldPokerSession = oldSession as PokerSession;
+			PokerSession newPokerSession = newSession as PokerSession;
+			if (oldPokerSession != null && oldPokerSession.stateMachine != null)
 			{
-				pokerSession.stateMachine.globalEventHandler -= new State.EventHandler(this.JoinedJump);
+				oldPokerSession.stateMachine.globalEventHandler -= new State.EventHandler(this.JoinedJump);
 			}
-			if (pokerSession2 != null && pokerSession2.stateMachine != null)
+			if (newPokerSession != null && newPokerSession.stateMachine != null)
 			{
-				pokerSession2.stateMachine.globalEventHandler += new State.EventHandler(this.JoinedJump);
+				newPokerSession.stateMachine.globalEventHandler += new State.EventHandler(this.JoinedJump);
 			}
 		}
 	}

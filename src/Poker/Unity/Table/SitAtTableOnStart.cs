@@ -234,8 +234,8 @@ namespace Wellezo.Poker.Unity.Table
 			if (config.gameType == TableConfiguration.GameType.Mtt)
 				return;
 
-			var userData2 = CasinoApp.instance.user.userData as PokerUserData;
-			AssertTrue(userData2 != null, "PokerUserData was null", new[] { ZTrackCounter });
+			var userData = CasinoApp.instance.user.userData as PokerUserData;
+			AssertTrue(userData != null, "PokerUserData was null", new[] { ZTrackCounter });
 
 			// The play report is sent only from the auto-sit callback, after a sit packet has gone
 			// out, with the buy-in as its milestone.
@@ -280,24 +280,24 @@ namespace Wellezo.Poker.Unity.Table
 				};
 				SitAtHoldem();
 				// only report if it is tapped from sit button in screen.
-				if(userData2.didUseBackMenuNewTableButton)
+				if(userData.didUseBackMenuNewTableButton)
 				{
 					// The menu report gets genus "sat" when a sit was attempted and "stood_up"
 					// when it was not. The flag is cleared either way, so each button tap reports
 					// once.
 					reportSat.Genus(ZTrackGenusSat);
 					reportSat.Report();
-					userData2.didUseBackMenuNewTableButton = false;
+					userData.didUseBackMenuNewTableButton = false;
 				}
 			}
 			else
 			{
 				// only report if it is tapped from sit button in screen.
-				if(userData2.didUseBackMenuNewTableButton)
+				if(userData.didUseBackMenuNewTableButton)
 				{
 					reportSat.Genus(ZTrackGenusStand);
 					reportSat.Report();
-					userData2.didUseBackMenuNewTableButton = false;
+					userData.didUseBackMenuNewTableButton = false;
 					//Userdata isn't persistent. So reset the flag after report is sent. 
 				}
 			}

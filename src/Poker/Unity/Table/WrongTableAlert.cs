@@ -140,7 +140,7 @@ namespace Wellezo.Poker.Unity.Table
 		/// </summary>
 		private void TrackTableUnavailableView()
 		{
-			bool flag = false;
+			bool missingData = false;
 			string table = "table";
 			string betSize = null;
 			string phylumAction = "table_unavailable_high";
@@ -152,12 +152,12 @@ namespace Wellezo.Poker.Unity.Table
 			// AppendCounter. Whatever values were gathered are still passed along.
 			if (gameMode == null)
 			{
-				flag = true;
+				missingData = true;
 			}
 			PokerTableFeature cached = PokerApp.instance.features.GetCached<PokerTableFeature>("PokerTableFeature");
 			if (cached == null || cached.table == null || cached.table.config == null)
 			{
-				flag = true;
+				missingData = true;
 			}
 			else
 			{
@@ -165,14 +165,14 @@ namespace Wellezo.Poker.Unity.Table
 				ZTrackTableDescription zTrackTableDescription = ZTrackUtil.CurrentTableDescription();
 				if (zTrackTableDescription == null)
 				{
-					flag = true;
+					missingData = true;
 				}
 				else
 				{
 					tableDescription = zTrackTableDescription.description;
 				}
 			}
-			if (flag)
+			if (missingData)
 			{
 				ZTrackPhpWrapper.FailedToMakeZTrackCall(table, betSize, phylumAction, gameMode, tableDescription, tableVariant, clade, null);
 			}
@@ -184,7 +184,7 @@ namespace Wellezo.Poker.Unity.Table
 		
 		private void TrackTableUnavailableClick()
 		{
-			bool flag = false;
+			bool missingData = false;
 			string table = "table";
 			string betSize = null;
 			string phylumAction = "table_unavailable_high";
@@ -194,12 +194,12 @@ namespace Wellezo.Poker.Unity.Table
 			string clade = "click";
 			if (gameMode == null)
 			{
-				flag = true;
+				missingData = true;
 			}
 			PokerTableFeature cached = PokerApp.instance.features.GetCached<PokerTableFeature>("PokerTableFeature");
 			if (cached == null || cached.table == null || cached.table.config == null)
 			{
-				flag = true;
+				missingData = true;
 			}
 			else
 			{
@@ -207,14 +207,14 @@ namespace Wellezo.Poker.Unity.Table
 				ZTrackTableDescription zTrackTableDescription = ZTrackUtil.CurrentTableDescription();
 				if (zTrackTableDescription == null)
 				{
-					flag = true;
+					missingData = true;
 				}
 				else
 				{
 					tableDescription = zTrackTableDescription.description;
 				}
 			}
-			if (flag)
+			if (missingData)
 			{
 				ZTrackPhpWrapper.FailedToMakeZTrackCall(table, betSize, phylumAction, gameMode, tableDescription, tableVariant, clade, null);
 			}
@@ -226,7 +226,7 @@ namespace Wellezo.Poker.Unity.Table
 		
 		public void TrackTableUnavailableClose()
 		{
-			bool flag = false;
+			bool missingData = false;
 			string table = "table";
 			string betSize = null;
 			string phylumAction = "table_unavailable_high";
@@ -236,12 +236,12 @@ namespace Wellezo.Poker.Unity.Table
 			string clade = "close";
 			if (gameMode == null)
 			{
-				flag = true;
+				missingData = true;
 			}
 			PokerTableFeature cached = PokerApp.instance.features.GetCached<PokerTableFeature>("PokerTableFeature");
 			if (cached == null || cached.table == null || cached.table.config == null)
 			{
-				flag = true;
+				missingData = true;
 			}
 			else
 			{
@@ -249,14 +249,14 @@ namespace Wellezo.Poker.Unity.Table
 				ZTrackTableDescription zTrackTableDescription = ZTrackUtil.CurrentTableDescription();
 				if (zTrackTableDescription == null)
 				{
-					flag = true;
+					missingData = true;
 				}
 				else
 				{
 					tableDescription = zTrackTableDescription.description;
 				}
 			}
-			if (flag)
+			if (missingData)
 			{
 				ZTrackPhpWrapper.FailedToMakeZTrackCall(table, betSize, phylumAction, gameMode, tableDescription, tableVariant, clade, null);
 			}
@@ -268,7 +268,7 @@ namespace Wellezo.Poker.Unity.Table
 		
 		public void SentToLowerStakesTracking()
 		{
-			bool flag = false;
+			bool missingData = false;
 			string table = "table";
 			string betSize = null;
 			string phylumAction = "table_unavailable_low";
@@ -278,12 +278,12 @@ namespace Wellezo.Poker.Unity.Table
 			string clade = "view";
 			if (gameMode == null)
 			{
-				flag = true;
+				missingData = true;
 			}
 			PokerTableFeature cached = PokerApp.instance.features.GetCached<PokerTableFeature>("PokerTableFeature");
 			if (cached == null || cached.table == null || cached.table.config == null)
 			{
-				flag = true;
+				missingData = true;
 			}
 			else
 			{
@@ -291,14 +291,14 @@ namespace Wellezo.Poker.Unity.Table
 				ZTrackTableDescription zTrackTableDescription = ZTrackUtil.CurrentTableDescription();
 				if (zTrackTableDescription == null)
 				{
-					flag = true;
+					missingData = true;
 				}
 				else
 				{
 					tableDescription = zTrackTableDescription.description;
 				}
 			}
-			if (flag)
+			if (missingData)
 			{
 				ZTrackPhpWrapper.FailedToMakeZTrackCall(table, betSize, phylumAction, gameMode, tableDescription, tableVariant, clade, null);
 			}
