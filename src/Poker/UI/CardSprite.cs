@@ -90,9 +90,9 @@ namespace Wellezo.Poker.UI {
       this.currentState = CardSprite.State.Unknown;
       // Only the three flip clips are checked here. The Rank, Corner and Front clips are assumed
       // to exist.
-      Behavior.AssertTrue(this.animationComponent["CardFlip"] != (TrackedReference)null, "this.animation[{0}] was null", "CardFlip", "cards", "table");
-      Behavior.AssertTrue(this.animationComponent["CardFlipHorizontal"] != (TrackedReference)null, "this.animation[{0}] was null", "CardFlipHorizontal", "cards", "table");
-      Behavior.AssertTrue(this.animationComponent["CardFlipReverse"] != (TrackedReference)null, "this.animation[{0}] was null", "CardFlipReverse", "cards", "table");
+      Behavior.AssertTrue(this.animationComponent["CardFlip"] != null, "this.animation[{0}] was null", "CardFlip", "cards", "table");
+      Behavior.AssertTrue(this.animationComponent["CardFlipHorizontal"] != null, "this.animation[{0}] was null", "CardFlipHorizontal", "cards", "table");
+      Behavior.AssertTrue(this.animationComponent["CardFlipReverse"] != null, "this.animation[{0}] was null", "CardFlipReverse", "cards", "table");
       // Offsets are read from the prefab layout before any depth change, so the authored stacking
       // order is kept. For example, back 10 and rank 13 give delta 3, and SetStartingDepth(50)
       // then puts rank at 53.
@@ -215,7 +215,7 @@ namespace Wellezo.Poker.UI {
 
     public void SetCardGlow(bool isOn) {
       // Glow calls are ignored until a card has been set.
-      if (!(this.cardDefinition != (SmartfoxCard)null))
+      if (!(this.cardDefinition != null))
         return;
       this.cardGlow.SetActive(isOn);
     }

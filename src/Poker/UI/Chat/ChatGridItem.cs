@@ -43,7 +43,7 @@ namespace Wellezo.Poker.UI.Chat {
     }
 
     public void SetMessage(string messageText) {
-      this.Set((string) null, messageText);
+      this.Set(null, messageText);
     }
   }
 }

@@ -81,7 +81,7 @@ namespace Wellezo.Poker.UI.Chat {
       if (!string.IsNullOrEmpty(ChatKeyboardController.keyboardCache))
         this.wasAutoClosed = true;
       this.activeKeyboard.active = false;
-      this.activeKeyboard = (TouchScreenKeyboard) null;
+      this.activeKeyboard = null;
     }
 
     private void PopupDismissed(Popup popup, PopupDismissedEventArgs eventArgs) {
@@ -93,7 +93,7 @@ namespace Wellezo.Poker.UI.Chat {
         // Cancelling discards the draft.
         if (this.activeKeyboard.wasCanceled) {
           ChatKeyboardController.keyboardCache = string.Empty;
-          this.activeKeyboard = (TouchScreenKeyboard) null;
+          this.activeKeyboard = null;
         } else {
           // A finished keyboard is sent only if this instance has not auto-closed one with text
           // since the keyboard was last opened.
@@ -104,7 +104,7 @@ namespace Wellezo.Poker.UI.Chat {
             // DisableKeyboard then finds no keyboard and does not put the sent text back in the
             // cache.
             ChatKeyboardController.keyboardCache = string.Empty;
-            this.activeKeyboard = (TouchScreenKeyboard) null;
+            this.activeKeyboard = null;
             if (!(this.chatPopup != null))
               return;
             this.chatPopup.Dismiss();

@@ -123,7 +123,7 @@ namespace Wellezo.Poker.UI.Popups
       EventDelegate.Remove(this.buyButton.onClick, new EventDelegate.Callback(this.BuyButtonClicked));
       this.tableStakesSlider.StakesChanged -= new TableStakeSlider.NewStakesHandler(this.TableSliderChanged);
       // Result 1 only when the close button set cancelled; Play, Buy and failed loads report 0.
-      return new PopupDismissedEventArgs(this.cancelled ? 1 : 0, (GameObject) null, (string) null, (UIInput) null);
+      return new PopupDismissedEventArgs(this.cancelled ? 1 : 0, null, null, null);
     }
 
     /// <summary>
@@ -238,7 +238,7 @@ namespace Wellezo.Poker.UI.Popups
     private void FinishInitialization()
     {
       // Only this path marks the popup as cancelled.
-      UIEventListener.Get(this.closeWindowButton).onClick = new UIEventListener.VoidDelegate((UIEventListener.VoidDelegate) (go =>
+      UIEventListener.Get(this.closeWindowButton).onClick = new UIEventListener.VoidDelegate((go =>
       {
         this.cancelled = true;
         this.Dismiss();
@@ -274,11 +274,11 @@ namespace Wellezo.Poker.UI.Popups
     private void TrackDisplayed()
     {
       string kingdom = "table";
-      string value = (string) null;
+      string value = null;
       string phylum = "table_select";
       string game = "jump_poker";
-      string family = (string) null;
-      string detail = (string) null;
+      string family = null;
+      string detail = null;
       string genus = "view";
       if (this.tableStakesSlider.currentStakeInfo == null)
       {
@@ -295,7 +295,7 @@ namespace Wellezo.Poker.UI.Popups
     private void TrackDisplayedOnBustOut()
     {
       string kingdom = "table";
-      string value = (string) null;
+      string value = null;
       string counter = "jump_bust_out";
       string game = "jump_poker";
       string phylum = "table_select";
@@ -347,7 +347,7 @@ namespace Wellezo.Poker.UI.Popups
         return;
       long minimumBuyIn = stakeInfo.minimumBuyIn;
       if (this.userData.totalChips < minimumBuyIn)
-        CasinoUtility.InvokeOnNextFrame((MonoBehaviour) this, (InvocationHandler) (() =>
+        CasinoUtility.InvokeOnNextFrame(this, (() =>
         {
           this.playButton.gameObject.SetActive(false);
           this.buyButton.gameObject.SetActive(true);
@@ -357,7 +357,7 @@ namespace Wellezo.Poker.UI.Popups
           this.stakesLabel.alpha = this.disabledAlpha;
         }));
       else
-        CasinoUtility.InvokeOnNextFrame((MonoBehaviour) this, (InvocationHandler) (() =>
+        CasinoUtility.InvokeOnNextFrame(this, (() =>
         {
           this.playButton.gameObject.SetActive(true);
           this.buyButton.gameObject.SetActive(false);
@@ -426,7 +426,7 @@ namespace Wellezo.Poker.UI.Popups
       screenCollider.AddComponent<UIEventTrigger>();
       // NGUI resolves the method by name, so renaming DisableFaqPopup breaks tap-outside-to-close.
       // Nothing is attached when no "Screen Collider" child exists.
-      screenCollider.GetComponent<UIEventTrigger>().onClick.Add(new EventDelegate((MonoBehaviour) this, "DisableFaqPopup"));
+      screenCollider.GetComponent<UIEventTrigger>().onClick.Add(new EventDelegate(this, "DisableFaqPopup"));
     }
   }
 }

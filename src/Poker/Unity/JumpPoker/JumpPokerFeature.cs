@@ -393,7 +393,7 @@ namespace Wellezo.Poker.Unity.JumpPoker
 			}
 			// The setter marks these stakes as user-chosen, so the joined table's blind is what
 			// SavePreferences stores.
-			this.smallBlind = (long)cached.table.config.smallBlind;
+			this.smallBlind = cached.table.config.smallBlind;
 			int intStrict = (data as CheckableDictionary).GetIntStrict("maxPlayers");
 			// Only load the table screen when not already on it. Jumping between tables keeps the
 			// current screen.
