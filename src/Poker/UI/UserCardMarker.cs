@@ -162,7 +162,7 @@ namespace Wellezo.Poker.UI
 		/// </summary>
 		public void OnRetrievedFromPool()
 		{
-			if (this.cardsLoaded == 2)
+			if (this.cardsLoaded == NumberOfCardsToLoad)
 			{
 				this.OnCardsLoaded();
 				return;
@@ -309,7 +309,7 @@ namespace Wellezo.Poker.UI
 		private void OnCardLoaded()
 		{
 			this.cardsLoaded++;
-			if (this.cardsLoaded == 2)
+			if (this.cardsLoaded == NumberOfCardsToLoad)
 			{
 				this.OnCardsLoaded();
 			}

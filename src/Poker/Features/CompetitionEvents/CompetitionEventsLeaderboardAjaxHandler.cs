@@ -85,9 +85,9 @@ namespace Wellezo.Poker.Features.CompetitionEvents {
         return null;
       }
 
-      var topLeaders = new List<CheckableDictionary>(3);
+      var topLeaders = new List<CheckableDictionary>(FirstCellIndex);
       // Math.Max keeps the capacity at zero or more when fewer than three entries come back.
-      var remainingLeaders = new List<CheckableDictionary>(Math.Max(0, leaders.Count - 3));
+      var remainingLeaders = new List<CheckableDictionary>(Math.Max(0, leaders.Count - FirstCellIndex));
       // Stays -10 when no entry has "im" set, meaning the player is not on the board.
       int indexOfMe = -10;
       for (int i = 0, iMax = leaders.Count; i < iMax; i++) {
@@ -144,7 +144,7 @@ namespace Wellezo.Poker.Features.CompetitionEvents {
     /// <param name="dictionary">The dictionary for this entry.</param>
     /// <param name="index">The index of this leaderboard entry in relation to the array of all returned users from the backend.</param>
     private void AddLeaderboardEntry(List<CheckableDictionary> topLeaders, List<CheckableDictionary> leaders, CheckableDictionary dictionary, int index) {
-      if (index < 3) {
+      if (index < FirstCellIndex) {
         // Insert it into the top leaders list:
         topLeaders.Add(dictionary);
       }
