@@ -185,10 +185,10 @@ namespace Wellezo.Poker.UI {
     /// Unchecked.
     /// </summary>
     private MaxBuyInCheckboxState HasSelectedMaxBuyIn() {
-      ILocalStorage instance = LocalStorage.instance;
-      if (!instance.HasKeyForUser("holdem.BuyInForMax"))
+      ILocalStorage localStorage = LocalStorage.instance;
+      if (!localStorage.HasKeyForUser("holdem.BuyInForMax"))
         return MaxBuyInCheckboxState.Unknown;
-      return instance.GetBoolForUser("holdem.BuyInForMax") ? MaxBuyInCheckboxState.Checked : MaxBuyInCheckboxState.Unchecked;
+      return localStorage.GetBoolForUser("holdem.BuyInForMax") ? MaxBuyInCheckboxState.Checked : MaxBuyInCheckboxState.Unchecked;
     }
 
     /// <summary>

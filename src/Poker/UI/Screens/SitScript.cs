@@ -43,9 +43,9 @@ namespace Wellezo.Poker.UI.Screens
             if (false == mouseUp)
                 return;
 
-            CasinoApp instance = CasinoApp.instance;
+            CasinoApp app = CasinoApp.instance;
 
-            PokerTableFeature tableFeature = instance.features.GetCached<PokerTableFeature>("PokerTableFeature");
+            PokerTableFeature tableFeature = app.features.GetCached<PokerTableFeature>("PokerTableFeature");
             Behavior.AssertTrue(tableFeature != null, "Failed to get loaded feature PokerTableFeature", "PokerTable", "table", "feature");
 
             // Seat numbers at or above the table's seat count are refused before any popup opens.
@@ -61,7 +61,7 @@ namespace Wellezo.Poker.UI.Screens
             // Report fields: milestone is the user's total chips, value is the big blind, and
             // class is the table description. Each stays null when its source is missing.
             string milestone = null;
-            PokerUserData userData = instance.user.userData as PokerUserData;
+            PokerUserData userData = app.user.userData as PokerUserData;
             if (null != userData)
             {
                 milestone = userData.totalChips.ToString();

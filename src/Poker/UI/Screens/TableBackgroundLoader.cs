@@ -69,9 +69,9 @@ namespace Wellezo.Poker.UI.Screens
             // loader.
             if (BehaviorSingleton<PrefabPoolManager>.IsInstanceValid())
             {
-                PrefabPoolManager instance = BehaviorSingleton<PrefabPoolManager>.instance;
-                instance.RemovePrefabRequest(this);
-                instance.Recycle(this.prefabInstance);
+                PrefabPoolManager prefabPoolManager = BehaviorSingleton<PrefabPoolManager>.instance;
+                prefabPoolManager.RemovePrefabRequest(this);
+                prefabPoolManager.Recycle(this.prefabInstance);
                 this.prefabInstance = null;
             }
         }

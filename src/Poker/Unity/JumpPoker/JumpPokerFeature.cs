@@ -183,17 +183,17 @@ namespace Wellezo.Poker.Unity.JumpPoker
 
 		private void LoadPreferences()
 		{
-			ILocalStorage instance = LocalStorage.instance;
-			if (instance == null)
+			ILocalStorage localStorage = LocalStorage.instance;
+			if (localStorage == null)
 			{
 				Singleton<Log>.instance.Error("JumpPokerFeature.LoadPreferences encountered invalid local storage, aborting");
 				return;
 			}
 			LobbyConfig lobbyConfig = ScriptableObjectSingleton<LobbyConfig>.instance;
-			if (instance.HasKeyForUser("jump.MinBuyIn"))
+			if (localStorage.HasKeyForUser("jump.MinBuyIn"))
 			{
-				this.minBuyIn = instance.GetLongForUser("jump.MinBuyIn", lobbyConfig.defaultJumpMinimumBuyIn);
-				this.smallBlind = instance.GetLongForUser("jump.SmallBlind", lobbyConfig.defaultJumpSmallBlind);
+				this.minBuyIn = localStorage.GetLongForUser("jump.MinBuyIn", lobbyConfig.defaultJumpMinimumBuyIn);
+				this.smallBlind = localStorage.GetLongForUser("jump.SmallBlind", lobbyConfig.defaultJumpSmallBlind);
 				this.isUsingDefaultValues = false;
 				return;
 			}
@@ -205,8 +205,8 @@ namespace Wellezo.Poker.Unity.JumpPoker
 
 		public void SavePreferences()
 		{
-			ILocalStorage instance = LocalStorage.instance;
-			if (instance == null)
+			ILocalStorage localStorage = LocalStorage.instance;
+			if (localStorage == null)
 			{
 				Singleton<Log>.instance.Error("JumpPokerFeature.SavePreferences encountered invalid local storage, aborting");
 				return;
@@ -214,8 +214,8 @@ namespace Wellezo.Poker.Unity.JumpPoker
 			// Once saved, the stakes count as chosen by the user. LoadPreferences will then find
 			// the key and never auto-adjust them again.
 			this.isUsingDefaultValues = false;
-			instance.SetLongForUser("jump.MinBuyIn", this.minBuyIn);
-			instance.SetLongForUser("jump.SmallBlind", this.smallBlind);
+			localStorage.SetLongForUser("jump.MinBuyIn", this.minBuyIn);
+			localStorage.SetLongForUser("jump.SmallBlind", this.smallBlind);
 		}
 
 		private void OnTableListRetrieved(TableListFeature feature)
@@ -303,12 +303,12 @@ namespace Wellezo.Poker.Unity.JumpPoker
 
 		private void AddDestinationHandlers()
 		{
-			PokerRouter instance = Singleton<PokerRouter>.instance;
-			instance.AddDestination("FindJumpFailed", new PokerRouter.DestinationDelegate(this.HandleJumpFailedDestination));
-			instance.AddDestination("JoinJump", new PokerRouter.DestinationDelegate(this.HandleJumpTableJoinedDestination));
-			instance.AddDestination("JumpIdleKick", new PokerRouter.DestinationDelegate(this.HandleJumpIdleKickDestination));
-			instance.AddDestination("JumpBustOut", new PokerRouter.DestinationDelegate(this.HandleBustOutDestination));
-			instance.AddDestination("jumpNow", new PokerRouter.DestinationDelegate(this.HandleJumpNowDestination));
+			PokerRouter router = Singleton<PokerRouter>.instance;
+			router.AddDestination("FindJumpFailed", new PokerRouter.DestinationDelegate(this.HandleJumpFailedDestination));
+			router.AddDestination("JoinJump", new PokerRouter.DestinationDelegate(this.HandleJumpTableJoinedDestination));
+			router.AddDestination("JumpIdleKick", new PokerRouter.DestinationDelegate(this.HandleJumpIdleKickDestination));
+			router.AddDestination("JumpBustOut", new PokerRouter.DestinationDelegate(this.HandleBustOutDestination));
+			router.AddDestination("jumpNow", new PokerRouter.DestinationDelegate(this.HandleJumpNowDestination));
 			// Subscribe to session changes before checking the current session, so that a session
 			// created later still gets the JoinJump listener.
 			Singleton<SmartfoxConnectionManager>.instance.newActiveSession += new SmartfoxConnectionManager.NewActiveSessionHandler(this.HandleNewSmartfoxSession);
@@ -323,13 +323,13 @@ namespace Wellezo.Poker.Unity.JumpPoker
 
 		private void RemoveDestinationHandlers()
 		{
-			PokerRouter instance = Singleton<PokerRouter>.instance;
-			instance.RemoveDestination("FindJumpFailed");
-			instance.RemoveDestination("JoinJump");
-			instance.RemoveDestination("JumpIdleKick");
-			instance.RemoveDestination("JumpSitFailure");
-			instance.RemoveDestination("JumpBustOut");
-			instance.RemoveDestination("jumpNow");
+			PokerRouter router = Singleton<PokerRouter>.instance;
+			router.RemoveDestination("FindJumpFailed");
+			router.RemoveDestination("JoinJump");
+			router.RemoveDestination("JumpIdleKick");
+			router.RemoveDestination("JumpSitFailure");
+			router.RemoveDestination("JumpBustOut");
+			router.RemoveDestination("jumpNow");
 			if (BehaviorSingleton<ScreenManager>.IsInstanceValid())
 			{
 				// Also detaches a lobby handler that never fired because the lobby never loaded.
@@ -600,11 +600,11 @@ namespace Wellezo.Poker.Unity.JumpPoker
 				PlayerData playerBySeat = cached.table.GetPlayerBySeat(cached.table.defaultWinner.seatNumber);
 				if (playerBySeat != null && playerBySeat.IsUser())
 				{
-					GooglePlayUser instance = Singleton<GooglePlayUser>.instance;
-					if (instance.IsLoggedIn)
+					GooglePlayUser googlePlayUser = Singleton<GooglePlayUser>.instance;
+					if (googlePlayUser.IsLoggedIn)
 					{
 						JumpPokerAchievement achievement = new JumpPokerAchievement();
-						instance.ReportAchievement(achievement);
+						googlePlayUser.ReportAchievement(achievement);
 					}
 				}
 			}
@@ -615,11 +615,11 @@ namespace Wellezo.Poker.Unity.JumpPoker
 					PlayerData playerBySeat = cached.table.GetPlayerBySeat(cached.table.winnerList[i].seatNumber);
 					if (playerBySeat != null && playerBySeat.IsUser())
 					{
-						GooglePlayUser instance = Singleton<GooglePlayUser>.instance;
-						if (instance.IsLoggedIn)
+						GooglePlayUser googlePlayUser = Singleton<GooglePlayUser>.instance;
+						if (googlePlayUser.IsLoggedIn)
 						{
 							JumpPokerAchievement achievement = new JumpPokerAchievement();
-							instance.ReportAchievement(achievement);
+							googlePlayUser.ReportAchievement(achievement);
 							break;
 						}
 						// Stop at the player's own entry whether or not they are signed in, so the
