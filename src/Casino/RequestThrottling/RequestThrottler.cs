@@ -238,19 +238,17 @@ namespace Wellezo.Casino.RequestThrottling
 				
 				//This would have been done in LoadThrottleRules if we could iterate
 				//over throttle rules dict while adding new entries to it.
-				if ( rule.duration.scale == ScaledTime.Scale.Lifetime
+				// Lifetime, minute and session rules read nothing stored, so their count stays 0 and
+				// every slot is set free below.
+				int count = 0;
+				if (!( rule.duration.scale == ScaledTime.Scale.Lifetime
 					 || rule.duration.scale == ScaledTime.Scale.Minute
-					 || rule.duration.scale == ScaledTime.Scale.Session)
+					 || rule.duration.scale == ScaledTime.Scale.Session))
 				{
-					for (int i = 0; i < throttle.Value.Length; i++)
-					{
-						throttle.Value[i] = RequestThrottler.NoThrottleEntry;
-					}
-					continue;
+					// With nothing stored, count is 0 and every slot is set free.
+					count = Math.Min(LocalStorage.instance.GetInt(string.Format(CountKeyFormat, throttle.Key), 0), throttle.Value.Length);
 				}
 
-				// With nothing stored, count is 0 and every slot is set free.
-				int count = Math.Min(LocalStorage.instance.GetInt(string.Format(CountKeyFormat, throttle.Key), 0), throttle.Value.Length);
 				for (int i = 0; i < count; i++)
 				{
 					throttle.Value[i] = LocalStorage.instance.GetLong(string.Format(ThrottleEntryFormat, throttle.Key, i), RequestThrottler.NoThrottleEntry);
