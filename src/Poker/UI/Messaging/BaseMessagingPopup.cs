@@ -115,9 +115,9 @@ public abstract class BaseMessagingPopup : Popup, IDelayDisplayRegistration, IMe
     private bool shouldTrackIfExitPressed;
 
     /// <summary>
-    /// Keyed by texture name, so the same image name on two mappings makes Add throw.
+    /// Keyed by texture name; mappings that share an image name share its one load.
     /// </summary>
-    private Dictionary<string, GameObject> requestedImages;
+    private Dictionary<string, List<GameObject>> requestedImages;
     
     /// <summary>
     /// Keyed by button object, so a target listed both in messagingButtons and as a JSON button
@@ -186,7 +186,7 @@ public abstract class BaseMessagingPopup : Popup, IDelayDisplayRegistration, IMe
         }
 
         // Create dictionaries
-        this.requestedImages = new Dictionary<string, GameObject>();
+        this.requestedImages = new Dictionary<string, List<GameObject>>();
         // These must exist before the UI setup below, which adds to them. OnDestroy skips them
         // while they are null.
         this.buttonActionInformation = new Dictionary<GameObject, ButtonAction>();
@@ -408,26 +408,16 @@ public abstract class BaseMessagingPopup : Popup, IDelayDisplayRegistration, IMe
             return true;
         }
 
-        // The load callback only receives the asset name, so this map leads back to the target.
-        // A target whose image name is already mapped gets its own callback instead.
-        if (this.requestedImages.ContainsKey(textureName))
+        // The load callback only receives the asset name, so this map leads back to the targets.
+        // A target whose image name is already mapped joins that load.
+        List<GameObject> targets;
+        if (this.requestedImages.TryGetValue(textureName, out targets))
         {
-            GameObject target = value.target;
-            BehaviorSingleton<AssetManager>.instance.LoadExternalAsset<Texture>(this, textureName,
-                (assetPath, asset) =>
-                    {
-                        Texture loaded = asset as Texture;
-                        UITexture element = target != null ? target.GetComponentInChildren<UITexture>() : null;
-                        if (loaded != null && element != null)
-                        {
-                            element.mainTexture = loaded;
-                        }
-                    },
-                "LRU");
+            targets.Add(value.target);
             return true;
         }
 
-        this.requestedImages.Add(textureName, value.target);
+        this.requestedImages.Add(textureName, new List<GameObject> { value.target });
         BehaviorSingleton<AssetManager>.instance.LoadExternalAsset<Texture>(this, textureName, this.OnImageLoaded, "LRU");
         return true;
     }
@@ -491,15 +481,17 @@ public abstract class BaseMessagingPopup : Popup, IDelayDisplayRegistration, IMe
             return;
         }
 
-        GameObject parent = this.requestedImages[assetName];
-        UITexture textureElement = parent.GetComponentInChildren<UITexture>();
-        if (textureElement == null)
+        foreach (GameObject parent in this.requestedImages[assetName])
         {
-            Log.instance.Warning("No UITexture found on {0}, creating one", parent.name);
-            textureElement = parent.AddComponent<UITexture>();
-        }
+            UITexture textureElement = parent.GetComponentInChildren<UITexture>();
+            if (textureElement == null)
+            {
+                Log.instance.Warning("No UITexture found on {0}, creating one", parent.name);
+                textureElement = parent.AddComponent<UITexture>();
+            }
 
-        textureElement.mainTexture = texture;
+            textureElement.mainTexture = texture;
+        }
         // The entry is removed only on success. Failed loads leave their entry in place.
         this.requestedImages.Remove(assetName);
     }
