@@ -123,11 +123,11 @@ namespace Wellezo.Poker.Notifications
             foreach (KeyValuePair<NotificationOptInType, bool> item in optInSettings)
             {
                 // Get the value that we last tried to save.
-                bool lastUpdateValue = lastUpdateOptInSettings[item.Key];
+                bool lastUpdateValue;
 
-                // Check to see if our last save value is different.  Both
-                // dictionaries hold the same opt in keys.
-                if (lastUpdateValue != item.Value)
+                // Check to see if our last save value is different.  A type missing from
+                // the last save (storage was invalid at construction) counts as different.
+                if (!lastUpdateOptInSettings.TryGetValue(item.Key, out lastUpdateValue) || lastUpdateValue != item.Value)
                 {
                     return true;
                 }
