@@ -379,9 +379,9 @@ namespace Wellezo.Casino.Loyalty
             CheckableDictionary loyaltyResponseData = response.responseData.GetDictionaryCheckable<CheckableDictionary>(ResponseKey);
             ParseData(loyaltyResponseData);
 
-            if(loyaltyDataFetched != null)
-                loyaltyDataFetched.Invoke(true);
-
+            // Taken before initialization finishes, so handlers added by its callbacks do not
+            // hear this fetch again.
+            LoyaltyDataFetchedHandler fetchedHandlers = loyaltyDataFetched;
             if(!isInitialized)
             {
                 FinishInitialization(true);
@@ -389,6 +389,9 @@ namespace Wellezo.Casino.Loyalty
                 // exists for the triggers to refresh.
                 SubscribeToEvents();
             }
+
+            if(fetchedHandlers != null)
+                fetchedHandlers.Invoke(true);
         }
 
         /// <summary>
