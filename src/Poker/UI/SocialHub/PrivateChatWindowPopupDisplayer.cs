@@ -78,10 +78,9 @@ namespace Wellezo.Poker.UI.SocialHub
                 return;
             }
 
-            popupDisplayPending = true;
-
             if (buddyZLiveIdLong != -1)
             {
+                popupDisplayPending = true;
                 privateChatFeatureRequest = CasinoApp.instance.features.Request<PrivateChat>(PrivateChatInitialized);
             }
         }
