@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 
 public class HierarchyManager : MonoBehaviour
 {
@@ -12,7 +13,7 @@ public class HierarchyManager : MonoBehaviour
     public int timeout = 30;
 
     protected IHierarchySocketCommunication socket;
-    protected IAutomationServerResponse callback;
+    protected ConcurrentQueue<IAutomationServerResponse> callback = new ConcurrentQueue<IAutomationServerResponse>();
     protected CoordinatesCalculator calculator = new CoordinatesCalculator();
 
     protected delegate IAutomationServerResponse factoryMethod(CoordinatesCalculator calculator, IAutomationServerResponse.ExecutionCallback callback, string message);
@@ -88,8 +89,8 @@ public class HierarchyManager : MonoBehaviour
 	public void LateUpdate()
 	{
 		// Commands arrive on the socket's thread and run here, on the main thread.
-		IAutomationServerResponse command = System.Threading.Interlocked.Exchange(ref callback, null);
-		if (command != null)
+		IAutomationServerResponse command;
+		while (callback.TryDequeue(out command))
 		{
 			StartCoroutine(command.Execute());
 		}
@@ -132,7 +133,7 @@ public class HierarchyManager : MonoBehaviour
         factoryMethod factory;
         if (commandAbstractFactory.TryGetValue(cmd.Split(':')[0], out factory))
         {
-            callback = factory(calculator, TellServer, cmd);
+            callback.Enqueue(factory(calculator, TellServer, cmd));
         }
         else
         {

@@ -149,15 +149,16 @@ public class TCPSocketServer
             client.sb.Append(Encoding.ASCII.GetString(client.buffer, 0, bytesRead));
             string content = client.sb.ToString();
             int endMessageIndex = content.IndexOf(messageSeparator);
-            if (endMessageIndex >= 0)
+            while (endMessageIndex >= 0)
             {
-                content = content.Substring(0, endMessageIndex);
                 if (messageListener != null)
                 {
-                    messageListener(content);
+                    messageListener(content.Substring(0, endMessageIndex));
                 }
-                client.sb = new StringBuilder();
+                content = content.Substring(endMessageIndex + 1);
+                endMessageIndex = content.IndexOf(messageSeparator);
             }
+            client.sb = new StringBuilder(content);
 
             //wait for next message
             client.buffer = new byte[TcpClientData.BufferSize];

@@ -129,6 +129,29 @@ namespace Tests.Automation
         }
 
         /// <summary>
+        /// A driver's write may reach the server in one read with the next line, or with the start
+        /// of it: each line is answered, in order.
+        /// </summary>
+        [Fact]
+        public void LinesReadTogetherAreEachAnswered()
+        {
+            Connect();
+            Task<string> reply = Send("PING\nGETIPID");
+            Assert.True(EngineHost.RunUntil(() => reply.IsCompleted, 10f), "no reply to PING");
+            Assert.Equal("PING", reply.Result);
+            reply = reader.ReadLineAsync();
+            Assert.True(EngineHost.RunUntil(() => reply.IsCompleted, 10f), "no reply to GETIPID");
+            Assert.Equal("GETIPID:" + EngineHost.DeviceUniqueIdentifier, reply.Result);
+
+            reply = reader.ReadLineAsync();
+            byte[] bytes = Encoding.ASCII.GetBytes("PING\nGETDEVICE");
+            stream.Write(bytes, 0, bytes.Length);
+            Assert.True(EngineHost.RunUntil(() => reply.IsCompleted, 10f), "no reply to PING");
+            Assert.Equal("PING", reply.Result);
+            Assert.Equal("GETDEVICEDIMENSIONS:1280,720", Ask("DIMENSIONS"));
+        }
+
+        /// <summary>
         /// At the lobby REFRESH describes the shipped view within the 1280x720 screen, and
         /// WAITFOROBJECT answers once the table's screen shows after Play Now, where REFRESH gives
         /// the rank and suit of the player's dealt cards, under every filter.
