@@ -241,15 +241,15 @@ namespace Wellezo.Poker.Features.Mtt
             // Remove-then-add keeps a single subscription if this runs more than once.
             Wellezo.Poker.Table.State.TableState.TableStateReceived -= OnMttStateModelChanged;
             Wellezo.Poker.Table.State.TableState.TableStateReceived += OnMttStateModelChanged;
+            Singleton<SmartfoxConnectionManager>.instance.newActiveSession -= OnSmartFoxSessionUpdate;
+            Singleton<SmartfoxConnectionManager>.instance.newActiveSession += OnSmartFoxSessionUpdate;
 
-            // The session handlers and the newActiveSession subscription are attached only when a
-            // session is active at this point.
+            // The session handlers are attached here only when a session is active at this point;
+            // a later session gets them through newActiveSession.
             if (Singleton<SmartfoxConnectionManager>.instance.activeSession != null)
             {
                 Singleton<SmartfoxConnectionManager>.instance.activeSession.AddResponseHandler("mttStateUpdate", OnMttStatusUpdate);
                 Singleton<SmartfoxConnectionManager>.instance.activeSession.AddResponseHandler("seatingArrangementsUpdated", OnSeatingArrangementsUpdated);
-                Singleton<SmartfoxConnectionManager>.instance.newActiveSession -= OnSmartFoxSessionUpdate;
-                Singleton<SmartfoxConnectionManager>.instance.newActiveSession += OnSmartFoxSessionUpdate;
                 Singleton<SmartfoxConnectionManager>.instance.activeSession.joinedNewRoom -= OnNewRoomJoined;
                 Singleton<SmartfoxConnectionManager>.instance.activeSession.joinedNewRoom += OnNewRoomJoined;
             }
@@ -258,12 +258,12 @@ namespace Wellezo.Poker.Features.Mtt
         private void UnsubscribeFromEvents()
         {            
             Wellezo.Poker.Table.State.TableState.TableStateReceived -= OnMttStateModelChanged;
+            Singleton<SmartfoxConnectionManager>.instance.newActiveSession -= OnSmartFoxSessionUpdate;
             
             if (Singleton<SmartfoxConnectionManager>.instance.activeSession != null)
             {
                 Singleton<SmartfoxConnectionManager>.instance.activeSession.RemoveResponseHandler("mttStateUpdate", OnMttStatusUpdate);
                 Singleton<SmartfoxConnectionManager>.instance.activeSession.RemoveResponseHandler("seatingArrangementsUpdated", OnSeatingArrangementsUpdated);
-                Singleton<SmartfoxConnectionManager>.instance.newActiveSession -= OnSmartFoxSessionUpdate;
                 Singleton<SmartfoxConnectionManager>.instance.activeSession.joinedNewRoom -= OnNewRoomJoined;
             }
         }
