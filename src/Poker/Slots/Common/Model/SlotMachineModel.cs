@@ -153,8 +153,8 @@ namespace Wellezo.Poker.Slots.Common.Model
 		// Get the name of the machine info that the current mode maps to
 		private string GetMachineType(string mode)
 		{
-			// Returns null when no configuration is loaded or the mode has no mapping.
-			if (currentMachineInfo == null || !currentMachineInfo.machineMappings.ContainsKey(mode))
+			// Returns null when no configuration is loaded, it has no mappings or the mode has none.
+			if (currentMachineInfo == null || currentMachineInfo.machineMappings == null || !currentMachineInfo.machineMappings.ContainsKey(mode))
 			{
 				return null;
 			}
@@ -165,10 +165,16 @@ namespace Wellezo.Poker.Slots.Common.Model
 		private bool isLoadingMachineInfo;
 		/// <summary>
 		/// A cached configuration is applied at once. Otherwise it is fetched through the feature,
-		/// and requestedMachineType carries the key across the asynchronous callbacks.
+		/// and requestedMachineType carries the key across the asynchronous callbacks. A null type (a
+		/// mode with no mapping) keeps the current configuration.
 		/// </summary>
 		private void GetMachineInfo(string machineType)
 		{
+			if (machineType == null)
+			{
+				return;
+			}
+
 			this.requestedMachineType = machineType;
 			Singleton<Log>.instance.Channel(LogChannel, "Requesting machine of type: " + this.requestedMachineType);
 			if (this.machineTypes.ContainsKey(this.requestedMachineType))
