@@ -681,7 +681,10 @@ namespace Wellezo.Casino.Unity.UI
             this.transitionsToFinish.Remove(transition);
 
             // check to see if we're done transitioning and finish of if we are
-            this.FinishedTransitions();
+            if (this.transitionsToFinish.Count == 0)
+            {
+                StartCoroutine(this.FinishedTransitions());
+            }
         }
 
         public void CancelScreenLoad()
