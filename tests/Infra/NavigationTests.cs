@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Wellezo.Casino.Unity.Transition;
 using Wellezo.Casino.Unity.UI;
 using Wellezo.Casino.Unity.UI.Popups;
 using Wellezo.Poker.UI.Screens;
@@ -61,6 +62,32 @@ namespace Tests.Infra
             StandIn.Player player = StandIn.GameState.instance.FindPlayerBy(p => p.snid == StandIn.Player.SnidGuest);
             Assert.True(EngineHost.RunUntil(() => Array.Exists(StandIn.GameState.instance.rooms[player.roomId].seats, s => s.zid == player.zid), 10f),
                 "the player was not seated");
+        }
+
+        /// <summary>
+        /// A transition that the screen change must wait for (one that registers with the screen
+        /// manager, as its animation has it do) holds the lobby's load once the lobby has loaded;
+        /// when it unregisters, the load completes and the loading overlay goes.
+        /// </summary>
+        [Fact]
+        public void TheLobbyLoadCompletesOnceTheTransitionItWaitsForUnregisters()
+        {
+            OnTransition transition = new GameObject("WaitedTransition").AddComponent<OnTransition>();
+            UnityEngine.Object.DontDestroyOnLoad(transition.gameObject);
+            ScreenManager.instance.RegisterTransitionToFinish(transition);
+            Tap("GuestLoginButton");
+            LobbyScreen lobby = null;
+            Assert.True(EngineHost.RunUntil(() => (lobby = UnityEngine.Object.FindObjectOfType<LobbyScreen>()) != null, 20f), "the lobby's scene was not loaded");
+            bool loaded = false;
+            lobby.ScreenLoaded += () => loaded = true;
+            Assert.True(EngineHost.RunUntil(() => loaded, 20f), "the lobby did not load");
+            EngineHost.RunUntil(() => false, 2f);
+            Assert.True(ScreenManager.instance.isScreenLoading && ScreenManager.instance.IsShowingLoadingScreen(), "the load did not wait for the transition");
+
+            ScreenManager.instance.UnregisterTransitionToFinish(transition);
+            Assert.True(EngineHost.RunUntil(() => !ScreenManager.instance.isScreenLoading && !ScreenManager.instance.IsShowingLoadingScreen(), 10f),
+                "the load did not complete: loading=" + ScreenManager.instance.isScreenLoading + ", overlay=" + ScreenManager.instance.IsShowingLoadingScreen());
+            UnityEngine.Object.Destroy(transition.gameObject);
         }
 
         [Fact]

@@ -385,14 +385,10 @@ namespace Wellezo.Casino.Unity.UI
             }
             
             // With no registered transitions pending, finishing starts at once; otherwise the
-            // count is released here instead.
+            // last transition to unregister starts it.
             if(transitionsToFinish.Count == 0)
             {
                 StartCoroutine(FinishedTransitions());
-            }
-            else
-            {
-                ActiveTransitionToScreenCompleted();
             }
             
             // The preload has now been used. asyncScreen is kept until the current screen equals
