@@ -90,6 +90,20 @@ namespace Tests.Infra
             UnityEngine.Object.Destroy(transition.gameObject);
         }
 
+        /// <summary>
+        /// A screen asked for while the lobby loads is refused, as one load runs at a time; the
+        /// lobby, once loaded, is the current screen.
+        /// </summary>
+        [Fact]
+        public void AScreenAskedForWhileTheLobbyLoadsLeavesTheLobbyTheCurrentScreen()
+        {
+            Tap("GuestLoginButton");
+            Assert.True(EngineHost.RunUntil(() => ScreenManager.instance.isScreenLoading && ScreenManager.instance.GetCurrentScreen() == LobbyScreen.Name, 20f),
+                "the lobby's load did not start");
+            ScreenManager.instance.RequestScreenAsync(LoginScreen.Name);
+            WaitForScreen(LobbyScreen.Name);
+        }
+
         [Fact]
         public void SecureGuestSignUpWithAnInvalidEmailShowsItsErrorInWords()
         {

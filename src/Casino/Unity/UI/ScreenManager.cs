@@ -321,9 +321,11 @@ namespace Wellezo.Casino.Unity.UI
             newScreenLoadMarker.Dispose();
 
             incomingScreenObject                    = GetScreenObject(toScreen);
-            // Load will never run here, so the overlay is hidden and the count released directly.
+            // Load will never run here, so the screen being left stays the current one, the overlay
+            // is hidden and the count released directly.
             if (!SetIncomingScreen(toScreen))
             {
+                this.toScreen = fromScreen;
                 yield return StartCoroutine(HideLoadingScreen());
                 isScreenLoading = false;
                 ActiveTransitionToScreenCompleted();
@@ -616,8 +618,9 @@ namespace Wellezo.Casino.Unity.UI
                 return;
             }
 
-            // Overlay requests leave fromScreen and toScreen unchanged.
-            if ("LoadingScreen" != screenId)
+            // Overlay requests, and requests that a running load refuses, leave fromScreen and
+            // toScreen unchanged.
+            if ("LoadingScreen" != screenId && (!isScreenLoading || forceRoute))
             {
                 fromScreen = toScreen;
                 toScreen = screenId;
