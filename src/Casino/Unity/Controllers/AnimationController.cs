@@ -79,16 +79,16 @@ namespace Wellezo.Casino.Unity.Controllers
 
             internalAnimation.Stop(name);
             
-            // The callback runs with true before its entry is removed.
+            // The entry is removed before its callback runs with true, so a callback that plays
+            // the clip again keeps its new entry.
             if (callbackRegistry.ContainsKey(name))
             {
                 var callback = callbackRegistry[name];
+                callbackRegistry.Remove(name);
                 if (null != callback)
                 {
                     callback(true);
                 }
-                
-                callbackRegistry.Remove(name);
             }
         }
 
@@ -122,12 +122,11 @@ namespace Wellezo.Casino.Unity.Controllers
             if (callbackRegistry.ContainsKey(name))
             {
                 var callbackEntry = callbackRegistry[name];
+                callbackRegistry.Remove(name);
                 if (null != callbackEntry)
                 {
                     callbackEntry(false);
                 }
-
-                callbackRegistry.Remove(name);
             }
         }
 
