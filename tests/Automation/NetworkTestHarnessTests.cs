@@ -35,6 +35,7 @@ namespace Tests.Automation
 
                 EngineHost.PressGuiButton("Suspend Application");
                 EngineHost.RunFrame(1f / 30f);
+                Assert.Equal((1, 0), (paused, resumed));
                 EngineHost.PressGuiButton("Resume Application");
                 EngineHost.RunFrame(1f / 30f);
                 Assert.Equal(1, paused);
